@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace BelnoTor
+{
+	public class AnimationComponentTarget : MonoBehaviour
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// Scenario description reuses the world option description as is.
+	/// </summary>
+	public class ScenarioOptionDescription : WorldOptionDescription
+	{
+	}
+}
