@@ -1,0 +1,7 @@
+namespace BelnoTor.Host {
+	public static class Program {
+		public static int Main(string[] args) {
+			return 0;
+		}
+	}
+}
