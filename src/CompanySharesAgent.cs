@@ -334,7 +334,7 @@ namespace BelnoTor
                 //Find region owners
                 if (ManagerBehaviour<PermitManager>.instance.GetPermitOwner(region) == thisCompany)
                 {
-                    RegionPurchaseAgent.TransferRegionOwnership(region, newOwner);
+                    RegionPurchaseAgent.TransferRegionOwnership(region, newOwner, 0);
                 }
             }
 

@@ -28,13 +28,13 @@ namespace BelnoTor
                 if (building && ManagerBehaviour<BuildModeUndo>.instance.IsInStack(building))
                 {
                     ManagerBehaviour<BuildModeUndo>.instance.RemoveFromStack(building);
-                    money += building.paidToBuildAmount;
+                    money += (float)building.paidToBuildAmount;
                 }
                 else
                 {
                     // refundAmount may be negative, so a batch can net out to a charge instead of
                     // a refund.
-                    money += demolishable.refundAmount;
+                    money += (float)demolishable.refundAmount;
                 }
             }
 

@@ -54,9 +54,10 @@ namespace BelnoTor
                 var currentTile = ListPool<int>.Get();
 
                 currentTile.AddRange(leftTiles);
+                var previous = (float[]) flatten.Clone();
 
-                // Neighbours are read while flatten is being written in parallel, so a pass may
-                // see updated or old values; results can vary by scheduling.
+                // Neighbours are read from the values of the previous pass, so the result does not
+                // depend on scheduling.
                 Parallel.For(currentTile.Count, WORLD_PARALLEL_BATCH_SIZE, j =>
                 {
                     var index = currentTile[j];
@@ -73,7 +74,7 @@ namespace BelnoTor
 
                         if (Tile.IsValid(tile))
                         {
-                            t = Mathf.Max(flatten[tileIndex] - new Vector2(offset.x, offset.y).magnitude, t);
+                            t = Mathf.Max(previous[tileIndex] - new Vector2(offset.x, offset.y).magnitude, t);
                         }
                     }
 

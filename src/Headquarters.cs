@@ -69,7 +69,7 @@ namespace BelnoTor
                 {
                     if (building.GetOwner() == Player.localPlayer)
                     {
-                        totalAssets += building.paidToBuildAmount;
+                        totalAssets += (float)building.paidToBuildAmount;
                     }
                 }
 

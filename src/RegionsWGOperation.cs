@@ -123,7 +123,7 @@ namespace BelnoTor
 
         #region Private implementation
 
-        private GeneralLocalizations generalLocalizations;
+        public GeneralLocalizations generalLocalizations;
         private SettlementNameList settlementNames => ManagerBehaviour<GameParametersManager>.instance.world.settlementNames;
 
         private BlobType LabelTile(int tile)

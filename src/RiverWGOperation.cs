@@ -285,7 +285,7 @@ namespace BelnoTor {
         private void DigRiver(List<int> tiles) {
             List<Segment> segments = new List<Segment>();
             // There is one segment per 16 path tiles, with the last one ending at the final tile;
-            // the segments are added in thread order, not path order.
+            // the segments are added in thread order and sorted into path order afterwards.
             Parallel.For(Mathf.CeilToInt(tiles.Count / (float) riverSegmentLength), i => {
                 int minIndex = i * riverSegmentLength;
                 // Adjacent segments share their endpoint tile, so the chain stays continuous.
@@ -308,6 +308,7 @@ namespace BelnoTor {
                     segments.Add(segment);
                 }
             });
+            segments.Sort((a, b) => a.minIndex.CompareTo(b.minIndex));
 
             int widthRange = maxWidth - minWidth;
 

@@ -201,11 +201,11 @@ public class WorldInitializer : MonoBehaviour {
 		world.water.SetWaterData(Utils.CopyArray(worldData.water));
 		world.worldName = worldData.worldName;
 
-		// The saved internal state of System.Random is written into its private SeedArray field by
+		// The saved internal state of System.Random is written into its private _seedArray field by
 		// reflection, so random values continue the same sequence as before saving.
 		world.deterministicRandom = new System.Random();
 		typeof(System.Random)
-			.GetField("SeedArray", BindingFlags.Instance | BindingFlags.NonPublic)
+			.GetField("_seedArray", BindingFlags.Instance | BindingFlags.NonPublic)
 			.SetValue(world.deterministicRandom, Utils.CopyArray(worldData.randomState));
 
 		ManagerBehaviour<GameParametersManager>.instance.world = savegame.worldParameters;

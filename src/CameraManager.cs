@@ -1,0 +1,85 @@
+using UnityEngine;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// Moves the game camera, e.g. to look at a building.
+	/// </summary>
+	public class CameraManager : ManagerBehaviour<CameraManager>
+	{
+		/// <summary>
+		/// The way the camera is controlled at the moment.
+		/// </summary>
+		public class CameraMode
+		{
+			public Vector2 lastShake { get; private set; }
+
+			public float lastShakeTime { get; private set; }
+
+			public void Shake(Vector2 direction)
+			{
+				this.lastShake = direction;
+				this.lastShakeTime = Time.unscaledTime;
+			}
+		}
+
+		public Camera targetCamera;
+
+		public CameraMode activeMode { get; private set; } = new CameraMode();
+
+		private Vector3 _moveFrom;
+
+		private Vector3 _moveTo;
+
+		private float _moveTime;
+
+		private float _moveDuration;
+
+		/// <summary>
+		/// Moves the camera so it faces the target from where it stands now; animated moves take
+		/// duration seconds, other kinds are instant.
+		/// </summary>
+		public void LookAt(Component target, LookAtMovementType movementType, float duration = 1f)
+		{
+			Vector3 offset = base.transform.position - this.GetFocus();
+			this._moveFrom = base.transform.position;
+			this._moveTo = target.transform.position + offset;
+			if (movementType == LookAtMovementType.ANIMATED || movementType == LookAtMovementType.LINEAR)
+			{
+				this._moveTime = 0f;
+				this._moveDuration = Mathf.Max(duration, 0.0001f);
+				return;
+			}
+			this._moveDuration = 0f;
+			base.transform.position = this._moveTo;
+		}
+
+		/// <summary>
+		/// The ground point the camera looks at, straight ahead on the y = 0 plane.
+		/// </summary>
+		private Vector3 GetFocus()
+		{
+			Vector3 forward = base.transform.forward;
+			if (forward.y > -0.0001f)
+			{
+				return base.transform.position;
+			}
+			return base.transform.position + forward * (base.transform.position.y / -forward.y);
+		}
+
+		private void Update()
+		{
+			if (this._moveDuration <= 0f)
+			{
+				return;
+			}
+			this._moveTime += Time.unscaledDeltaTime;
+			float t = Mathf.Clamp01(this._moveTime / this._moveDuration);
+			base.transform.position = Vector3.Lerp(this._moveFrom, this._moveTo, t);
+			if (t >= 1f)
+			{
+				this._moveDuration = 0f;
+			}
+		}
+	}
+}

@@ -1,0 +1,30 @@
+using System;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// The player's settings, read by the game wherever they matter.
+	/// </summary>
+	public static class GameOptions
+	{
+		public enum WhenToShow
+		{
+			Never,
+			Always
+		}
+
+		public static string playerName = "Player";
+		public static int playerColorIndex = 0;
+		public static CurrencyFormat currencyFormat = CurrencyFormat.NUMBER;
+		public static WhenToShow showIncomePopups = WhenToShow.Always;
+		public static WhenToShow showExpensePopups = WhenToShow.Always;
+		public static bool seasons = true;
+		public static bool mouseBuildingRotation = true;
+		public static float soundEffectsValue = 1f;
+
+		/// <summary>
+		/// Raised when changed settings take effect.
+		/// </summary>
+		public static event Action GameOptionsApplied;
+	}
+}

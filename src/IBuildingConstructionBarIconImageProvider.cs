@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace BelnoTor
+{
+	public interface IBuildingConstructionBarIconImageProvider
+	{
+		Sprite GetIcon();
+	}
+}

@@ -1,0 +1,7 @@
+namespace BelnoTor
+{
+	public interface IDemolishableRenderer
+	{
+		void OnDisableHighlight();
+	}
+}

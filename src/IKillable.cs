@@ -1,0 +1,7 @@
+namespace BelnoTor
+{
+	public interface IKillable
+	{
+		void Kill();
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace BelnoTor
+{
+	public interface IVisualizationChangedListener
+	{
+		void OnVisualizationChanged(GameObject visualization);
+	}
+}

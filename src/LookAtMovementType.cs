@@ -1,0 +1,10 @@
+namespace BelnoTor
+{
+	public enum LookAtMovementType
+	{
+		IMMEDIATE,
+		ANIMATED,
+		LINEAR,
+		PREFER_INSTANT
+	}
+}

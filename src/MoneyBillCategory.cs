@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// What a payment was for; bills are summed per category.
+	/// </summary>
+	[CreateAssetMenu(menuName = "Rise of Industry/Money Bill Category")]
+	[SavegameGameDataObject(gameDataType = "moneyBillCategories")]
+	public class MoneyBillCategory : ScriptableObject
+	{
+		public string categoryName;
+		public SVGImporter.SVGAsset svgIcon;
+	}
+}

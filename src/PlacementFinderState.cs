@@ -1,0 +1,9 @@
+namespace BelnoTor
+{
+	public enum PlacementFinderState
+	{
+		STOPPED_FINISHED,
+		SEARCHING,
+		STOPPING
+	}
+}

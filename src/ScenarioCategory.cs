@@ -1,0 +1,23 @@
+using SVGImporter;
+using UnityEngine;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// Groups scenarios, objectives and constraints; supplies their default texts and icon.
+	/// </summary>
+	[CreateAssetMenu(fileName = "New Scenario Category", menuName = "Rise of Industry/Scenarios/Category")]
+	[LocalizedType]
+	[SavegameGameDataObject(gameDataType = "scenarioCategories")]
+	public class ScenarioCategory : ScriptableObject
+	{
+		public string categoryName;
+
+		public string uiDescriptionFormat;
+
+		public string uiStatusFormat;
+
+		[NonLocalizedField]
+		public SVGAsset svgIcon;
+	}
+}

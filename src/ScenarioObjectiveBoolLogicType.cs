@@ -1,0 +1,11 @@
+namespace BelnoTor
+{
+	/// <summary>
+	/// How an objective counts toward completing its scenario.
+	/// </summary>
+	public enum ScenarioObjectiveBoolLogicType
+	{
+		Normal,
+		Optional
+	}
+}

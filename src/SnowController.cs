@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// Scene object that shows snow in winter.
+	/// </summary>
+	public class SnowController : MonoBehaviour
+	{
+	}
+}

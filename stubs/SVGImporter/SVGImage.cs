@@ -1,0 +1,18 @@
+// Stands in for the SVG importer's SVGImage: a UI graphic that shows an SVGAsset in its colour.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace SVGImporter
+{
+	public class SVGImage : MaskableGraphic
+	{
+		[SerializeField]
+		private SVGAsset _vectorGraphics;
+
+		public SVGAsset vectorGraphics
+		{
+			get { return _vectorGraphics; }
+			set { _vectorGraphics = value; }
+		}
+	}
+}

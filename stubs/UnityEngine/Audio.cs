@@ -1,0 +1,88 @@
+// Stand-in for UnityEngine.AudioClip and AudioSource: nothing is heard; what is played and for how long is tracked on the game clock.
+using System;
+
+namespace UnityEngine
+{
+	public sealed class AudioClip : Object
+	{
+		public int samples { get; private set; }
+		public int channels { get; private set; } = 1;
+		public int frequency { get; private set; } = 44100;
+
+		/// <summary>Seconds the clip lasts.</summary>
+		public float length => frequency > 0 ? (float)samples / frequency : 0f;
+
+		private AudioClip()
+		{
+		}
+
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+		}
+	}
+
+	public sealed class AudioSource : Behaviour
+	{
+		private float m_Volume = 1f;
+		private float m_PlayEnds = -1f;
+		private float m_OneShotEnds = -1f;
+		private bool m_Playing;
+
+		public AudioClip clip { get; set; }
+		public bool loop { get; set; }
+		public bool mute { get; set; }
+		public bool playOnAwake { get; set; } = true;
+		public float pitch { get; set; } = 1f;
+		public float spatialBlend { get; set; }
+		public int priority { get; set; } = 128;
+
+		public float volume
+		{
+			get => m_Volume;
+			set => m_Volume = Mathf.Clamp01(value);
+		}
+
+		/// <summary>True from Play until Stop, or until the clip (or the last one-shot) has run its length on the game clock.</summary>
+		public bool isPlaying
+		{
+			get
+			{
+				bool main = m_Playing && (loop || m_PlayEnds < 0f || Time.time < m_PlayEnds);
+				bool oneShot = m_OneShotEnds >= 0f && Time.time < m_OneShotEnds;
+				return isActiveAndEnabled && (main || oneShot);
+			}
+		}
+
+		private float Duration(AudioClip c) => c.length / Math.Max(Math.Abs(pitch), 1E-06f);
+
+		public void Play()
+		{
+			if (clip == null)
+				return;
+			m_Playing = true;
+			m_PlayEnds = Time.time + Duration(clip);
+		}
+
+		public void Stop()
+		{
+			m_Playing = false;
+			m_OneShotEnds = -1f;
+		}
+
+		public void Pause() => m_Playing = false;
+
+		public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
+
+		/// <summary>Plays the clip once alongside whatever plays; an absent clip is an error, as in the engine.</summary>
+		public void PlayOneShot(AudioClip clip, float volumeScale)
+		{
+			if (clip == null)
+			{
+				Debug.LogWarning("PlayOneShot was called with a null AudioClip.");
+				return;
+			}
+			m_OneShotEnds = Math.Max(m_OneShotEnds, Time.time + Duration(clip));
+		}
+	}
+}

@@ -1,0 +1,100 @@
+// Stands in for the Unity engine's Debug and LogType: messages go to the console and to Application.logMessageReceived.
+using System;
+
+namespace UnityEngine
+{
+	public enum LogType
+	{
+		Error,
+		Assert,
+		Warning,
+		Log,
+		Exception
+	}
+
+	public static class Debug
+	{
+		public static bool isDebugBuild => true;
+
+		public static void Log(object message)
+		{
+			Write(LogType.Log, message, null);
+		}
+
+		public static void Log(object message, Object context)
+		{
+			Write(LogType.Log, message, null);
+		}
+
+		public static void LogFormat(string format, params object[] args)
+		{
+			Write(LogType.Log, string.Format(format, args), null);
+		}
+
+		public static void LogWarning(object message)
+		{
+			Write(LogType.Warning, message, null);
+		}
+
+		public static void LogWarning(object message, Object context)
+		{
+			Write(LogType.Warning, message, null);
+		}
+
+		public static void LogWarningFormat(string format, params object[] args)
+		{
+			Write(LogType.Warning, string.Format(format, args), null);
+		}
+
+		public static void LogError(object message)
+		{
+			Write(LogType.Error, message, null);
+		}
+
+		public static void LogError(object message, Object context)
+		{
+			Write(LogType.Error, message, null);
+		}
+
+		public static void LogErrorFormat(string format, params object[] args)
+		{
+			Write(LogType.Error, string.Format(format, args), null);
+		}
+
+		public static void LogException(Exception exception)
+		{
+			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
+		}
+
+		public static void LogException(Exception exception, Object context)
+		{
+			LogException(exception);
+		}
+
+		public static void Assert(bool condition)
+		{
+			if (!condition)
+				Write(LogType.Assert, "Assertion failed", null);
+		}
+
+		public static void Assert(bool condition, object message)
+		{
+			if (!condition)
+				Write(LogType.Assert, message, null);
+		}
+
+		private static void Write(LogType type, object message, string stackTrace)
+		{
+			string text = message == null ? "Null" : message.ToString();
+			if (type == LogType.Log)
+				Console.WriteLine(text);
+			else
+			{
+				Console.Error.WriteLine(type + ": " + text);
+				if (stackTrace != null)
+					Console.Error.WriteLine(stackTrace);
+			}
+			Application.RaiseLog(text, stackTrace ?? string.Empty, type);
+		}
+	}
+}

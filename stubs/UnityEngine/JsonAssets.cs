@@ -1,0 +1,156 @@
+// Stands in for the Unity engine's asset deserialization: ScriptableObjects and prefabs kept as JSON files under the data folder.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Newtonsoft.Json.Linq;
+
+namespace UnityEngine
+{
+	/// <summary>
+	/// An asset file is data/PATH.json holding one object: "type" (a full type name), optionally "name", then its
+	/// serialized fields by name. A prefab's type is UnityEngine.GameObject, with "components" (objects as above) and
+	/// "children" (prefabs). A field that refers to an asset holds "@PATH", or holds the asset inline as an object.
+	/// </summary>
+	internal static class JsonAssets
+	{
+		private static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+		internal static string FilePath(string path)
+		{
+			string file = Path.Combine(Application.dataPath, path + ".json");
+			return File.Exists(file) ? file : null;
+		}
+
+		internal static Object Load(string path)
+		{
+			if (loaded.TryGetValue(path, out Object asset) && asset)
+				return asset;
+			string file = FilePath(path);
+			if (file == null)
+				return null;
+			JObject json = JObject.Parse(File.ReadAllText(file));
+			asset = Create(json, typeof(Object), Path.GetFileName(path), o => loaded[path] = o);
+			return asset;
+		}
+
+		internal static IEnumerable<string> PathsIn(string folder)
+		{
+			string full = Path.Combine(Application.dataPath, folder);
+			if (!Directory.Exists(full))
+				yield break;
+			foreach (string file in Directory.GetFiles(full, "*.json", SearchOption.AllDirectories))
+			{
+				string relative = file.Substring(Application.dataPath.Length).TrimStart('/', '\\');
+				yield return relative.Substring(0, relative.Length - ".json".Length).Replace('\\', '/');
+			}
+		}
+
+		internal static void Clear()
+		{
+			loaded.Clear();
+		}
+
+		/// <summary>Makes the object a JSON object describes; <paramref name="made"/> learns of it before its fields are read, so assets may refer to each other.</summary>
+		private static Object Create(JObject json, Type fieldType, string defaultName, Action<Object> made)
+		{
+			Type type = json["type"] != null ? FindType((string)json["type"]) : fieldType;
+			string name = (string)json["name"] ?? defaultName;
+			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+			{
+				GameObject prefab = EngineLoop.CreatePrefab(name);
+				made?.Invoke(prefab);
+				FillPrefab(prefab, json);
+				return type == typeof(GameObject) ? (Object)prefab : prefab.GetComponent(type);
+			}
+			if (!typeof(ScriptableObject).IsAssignableFrom(type))
+				throw new InvalidDataException("Asset '" + name + "' has type " + type + ", which is no ScriptableObject or prefab.");
+			ScriptableObject asset = ScriptableObject.CreateInstance(type);
+			asset.name = name;
+			made?.Invoke(asset);
+			Fill(asset, json);
+			return asset;
+		}
+
+		private static void FillPrefab(GameObject prefab, JObject json)
+		{
+			foreach (JObject component in (json["components"] as JArray) ?? new JArray())
+				Fill(prefab.AddComponent(FindType((string)component["type"])), component);
+			foreach (JObject child in (json["children"] as JArray) ?? new JArray())
+			{
+				GameObject childObject = (GameObject)Create(child, typeof(GameObject), "GameObject", null);
+				childObject.transform.SetParent(prefab.transform, false);
+			}
+		}
+
+		private static void Fill(object target, JObject json)
+		{
+			foreach (FieldInfo field in SerializedFields.Of(target.GetType(), false))
+			{
+				if (json.TryGetValue(field.Name, out JToken token))
+					field.SetValue(target, Read(token, field.FieldType));
+			}
+		}
+
+		private static object Read(JToken token, Type type)
+		{
+			if (token == null || token.Type == JTokenType.Null)
+				return type.IsValueType ? Activator.CreateInstance(type) : null;
+			if (typeof(Object).IsAssignableFrom(type))
+				return ReadReference(token, type);
+			if (type.IsEnum && token.Type == JTokenType.String)
+				return Enum.Parse(type, (string)token);
+			if (type.IsArray)
+			{
+				JArray items = (JArray)token;
+				Array array = Array.CreateInstance(type.GetElementType(), items.Count);
+				for (int i = 0; i < items.Count; i++)
+					array.SetValue(Read(items[i], type.GetElementType()), i);
+				return array;
+			}
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+			{
+				IList list = (IList)Activator.CreateInstance(type);
+				foreach (JToken item in (JArray)token)
+					list.Add(Read(item, type.GetGenericArguments()[0]));
+				return list;
+			}
+			if (token is JObject obj && !type.IsPrimitive && type != typeof(string))
+			{
+				object value = Activator.CreateInstance(type, true);
+				foreach (FieldInfo field in SerializedFields.Of(type, false))
+				{
+					if (obj.TryGetValue(field.Name, out JToken fieldToken))
+						field.SetValue(value, Read(fieldToken, field.FieldType));
+				}
+				return value;
+			}
+			return token.ToObject(type);
+		}
+
+		private static Object ReadReference(JToken token, Type type)
+		{
+			if (token is JObject inline)
+				return Create(inline, type, type.Name, null);
+			string reference = (string)token;
+			if (string.IsNullOrEmpty(reference) || reference[0] != '@')
+				throw new InvalidDataException("An asset reference is written \"@path\", not \"" + reference + "\".");
+			Object asset = Resources.Load(reference.Substring(1), type);
+			if (!asset)
+				throw new InvalidDataException("No asset of type " + type.Name + " at '" + reference.Substring(1) + "'.");
+			return asset;
+		}
+
+		private static Type FindType(string fullName)
+		{
+			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				Type type = assembly.GetType(fullName, false);
+				if (type != null)
+					return type;
+			}
+			throw new InvalidDataException("No type named " + fullName + ".");
+		}
+	}
+}

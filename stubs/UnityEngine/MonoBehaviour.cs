@@ -1,0 +1,31 @@
+// Stands in for the Unity engine's MonoBehaviour: script components that run coroutines.
+using System.Collections;
+
+namespace UnityEngine
+{
+	public class MonoBehaviour : Behaviour
+	{
+		/// <summary>Update and LateUpdate bound once for the engine loop.</summary>
+		internal System.Action[] hooks;
+
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			return EngineLoop.StartCoroutine(this, routine);
+		}
+
+		public void StopCoroutine(Coroutine routine)
+		{
+			EngineLoop.StopCoroutine(this, routine);
+		}
+
+		public void StopCoroutine(IEnumerator routine)
+		{
+			EngineLoop.StopCoroutine(this, routine);
+		}
+
+		public void StopAllCoroutines()
+		{
+			EngineLoop.StopAllCoroutines(this);
+		}
+	}
+}

@@ -1,0 +1,53 @@
+// Stand-in for UnityEngine.Screen and UnityEngine.Cursor: a screen of a set size and a cursor that remembers its image.
+namespace UnityEngine
+{
+	public static class Screen
+	{
+		public static int width { get; private set; } = 1920;
+
+		public static int height { get; private set; } = 1080;
+
+		public static bool fullScreen { get; set; }
+
+		public static void SetResolution(int width, int height, bool fullscreen)
+		{
+			Screen.width = width;
+			Screen.height = height;
+			fullScreen = fullscreen;
+		}
+	}
+
+	public enum CursorMode
+	{
+		Auto = 0,
+		ForceSoftware = 1
+	}
+
+	public enum CursorLockMode
+	{
+		None = 0,
+		Locked = 1,
+		Confined = 2
+	}
+
+	public static class Cursor
+	{
+		public static bool visible { get; set; } = true;
+
+		public static CursorLockMode lockState { get; set; }
+
+		/// <summary>The image last set (null for the system arrow), its hotspot and mode.</summary>
+		public static Texture2D texture { get; private set; }
+
+		public static Vector2 hotspot { get; private set; }
+
+		public static CursorMode mode { get; private set; }
+
+		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
+		{
+			Cursor.texture = texture;
+			Cursor.hotspot = hotspot;
+			mode = cursorMode;
+		}
+	}
+}

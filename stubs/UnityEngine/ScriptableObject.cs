@@ -1,0 +1,21 @@
+// Stands in for the Unity engine's ScriptableObject: data assets created in code.
+using System;
+
+namespace UnityEngine
+{
+	public class ScriptableObject : Object
+	{
+		public static T CreateInstance<T>() where T : ScriptableObject
+		{
+			return (T)CreateInstance(typeof(T));
+		}
+
+		/// <summary>Creates the object, then runs its Awake and OnEnable as the engine does.</summary>
+		public static ScriptableObject CreateInstance(Type type)
+		{
+			ScriptableObject obj = (ScriptableObject)Activator.CreateInstance(type, true);
+			EngineLoop.ScriptableObjectCreated(obj);
+			return obj;
+		}
+	}
+}

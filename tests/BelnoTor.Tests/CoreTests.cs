@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace BelnoTor.Tests
+{
+	public class CoreTests : IDisposable
+	{
+		public CoreTests()
+		{
+			EngineLoop.Reset();
+		}
+
+		public void Dispose()
+		{
+			EngineLoop.Reset();
+		}
+
+		[Fact]
+		public void AnimateSizeTweensBetweenClosedAndOpenedSizeOverFrames()
+		{
+			var go = new GameObject("Panel", typeof(RectTransform));
+			var rect = (RectTransform) go.transform;
+			go.SetActive(false);
+			var animate = go.AddComponent<AnimateSize>();
+			animate.Target = rect;
+			animate.TweenSpeed = 0.5f;
+			animate.ClosedSize = new Vector2(10f, 20f);
+			animate.OpenedSize = new Vector2(110f, 220f);
+			animate.Curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			animate.StartClosed = true;
+			go.SetActive(true);
+			Assert.Equal(new Vector2(10f, 20f), rect.sizeDelta);
+
+			// At 60 frames a second and a tween speed of 0.5 s, each frame moves 1/30 of the way.
+			animate.Open();
+			EngineLoop.RunFrames(15);
+			Assert.InRange(rect.sizeDelta.x, 55f, 65f);
+			Assert.InRange(rect.sizeDelta.y, 110f, 130f);
+
+			EngineLoop.RunFrames(20);
+			Assert.Equal(110f, rect.sizeDelta.x, 3);
+			Assert.Equal(220f, rect.sizeDelta.y, 3);
+
+			animate.Close();
+			EngineLoop.RunFrames(35);
+			Assert.Equal(10f, rect.sizeDelta.x, 3);
+			Assert.Equal(20f, rect.sizeDelta.y, 3);
+		}
+
+		[Fact]
+		public void ManagerBehaviourInstanceIsTheManagerOnTheScene()
+		{
+			Assert.Null(ManagerBehaviour<EventDispatcher>.instance);
+			var dispatcher = new GameObject("Managers").AddComponent<EventDispatcher>();
+
+			Assert.Same(dispatcher, ManagerBehaviour<EventDispatcher>.instance);
+			Assert.Same(dispatcher, EventDispatcher.instance);
+
+			UnityEngine.Object.Destroy(dispatcher.gameObject);
+			EngineLoop.RunFrame();
+			Assert.True(ManagerBehaviour<EventDispatcher>.instance == null);
+		}
+
+		private class Receiver
+		{
+			public readonly List<object> received = new List<object>();
+		}
+
+		private struct PingEvent
+		{
+			public int value;
+		}
+
+		private class PongEvent
+		{
+		}
+
+		[Fact]
+		public void EventDispatcherDeliversAnEventOnlyToReceiversOfItsType()
+		{
+			var dispatcher = new GameObject("Managers").AddComponent<EventDispatcher>();
+			var pingReceiver = new Receiver();
+			var secondPingReceiver = new Receiver();
+			var pongReceiver = new Receiver();
+			dispatcher.AddReceiver<PingEvent>(pingReceiver, e => pingReceiver.received.Add(e));
+			dispatcher.AddReceiver<PingEvent>(secondPingReceiver, e => secondPingReceiver.received.Add(e));
+			dispatcher.AddReceiver<PongEvent>(pongReceiver, e => pongReceiver.received.Add(e));
+
+			dispatcher.DispatchEvent(new PingEvent { value = 7 });
+
+			Assert.Equal(7, ((PingEvent) Assert.Single(pingReceiver.received)).value);
+			Assert.Single(secondPingReceiver.received);
+			Assert.Empty(pongReceiver.received);
+
+			dispatcher.RemoveReceiver<PingEvent>(pingReceiver);
+			dispatcher.DispatchEvent(new PingEvent { value = 8 });
+			dispatcher.DispatchEvent(new PongEvent());
+
+			Assert.Single(pingReceiver.received);
+			Assert.Equal(2, secondPingReceiver.received.Count);
+			Assert.Single(pongReceiver.received);
+		}
+	}
+}
