@@ -1,7 +1,87 @@
-namespace BelnoTor.Host {
-	public static class Program {
-		public static int Main(string[] args) {
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace BelnoTor.Host
+{
+	/// <summary>
+	/// The start: builds the game scene, stages a new game from the arguments, runs frames until the
+	/// world is ready and then for the given number of in-game days, and prints a summary.
+	/// </summary>
+	public static class Program
+	{
+		private const string Usage = "Usage: Host [--seed N] [--size N] [--days N] [--ai N] [--difficulty NAME] [--composition PATH]";
+
+		public static int Main(string[] args)
+		{
+			Dictionary<string, string> options;
+			int seed, size, days, aiCount;
+			try
+			{
+				options = ParseOptions(args);
+				seed = Number(options, "seed", 1);
+				size = Number(options, "size", 64);
+				days = Number(options, "days", 3);
+				aiCount = Number(options, "ai", 2);
+			}
+			catch (ArgumentException e)
+			{
+				Console.Error.WriteLine(e.Message);
+				Console.Error.WriteLine(Usage);
+				return 2;
+			}
+
+			GameScene scene = GameScene.Build();
+			WGComposition composition = options.TryGetValue("composition", out string path) ? Resources.Load<WGComposition>(path) : null;
+			if (options.ContainsKey("composition") && !composition)
+			{
+				Console.Error.WriteLine("No world generation composition at '" + path + "'.");
+				return 2;
+			}
+
+			WorldParameters world = scene.CreateWorldParameters(seed, size, aiCount);
+			scene.StartNewGame(world, GameScene.LoadDifficulty(options.TryGetValue("difficulty", out string difficulty) ? difficulty : "Normal"), composition);
+			if (!scene.RunUntilWorldReady())
+			{
+				WGResult result = ManagerBehaviour<World>.instance.generationResult;
+				Console.Error.WriteLine("The world could not be generated: " + (result != null ? result.message : "it never became ready"));
+				return 1;
+			}
+
+			scene.RunDays(days);
+			Console.WriteLine(scene.Summary());
 			return 0;
+		}
+
+		private static Dictionary<string, string> ParseOptions(string[] args)
+		{
+			var options = new Dictionary<string, string>();
+			for (int i = 0; i < args.Length; i++)
+			{
+				if (!args[i].StartsWith("--") || i + 1 >= args.Length)
+				{
+					throw new ArgumentException("Unexpected argument '" + args[i] + "'.");
+				}
+
+				options[args[i].Substring(2)] = args[++i];
+			}
+
+			return options;
+		}
+
+		private static int Number(Dictionary<string, string> options, string name, int defaultValue)
+		{
+			if (!options.TryGetValue(name, out string text))
+			{
+				return defaultValue;
+			}
+
+			if (!int.TryParse(text, out int value))
+			{
+				throw new ArgumentException("--" + name + " takes a whole number, not '" + text + "'.");
+			}
+
+			return value;
 		}
 	}
 }

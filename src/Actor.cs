@@ -19,6 +19,14 @@ namespace BelnoTor
 		[SavegameConstructorParams]
 		protected object[] _constructorParameters;
 
+		[SavegameSerialized]
+		protected IActorBuildingCollection _buildings;
+
+		[SerializeField]
+		private AiSharedPathfinder _sharedPathfinder;
+
+		private AiSharedPathfinder _sharedPathfinderInstance;
+
 		private readonly Dictionary<Type, object> _components = new Dictionary<Type, object>();
 
 		public int id { get; set; }
@@ -35,6 +43,35 @@ namespace BelnoTor
 			set => _color = value;
 		}
 
+		public IActorBuildingCollection buildings => _buildings;
+
+		public IMoneyAgent money => Get<IMoneyAgent>();
+
+		public ITechTreeAgent techTree => Get<ITechTreeAgent>();
+
+		public ActorModifiers modifiers { get; } = new ActorModifiers();
+
+		public IContractsAgent contracts => Get<IContractsAgent>();
+
+		public IWorldEventAgent worldEvents => Get<IWorldEventAgent>();
+
+		/// <summary>
+		/// The actor's own copy of its pathfinder asset, made on first use and shared by its
+		/// placement searches.
+		/// </summary>
+		public IAiSharedPathfinder sharedPathfinder
+		{
+			get
+			{
+				if (!_sharedPathfinderInstance && _sharedPathfinder)
+				{
+					_sharedPathfinderInstance = Instantiate(_sharedPathfinder);
+				}
+
+				return _sharedPathfinderInstance;
+			}
+		}
+
 		public T Get<T>()
 		{
 			object component;
@@ -47,8 +84,18 @@ namespace BelnoTor
 			return (T) component;
 		}
 
+		protected virtual IActorBuildingCollection InitializeBuildingCollection()
+		{
+			return new ActorBuildingCollection();
+		}
+
 		protected virtual void Awake()
 		{
+			if (_buildings == null)
+			{
+				_buildings = InitializeBuildingCollection();
+			}
+
 			foreach (IActorComponent component in GetComponentsInChildren<IActorComponent>(true))
 			{
 				component.OnActorAwake(this);
@@ -61,6 +108,29 @@ namespace BelnoTor
 			{
 				component.OnWorldBecameReady(isLoadedFromSavegame);
 			}
+		}
+
+		/// <summary>
+		/// Takes the actor out of the game: its buildings are demolished and it leaves the
+		/// ActorManager.
+		/// </summary>
+		public virtual void Kill()
+		{
+			foreach (Building building in new List<Building>(_buildings))
+			{
+				building.OnDemolish(this);
+			}
+
+			ManagerBehaviour<ActorManager>.instance.DeregisterActor(this);
+		}
+
+		/// <summary>
+		/// Whether the given actor may demolish this actor's piece of the network at the tile: only
+		/// its owner may.
+		/// </summary>
+		public virtual bool CanDemolishNetwork(IActor actor, ConnectivityNetwork network, int tile)
+		{
+			return network.canBeDemolished && actor == (IActor) this;
 		}
 
 		/// <summary>
@@ -83,6 +153,10 @@ namespace BelnoTor
 		protected virtual void OnDestroy()
 		{
 			_components.Clear();
+			if (_sharedPathfinderInstance)
+			{
+				Destroy(_sharedPathfinderInstance);
+			}
 		}
 
 		public override string ToString()

@@ -4,7 +4,7 @@ namespace BelnoTor
 {
 	/// <summary>
 	/// A day of the game calendar: years of 12 months of 30 days, counted from year 1, month 1,
-	/// day 1 (MIN_DATE, day number 0).
+	/// day 1 (MIN_DATE, day number 0, also the default value).
 	/// </summary>
 	[Serializable]
 	public struct GameDate : IEquatable<GameDate>, IComparable<GameDate>
@@ -15,13 +15,12 @@ namespace BelnoTor
 
 		public static readonly GameDate MIN_DATE = new GameDate(1, 1, 1);
 
-		public int year;
-		public int month;
-		public int day;
+		[SavegameSerialized]
+		private int _dayNumber;
 
-		public int Year => year;
-		public int Month => month;
-		public int Day => day;
+		public int Year => FloorDiv(_dayNumber, DAYS_PER_YEAR) + 1;
+		public int Month => (_dayNumber - (Year - 1) * DAYS_PER_YEAR) / DAYS_PER_MONTH + 1;
+		public int Day => (_dayNumber - (Year - 1) * DAYS_PER_YEAR) % DAYS_PER_MONTH + 1;
 
 		/// <summary>
 		/// Months and days beyond their range carry over, e.g. month 13 is month 1 of the next
@@ -29,18 +28,12 @@ namespace BelnoTor
 		/// </summary>
 		public GameDate(int year, int month, int day)
 		{
-			this = FromDays((year - 1) * DAYS_PER_YEAR + (month - 1) * DAYS_PER_MONTH + (day - 1));
+			_dayNumber = (year - 1) * DAYS_PER_YEAR + (month - 1) * DAYS_PER_MONTH + (day - 1);
 		}
 
 		public static GameDate FromDays(int days)
 		{
-			int years = FloorDiv(days, DAYS_PER_YEAR);
-			int rest = days - years * DAYS_PER_YEAR;
-			return new GameDate {
-				year = years + 1,
-				month = rest / DAYS_PER_MONTH + 1,
-				day = rest % DAYS_PER_MONTH + 1
-			};
+			return new GameDate { _dayNumber = days };
 		}
 
 		private static int FloorDiv(int a, int b)
@@ -54,7 +47,7 @@ namespace BelnoTor
 		/// </summary>
 		public int CountDays()
 		{
-			return (year - 1) * DAYS_PER_YEAR + (month - 1) * DAYS_PER_MONTH + (day - 1);
+			return _dayNumber;
 		}
 
 		public GameDate AddDays(int days)
@@ -64,12 +57,12 @@ namespace BelnoTor
 
 		public GameDate AddMonths(int months)
 		{
-			return new GameDate(year, month + months, day);
+			return new GameDate(Year, Month + months, Day);
 		}
 
 		public string ToUiString()
 		{
-			return day + " " + (BelnoTor.Month) (1 << (month - 1)) + " " + year;
+			return Day + " " + (BelnoTor.Month) (1 << (Month - 1)) + " " + Year;
 		}
 
 		public static GameDate operator +(GameDate date, GamePeriod period)
@@ -139,7 +132,7 @@ namespace BelnoTor
 
 		public override string ToString()
 		{
-			return year + "-" + month + "-" + day;
+			return Year + "-" + Month + "-" + Day;
 		}
 	}
 }

@@ -5,7 +5,7 @@ namespace BelnoTor
 	/// <summary>
 	/// A party of the game that owns things: a player, the state or a settlement.
 	/// </summary>
-	public interface IActor
+	public partial interface IActor
 	{
 		int id { get; }
 

@@ -5,6 +5,6 @@ namespace BelnoTor
 	/// </summary>
 	public interface ICopyableSettings
 	{
-		void WriteMySettingsTo(object other);
+		void WriteMySettingsTo(object target);
 	}
 }

@@ -38,7 +38,7 @@ namespace BelnoTor
 
             var i18n = CreateInstance<ImportedLanguage>();
             // The asset takes the file name without its extension.
-            i18n.name = Path.GetFileNameWithoutExtension(path);
+            i18n.name = System.IO.Path.GetFileNameWithoutExtension(path);
             i18n.keys = keyList.ToArray();
             return i18n;
         }

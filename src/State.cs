@@ -52,15 +52,15 @@ namespace BelnoTor
                 State.Create();
             }
 
-            // The state building sits at tile 0,0 and is owned by the state with no separate
-            // actor.
+            // The state building sits at tile 0,0 and is owned by the state with no parent
+            // object.
             Building building = Building.Create(
                 prefab: prefab,
                 x: 0,
                 y: 0,
-                direction: Direction.North,
+                rotation: Direction.North,
                 owner: instance,
-                actor: null
+                context: null
             );
             building.GetComponent<IProductSeller>().InitializeSoldProducts();
             instance._stateBuilding = building;

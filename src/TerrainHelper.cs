@@ -62,5 +62,20 @@ namespace BelnoTor
 			indices.Add(first + 2);
 			indices.Add(first + 3);
 		}
+	
+		/// <summary>
+		/// Appends the tile's surface to the generator, raised by verticalOffset.
+		/// </summary>
+		public static void GenerateTileFaces(int x, int y, float verticalOffset, ProceduralMeshGenerator generator)
+		{
+			int first = generator.vertices.Count;
+			GenerateTileFaces(x, y, generator.vertices, generator.normals, generator.uvs, generator.indices);
+			for (int i = first; i < generator.vertices.Count; i++)
+			{
+				Vector3 vertex = generator.vertices[i];
+				vertex.y += verticalOffset;
+				generator.vertices[i] = vertex;
+			}
+		}
 	}
 }

@@ -80,15 +80,36 @@ namespace BelnoTor
 			}
 		}
 
+		/// <summary>
+		/// The value of the key; a missing key gives defaultValue, or, when that is null, a new value that is stored
+		/// under the key (callers add to the collection they get).
+		/// </summary>
 		public static TValue GetSafe<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, TKey key, TValue defaultValue)
 		{
 			TValue value;
-			return dictionary.TryGetValue(key, out value) ? value : defaultValue;
+			if (dictionary.TryGetValue(key, out value))
+			{
+				return value;
+			}
+
+			if (defaultValue != null)
+			{
+				return defaultValue;
+			}
+
+			value = (TValue) Activator.CreateInstance(typeof(TValue), true);
+			dictionary[key] = value;
+			return value;
 		}
 
 		public static void SetSafe<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, TKey key, TValue value)
 		{
 			dictionary[key] = value;
+		}
+
+		public static void AddRange<T>(this HashSet<T> set, IEnumerable<T> items)
+		{
+			set.UnionWith(items);
 		}
 
 		/// <summary>
@@ -111,7 +132,18 @@ namespace BelnoTor
 		/// </summary>
 		public static T RandomItem<T>(this IList<T> list, bool deterministic = false)
 		{
+			// An empty list gives the default value; callers such as TreeSpawner check the item.
+			if (list.Count == 0)
+			{
+				return default(T);
+			}
+
 			return list[RandomIndex(list.Count, deterministic)];
+		}
+
+		public static T RandomElement<T>(this IEnumerable<T> items)
+		{
+			return new List<T>(items).RandomItem();
 		}
 
 		public static T RandomItemAndRemove<T>(List<T> list, bool deterministic = false)
@@ -164,8 +196,8 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Adds a component of the original's type to the destination and copies the original's
-		/// fields into it.
+		/// Adds a component of the original's type to the destination and copies into it the
+		/// fields the engine would serialize (public or [SerializeField], not [NonSerialized]).
 		/// </summary>
 		public static T CopyComponent<T>(T original, GameObject destination) where T : Component
 		{
@@ -175,7 +207,10 @@ namespace BelnoTor
 			{
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					field.SetValue(copy, field.GetValue(original));
+					if (!field.IsNotSerialized && (field.IsPublic || field.IsDefined(typeof(SerializeField), true)))
+					{
+						field.SetValue(copy, field.GetValue(original));
+					}
 				}
 			}
 

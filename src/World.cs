@@ -8,7 +8,7 @@ namespace BelnoTor
 	/// The square map of tiles: terrain height, biomes, water and block reasons per tile, and the
 	/// seeded random generator that world generation and the game draw from.
 	/// </summary>
-	public class World : ManagerBehaviour<World>
+	public partial class World : ManagerBehaviour<World>
 	{
 		/// <summary>
 		/// Side length of the square chunks that terrain updates and meshes are split into.
@@ -88,6 +88,7 @@ namespace BelnoTor
 			water = new WorldWater(size, height);
 			block = new WorldBlock(size);
 			visuals = new WorldVisuals(size);
+			PrepareResourceNodes();
 			UpdateAllTiles(WorldUpdateMask.ALL_NOVISUALS, false);
 
 			foreach (IWorldPreparedListener listener in FindListeners<IWorldPreparedListener>())
@@ -110,7 +111,7 @@ namespace BelnoTor
 			deterministicRandom = new System.Random(seed);
 			// Operations that draw from the engine's random get the same draws for the same seed too.
 			UnityEngine.Random.InitState(seed);
-			WGComposition composition = userSpecification.composition;
+			WGComposition composition = userSpecification.composition ? userSpecification.composition : CachedManagerBehaviour<GameModuleRepository>.instance.currentModule.standardComposition;
 			if (!composition)
 			{
 				generationResult = WGResult.Fail("No world generation composition was given.");
@@ -199,8 +200,8 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Marks the world ready, then tells every IWorldReadyListener and every
-		/// ILateWorldReadyListener. A failed generation never becomes ready.
+		/// Marks the world ready, then tells every IWorldReadyListener, every ILateWorldReadyListener
+		/// and the WorldReadyEvent receivers. A failed generation never becomes ready.
 		/// </summary>
 		public IEnumerator<WorldLoadState> FinishInitialization()
 		{
@@ -224,6 +225,8 @@ namespace BelnoTor
 			{
 				listener.OnLateWorldBecameReady(isLoadedFromSavegame);
 			}
+
+			DispatchWorldReadyEvent();
 
 			yield return new WorldLoadState(string.Empty, 1f);
 		}
@@ -271,6 +274,13 @@ namespace BelnoTor
 				block.UpdateTerrainTile(tile, height, water);
 			}
 		}
+
+		/// <summary>
+		/// Creates the world's resource node slots for the current size.
+		/// </summary>
+		partial void PrepareResourceNodes();
+
+		partial void DispatchWorldReadyEvent();
 
 		private static List<T> FindListeners<T>()
 		{

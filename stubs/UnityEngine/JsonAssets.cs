@@ -10,12 +10,17 @@ namespace UnityEngine
 {
 	/// <summary>
 	/// An asset file is data/PATH.json holding one object: "type" (a full type name), optionally "name", then its
-	/// serialized fields by name. A prefab's type is UnityEngine.GameObject, with "components" (objects as above) and
-	/// "children" (prefabs). A field that refers to an asset holds "@PATH", or holds the asset inline as an object.
+	/// serialized fields by name. A prefab's type is UnityEngine.GameObject, or the component of its root that stands for
+	/// it (as a prefab in game data does), with "components" (objects as above) and "children" (prefabs). A field that
+	/// refers to an asset holds "@PATH", or holds the asset inline as an object; in a prefab, "#" refers to its root and
+	/// "#CHILD/PATH" to an object below it.
 	/// </summary>
 	internal static class JsonAssets
 	{
 		private static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+		/// <summary>The prefab whose fields are being read, for "#PATH" references to its own parts.</summary>
+		private static GameObject prefabRoot;
 
 		internal static string FilePath(string path)
 		{
@@ -32,6 +37,7 @@ namespace UnityEngine
 				return null;
 			JObject json = JObject.Parse(File.ReadAllText(file));
 			asset = Create(json, typeof(Object), Path.GetFileName(path), o => loaded[path] = o);
+			loaded[path] = asset;
 			return asset;
 		}
 
@@ -73,15 +79,39 @@ namespace UnityEngine
 			return asset;
 		}
 
+		/// <summary>Adds the components and children first, then reads the fields, so that fields may refer to parts of the same prefab.</summary>
 		private static void FillPrefab(GameObject prefab, JObject json)
 		{
+			List<KeyValuePair<Component, JObject>> parts = new List<KeyValuePair<Component, JObject>>();
+			AddParts(prefab, json, parts);
+			GameObject outer = prefabRoot;
+			prefabRoot = prefab;
+			try
+			{
+				foreach (KeyValuePair<Component, JObject> part in parts)
+					Fill(part.Key, part.Value);
+			}
+			finally
+			{
+				prefabRoot = outer;
+			}
+		}
+
+		private static void AddParts(GameObject gameObject, JObject json, List<KeyValuePair<Component, JObject>> parts)
+		{
 			foreach (JObject component in (json["components"] as JArray) ?? new JArray())
-				Fill(prefab.AddComponent(FindType((string)component["type"])), component);
+				parts.Add(new KeyValuePair<Component, JObject>(gameObject.AddComponent(FindType((string)component["type"])), component));
 			foreach (JObject child in (json["children"] as JArray) ?? new JArray())
 			{
-				GameObject childObject = (GameObject)Create(child, typeof(GameObject), "GameObject", null);
-				childObject.transform.SetParent(prefab.transform, false);
+				GameObject childObject = EngineLoop.CreatePrefab((string)child["name"] ?? "GameObject");
+				childObject.transform.SetParent(gameObject.transform, false);
+				AddParts(childObject, child, parts);
 			}
+		}
+
+		internal static void Overwrite(JObject json, object target)
+		{
+			Fill(target, json);
 		}
 
 		private static void Fill(object target, JObject json)
@@ -134,12 +164,23 @@ namespace UnityEngine
 			if (token is JObject inline)
 				return Create(inline, type, type.Name, null);
 			string reference = (string)token;
+			if (!string.IsNullOrEmpty(reference) && reference[0] == '#' && prefabRoot)
+				return PrefabPart(reference.Substring(1), type);
 			if (string.IsNullOrEmpty(reference) || reference[0] != '@')
 				throw new InvalidDataException("An asset reference is written \"@path\", not \"" + reference + "\".");
 			Object asset = Resources.Load(reference.Substring(1), type);
 			if (!asset)
 				throw new InvalidDataException("No asset of type " + type.Name + " at '" + reference.Substring(1) + "'.");
 			return asset;
+		}
+
+		private static Object PrefabPart(string path, Type type)
+		{
+			Transform part = path.Length == 0 ? prefabRoot.transform : prefabRoot.transform.Find(path);
+			Object found = part == null ? null : type == typeof(GameObject) || type == typeof(Object) ? (Object)part.gameObject : part.GetComponent(type);
+			if (!found)
+				throw new InvalidDataException("No " + type.Name + " at '#" + path + "' in prefab '" + prefabRoot.name + "'.");
+			return found;
 		}
 
 		private static Type FindType(string fullName)

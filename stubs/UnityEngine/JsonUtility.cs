@@ -59,6 +59,12 @@ namespace UnityEngine
 			return JsonConvert.DeserializeObject(json, type, settings);
 		}
 
+		/// <summary>Fills the object's serialized fields from JSON; a field that refers to an asset holds "@path" (see Resources).</summary>
+		public static void FromJsonOverwrite(string json, object objectToOverwrite)
+		{
+			JsonAssets.Overwrite(Newtonsoft.Json.Linq.JObject.Parse(json), objectToOverwrite);
+		}
+
 		private static bool IsObjectType(Type type)
 		{
 			return !(type.IsPrimitive || type.IsEnum || type == typeof(string) || type.IsArray);

@@ -31,8 +31,9 @@ namespace UnityEngine
 			if (registered.TryGetValue(Normalize(path), out Object asset) && asset && systemTypeInstance.IsInstanceOfType(asset))
 				return asset;
 			Object json = JsonAssets.FilePath(Normalize(path)) != null && systemTypeInstance != typeof(TextAsset) ? JsonAssets.Load(Normalize(path)) : null;
-			if (json is GameObject prefab && typeof(Component).IsAssignableFrom(systemTypeInstance))
-				json = prefab.GetComponent(systemTypeInstance);
+			GameObject prefab = json as GameObject ?? (json as Component)?.gameObject;
+			if (prefab != null && !systemTypeInstance.IsInstanceOfType(json) && (typeof(Component).IsAssignableFrom(systemTypeInstance) || systemTypeInstance == typeof(GameObject)))
+				json = systemTypeInstance == typeof(GameObject) ? prefab : prefab.GetComponent(systemTypeInstance);
 			if (json && systemTypeInstance.IsInstanceOfType(json))
 				return json;
 			if (systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))

@@ -5,6 +5,11 @@ using Xunit;
 
 namespace BelnoTor.Tests
 {
+	/// <summary>
+	/// The engine stand-in is one global state, so tests that use it share the "Engine"
+	/// collection and never run at the same time.
+	/// </summary>
+	[Collection("Engine")]
 	public class CoreTests : IDisposable
 	{
 		public CoreTests()

@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+namespace BelnoTor.Host
+{
+	/// <summary>
+	/// What the engine does when the game scene loads: the scene's GameObjects with the managers and
+	/// WorldInitializer, their settings from data/Scene, the base game module from data/Modules.
+	/// </summary>
+	public class GameScene
+	{
+		public const string BaseModulePath = "Modules/Base";
+		private const int MaxFramesToWorldReady = 100000;
+
+		/// <summary>The managers of the game scene, in the order the scene holds them.</summary>
+		public static readonly Type[] ManagerTypes =
+		{
+			typeof(EventDispatcher), typeof(GameModuleRepository), typeof(GameParametersManager), typeof(LocalizedTextTable),
+			typeof(World), typeof(ActorManager), typeof(BuildingManager), typeof(ConnectivityNetworkManager),
+			typeof(RegionManager), typeof(PermitManager), typeof(TimeManager), typeof(SeasonManager),
+			typeof(SpeedControls), typeof(TechTreeManager), typeof(MoneyManager), typeof(SettlementManager),
+			typeof(AiPlayerManager), typeof(ScenarioManager), typeof(TutorialManager), typeof(AchievementManager),
+			typeof(WorldEventManager), typeof(DemolishManager), typeof(TrafficManager), typeof(GlobalMarket),
+			typeof(SavegameManager), typeof(MapOverlayManager), typeof(ThemeManager), typeof(SceneFolders),
+			typeof(CameraManager), typeof(InputManager), typeof(SoundManager), typeof(AudioManager),
+			typeof(ObjectIconManager), typeof(TextPopupManager), typeof(FullscreenPanelManager),
+		};
+
+		public GameObject managers { get; private set; }
+		public GameModule module { get; private set; }
+		public readonly List<string> log = new List<string>();
+
+		/// <summary>
+		/// Builds the scene's managers (inactive while their settings are read, as a scene's objects
+		/// are deserialized before Awake), and the base module.
+		/// </summary>
+		public static GameScene Build()
+		{
+			var scene = new GameScene();
+			Application.logMessageReceived += (condition, stackTrace, type) => scene.log.Add(type + ": " + condition);
+			scene.module = Resources.Load<GameModule>(BaseModulePath);
+			if (!scene.module)
+			{
+				throw new FileNotFoundException("The base game module is missing: " + System.IO.Path.Combine(Application.dataPath, BaseModulePath + ".json"));
+			}
+
+			scene.managers = new GameObject("Managers");
+			scene.managers.SetActive(false);
+			foreach (Type type in ManagerTypes)
+			{
+				Component manager = scene.managers.AddComponent(type);
+				string settings = System.IO.Path.Combine(Application.dataPath, "Scene", type.Name + ".json");
+				if (File.Exists(settings))
+				{
+					JsonUtility.FromJsonOverwrite(File.ReadAllText(settings), manager);
+				}
+			}
+
+			GameModuleRepository repository = scene.managers.GetComponent<GameModuleRepository>();
+			repository.defaultModule = scene.module;
+			repository.modules.Add(scene.module);
+			scene.managers.SetActive(true);
+			return scene;
+		}
+
+		/// <summary>World parameters of data/NewGame/World.json with the given seed, size and rival count.</summary>
+		public WorldParameters CreateWorldParameters(int seed, int size, int aiCount)
+		{
+			var parameters = new WorldParameters();
+			JsonUtility.FromJsonOverwrite(File.ReadAllText(System.IO.Path.Combine(Application.dataPath, "NewGame", "World.json")), parameters);
+			parameters.seed = seed;
+			parameters.size = size;
+			parameters.aiCount = aiCount;
+			return parameters;
+		}
+
+		/// <summary>The difficulty of data/NewGame/Difficulty/NAME.json.</summary>
+		public static DifficultyParameters LoadDifficulty(string name)
+		{
+			string file = System.IO.Path.Combine(Application.dataPath, "NewGame", "Difficulty", name + ".json");
+			if (!File.Exists(file))
+			{
+				throw new ArgumentException("Unknown difficulty '" + name + "'.");
+			}
+
+			return JsonUtility.FromJson<DifficultyParameters>(File.ReadAllText(file));
+		}
+
+		/// <summary>
+		/// Stages a new game as the new game screen does, then starts the scene's WorldInitializer,
+		/// which picks it up in Awake.
+		/// </summary>
+		public void StartNewGame(WorldParameters worldParameters, DifficultyParameters difficulty, WGComposition composition = null)
+		{
+			WorldStartupParameters.Stage(new WorldStartupParameters.WorldSourceGenerate(module, worldParameters, difficulty, new WGUserSpecification(composition)));
+			managers.AddComponent<WorldInitializer>();
+		}
+
+		/// <summary>Runs frames until the world is ready; false when generation failed or never finished.</summary>
+		public bool RunUntilWorldReady()
+		{
+			World world = ManagerBehaviour<World>.instance;
+			for (int frame = 0; frame < MaxFramesToWorldReady && !world.isWorldReady; frame++)
+			{
+				if (world.generationResult != null && !world.generationResult.successful)
+				{
+					return false;
+				}
+
+				EngineLoop.RunFrame();
+			}
+
+			return world.isWorldReady;
+		}
+
+		/// <summary>Runs frames until the given number of in-game days has passed.</summary>
+		public void RunDays(int days)
+		{
+			TimeManager time = ManagerBehaviour<TimeManager>.instance;
+			int passed = 0;
+			Action<GameDate> onDay = date => passed++;
+			time.onDayStart += onDay;
+			try
+			{
+				while (passed < days)
+				{
+					EngineLoop.RunFrame();
+				}
+			}
+			finally
+			{
+				time.onDayStart -= onDay;
+			}
+		}
+
+		/// <summary>Map size, regions, settlements, resource nodes and players with their money.</summary>
+		public string Summary()
+		{
+			World world = ManagerBehaviour<World>.instance;
+			var lines = new List<string>
+			{
+				"World: " + world.worldName + ", " + world.size + "x" + world.size + " tiles",
+				"Date: " + ManagerBehaviour<TimeManager>.instance.today,
+				"Regions: " + RegionManager.instance.regionCount,
+				"Settlements: " + UnityEngine.Object.FindObjectsOfType<SettlementBase>().Length,
+				"Resource nodes: " + UnityEngine.Object.FindObjectsOfType<ResourceNode>().Length,
+			};
+			foreach (IActor actor in ManagerBehaviour<ActorManager>.instance.actors)
+			{
+				lines.Add("Player: " + actor.actorName + ", money " + ManagerBehaviour<MoneyManager>.instance.GetBalance(actor.money));
+			}
+
+			return string.Join(Environment.NewLine, lines);
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// The leanings of an AI rival, such as the buildings it won't run.
+	/// </summary>
+	[CreateAssetMenu(menuName = "Rise of Industry/AI/AI Player Personality")]
+	[SavegameGameDataObject(gameDataType = "aiPlayerPersonalities")]
+	public class AiPlayerPersonality : ScriptableObject
+	{
+		[GameDataObjectProperty(typeof(BuildingCategory))]
+		public List<BuildingCategory> hatedBuildings = new List<BuildingCategory>();
+	}
+}

@@ -1,0 +1,182 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// Finds where roads can be laid: A* over the tiles in the four straight directions, cheap
+	/// along existing and planned roads, impossible through tiles roads cannot be built on.
+	/// </summary>
+	[CreateAssetMenu(menuName = "Rise of Industry/AI/Shared Pathfinder")]
+	public class AiSharedPathfinder : ScriptableObject, IAiSharedPathfinder
+	{
+		public int panic = 50000;
+
+		/// <summary>
+		/// Cost of a step onto a tile that already has (or is planned to get) a road.
+		/// </summary>
+		public int roadStepCost = 2;
+
+		/// <summary>
+		/// Extra cost of a step onto a sloped tile.
+		/// </summary>
+		public int slopeStepCost = 10;
+
+		/// <summary>
+		/// How many border tiles, nearest first, a path to a border tries to reach.
+		/// </summary>
+		public int borderCandidates = 8;
+
+		private PathfinderInstance _pathfinder;
+		private List<int> _blockedTiles;
+		private readonly HashSet<int> _plannedTiles = new HashSet<int>();
+
+		public void Initialize()
+		{
+			var graph = new WorldJITPathfinderGraph(GetCost, null, Tile.dir4I);
+			var arguments = new PathfinderArguments
+			{
+				heuristics = Pathfinding.ManhattanHeuristic,
+				options = PathfinderOptions.NONE,
+				panic = panic
+			};
+			_pathfinder = new PathfinderInstance(Pathfinding.astar, graph, arguments);
+		}
+
+		public Path FindPath(int from, int to, IActor owner)
+		{
+			return FindPath(from, to, owner, null, null);
+		}
+
+		/// <summary>
+		/// A path that does not cross affectedTiles and may share the tiles of paths.
+		/// </summary>
+		public Path FindPath(int from, int to, IActor owner, List<int> affectedTiles, List<Path> paths)
+		{
+			if (_pathfinder == null)
+			{
+				Initialize();
+			}
+
+			_blockedTiles = affectedTiles;
+			_plannedTiles.Clear();
+			if (paths != null)
+			{
+				foreach (Path path in paths)
+				{
+					_plannedTiles.UnionWith(path.tiles);
+				}
+			}
+
+			Path result = _pathfinder.FindPath(from, to);
+			_blockedTiles = null;
+			_plannedTiles.Clear();
+			return result;
+		}
+
+		/// <summary>
+		/// A path to one of the buildable tiles of the border, trying the tiles nearest to the
+		/// straight line out of the start first.
+		/// </summary>
+		public Path FindPathToBorder(int from, Direction border, IActor owner)
+		{
+			Tile.GetCoordinates(from, out int x, out int y);
+			var candidates = new List<int>();
+			for (int i = 0; i < World.Size; i++)
+			{
+				int tile;
+				switch ((int) border)
+				{
+					case 0: tile = Tile.GetIndex(i, 0); break;
+					case 1: tile = Tile.GetIndex(World.Size - 1, i); break;
+					case 2: tile = Tile.GetIndex(i, World.Size - 1); break;
+					default: tile = Tile.GetIndex(0, i); break;
+				}
+
+				if (IsRoadOrBuildable(tile))
+				{
+					candidates.Add(tile);
+				}
+			}
+
+			candidates.Sort((a, b) => Tile.DistanceSq(a, from).CompareTo(Tile.DistanceSq(b, from)));
+			var notFound = new Path();
+			for (int i = 0; i < candidates.Count && i < borderCandidates; i++)
+			{
+				Path path = FindPath(from, candidates[i], owner);
+				if (path.wasFound)
+				{
+					return path;
+				}
+			}
+
+			return notFound;
+		}
+
+		/// <summary>
+		/// A path to the nearest tile where the state's roads leave the map; it joins the state's
+		/// roads wherever it meets them, since roads are cheap to follow.
+		/// </summary>
+		public Path FindPathToStateRoad(int from, IActor owner, List<int> affectedTiles, List<Path> paths)
+		{
+			ReadOnlyList<int> connections = State.instance.stateConnections;
+			int target = -1;
+			int bestDistance = int.MaxValue;
+			for (int i = 0; i < connections.count; i++)
+			{
+				int distance = Tile.DistanceSq(from, connections[i]);
+				if (distance < bestDistance)
+				{
+					bestDistance = distance;
+					target = connections[i];
+				}
+			}
+
+			if (target < 0)
+			{
+				return new Path();
+			}
+
+			return FindPath(from, target, owner, affectedTiles, paths);
+		}
+
+		public bool ValidatePathPlacement(List<int> tiles)
+		{
+			foreach (int tile in tiles)
+			{
+				if (!IsRoadOrBuildable(tile))
+				{
+					return false;
+				}
+			}
+
+			return true;
+		}
+
+		private bool IsRoadOrBuildable(int tile)
+		{
+			return ConnectivityNetworks.Road.At(tile) || !World.Block.IsBlocked(tile, BlockReason.CantBuildNetwork);
+		}
+
+		private int GetCost(int from, int to)
+		{
+			if (_blockedTiles != null && _blockedTiles.Contains(to))
+			{
+				return int.MaxValue;
+			}
+
+			if (_plannedTiles.Contains(to) || ConnectivityNetworks.Road.At(to))
+			{
+				return roadStepCost;
+			}
+
+			BlockReason blocked = World.Block.blocked[to];
+			if ((blocked & BlockReason.CantBuildNetwork) != 0)
+			{
+				return int.MaxValue;
+			}
+
+			return (blocked & BlockReason.Slope) != 0 ? Pathfinding.StepCost + slopeStepCost : Pathfinding.StepCost;
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace BelnoTor
+{
+	/// <summary>
+	/// Building component that takes part in deliveries: the end point vehicles are sent to.
+	/// </summary>
+	public class BuildingLogistics : BuildingBehaviour
+	{
+	}
+}

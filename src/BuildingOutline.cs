@@ -1,0 +1,23 @@
+using UnityEngine;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// Highlight around a building, e.g. while modules are built for it.
+	/// </summary>
+	public class BuildingOutline : BuildingBehaviour
+	{
+		public GameObject highlight;
+
+		public bool isHighlighted { get; private set; }
+
+		public void ToggleHighlight(bool value)
+		{
+			this.isHighlighted = value;
+			if (this.highlight != null)
+			{
+				this.highlight.SetActive(value);
+			}
+		}
+	}
+}

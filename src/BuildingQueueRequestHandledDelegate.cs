@@ -1,0 +1,4 @@
+namespace BelnoTor
+{
+	public delegate void BuildingQueueRequestHandledDelegate(BuildingQueueRequestHandledDelegateArgs args);
+}

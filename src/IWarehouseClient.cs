@@ -1,0 +1,11 @@
+namespace BelnoTor
+{
+	/// <summary>
+	/// A building that can be linked to a warehouse that stores for it.
+	/// </summary>
+	public interface IWarehouseClient
+	{
+		Warehouse warehouse { get; }
+		bool canUseProductDistributor { get; }
+	}
+}

@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// Scores placements: sites near the connection target and with short road paths score best.
+	/// Sites farther than maxDistance, or needing more road than maxPathLength, are discarded.
+	/// </summary>
+	[CreateAssetMenu(menuName = "Rise of Industry/AI/Placement Evaluator")]
+	public class PlacementEvaluator : ScriptableObject
+	{
+		public float maxDistance = 64f;
+
+		public int maxPathLength = 64;
+
+		/// <summary>
+		/// Scores what does not depend on paths: the distance to a TILE target. Without a target
+		/// every site scores 1.
+		/// </summary>
+		public virtual void EvaluatePlacement(Placement placement, IActor actor, Building prefab, PlacementContext context, List<int> affectedTiles, out PlacementEvaluation evaluation)
+		{
+			if (context.connectionsTargetType != PlacementConnectionTargetType.TILE || context.connectionsTarget < 0)
+			{
+				evaluation = new PlacementEvaluation(1f, false);
+				return;
+			}
+			float distance = Mathf.Sqrt(Tile.DistanceSq(placement.tile, context.connectionsTarget));
+			evaluation = new PlacementEvaluation(1f - Mathf.Clamp01(distance / this.maxDistance), distance > this.maxDistance);
+		}
+
+		/// <summary>
+		/// Scores the road the placement needs, e.g. 16 tiles of 64 allowed give 0.75.
+		/// </summary>
+		public virtual void EvaluatePaths(Placement placement, IActor actor, Building prefab, PlacementContext context, List<int> affectedTiles, out PlacementEvaluation evaluation)
+		{
+			int length = 0;
+			foreach (Path path in placement.paths)
+			{
+				length += path.tiles.Count;
+			}
+			evaluation = new PlacementEvaluation(1f - Mathf.Clamp01((float)length / this.maxPathLength), length > this.maxPathLength);
+		}
+
+		public virtual void CombineEvaluations(Building prefab, PlacementEvaluation invariantEvaluation, PlacementEvaluation pathEvaluation, out PlacementEvaluation evaluation)
+		{
+			evaluation = new PlacementEvaluation(invariantEvaluation.score * pathEvaluation.score, invariantEvaluation.discard || pathEvaluation.discard);
+		}
+	}
+}

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// The saved world: size, terrain per tile, name, the state of the seeded random generator and
+	/// the resource nodes by resource id.
+	/// </summary>
+	public class SavegameWorldData
+	{
+		public int sizeX;
+		public int sizeY;
+		public byte[] height;
+		public byte[] biomes;
+		public byte[] water;
+		public string worldName;
+		public int[] randomState;
+		public Dictionary<string, List<SavegameResourceNodeData>> resourceNodes = new Dictionary<string, List<SavegameResourceNodeData>>();
+	}
+}

@@ -1,0 +1,136 @@
+using System.Collections.Generic;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// Bridges and tunnels of a network layer: a path step between two tiles in line that are not
+	/// neighbours joins them through the tiles between, which the network does not occupy.
+	/// </summary>
+	public class TunnelBridgeModule : ConnectivityNetworkLayerModule
+	{
+		/// <summary>
+		/// The kind of link that placed paths create for their jumps.
+		/// </summary>
+		public WormholeType placingType = WormholeType.BRIDGE;
+
+		public double bridgeCostPerTile = 100.0;
+		public double tunnelCostPerTile = 150.0;
+
+		private readonly Dictionary<int, int> _exitByEntrance = new Dictionary<int, int>();
+		private readonly Dictionary<int, WormholeType> _typeByEntrance = new Dictionary<int, WormholeType>();
+
+		public override void Initialize(bool isLoadedFromSavegame)
+		{
+			_exitByEntrance.Clear();
+			_typeByEntrance.Clear();
+		}
+
+		public override void OnPostPlacePath(ref List<int> path, ref byte[] connectivity, IActor owner = null)
+		{
+			for (int i = 1; i < path.Count; i++)
+			{
+				if (!Tile.IsAdjacent(path[i - 1], path[i]) && Tile.GetDirectionNonAdjacent(path[i - 1], path[i]) < 4)
+				{
+					AddWormhole(path[i - 1], path[i], placingType);
+				}
+			}
+		}
+
+		public override void OnPostRemove(int tile, byte prevConnectivity)
+		{
+			if (_exitByEntrance.TryGetValue(tile, out int exit))
+			{
+				_exitByEntrance.Remove(tile);
+				_exitByEntrance.Remove(exit);
+				_typeByEntrance.Remove(tile);
+				_typeByEntrance.Remove(exit);
+			}
+		}
+
+		public override void OnVehiclePathfinderGetAdditionalConnections(int tile, List<int> lst)
+		{
+			if (_exitByEntrance.TryGetValue(tile, out int exit))
+			{
+				lst.Add(exit);
+			}
+		}
+
+		public override void OnBuildPathfinderGetAdditionalConnections(int tile, List<int> lst)
+		{
+			OnVehiclePathfinderGetAdditionalConnections(tile, lst);
+		}
+
+		public override void Clear()
+		{
+			_exitByEntrance.Clear();
+			_typeByEntrance.Clear();
+		}
+
+		public bool HasBridgeOrTunnelEntrance(int tile)
+		{
+			return _exitByEntrance.ContainsKey(tile);
+		}
+
+		public bool TryGetBridgeOrTunnelExit(int entrance, out int exit)
+		{
+			return _exitByEntrance.TryGetValue(entrance, out exit);
+		}
+
+		/// <summary>
+		/// Finds the bridge passing over or starting at the tile; rampTiles holds its two ends.
+		/// </summary>
+		public bool TryGetBridgeBySegment(int tile, out Int2 rampTiles)
+		{
+			foreach (KeyValuePair<int, int> link in _exitByEntrance)
+			{
+				if (_typeByEntrance[link.Key] != WormholeType.BRIDGE || link.Key > link.Value)
+				{
+					continue;
+				}
+
+				if (IsOnSegment(tile, link.Key, link.Value))
+				{
+					rampTiles = new Int2(link.Key, link.Value);
+					return true;
+				}
+			}
+
+			rampTiles = Int2.zero;
+			return false;
+		}
+
+		/// <summary>
+		/// Price of a link of that kind between the two tiles, by its length.
+		/// </summary>
+		public double CalculateWormholeCost(int from, int to, WormholeType type)
+		{
+			double perTile = type == WormholeType.BRIDGE ? bridgeCostPerTile : tunnelCostPerTile;
+			return Tile.AxisDistance(from, to) * perTile;
+		}
+
+		private void AddWormhole(int entrance, int exit, WormholeType type)
+		{
+			_exitByEntrance[entrance] = exit;
+			_exitByEntrance[exit] = entrance;
+			_typeByEntrance[entrance] = type;
+			_typeByEntrance[exit] = type;
+		}
+
+		private static bool IsOnSegment(int tile, int start, int end)
+		{
+			if (tile == start || tile == end)
+			{
+				return true;
+			}
+
+			byte direction = Tile.GetDirectionNonAdjacent(start, end);
+			if (direction >= 8 || Tile.GetDirectionNonAdjacent(start, tile) != direction)
+			{
+				return false;
+			}
+
+			return Tile.AxisDistance(start, tile) < Tile.AxisDistance(start, end)
+				&& Tile.GetDirectionNonAdjacent(tile, end) == direction;
+		}
+	}
+}

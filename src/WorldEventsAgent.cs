@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// The world events of the actor it belongs to; ends each one at the end of its last day.
+	/// </summary>
+	[SavegameEntityComponent]
+	public class WorldEventsAgent : MonoBehaviour, IWorldEventAgent, IActorComponent
+	{
+		[SavegameSerialized]
+		private List<WorldEventBase> _activeEvents = new List<WorldEventBase>();
+
+		public IActor actor { get; private set; }
+
+		public IReadOnlyList<WorldEventBase> activeEvents => _activeEvents;
+
+		public void ActivateEvent(WorldEventBase worldEvent)
+		{
+			_activeEvents.Add(worldEvent);
+			Debug.Log($"World event '{worldEvent.data.eventName}' started for '{actor?.actorName}'.");
+			ManagerBehaviour<EventDispatcher>.instance.DispatchEvent(new WorldEventActivatedEvent(worldEvent, this));
+		}
+
+		public void EndAllWithCondition(Predicate<WorldEventBase> condition)
+		{
+			_activeEvents.RemoveAll(condition);
+		}
+
+		public void OnActorAwake(IActor actor)
+		{
+			this.actor = actor;
+		}
+
+		public void OnWorldBecameReady(bool isLoadedFromSavegame)
+		{
+			ManagerBehaviour<TimeManager>.instance.onDayEnd += OnDayEnd;
+		}
+
+		private void OnDestroy()
+		{
+			if (ManagerBehaviour<TimeManager>.instance)
+			{
+				ManagerBehaviour<TimeManager>.instance.onDayEnd -= OnDayEnd;
+			}
+		}
+
+		private void OnDayEnd(GameDate today)
+		{
+			_activeEvents.RemoveAll(e => e.HasExpired(today));
+		}
+	}
+}
