@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using SVGImporter;
 using UnityEngine;
+using UnityEngine.Rendering.PostProcessing;
 
 namespace BelnoTor.Host
 {
@@ -24,14 +26,19 @@ namespace BelnoTor.Host
 			typeof(SpeedControls), typeof(TechTreeManager), typeof(MoneyManager), typeof(SettlementManager),
 			typeof(AiPlayerManager), typeof(ScenarioManager), typeof(TutorialManager), typeof(AchievementManager),
 			typeof(WorldEventManager), typeof(DemolishManager), typeof(TrafficManager), typeof(GlobalMarket),
-			typeof(SavegameManager), typeof(MapOverlayManager), typeof(ThemeManager), typeof(SceneFolders),
+			typeof(SavegameManager), typeof(MapOverlayManager), typeof(ThemeManager),
 			typeof(CameraManager), typeof(InputManager), typeof(SoundManager), typeof(AudioManager),
 			typeof(ObjectIconManager), typeof(TextPopupManager), typeof(FullscreenPanelManager),
 		};
 
+		/// <summary>Prefabs of data/ that the game scene holds a copy of (the players the game finds in the scene).</summary>
+		public static readonly string[] SceneObjects = { "Players/Human", "Players/State" };
+
 		public GameObject managers { get; private set; }
+		public SpeedControlsViewModel speedControlsUi { get; private set; }
 		public GameModule module { get; private set; }
 		public readonly List<string> log = new List<string>();
+		private bool worldReadyEventReceived;
 
 		/// <summary>
 		/// Builds the scene's managers (inactive while their settings are read, as a scene's objects
@@ -62,8 +69,46 @@ namespace BelnoTor.Host
 			GameModuleRepository repository = scene.managers.GetComponent<GameModuleRepository>();
 			repository.defaultModule = scene.module;
 			repository.modules.Add(scene.module);
+			// The scene's post-processing volumes that the seasons blend between.
+			SeasonManager seasons = scene.managers.GetComponent<SeasonManager>();
+			seasons.seasonVolumeCurrent = new GameObject("SeasonVolumeCurrent").AddComponent<PostProcessVolume>();
+			seasons.seasonVolumeLast = new GameObject("SeasonVolumeLast").AddComponent<PostProcessVolume>();
+			// The main menu has made the module current before the game scene loads.
+			repository.SetModule(scene.module);
 			scene.managers.SetActive(true);
+			foreach (string path in SceneObjects)
+			{
+				GameObject prefab = Resources.Load<GameObject>(path);
+				if (!prefab)
+				{
+					throw new FileNotFoundException("A scene object is missing: " + path);
+				}
+
+				UnityEngine.Object.Instantiate(prefab).name = prefab.name;
+			}
+
+			scene.speedControlsUi = CreateSpeedControlsUi(scene.managers.GetComponent<SpeedControls>());
 			return scene;
+		}
+
+		/// <summary>The speed buttons of the game's UI: one per speed level, and the pause button.</summary>
+		private static SpeedControlsViewModel CreateSpeedControlsUi(SpeedControls speedControls)
+		{
+			var ui = new GameObject("SpeedControls");
+			ui.SetActive(false);
+			SpeedControlsViewModel viewModel = ui.AddComponent<SpeedControlsViewModel>();
+			viewModel.activeColor = Color.white;
+			viewModel.normalColor = Color.black;
+			for (int level = 0; level < speedControls.speeds.Length; level++)
+			{
+				new GameObject("Speed" + level, typeof(SVGImage)).transform.SetParent(ui.transform, false);
+			}
+
+			var pause = new GameObject("Pause");
+			pause.transform.SetParent(ui.transform, false);
+			viewModel.pauseButton = pause.AddComponent<LoopAnimationController>();
+			ui.SetActive(true);
+			return viewModel;
 		}
 
 		/// <summary>World parameters of data/NewGame/World.json with the given seed, size and rival count.</summary>
@@ -96,14 +141,18 @@ namespace BelnoTor.Host
 		public void StartNewGame(WorldParameters worldParameters, DifficultyParameters difficulty, WGComposition composition = null)
 		{
 			WorldStartupParameters.Stage(new WorldStartupParameters.WorldSourceGenerate(module, worldParameters, difficulty, new WGUserSpecification(composition)));
+			ManagerBehaviour<EventDispatcher>.instance.AddReceiver<WorldReadyEvent>(this, e => worldReadyEventReceived = true);
 			managers.AddComponent<WorldInitializer>();
 		}
 
-		/// <summary>Runs frames until the world is ready; false when generation failed or never finished.</summary>
+		/// <summary>
+		/// Runs frames until the world has told everything that it is ready (the WorldReadyEvent);
+		/// false when generation failed or never finished.
+		/// </summary>
 		public bool RunUntilWorldReady()
 		{
 			World world = ManagerBehaviour<World>.instance;
-			for (int frame = 0; frame < MaxFramesToWorldReady && !world.isWorldReady; frame++)
+			for (int frame = 0; frame < MaxFramesToWorldReady && !worldReadyEventReceived; frame++)
 			{
 				if (world.generationResult != null && !world.generationResult.successful)
 				{
@@ -113,7 +162,7 @@ namespace BelnoTor.Host
 				EngineLoop.RunFrame();
 			}
 
-			return world.isWorldReady;
+			return worldReadyEventReceived;
 		}
 
 		/// <summary>Runs frames until the given number of in-game days has passed.</summary>
@@ -142,15 +191,18 @@ namespace BelnoTor.Host
 			World world = ManagerBehaviour<World>.instance;
 			var lines = new List<string>
 			{
-				"World: " + world.worldName + ", " + world.size + "x" + world.size + " tiles",
+				"Map: " + world.size + "x" + world.size + " tiles",
 				"Date: " + ManagerBehaviour<TimeManager>.instance.today,
 				"Regions: " + RegionManager.instance.regionCount,
 				"Settlements: " + UnityEngine.Object.FindObjectsOfType<SettlementBase>().Length,
 				"Resource nodes: " + UnityEngine.Object.FindObjectsOfType<ResourceNode>().Length,
 			};
-			foreach (IActor actor in ManagerBehaviour<ActorManager>.instance.actors)
+			var players = new List<IActor> { Player.localPlayer, State.instance };
+			players.AddRange(ManagerBehaviour<AiPlayerManager>.instance.aiPlayers);
+			foreach (IActor actor in players)
 			{
-				lines.Add("Player: " + actor.actorName + ", money " + ManagerBehaviour<MoneyManager>.instance.GetBalance(actor.money));
+				string name = actor is State ? "the state" : actor.actorName;
+				lines.Add("Player: " + name + ", money " + ManagerBehaviour<MoneyManager>.instance.GetBalance(actor.money));
 			}
 
 			return string.Join(Environment.NewLine, lines);

@@ -4,26 +4,25 @@ using UnityEngine;
 namespace BelnoTor
 {
 	/// <summary>
-	/// Game speed levels: level 0 pauses, higher levels run time faster. Objects implementing
-	/// IGameSpeedOverride may force another level; a level below 0 also pauses.
+	/// Game speed levels: level -1 pauses, level 0 and up run time at that level's speed. Objects
+	/// implementing IGameSpeedOverride may force another level.
 	/// </summary>
 	public class SpeedControls : ManagerBehaviour<SpeedControls>
 	{
 		public float[] speeds = new float[]
 		{
-			0f,
 			1f,
 			2f,
 			4f
 		};
 
-		public int level { get; private set; } = 1;
+		public int level { get; private set; }
 
 		public bool isPaused
 		{
 			get
 			{
-				return this.level <= 0;
+				return this.level < 0;
 			}
 		}
 
@@ -31,7 +30,7 @@ namespace BelnoTor
 
 		public void SetLevel(int newLevel)
 		{
-			newLevel = Mathf.Clamp(newLevel, 0, this.speeds.Length - 1);
+			newLevel = Mathf.Clamp(newLevel, -1, this.speeds.Length - 1);
 			foreach (MonoBehaviour behaviour in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>())
 			{
 				IGameSpeedOverride speedOverride = behaviour as IGameSpeedOverride;
