@@ -22,5 +22,19 @@ namespace BelnoTor
 		{
 			this.carFactoriesConstructed++;
 		}
+
+		/// <summary>
+		/// Year the local player won in (counted from 0) and the final score; -1 until won.
+		/// </summary>
+		public int wonInYear { get; private set; } = -1;
+
+		public int finalScore { get; private set; }
+
+		public void PlayerWon(int year, int score)
+		{
+			this.wonInYear = year;
+			this.finalScore = score;
+			Debug.Log($"Player won in year {year} with score {score}.");
+		}
 	}
 }

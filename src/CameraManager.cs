@@ -27,6 +27,11 @@ namespace BelnoTor
 
 		public CameraMode activeMode { get; private set; } = new CameraMode();
 
+		public void SetMode(CameraMode mode)
+		{
+			this.activeMode = mode;
+		}
+
 		private Vector3 _moveFrom;
 
 		private Vector3 _moveTo;
@@ -41,9 +46,14 @@ namespace BelnoTor
 		/// </summary>
 		public void LookAt(Component target, LookAtMovementType movementType, float duration = 1f)
 		{
+			this.LookAt(target.transform.position, movementType, duration);
+		}
+
+		public void LookAt(Vector3 position, LookAtMovementType movementType, float duration = 1f)
+		{
 			Vector3 offset = base.transform.position - this.GetFocus();
 			this._moveFrom = base.transform.position;
-			this._moveTo = target.transform.position + offset;
+			this._moveTo = position + offset;
 			if (movementType == LookAtMovementType.ANIMATED || movementType == LookAtMovementType.LINEAR)
 			{
 				this._moveTime = 0f;

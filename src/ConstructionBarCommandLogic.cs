@@ -1,3 +1,5 @@
+using static BelnoTor.ConstructionBar;
+
 namespace BelnoTor
 {
 	/// <summary>

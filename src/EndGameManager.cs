@@ -59,7 +59,7 @@ namespace BelnoTor
 		{
 			float sum = 0;
 
-			sum += ManagerBehaviour<MoneyManager>.instance.GetBalance(Player.localPlayer.Get<IMoneyAgent>());
+			sum += (float)ManagerBehaviour<MoneyManager>.instance.GetBalance(Player.localPlayer.Get<IMoneyAgent>());
 			sum += ((Component)Player.localPlayer.hq).GetComponent<Headquarters>().totalAssets;
 
 			return sum;

@@ -21,6 +21,10 @@ namespace BelnoTor
 		public static bool seasons = true;
 		public static bool mouseBuildingRotation = true;
 		public static float soundEffectsValue = 1f;
+		public static float soundUiVolume = 1f;
+		public static float uiScale = 1f;
+		public static bool demolishConfirmation = true;
+		public static HelpType helpType = HelpType.All;
 
 		/// <summary>
 		/// Raised when changed settings take effect.

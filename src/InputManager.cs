@@ -52,29 +52,43 @@ namespace BelnoTor
 			}
 		}
 
-		public static bool GetButton(InputButton button)
+		/// <summary>
+		/// True when the pointer moved since the last frame.
+		/// </summary>
+		public static bool pointerMoved { get; private set; }
+
+		private Vector3 _lastPointerPosition;
+
+		private void Update()
 		{
-			if (button == null)
+			Vector3 position = Input.mousePosition;
+			InputManager.pointerMoved = position != this._lastPointerPosition;
+			this._lastPointerPosition = position;
+		}
+
+		public static bool GetButton(InputButton buttonData)
+		{
+			if (buttonData == null)
 			{
 				return false;
 			}
-			foreach (KeyCode key in button.keys)
+			foreach (KeyCode key in buttonData.keys)
 			{
 				if (Input.GetKey(key))
 				{
 					return true;
 				}
 			}
-			return !string.IsNullOrEmpty(button.unityButtonKey) && !Mathf.Approximately(Input.GetAxisRaw(button.unityButtonKey), 0f);
+			return !string.IsNullOrEmpty(buttonData.unityButtonKey) && !Mathf.Approximately(Input.GetAxisRaw(buttonData.unityButtonKey), 0f);
 		}
 
-		public static bool GetButtonDown(InputButton button)
+		public static bool GetButtonDown(InputButton buttonData)
 		{
-			if (button == null)
+			if (buttonData == null)
 			{
 				return false;
 			}
-			foreach (KeyCode key in button.keys)
+			foreach (KeyCode key in buttonData.keys)
 			{
 				if (Input.GetKeyDown(key))
 				{
@@ -84,13 +98,33 @@ namespace BelnoTor
 			return false;
 		}
 
-		public static float GetAxisRaw(InputButton button)
+		public static float GetAxisRaw(InputButton buttonData)
 		{
-			if (button == null || string.IsNullOrEmpty(button.unityButtonKey))
+			if (buttonData == null || string.IsNullOrEmpty(buttonData.unityButtonKey))
 			{
 				return 0f;
 			}
-			return Input.GetAxisRaw(button.unityButtonKey);
+			return Input.GetAxisRaw(buttonData.unityButtonKey);
+		}
+
+		/// <summary>
+		/// True when the button is bound to at least one key.
+		/// </summary>
+		public static bool HasKey(InputButton buttonData)
+		{
+			return buttonData != null && buttonData.keys != null && buttonData.keys.Length > 0;
+		}
+
+		/// <summary>
+		/// The button's display name, or else its keys joined with " / ".
+		/// </summary>
+		public static string ToString(InputButton buttonData)
+		{
+			if (!string.IsNullOrEmpty(buttonData.displayName))
+			{
+				return buttonData.displayName;
+			}
+			return string.Join(" / ", System.Array.ConvertAll(buttonData.keys, (KeyCode key) => key.ToString()));
 		}
 
 		public void SetBlockHandler(IInputButtonBlockHandler handler, params InputButton[] buttons)

@@ -17,6 +17,11 @@ namespace BelnoTor
 
 		public string uiStatusFormat;
 
+		/// <summary>
+		/// Unit shown beside an objective amount of this category.
+		/// </summary>
+		public string objectiveMeasure;
+
 		[NonLocalizedField]
 		public SVGAsset svgIcon;
 	}

@@ -81,6 +81,25 @@ namespace BelnoTor
 		}
 
 		/// <summary>
+		/// Groups the items by key, keeping the order in which keys and items first appear.
+		/// </summary>
+		public static Dictionary<TKey, List<T>> ToMultiValueDictionary<T, TKey>(this IEnumerable<T> items, Func<T, TKey> keySelector)
+		{
+			Dictionary<TKey, List<T>> dictionary = new Dictionary<TKey, List<T>>();
+			foreach (T item in items)
+			{
+				TKey key = keySelector(item);
+				if (!dictionary.TryGetValue(key, out List<T> values))
+				{
+					values = new List<T>();
+					dictionary.Add(key, values);
+				}
+				values.Add(item);
+			}
+			return dictionary;
+		}
+
+		/// <summary>
 		/// The value of the key; a missing key gives defaultValue, or, when that is null, a new value that is stored
 		/// under the key (callers add to the collection they get).
 		/// </summary>

@@ -8,6 +8,7 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
+	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
 	/// <summary>Listeners in the order added; an Invoke calls those present when it starts.</summary>
 	[Serializable]
@@ -88,6 +89,20 @@ namespace UnityEngine.Events
 		{
 			foreach (Delegate d in Snapshot())
 				((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);
+		}
+	}
+
+	[Serializable]
+	public class UnityEvent<T0, T1, T2, T3> : UnityEventBase
+	{
+		public void AddListener(UnityAction<T0, T1, T2, T3> call) => AddDelegate(call);
+
+		public void RemoveListener(UnityAction<T0, T1, T2, T3> call) => RemoveDelegate(call);
+
+		public void Invoke(T0 arg0, T1 arg1, T2 arg2, T3 arg3)
+		{
+			foreach (Delegate d in Snapshot())
+				((UnityAction<T0, T1, T2, T3>)d)(arg0, arg1, arg2, arg3);
 		}
 	}
 }
