@@ -47,7 +47,11 @@ namespace BelnoTor
 
 		public IMoneyAgent money => Get<IMoneyAgent>();
 
+		public ILoansAgent loans => Get<ILoansAgent>();
+
 		public ITechTreeAgent techTree => Get<ITechTreeAgent>();
+
+		public ITechTreeLogistics techTreeLogistics => Get<ITechTreeLogistics>();
 
 		public ActorModifiers modifiers { get; } = new ActorModifiers();
 

@@ -13,6 +13,8 @@ namespace BelnoTor
 		private readonly Dictionary<Building, float> _buildingCost = new Dictionary<Building, float>();
 		private readonly Dictionary<Region, float> _terraformingCost = new Dictionary<Region, float>();
 		private readonly Dictionary<SettlementBase, float> _loanPayment = new Dictionary<SettlementBase, float>();
+		private readonly Dictionary<string, float> _networkCost = new Dictionary<string, float>();
+		private float _wormholeCost;
 
 		public void AddProductPriceModifier(float value, ProductDefinition product)
 		{
@@ -32,6 +34,29 @@ namespace BelnoTor
 		public void AddLoanPaymentModifier(float value, SettlementBase lender)
 		{
 			Add(_loanPayment, lender, value);
+		}
+
+		/// <summary>
+		/// Network cost modifiers are kept by network name, so prefab and instance share them.
+		/// </summary>
+		public void AddNetworkCostModifier(float value, ConnectivityNetwork network)
+		{
+			Add(_networkCost, network.networkName, value);
+		}
+
+		public void AddWormholeCostModifier(float value)
+		{
+			_wormholeCost += value;
+		}
+
+		public float GetNetworkCostModifier(ConnectivityNetwork network)
+		{
+			return 1f + _networkCost.GetSafe(network.networkName, 0f);
+		}
+
+		public float GetWormholeCostModifier()
+		{
+			return 1f + _wormholeCost;
 		}
 
 		public float GetProductPriceModifier(ProductDefinition product, Region region)

@@ -18,12 +18,18 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Hands the state to the player's behaviour tree.
+		/// Hands the state to the player's behaviour tree, in its "state" variable that the
+		/// tree's AI player actions share.
 		/// </summary>
 		public void Initialize(AiPlayer player, AiPlayerBrainState state)
 		{
 			state.Initialize(player);
-			player.GetComponent<BehaviorTree>().SetVariableValue("state", state);
+			var tree = player.GetComponent<BehaviorTree>();
+			if (tree.GetVariable("state") == null)
+			{
+				tree.SetVariable("state", new SharedBehaviourTreeAiPlayerBrainState());
+			}
+			tree.SetVariableValue("state", state);
 		}
 
 		public AiPlayerTurnResult Tick(AiPlayer player)

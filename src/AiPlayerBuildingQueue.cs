@@ -1,12 +1,18 @@
+using System.Collections.Generic;
+
 namespace BelnoTor
 {
 	/// <summary>
-	/// An AI player's building queue, which also knows the AI's headquarters.
+	/// An AI player's building queue, which also knows the AI's headquarters and warehouse. As a
+	/// placement decorator it suggests the tiles of the zone a request is meant for.
 	/// </summary>
-	public class AiPlayerBuildingQueue : ActorBuildingQueue
+	public class AiPlayerBuildingQueue : ActorBuildingQueue, IPlacementFinderDecorator
 	{
 		[GameDataObjectProperty(typeof(Building))]
 		public Building hqPrefab;
+
+		[GameDataObjectProperty(typeof(Building))]
+		public Building warehousePrefab;
 
 		/// <summary>
 		/// Queues the headquarters somewhere in the region.
@@ -19,6 +25,25 @@ namespace BelnoTor
 				region = region
 			};
 			RequestBuilding(hqPrefab, context, callback);
+		}
+
+		/// <summary>
+		/// Queues a warehouse in the zone.
+		/// </summary>
+		public void BuildWarehouse(RegionZone zone, BuildingQueueRequestHandledDelegate callback = null)
+		{
+			var context = new PlacementContext
+			{
+				owner = actor,
+				region = zone.region,
+				zone = zone
+			};
+			RequestBuilding(warehousePrefab, context, callback);
+		}
+
+		public void GetSuggestedTiles(Building prefab, PlacementContext context, IActor owner, List<int> suggestedTiles)
+		{
+			context.zone?.GetSuggestedTiles(prefab, context, owner, suggestedTiles);
 		}
 	}
 }

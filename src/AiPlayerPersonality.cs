@@ -12,5 +12,16 @@ namespace BelnoTor
 	{
 		[GameDataObjectProperty(typeof(BuildingCategory))]
 		public List<BuildingCategory> hatedBuildings = new List<BuildingCategory>();
+
+		/// <summary>
+		/// How the rival bids in auctions.
+		/// </summary>
+		public AiAuctionsEvaluator auctions = new AiAuctionsEvaluator();
+
+		/// <summary>
+		/// Technologies the rival gets at the start without researching them.
+		/// </summary>
+		[GameDataObjectProperty(typeof(TechTreeUnlock))]
+		public List<TechTreeUnlock> freeUnlocks = new List<TechTreeUnlock>();
 	}
 }

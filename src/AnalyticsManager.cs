@@ -24,6 +24,16 @@ namespace BelnoTor
 		}
 
 		/// <summary>
+		/// Money the local player borrowed, starter loan left out.
+		/// </summary>
+		public float loansTakenOut { get; private set; }
+
+		public void LoanTakenOut(float amount)
+		{
+			this.loansTakenOut += amount;
+		}
+
+		/// <summary>
 		/// Year the local player won in (counted from 0) and the final score; -1 until won.
 		/// </summary>
 		public int wonInYear { get; private set; } = -1;
@@ -35,6 +45,17 @@ namespace BelnoTor
 			this.wonInYear = year;
 			this.finalScore = score;
 			Debug.Log($"Player won in year {year} with score {score}.");
+		}
+
+		public DifficultyScreenViewModel.GameMode startedGameMode { get; private set; }
+
+		public int startedPreset { get; private set; }
+
+		public void StartingNewGame(DifficultyScreenViewModel.GameMode gameMode, int preset, int size, float regionSize)
+		{
+			this.startedGameMode = gameMode;
+			this.startedPreset = preset;
+			Debug.Log($"Starting new {gameMode} game: preset {preset}, size {size}, region size {regionSize}.");
 		}
 	}
 }

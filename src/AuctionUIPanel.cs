@@ -35,13 +35,13 @@ namespace BelnoTor
 		public NotificationSpecification loseAlertNotification;
 
 		/// <summary>
-		/// Sign shown before the delta: "+" for SIMPLE bids, "-" for any other bid type.
+		/// Sign shown before the delta: "+" for ASCENDING bids, "-" for any other bid type.
 		/// </summary>
 		private string deltaBidSign
 		{
 			get
 			{
-				if (!(playerAgent.currentAuction.bidController.bidType == BidType.SIMPLE))
+				if (!(playerAgent.currentAuction.bidController.bidType == BidController.BidType.ASCENDING))
 				{
 					return "-";
 				}

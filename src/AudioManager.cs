@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace BelnoTor
@@ -12,6 +13,16 @@ namespace BelnoTor
 		public AudioClip buildingRotateClip;
 
 		public AudioSource source;
+
+		public AudioClip networkPlacementClip;
+
+		public AudioClip networkUpgradeClip;
+
+		public AudioClip bridgePlacementClip;
+
+		public AudioClip tunnelPlacementClip;
+
+		private int _newNetworkTiles;
 
 		protected override void Awake()
 		{
@@ -40,6 +51,44 @@ namespace BelnoTor
 			if (this.buildingRotateClip != null)
 			{
 				this.source.PlayOneShot(this.buildingRotateClip, GameOptions.soundEffectsValue);
+			}
+		}
+
+		/// <summary>
+		/// Called before the path is placed: notes how many of its tiles the network does not
+		/// hold yet.
+		/// </summary>
+		public void PrePlayConnectivityNetworkClip(ConnectivityNetwork network, List<int> tiles, int tier, bool oneWay)
+		{
+			this._newNetworkTiles = 0;
+			foreach (int tile in tiles)
+			{
+				if (!network.realityLayer.At(tile))
+				{
+					this._newNetworkTiles++;
+				}
+			}
+		}
+
+		/// <summary>
+		/// Called after the path is placed: the placement sound when it added tiles, else the
+		/// upgrade sound.
+		/// </summary>
+		public void PlayConnectivityNetworkClip(ConnectivityNetwork network, List<int> tiles, int tier, bool oneWay)
+		{
+			this.PlayClip(this._newNetworkTiles > 0 ? this.networkPlacementClip : this.networkUpgradeClip);
+		}
+
+		public void PlayWormholeClip(WormholeType type, ConnectivityNetwork network)
+		{
+			this.PlayClip(type == WormholeType.BRIDGE ? this.bridgePlacementClip : this.tunnelPlacementClip);
+		}
+
+		private void PlayClip(AudioClip clip)
+		{
+			if (clip != null)
+			{
+				this.source.PlayOneShot(clip, GameOptions.soundEffectsValue);
 			}
 		}
 	}

@@ -261,7 +261,7 @@ namespace BelnoTor
                         if (IsTileValid(tile: realTiles[index : index]))
                         {
                             var tile = realTiles[index : index];
-                            var resourceNode = ResourceNode.Create(prefab : resourceNodePrefab, tile : tile);
+                            var resourceNode = ResourceNode.Create(prefab : resourceNodePrefab, tileIndex : tile);
                             count++;
 
                             // construction terraforming cost
@@ -280,7 +280,7 @@ namespace BelnoTor
                     // Runs even when nothing was placed, sending an amount of 0.
                     ManagerBehaviour<MoneyManager>.instance.EasyMoneySend(sender : Player.localPlayer.Get<IMoneyAgent>(),
                                                                           receiver : State.instance.Get<IMoneyAgent>(), amount : cost,
-                                                                          category : ManagerBehaviour<MoneyManager>.instance
+                                                                          billCategory : ManagerBehaviour<MoneyManager>.instance
                                                                               .buildingConstructionCategory);
 
                     // Rate limited in PlayResourceAudio, so holding the button does not play the

@@ -5,5 +5,9 @@ namespace BelnoTor
 	/// </summary>
 	public class BuildingLogistics : BuildingBehaviour
 	{
+		/// <summary>
+		/// The name the building shows as sender or receiver of deliveries.
+		/// </summary>
+		public string userName => buildingName;
 	}
 }

@@ -93,6 +93,16 @@ namespace BelnoTor
 			return this._buildingsByTile.TryGetValue(tile, out building);
 		}
 
+		/// <summary>
+		/// The building standing on the tile, or null.
+		/// </summary>
+		public Building GetBuilding(int tile)
+		{
+			Building building;
+			this._buildingsByTile.TryGetValue(tile, out building);
+			return building;
+		}
+
 		public void RegisterValidator(IBuildingValidator validator)
 		{
 			this._validators.Add(validator);

@@ -19,5 +19,17 @@ namespace BelnoTor
 				this.highlight.SetActive(value);
 			}
 		}
+
+		/// <summary>
+		/// Sent by Building.Create to its context object; a module built for this building takes
+		/// on its highlight.
+		/// </summary>
+		public void OnBuildingCreatedInContext(Building created)
+		{
+			if (created.outline)
+			{
+				created.outline.ToggleHighlight(this.isHighlighted);
+			}
+		}
 	}
 }

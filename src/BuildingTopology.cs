@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -16,6 +17,50 @@ namespace BelnoTor
 		public int yMinOffset;
 
 		public int yMaxOffset;
+
+		[SerializeField]
+		private BuildingTopologyEntry[] _affectedTiles;
+
+		/// <summary>
+		/// The footprint tile by tile; without an override it is the rectangle of the offsets.
+		/// Setting it moves the offsets to the entries' bounds.
+		/// </summary>
+		public BuildingTopologyEntry[] affectedTiles
+		{
+			get
+			{
+				if (this._affectedTiles == null || this._affectedTiles.Length == 0)
+				{
+					List<BuildingTopologyEntry> entries = new List<BuildingTopologyEntry>();
+					for (int dy = this.yMinOffset; dy <= this.yMaxOffset; dy++)
+					{
+						for (int dx = this.xMinOffset; dx <= this.xMaxOffset; dx++)
+						{
+							entries.Add(new BuildingTopologyEntry { offset = new Vector2Int(dx, dy) });
+						}
+					}
+					this._affectedTiles = entries.ToArray();
+				}
+				return this._affectedTiles;
+			}
+			set
+			{
+				this._affectedTiles = value;
+				if (value == null || value.Length == 0)
+				{
+					return;
+				}
+				this.xMinOffset = this.xMaxOffset = value[0].offset.x;
+				this.yMinOffset = this.yMaxOffset = value[0].offset.y;
+				foreach (BuildingTopologyEntry entry in value)
+				{
+					this.xMinOffset = Mathf.Min(this.xMinOffset, entry.offset.x);
+					this.xMaxOffset = Mathf.Max(this.xMaxOffset, entry.offset.x);
+					this.yMinOffset = Mathf.Min(this.yMinOffset, entry.offset.y);
+					this.yMaxOffset = Mathf.Max(this.yMaxOffset, entry.offset.y);
+				}
+			}
+		}
 
 		public int width
 		{
@@ -47,6 +92,7 @@ namespace BelnoTor
 			this.xMaxOffset = xMax;
 			this.yMinOffset = yMin;
 			this.yMaxOffset = yMax;
+			this._affectedTiles = null;
 		}
 
 		/// <summary>
@@ -77,20 +123,42 @@ namespace BelnoTor
 		/// </summary>
 		public void GetAffectedTiles(int tile, Direction rotation, List<int> result)
 		{
+			this.AddAffectedTiles(tile, rotation, result, (BuildingTopologyEntry entry) => true);
+		}
+
+		/// <summary>
+		/// Footprint tiles whose entry carries the tag.
+		/// </summary>
+		public void GetAffectedTilesWithTag(int tile, Direction rotation, string tag, List<int> result)
+		{
+			this.AddAffectedTiles(tile, rotation, result, (BuildingTopologyEntry entry) => entry.tags != null && Array.IndexOf(entry.tags, tag) >= 0);
+		}
+
+		/// <summary>
+		/// Footprint tiles whose entry carries no tag.
+		/// </summary>
+		public void GetAffectedTilesWithNoTag(int tile, Direction rotation, List<int> result)
+		{
+			this.AddAffectedTiles(tile, rotation, result, (BuildingTopologyEntry entry) => entry.tags == null || entry.tags.Length == 0);
+		}
+
+		private void AddAffectedTiles(int tile, Direction rotation, List<int> result, Predicate<BuildingTopologyEntry> match)
+		{
 			int x;
 			int y;
 			Tile.GetCoordinates(tile, out x, out y);
-			for (int dy = this.yMinOffset; dy <= this.yMaxOffset; dy++)
+			foreach (BuildingTopologyEntry entry in this.affectedTiles)
 			{
-				for (int dx = this.xMinOffset; dx <= this.xMaxOffset; dx++)
+				if (!match(entry))
 				{
-					int rx;
-					int ry;
-					Connection.RotateOffset(dx, dy, rotation, out rx, out ry);
-					if (Tile.IsValid(x + rx, y + ry))
-					{
-						result.Add(Tile.GetIndex(x + rx, y + ry));
-					}
+					continue;
+				}
+				int rx;
+				int ry;
+				Connection.RotateOffset(entry.offset.x, entry.offset.y, rotation, out rx, out ry);
+				if (Tile.IsValid(x + rx, y + ry))
+				{
+					result.Add(Tile.GetIndex(x + rx, y + ry));
 				}
 			}
 		}
@@ -116,6 +184,18 @@ namespace BelnoTor
 					connection.GetConnectionTiles(x, y, rotation, result);
 				}
 			}
+		}
+
+		/// <summary>
+		/// A connection tile of the placed building to the network, or -1 when it has none.
+		/// </summary>
+		public int GetAnyConnectionTile(string networkName, bool includeInvisible)
+		{
+			List<int> tiles = ListPool<int>.Get();
+			this.GetConnectionTiles(tiles, base.building.tile, base.building.rotation, networkName, includeInvisible);
+			int tile = tiles.Count > 0 ? tiles[0] : -1;
+			ListPool<int>.Return(tiles);
+			return tile;
 		}
 
 		/// <summary>

@@ -13,5 +13,28 @@ namespace BelnoTor
 		{
 			this.requestDestinations.RemoveAll((Building d) => d == destination);
 		}
+
+		/// <summary>
+		/// Whether vehicles of the network can drive from one of this building's connection tiles
+		/// to one of the destination's.
+		/// </summary>
+		public bool HasPath(BuildingLogistics destination, ConnectivityNetwork network)
+		{
+			List<int> starts = new List<int>();
+			List<int> targets = new List<int>();
+			this.building.topology.GetConnectionTiles(starts, this.building.tile, this.building.rotation, network.networkName);
+			destination.building.topology.GetConnectionTiles(targets, destination.building.tile, destination.building.rotation, network.networkName);
+			foreach (int start in starts)
+			{
+				foreach (int target in targets)
+				{
+					if (network.vehiclePathfinder.FindPath(start, target).wasFound)
+					{
+						return true;
+					}
+				}
+			}
+			return false;
+		}
 	}
 }

@@ -49,6 +49,11 @@ namespace BelnoTor
 			this.LookAt(target.transform.position, movementType, duration);
 		}
 
+		public void LookAt(int tile, LookAtMovementType movementType, float duration = 1f)
+		{
+			this.LookAt(Tile.GetPosition(tile), movementType, duration);
+		}
+
 		public void LookAt(Vector3 position, LookAtMovementType movementType, float duration = 1f)
 		{
 			Vector3 offset = base.transform.position - this.GetFocus();

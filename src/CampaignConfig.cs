@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace BelnoTor
@@ -8,5 +9,15 @@ namespace BelnoTor
 	[CreateAssetMenu(menuName = "Rise of Industry/Campaign/Campaign Config")]
 	public class CampaignConfig : ScriptableObject
 	{
+		/// <summary>
+		/// Run in order by the campaign controller.
+		/// </summary>
+		public Campaign.CampaignStep[] steps = new Campaign.CampaignStep[0];
+
+		/// <summary>
+		/// Resources the headquarters' region must offer while the campaign asks for it.
+		/// </summary>
+		[GameDataObjectProperty(typeof(ProductDefinition))]
+		public List<ProductDefinition> headquartersResources = new List<ProductDefinition>();
 	}
 }

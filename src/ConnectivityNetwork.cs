@@ -32,6 +32,17 @@ namespace BelnoTor
 		/// </summary>
 		public bool canBeBuiltOnTop;
 
+		/// <summary>
+		/// Blueprints copy the network's tiles.
+		/// </summary>
+		public bool suitableForBlueprint;
+
+		/// <summary>
+		/// Permit an actor needs on a tile to build the network there; none when null.
+		/// </summary>
+		[GameDataObjectProperty(typeof(PermitType))]
+		public PermitType requiredPermit;
+
 		[SavegameConstructorParams]
 		public object[] constructorParams;
 
@@ -40,6 +51,28 @@ namespace BelnoTor
 			get
 			{
 				return base.GetComponentsInChildren<ConnectivityNetworkLayer>(true);
+			}
+		}
+
+		/// <summary>
+		/// Finds where the network can be built; the reality layer's build pathfinder.
+		/// </summary>
+		public PathfinderInstance buildingPathfinder
+		{
+			get
+			{
+				return this.realityLayer.buildPathfinder;
+			}
+		}
+
+		/// <summary>
+		/// Finds routes for vehicles over what is built; the reality layer's pathfinder.
+		/// </summary>
+		public PathfinderInstance vehiclePathfinder
+		{
+			get
+			{
+				return this.realityLayer.pathfinder;
 			}
 		}
 

@@ -43,8 +43,8 @@ namespace BelnoTor
                 if(!onlySuitableForBlueprints || network.suitableForBlueprint) {
                     ConnectivityNetworkLayer layer = network.realityLayer;
 
-                    if(layer.At(tile: tile, ignoreModules: true)) {
-                        byte connectivity = layer.GetConnectivity(tile: tile);
+                    if(layer.At(index: tile, ignoreModules: true)) {
+                        byte connectivity = layer.GetConnectivity(index: tile);
 
                         ConnectivityTileData tileData = new ConnectivityTileData(networkName: network.networkName, connectivity: connectivity, tile: tile);
 
@@ -141,7 +141,7 @@ namespace BelnoTor
         /// </summary>
         public double CalculateCost(bool includeTechDiscount = false)
         {
-            ConnectivityNetwork network = ManagerBehaviour<ConnectivityNetworkManager>.instance.GetNetwork(networkName: networkName);
+            ConnectivityNetwork network = ManagerBehaviour<ConnectivityNetworkManager>.instance.GetNetwork(name: networkName);
 
             double ret = 0;
 

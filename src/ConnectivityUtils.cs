@@ -46,5 +46,19 @@ namespace BelnoTor
 			layer.PlacePath(path, owner);
 			return true;
 		}
+
+		/// <summary>
+		/// Places the path for the owner, taking over the owner of tiles that have one when
+		/// forceReplaceOwner is set, and gives it the tier.
+		/// </summary>
+		public static void PlacePath(ConnectivityNetworkLayer layer, List<int> path, int tier, bool forceReplaceOwner, IActor owner, byte[] connectivities = null)
+		{
+			layer.PlacePath(path, owner, connectivities, forceReplaceOwner ? ConnectivityNetworkLayer.PlaceOptions.FORCE_REPLACE_OWNER : ConnectivityNetworkLayer.PlaceOptions.NONE);
+			TierModule tierModule = layer.GetModule<TierModule>();
+			if (tierModule != null)
+			{
+				tierModule.SetTierPath(path, (byte)tier, owner);
+			}
+		}
 	}
 }

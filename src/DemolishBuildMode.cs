@@ -138,7 +138,7 @@ namespace BelnoTor
 
                     ManagerBehaviour<DemolishManager>.instance.GetDemolishables(actor : Player.localPlayer, 
                                                                                 tiles : currentlySelectedTiles, 
-                                                                                result : currentlySelectedObjects);
+                                                                                preAlloc : currentlySelectedObjects);
                     foreach (var obj in currentlySelectedObjects)
                     {
                         OnObjectWasSelected(obj : obj);
@@ -223,7 +223,7 @@ namespace BelnoTor
         {
             // Highlights are cleared before Demolish.All while the objects still exist.
             ClearPreview();
-            Demolish.All(demolishableObjects: currentlySelectedObjects, player: Player.localPlayer);
+            Demolish.All(demolishables: currentlySelectedObjects, demolisher: Player.localPlayer);
             currentlySelectedObjects.Clear();
 
             ManagerBehaviour<StaticBatching>.instance.UpdateAllRegions();

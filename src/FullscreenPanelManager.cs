@@ -26,6 +26,7 @@ namespace BelnoTor
 			ClosePanel();
 			panel.SetActive(true);
 			_openPanel = panel;
+			ManagerBehaviour<EventDispatcher>.instance.DispatchEvent(new FullscreenPanelOpenEvent(panel));
 		}
 
 		public void ClosePanel()

@@ -9,10 +9,10 @@ namespace BelnoTor
 
 		public readonly IActor performer;
 
-		public GameActionPerformedEvent(object action, IActor performer)
+		public GameActionPerformedEvent(object action, IActor player)
 		{
 			this.action = action;
-			this.performer = performer;
+			this.performer = player;
 		}
 	}
 }

@@ -11,6 +11,11 @@ namespace BelnoTor
 
 		IReadOnlyList<Contract> activeContracts { get; }
 
+		/// <summary>
+		/// Whether an active contract asks for the product.
+		/// </summary>
+		bool HasContract(ProductDefinition product);
+
 		void AcceptContract(Contract contract);
 
 		void TransferContract(Contract contract);

@@ -26,5 +26,10 @@ namespace BelnoTor
 		double GetIncome(GameDate from, GameDate to, MoneyBillCategory category = null);
 
 		double GetExpenses(GameDate from, GameDate to, MoneyBillCategory category = null);
+
+		/// <summary>
+		/// Income minus expenses between the two days, both included.
+		/// </summary>
+		double GetProfit(GameDate from, GameDate to);
 	}
 }

@@ -32,5 +32,15 @@ namespace BelnoTor
 		/// Stored amount that is not reserved for pulling.
 		/// </summary>
 		int Count(ProductDefinition definition = null);
+
+		/// <summary>
+		/// Caps how many of the product the storage takes in.
+		/// </summary>
+		void SetMaxAccepted(ProductDefinition product, int value);
+
+		/// <summary>
+		/// Drops every cap set with SetMaxAccepted.
+		/// </summary>
+		void ClearMaxAccepted();
 	}
 }

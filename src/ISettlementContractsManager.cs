@@ -12,5 +12,10 @@ namespace BelnoTor
 		Contract AcceptContract();
 
 		void RejectContract();
+
+		/// <summary>
+		/// Offers the settlement's next contract; false when none could be offered.
+		/// </summary>
+		bool OfferNewContract(OfferContractOptions options);
 	}
 }

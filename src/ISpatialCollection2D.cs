@@ -19,6 +19,6 @@ namespace BelnoTor
 		/// <summary>
 		/// True when an item within radius tiles of tile passes the predicate.
 		/// </summary>
-		bool Any(int tile, int radius, Func<T, bool> predicate);
+		bool Any(int tile, float radius, Func<T, bool> predicate);
 	}
 }

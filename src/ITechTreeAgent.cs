@@ -24,6 +24,11 @@ namespace BelnoTor
 		void UnlockChain(TechTreeUnlock unlock);
 
 		/// <summary>
+		/// Unlocks the unlock at once instead of researching it.
+		/// </summary>
+		void UnlockSpendingPoints(TechTreeUnlock unlock);
+
+		/// <summary>
 		/// A pooled list of all unlocks the actor has; the caller returns it to ListPool.
 		/// </summary>
 		List<TechTreeUnlock> GetUnlocked();

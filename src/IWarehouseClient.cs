@@ -5,7 +5,12 @@ namespace BelnoTor
 	/// </summary>
 	public interface IWarehouseClient
 	{
-		Warehouse warehouse { get; }
+		Warehouse warehouse { get; set; }
+
+		/// <summary>
+		/// How many delivery cycles the building stays linked to its warehouse.
+		/// </summary>
+		int cycles { get; set; }
 		bool canUseProductDistributor { get; }
 	}
 }

@@ -10,8 +10,21 @@ namespace BelnoTor
 	{
 		public string unityButtonKey;
 
-		public KeyCode[] keys = new KeyCode[0];
+		public ButtonCategory category;
+
+		public Key[] keys = new Key[0];
+
+		public float sensitivity = 1000;
 
 		public string displayName;
+
+		public string description;
+
+		public int uiOrder;
+
+		/// <summary>
+		/// Only meant for development builds.
+		/// </summary>
+		public bool debugButton;
 	}
 }

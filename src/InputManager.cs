@@ -21,6 +21,14 @@ namespace BelnoTor
 		/// </summary>
 		public static readonly IInputButtonBlockHandler defaultBlocker = new InputManager.DefaultBlocker();
 
+		/// <summary>
+		/// The keys a button is bound to now, which may differ from its defaults.
+		/// </summary>
+		public class InputEntry
+		{
+			public Key[] keys;
+		}
+
 		private readonly Dictionary<InputButton, List<IInputButtonBlockHandler>> _blockHandlers = new Dictionary<InputButton, List<IInputButtonBlockHandler>>();
 
 		public bool isInputLocked { get; private set; }
@@ -72,9 +80,9 @@ namespace BelnoTor
 			{
 				return false;
 			}
-			foreach (KeyCode key in buttonData.keys)
+			foreach (Key key in buttonData.keys)
 			{
-				if (Input.GetKey(key))
+				if (Input.GetKey(key.keyCode))
 				{
 					return true;
 				}
@@ -88,9 +96,9 @@ namespace BelnoTor
 			{
 				return false;
 			}
-			foreach (KeyCode key in buttonData.keys)
+			foreach (Key key in buttonData.keys)
 			{
-				if (Input.GetKeyDown(key))
+				if (Input.GetKeyDown(key.keyCode))
 				{
 					return true;
 				}
@@ -124,7 +132,7 @@ namespace BelnoTor
 			{
 				return buttonData.displayName;
 			}
-			return string.Join(" / ", System.Array.ConvertAll(buttonData.keys, (KeyCode key) => key.ToString()));
+			return string.Join(" / ", System.Array.ConvertAll(buttonData.keys, (Key key) => key.ToString()));
 		}
 
 		public void SetBlockHandler(IInputButtonBlockHandler handler, params InputButton[] buttons)

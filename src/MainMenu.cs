@@ -11,7 +11,50 @@ namespace BelnoTor
 	/// </summary>
 	public class MainMenu : CachedManagerBehaviour<MainMenu>
 	{
+		/// <summary>
+		/// The screens of the menu.
+		/// </summary>
+		public enum ViewId
+		{
+			GAME_MODES,
+			MOD_MANAGER
+		}
+
+		[Serializable]
+		public class View
+		{
+			public ViewId id;
+			public GameObject root;
+		}
+
+		[Serializable]
+		public class DialogTexts
+		{
+			public string title;
+			public string body;
+			public string option1;
+			public string option2;
+		}
+
+		[Serializable]
+		public class Dialogs
+		{
+			public DialogTexts modsChanged = new DialogTexts
+			{
+				title = "Mods changed",
+				body = "The changes to your mods take effect when the game starts again.",
+				option1 = "Restart now",
+				option2 = "Later"
+			};
+		}
+
 		public string mainMenuSceneName = "MainMenu";
+
+		public List<View> views = new List<View>();
+
+		public EasyDialog dialog;
+
+		public Dialogs dialogs = new Dialogs();
 
 		public string gameSceneName = "Game";
 
@@ -19,6 +62,28 @@ namespace BelnoTor
 		/// True while the menu is shown rather than a game.
 		/// </summary>
 		public bool isActive { get; private set; } = true;
+
+		/// <summary>
+		/// Shows the screen with that id and hides the others.
+		/// </summary>
+		public void NavigateTo(ViewId id)
+		{
+			foreach (View view in views)
+			{
+				view.root.SetActive(view.id == id);
+			}
+		}
+
+		/// <summary>
+		/// Hides every screen of the menu, e.g. before another scene is loaded over it.
+		/// </summary>
+		public void Hide()
+		{
+			foreach (View view in views)
+			{
+				view.root.SetActive(false);
+			}
+		}
 
 		/// <summary>
 		/// Stages a generated world from the chosen settings for the next StartGame.

@@ -12,6 +12,21 @@ namespace BelnoTor
 		public BuildingLogistics destination;
 		public ProductDefinition product;
 
+		/// <summary>
+		/// Stock of the product the source keeps for itself before it ships any.
+		/// </summary>
+		public int minStoredAtSource;
+
+		/// <summary>
+		/// Most of the product the destination is sent to hold; zero puts no limit.
+		/// </summary>
+		public int maxAcceptedAtDestination;
+
+		/// <summary>
+		/// The sending building.
+		/// </summary>
+		public BuildingLogistics origin => destinationManager != null ? destinationManager.logistics : null;
+
 		public bool hasValidDestinationAndProduct => destination && product;
 
 		/// <summary>

@@ -444,13 +444,14 @@ namespace BelnoTor
 					// Mod descriptions use names for mod dependency management
 					// But the actual ModInstance definition has a list of resolved
 					// dependencies that we want to use instead
-					if (mod.dependencies.Count == 0)
+					if (mod.description.dependencies.Count == 0)
 					{
 						independentMods.Add(mod);
 					}
 					else
 					{
 						// Resolve mod description's dependencies
+						mod.dependencies.Clear();
 						foreach (var depName in mod.description.dependencies)
 						{
 							// All we have is the name of the mod.

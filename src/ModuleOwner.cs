@@ -32,6 +32,19 @@ namespace BelnoTor
 			}
 		}
 
+		public bool IsWithinRange(int tile)
+		{
+			return IsWithinRange(base.building.tile, tile);
+		}
+
+		/// <summary>
+		/// Whether the tile is within radius of an owner standing on ownerTile.
+		/// </summary>
+		public bool IsWithinRange(int ownerTile, int tile)
+		{
+			return Tile.DistanceSq(ownerTile, tile) <= this.radius * this.radius;
+		}
+
 		/// <summary>
 		/// Starts building a module for this building.
 		/// </summary>

@@ -4,12 +4,12 @@ using UnityEngine.EventSystems;
 namespace BelnoTor
 {
 	/// <summary>
-	/// Opens the building's panel (made from uiPrefab) when the building is clicked; a panel
+	/// Opens the building's panel (a copy of ui, with the building as its context) when the building is clicked; a panel
 	/// already open is shown again instead of a second one.
 	/// </summary>
 	public class OpenContextBasedUIOnClick : BuildingBehaviour, IPointerClickHandler
 	{
-		public GameObject uiPrefab;
+		public ContextBasedUI ui;
 
 		public GameObject alreadyExistingUI;
 
@@ -25,9 +25,11 @@ namespace BelnoTor
 				this.alreadyExistingUI.SetActive(true);
 				return;
 			}
-			if (this.uiPrefab != null)
+			if (this.ui != null)
 			{
-				this.alreadyExistingUI = Object.Instantiate<GameObject>(this.uiPrefab);
+				ContextBasedUI instance = Object.Instantiate<ContextBasedUI>(this.ui);
+				instance.context = base.gameObject;
+				this.alreadyExistingUI = instance.gameObject;
 			}
 		}
 

@@ -36,5 +36,22 @@ namespace BelnoTor
 				result.Add(Tile.GetIndex(minX, y));
 			}
 		}
+
+		/// <summary>
+		/// Adds the tiles on the straight line from one end of a wormhole (bridge or tunnel) to the
+		/// other, from start to end, with or without the two ends.
+		/// </summary>
+		public static void GetTilesInbetweenWormhole(int start, int end, bool excludeEnds, List<int> result)
+		{
+			Tile.GetCoordinates(start, out int startX, out int startY);
+			Tile.GetCoordinates(end, out int endX, out int endY);
+			int stepX = System.Math.Sign(endX - startX);
+			int stepY = System.Math.Sign(endY - startY);
+			int count = System.Math.Max(System.Math.Abs(endX - startX), System.Math.Abs(endY - startY));
+			for (int i = excludeEnds ? 1 : 0; i <= (excludeEnds ? count - 1 : count); i++)
+			{
+				result.Add(Tile.GetIndex(startX + i * stepX, startY + i * stepY));
+			}
+		}
 	}
 }

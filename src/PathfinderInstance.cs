@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
+using UnityEngine;
 
 namespace BelnoTor
 {
@@ -13,7 +15,7 @@ namespace BelnoTor
 
 		public WorldJITPathfinderGraph graph { get; private set; }
 
-		public PathfinderArguments arguments { get; private set; }
+		public PathfinderArguments standardArguments { get; private set; }
 
 		public Func<List<int>, bool> validator { get; private set; }
 
@@ -27,19 +29,63 @@ namespace BelnoTor
 		{
 			this.pathfinder = pathfinder;
 			this.graph = graph;
-			this.arguments = arguments ?? new PathfinderArguments();
+			this.standardArguments = arguments ?? new PathfinderArguments();
 			this.validator = validator;
 			this.additionalCost = additionalCost;
 		}
 
+		/// <summary>
+		/// A path from Pathfinding.pathPool. With the MULTITHREADED option the search runs on
+		/// another thread and the path is not ready until it is done.
+		/// </summary>
 		public Path FindPath(int start, int target)
 		{
-			Path path = this.pathfinder(this, start, target);
-			if (path.wasFound && this.validator != null && !this.validator(path.tiles))
+			Path path = Pathfinding.pathPool.Get();
+			path.start = start;
+			path.target = target;
+			if ((this.standardArguments.options & PathfinderOptions.MULTITHREADED) == 0)
 			{
-				path.wasFound = false;
+				this.Search(path, path.generation);
+				return path;
+			}
+			path.isReady = false;
+			int generation = path.generation;
+			if (this.standardArguments.useCustomThreadForMultithreaded)
+			{
+				new Thread(() => this.Search(path, generation)) { IsBackground = true }.Start();
+			}
+			else
+			{
+				ThreadPool.QueueUserWorkItem((object state) => this.Search(path, generation));
 			}
 			return path;
+		}
+
+		private void Search(Path path, int generation)
+		{
+			Path found;
+			try
+			{
+				found = this.pathfinder(this, path.start, path.target);
+			}
+			catch (Exception exception)
+			{
+				Debug.LogException(exception);
+				found = new Path();
+			}
+			bool valid = found.wasFound && (this.validator == null || this.validator(found.tiles));
+			lock (path)
+			{
+				if (path.generation != generation)
+				{
+					return;
+				}
+				path.tiles.Clear();
+				path.tiles.AddRange(found.tiles);
+				path.cost = found.cost;
+				path.wasFound = valid;
+				path.isReady = true;
+			}
 		}
 	}
 }

@@ -16,6 +16,11 @@ namespace BelnoTor
 		public static readonly Func<PathfinderInstance, int, int, Path> astar = AStar;
 
 		/// <summary>
+		/// Paths handed out by PathfinderInstance.FindPath; return them when done with them.
+		/// </summary>
+		public static readonly ObjectPool<Path> pathPool = new ObjectPool<Path>(() => new Path(), (Path path) => path.Reset());
+
+		/// <summary>
 		/// Manhattan distance in steps times StepCost, e.g. tiles 3 apart on x and 4 on y give 70.
 		/// </summary>
 		public static int ManhattanHeuristic(int from, int to)
@@ -32,7 +37,7 @@ namespace BelnoTor
 		private static Path AStar(PathfinderInstance instance, int start, int target)
 		{
 			Path path = new Path();
-			PathfinderArguments args = instance.arguments;
+			PathfinderArguments args = instance.standardArguments;
 			bool includeNonAdjacent = (args.options & PathfinderOptions.DISABLE_NON_ADJACENT) == 0;
 			Dictionary<int, AStarOpenListNode> nodeLookup = null;
 			AStarOpenListNode[] nodeArray = null;
@@ -101,6 +106,10 @@ namespace BelnoTor
 				}
 				connections.Clear();
 				instance.graph.GetConnections(current.tile, connections, includeNonAdjacent);
+				if (args.reverseIteration)
+				{
+					connections.Reverse();
+				}
 				int approachedFrom = (current.parent != null) ? current.parent.tile : -1;
 				foreach (int next in connections)
 				{
@@ -113,6 +122,15 @@ namespace BelnoTor
 					if (instance.additionalCost != null)
 					{
 						int extra = instance.additionalCost(current.tile, next, approachedFrom, current);
+						if (extra == int.MaxValue)
+						{
+							continue;
+						}
+						total += extra;
+					}
+					if (args.additionalCostFnc != null)
+					{
+						int extra = args.additionalCostFnc(current.tile, next, approachedFrom, current);
 						if (extra == int.MaxValue)
 						{
 							continue;

@@ -9,7 +9,7 @@ namespace BelnoTor
 	/// full permit covers every kind. With permit management off, everyone may build everywhere.
 	/// </summary>
 	[SavegameManagerObject]
-	public class PermitManager : ManagerBehaviour<PermitManager>
+	public class PermitManager : ManagerBehaviour<PermitManager>, IWorldReadyListener
 	{
 		[GameDataObjectProperty(typeof(PermitType))]
 		public PermitType fullPermit;
@@ -21,6 +21,17 @@ namespace BelnoTor
 		/// Price of a permit per land tile of the region.
 		/// </summary>
 		public float costPerTile = 100f;
+
+		/// <summary>
+		/// The kind of auction a region's permit is put up in.
+		/// </summary>
+		[GameDataObjectProperty(typeof(AuctionDefinition))]
+		public AuctionDefinition permitAuction;
+
+		/// <summary>
+		/// Days a region waits before its permit can be put up again after an auction nobody won.
+		/// </summary>
+		public int permitAuctionCooldown = 30;
 
 		public event Action<Region> onRegionPermitChangeEvent;
 
@@ -161,6 +172,55 @@ namespace BelnoTor
 		public float GetPermitCost(Region region, PermitType permit = null)
 		{
 			return region ? region.landTileCount * costPerTile : 0f;
+		}
+
+		/// <summary>
+		/// Puts a free permit of the region up for auction, sold by the State. The actor who puts
+		/// it up opens the bidding at the permit's cost; without the money the auction is not held.
+		/// </summary>
+		public void AuctionPermit(IActor actor, Region region, PermitType permit)
+		{
+			if (!region || IsPermitTaken(region, permit) || region.permitAuctionCooldown > 0 || AuctionsManager.instance.HasPermitAuction(region, permit))
+			{
+				return;
+			}
+
+			AssetsAuctionReward reward = new AssetsAuctionReward();
+			reward.regions.Add(region);
+			reward.permitType = permit;
+
+			Auction auction = permitAuction.GenerateAuction(permitAuction.duration, Mathf.RoundToInt(GetPermitCost(region, permit)), State.instance, reward);
+			auction.SetDescription(region.regionName);
+			if (auction.MakeBid(actor, out Bid _))
+			{
+				AuctionsManager.instance.EnqueueAuction(auction);
+			}
+		}
+
+		public void OnWorldBecameReady(bool isLoadedFromSavegame)
+		{
+			TimeManager.instance.onDayEnd += OnDayEnd;
+		}
+
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			if (TimeManager.instance)
+			{
+				TimeManager.instance.onDayEnd -= OnDayEnd;
+			}
+		}
+
+		/// <summary>
+		/// The regions' auction and purchase cooldowns count down by a day.
+		/// </summary>
+		private void OnDayEnd(GameDate date)
+		{
+			foreach (Region region in ManagerBehaviour<RegionManager>.instance.regions)
+			{
+				region.permitAuctionCooldown = Mathf.Max(0, region.permitAuctionCooldown - 1);
+				region.permitPurchaseCooldown = Mathf.Max(0, region.permitPurchaseCooldown - 1);
+			}
 		}
 
 		/// <summary>

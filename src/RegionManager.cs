@@ -47,14 +47,14 @@ namespace BelnoTor
 		/// <summary>
 		/// Null for tiles outside the world or outside every region.
 		/// </summary>
-		public Region GetRegionByTile(int tile)
+		public Region GetRegionByTile(int tileIndex)
 		{
-			if (_regionByTile == null || !Tile.IsValid(tile))
+			if (_regionByTile == null || !Tile.IsValid(tileIndex))
 			{
 				return null;
 			}
 
-			return _regionByTile[tile];
+			return _regionByTile[tileIndex];
 		}
 	}
 }

@@ -9,6 +9,11 @@ namespace BelnoTor
 	{
 		public GameObject visualizationPrefab;
 
+		/// <summary>
+		/// Set when the model is batched with the terrain, so the visuals highlight it themselves.
+		/// </summary>
+		public bool staticlyBatchResource;
+
 		public GameObject visualization { get; private set; }
 
 		public void Initialize(ResourceNode node, int tile)

@@ -13,5 +13,10 @@ namespace BelnoTor
 		public int remainingResource;
 
 		public int initialResource;
+
+		/// <summary>
+		/// Days left until a node being grown can be harvested.
+		/// </summary>
+		public int spawnTime;
 	}
 }

@@ -12,6 +12,8 @@ namespace BelnoTor
 		public float loanApr;
 		public int loanDuration;
 
+		private readonly HashSet<int> _importantTiles = new HashSet<int>();
+
 		public override void Initialize(string settlementName, SettlementType type, int population, Region region, SettlementConfig config)
 		{
 			_settlementName = settlementName;
@@ -86,6 +88,19 @@ namespace BelnoTor
 		public override int GetLoanDuration(IActor actor)
 		{
 			return loanDuration;
+		}
+
+		/// <summary>
+		/// Marks road tiles the settlement's blocks rely on; they can't be demolished.
+		/// </summary>
+		public void MakeTilesImportant(IEnumerable<int> tiles)
+		{
+			_importantTiles.UnionWith(tiles);
+		}
+
+		public override bool CanDemolishNetwork(IActor actor, ConnectivityNetwork network, int tile)
+		{
+			return base.CanDemolishNetwork(actor, network, tile) && !_importantTiles.Contains(tile);
 		}
 
 		protected override PlacementContext CreatePlacementContext()

@@ -66,6 +66,24 @@ namespace BelnoTor
 		}
 
 		/// <summary>
+		/// The residential prefabs listed for this type and the tier.
+		/// </summary>
+		public List<Building> GetHousePrefabs(SettlementTier tier)
+		{
+			var result = new List<Building>();
+			foreach (UnityEngine.Object asset in GameData.instance.GetAssetsRO(typeof(SettlementResidentialPrefabCollection)))
+			{
+				var collection = (SettlementResidentialPrefabCollection) asset;
+				if (collection.type == this && collection.tiers != null && collection.tiers.Contains(tier) && collection.prefabs != null)
+				{
+					result.AddRange(collection.prefabs);
+				}
+			}
+
+			return result;
+		}
+
+		/// <summary>
 		/// Average population a house of this type holds at the tier, over the residential prefabs
 		/// listed for the type and tier; the tier's capacity of one tile when none is listed.
 		/// </summary>

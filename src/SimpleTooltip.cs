@@ -37,17 +37,25 @@ namespace BelnoTor
 			}
 		}
 
-		public static void OpenTooltip(string str, Transform context, Vector3 offset, bool followContext = true)
+		public static void OpenTooltip(string str, Transform context, Vector3 offset = default(Vector3), bool front = true)
 		{
 			if (SimpleTooltip.instance == null)
 			{
 				return;
 			}
 			SimpleTooltip.instance.text = str;
-			SimpleTooltip.instance.context = followContext ? context : null;
+			SimpleTooltip.instance.context = front ? context : null;
 			SimpleTooltip.instance.offset = offset;
 			SimpleTooltip.instance.transform.position = context.position + offset;
 			SimpleTooltip.instance.gameObject.SetActive(true);
+		}
+
+		/// <summary>
+		/// Changes the text of the open tooltip.
+		/// </summary>
+		public void SetText(string str)
+		{
+			this.text = str;
 		}
 
 		public static void CloseTooltip()

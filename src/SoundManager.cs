@@ -67,7 +67,7 @@ namespace BelnoTor
 		/// <summary>
 		/// Plays the event at the position (or here without one) at the given volume after delay seconds.
 		/// </summary>
-		public void PlayOneShot(AudioEvent audioEvent, Vector3? position, float volume, float delay)
+		public void PlayOneShot(AudioEvent audioEvent, Vector3? position, float volume, float delay = 0f)
 		{
 			if (audioEvent == null)
 			{
@@ -82,6 +82,14 @@ namespace BelnoTor
 				UnityEngine.Object.Destroy(holder, delay + 10f);
 			}
 			audioEvent.Play(player, volume, delay);
+		}
+
+		/// <summary>
+		/// Plays the event here at the volume of the given game option.
+		/// </summary>
+		public void PlayOneShot(AudioEvent audioEvent, float gameOptionType)
+		{
+			this.PlayOneShot(audioEvent, null, gameOptionType, 0f);
 		}
 	}
 }

@@ -53,14 +53,15 @@ namespace BelnoTor
 			return _byTile.TryGetValue(tile, out T item) ? item : null;
 		}
 
-		public bool Any(int tile, int radius, Func<T, bool> predicate)
+		public bool Any(int tile, float radius, Func<T, bool> predicate)
 		{
 			Tile.GetCoordinates(tile, out int x, out int y);
-			int minCellX = Math.Max(0, (x - radius) / CELL_SIZE);
-			int maxCellX = Math.Min(_cellsPerRow - 1, (x + radius) / CELL_SIZE);
-			int minCellY = Math.Max(0, (y - radius) / CELL_SIZE);
-			int maxCellY = Math.Min(_cellsPerRow - 1, (y + radius) / CELL_SIZE);
-			int radiusSq = radius * radius;
+			int reach = (int) Math.Ceiling(radius);
+			int minCellX = Math.Max(0, (x - reach) / CELL_SIZE);
+			int maxCellX = Math.Min(_cellsPerRow - 1, (x + reach) / CELL_SIZE);
+			int minCellY = Math.Max(0, (y - reach) / CELL_SIZE);
+			int maxCellY = Math.Min(_cellsPerRow - 1, (y + reach) / CELL_SIZE);
+			float radiusSq = radius * radius;
 			for (int cellY = minCellY; cellY <= maxCellY; cellY++)
 			{
 				for (int cellX = minCellX; cellX <= maxCellX; cellX++)

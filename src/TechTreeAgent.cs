@@ -68,6 +68,11 @@ namespace BelnoTor
 			onUnlocked?.Invoke(unlock);
 		}
 
+		public void UnlockSpendingPoints(TechTreeUnlock unlock)
+		{
+			research.CompleteResearch(unlock);
+		}
+
 		public List<TechTreeUnlock> GetUnlocked()
 		{
 			List<TechTreeUnlock> unlocked = ListPool<TechTreeUnlock>.Get();

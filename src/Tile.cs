@@ -48,6 +48,21 @@ namespace BelnoTor
 			return GetIndex(coordinates.x, coordinates.y);
 		}
 
+		/// <summary>
+		/// Coordinates of a drawing region (see WorldVisuals.REGION_SIZE) from its index.
+		/// </summary>
+		public static void GetRegionCoordinates(int regionIndex, out int x, out int y)
+		{
+			int perRow = WorldVisuals.GetRegionsPerRow();
+			x = regionIndex % perRow;
+			y = regionIndex / perRow;
+		}
+
+		public static int GetIndex(Vector2Int pixelCoordinates)
+		{
+			return GetIndex(pixelCoordinates.x, pixelCoordinates.y);
+		}
+
 		public static int GetIndex(Vector3 position)
 		{
 			return GetIndex(Mathf.RoundToInt(position.x), Mathf.RoundToInt(position.z));

@@ -13,8 +13,8 @@ namespace BelnoTor
 		/// </summary>
 		public WormholeType placingType = WormholeType.BRIDGE;
 
-		public double bridgeCostPerTile = 100.0;
-		public double tunnelCostPerTile = 150.0;
+		public double bridgeTileCost = 100.0;
+		public double tunnelTileCost = 150.0;
 
 		private readonly Dictionary<int, int> _exitByEntrance = new Dictionary<int, int>();
 		private readonly Dictionary<int, WormholeType> _typeByEntrance = new Dictionary<int, WormholeType>();
@@ -71,6 +71,37 @@ namespace BelnoTor
 			return _exitByEntrance.ContainsKey(tile);
 		}
 
+		/// <summary>
+		/// The other end of the bridge starting at the tile; tunnels do not count.
+		/// </summary>
+		public bool TryGetBridgeExit(int entrance, out int exit)
+		{
+			if (_typeByEntrance.TryGetValue(entrance, out WormholeType type) && type == WormholeType.BRIDGE)
+			{
+				return _exitByEntrance.TryGetValue(entrance, out exit);
+			}
+
+			exit = -1;
+			return false;
+		}
+
+		/// <summary>
+		/// Price of the jumps of the path that are not built yet, as links of placingType.
+		/// </summary>
+		public override double GetPathCost(List<int> path)
+		{
+			double cost = 0;
+			for (int i = 1; i < path.Count; i++)
+			{
+				if (!Tile.IsAdjacent(path[i - 1], path[i]) && !(_exitByEntrance.TryGetValue(path[i - 1], out int exit) && exit == path[i]))
+				{
+					cost += CalculateWormholeCost(path[i - 1], path[i], placingType);
+				}
+			}
+
+			return cost;
+		}
+
 		public bool TryGetBridgeOrTunnelExit(int entrance, out int exit)
 		{
 			return _exitByEntrance.TryGetValue(entrance, out exit);
@@ -104,7 +135,7 @@ namespace BelnoTor
 		/// </summary>
 		public double CalculateWormholeCost(int from, int to, WormholeType type)
 		{
-			double perTile = type == WormholeType.BRIDGE ? bridgeCostPerTile : tunnelCostPerTile;
+			double perTile = type == WormholeType.BRIDGE ? bridgeTileCost : tunnelTileCost;
 			return Tile.AxisDistance(from, to) * perTile;
 		}
 

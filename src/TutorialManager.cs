@@ -1,10 +1,14 @@
+using System.Collections.Generic;
+using UnityEngine;
+
 namespace BelnoTor
 {
 	/// <summary>
-	/// The tutorial of the running game, if one is played.
+	/// The tutorial of the running game, if one is played. Once the world is ready it runs the
+	/// tutorial's steps in order, one objective at a time.
 	/// </summary>
 	[SavegameManagerObject]
-	public class TutorialManager : ManagerBehaviour<TutorialManager>
+	public class TutorialManager : ManagerBehaviour<TutorialManager>, IWorldReadyListener
 	{
 		[SavegameSerialized]
 		public Tutorial tutorial;
@@ -16,6 +20,20 @@ namespace BelnoTor
 		/// How AI players schedule their work while the tutorial runs; none keeps their own.
 		/// </summary>
 		public AiSchedulingStrategy tutorialSchedulingStrategy;
+
+		/// <summary>
+		/// Objectives that don't poll every frame are polled once every this many frames.
+		/// </summary>
+		public int pollIntervalFrames = 10;
+
+		/// <summary>
+		/// The objective of the running step; null when no step runs.
+		/// </summary>
+		public TutorialObjective activeObjective { get; private set; }
+
+		private int _stepIndex = -1;
+
+		private readonly List<TutorialObjectiveTarget> _targets = new List<TutorialObjectiveTarget>();
 
 		/// <summary>
 		/// Outside a tutorial every region may be an AI's start; in a tutorial only regions that
@@ -35,6 +53,157 @@ namespace BelnoTor
 		{
 			strategy = isTutorialActive ? tutorialSchedulingStrategy : null;
 			return strategy != null;
+		}
+
+		public void RegisterTarget(TutorialObjectiveTarget target)
+		{
+			if (!_targets.Contains(target))
+			{
+				_targets.Add(target);
+			}
+		}
+
+		public void UnregisterTarget(TutorialObjectiveTarget target)
+		{
+			_targets.Remove(target);
+		}
+
+		/// <summary>
+		/// Adds the registered targets that point at the objective to result.
+		/// </summary>
+		public void GetTargets(ClickGameObjectTutorialObjective objective, List<TutorialObjectiveTarget> result)
+		{
+			foreach (TutorialObjectiveTarget target in _targets)
+			{
+				if (target && target.IsObjectiveTarget(objective))
+				{
+					result.Add(target);
+				}
+			}
+		}
+
+		/// <summary>
+		/// A tile is open to building unless the running step leaves it out of the tiles it allows.
+		/// </summary>
+		public bool CanBuildAt(int tile, Direction rotation)
+		{
+			if (!isTutorialActive || !activeObjective)
+			{
+				return true;
+			}
+
+			List<int> tiles = ListPool<int>.Get();
+			tiles.Add(tile);
+			activeObjective.RemoveInvalidPathTiles(tiles);
+			bool allowed = tiles.Count > 0;
+			ListPool<int>.Return(tiles);
+			return allowed;
+		}
+
+		/// <summary>
+		/// A path may be placed unless the running step leaves out some of its tiles.
+		/// </summary>
+		public bool CanPlacePath(List<int> path)
+		{
+			if (!isTutorialActive || !activeObjective)
+			{
+				return true;
+			}
+
+			List<int> tiles = ListPool<int>.Get();
+			tiles.AddRange(path);
+			activeObjective.RemoveInvalidPathTiles(tiles);
+			bool allowed = tiles.Count == path.Count;
+			ListPool<int>.Return(tiles);
+			return allowed;
+		}
+
+		/// <summary>
+		/// Cuts a path down to the tiles the running step allows.
+		/// </summary>
+		public void RemoveInvalidPathTiles(List<int> path)
+		{
+			if (isTutorialActive && activeObjective)
+			{
+				activeObjective.RemoveInvalidPathTiles(path);
+			}
+		}
+
+		public void OnWorldBecameReady(bool isLoadedFromSavegame)
+		{
+			if (!isTutorialActive || !tutorial || activeObjective)
+			{
+				return;
+			}
+
+			ManagerBehaviour<EventDispatcher>.instance.AddReceiver<GameActionPerformedEvent>(this, OnGameActionPerformed);
+			ManagerBehaviour<CameraManager>.instance.SetMode(new LockedCameraMode());
+			// Steps before debugStartFromStep are skipped.
+			_stepIndex = tutorial.debugStartFromStep - 1;
+			ActivateNextStep();
+		}
+
+		private void Update()
+		{
+			if (!activeObjective || !activeObjective.pollingEnabled)
+			{
+				return;
+			}
+
+			if (!activeObjective.pollEveryFrame && Time.frameCount % pollIntervalFrames != 0)
+			{
+				return;
+			}
+
+			if (activeObjective.PollObjectiveCompleted())
+			{
+				CompleteActiveObjective();
+			}
+		}
+
+		/// <summary>
+		/// Only the local player's actions count.
+		/// </summary>
+		private void OnGameActionPerformed(GameActionPerformedEvent e)
+		{
+			if (activeObjective && e.performer == Player.localPlayer && activeObjective.CheckCompleted(e.action))
+			{
+				CompleteActiveObjective();
+			}
+		}
+
+		private void CompleteActiveObjective()
+		{
+			TutorialObjective completed = activeObjective;
+			activeObjective = null;
+			completed.OnCompleted();
+			ActivateNextStep();
+		}
+
+		/// <summary>
+		/// After the last step the tutorial counts as completed.
+		/// </summary>
+		private void ActivateNextStep()
+		{
+			_stepIndex++;
+			if (_stepIndex >= tutorial.steps.Length)
+			{
+				ManagerBehaviour<EventDispatcher>.instance.RemoveReceiver<GameActionPerformedEvent>(this);
+				tutorial.Complete();
+				return;
+			}
+
+			activeObjective = tutorial.steps[_stepIndex].objective;
+			activeObjective.OnActivated();
+		}
+
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			if (ManagerBehaviour<EventDispatcher>.instance)
+			{
+				ManagerBehaviour<EventDispatcher>.instance.RemoveReceiver<GameActionPerformedEvent>(this);
+			}
 		}
 	}
 }

@@ -81,6 +81,15 @@ namespace BelnoTor
 		}
 
 		/// <summary>
+		/// Lets a key-value pair be split as (key, value), as newer runtimes allow.
+		/// </summary>
+		public static void Deconstruct<TKey, TValue>(this KeyValuePair<TKey, TValue> pair, out TKey key, out TValue value)
+		{
+			key = pair.Key;
+			value = pair.Value;
+		}
+
+		/// <summary>
 		/// Groups the items by key, keeping the order in which keys and items first appear.
 		/// </summary>
 		public static Dictionary<TKey, List<T>> ToMultiValueDictionary<T, TKey>(this IEnumerable<T> items, Func<T, TKey> keySelector)

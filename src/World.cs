@@ -23,6 +23,7 @@ namespace BelnoTor
 		public static WorldWater Water => instance.water;
 		public static WorldBlock Block => instance.block;
 		public static WorldVisuals Visuals => instance.visuals;
+		public static WorldTerraforming Terraforming => instance.terraforming;
 
 		public int size;
 		public string worldName;
@@ -36,6 +37,7 @@ namespace BelnoTor
 		public WorldWater water { get; private set; }
 		public WorldBlock block { get; private set; }
 		public WorldVisuals visuals { get; private set; }
+		public WorldTerraforming terraforming { get; private set; }
 
 		/// <summary>
 		/// True once FinishInitialization has told every listener that the world is ready.
@@ -88,6 +90,7 @@ namespace BelnoTor
 			water = new WorldWater(size, height);
 			block = new WorldBlock(size);
 			visuals = new WorldVisuals(size);
+			terraforming = new WorldTerraforming(this);
 			PrepareResourceNodes();
 			UpdateAllTiles(WorldUpdateMask.ALL_NOVISUALS, false);
 

@@ -18,17 +18,17 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// True when the tile has any of the reasons in the mask; tiles outside the world are
-		/// always blocked.
+		/// True when the tile has any of the given reasons; tiles outside the world are always
+		/// blocked.
 		/// </summary>
-		public bool IsBlocked(int tile, BlockReason mask)
+		public bool IsBlocked(int tile, BlockReason reason)
 		{
 			if (!Tile.IsValid(tile))
 			{
 				return true;
 			}
 
-			return (blocked[tile] & mask) != 0;
+			return (blocked[tile] & reason) != 0;
 		}
 
 		public void UpdateTerrainTile(int tile, WorldHeight height, WorldWater water)

@@ -47,9 +47,25 @@ namespace BelnoTor
 			}
 		}
 
+		/// <summary>
+		/// Dynamic events end when their objective is met or their time is up, and then start
+		/// their outcome; other events end with their time.
+		/// </summary>
 		private void OnDayEnd(GameDate today)
 		{
-			_activeEvents.RemoveAll(e => e.HasExpired(today));
+			List<DynamicWorldEvent> endedDynamicEvents = new List<DynamicWorldEvent>();
+			foreach (WorldEventBase worldEvent in _activeEvents)
+			{
+				if (worldEvent is DynamicWorldEvent dynamicEvent && dynamicEvent.CheckEnd(today))
+				{
+					endedDynamicEvents.Add(dynamicEvent);
+				}
+			}
+			_activeEvents.RemoveAll(e => e is DynamicWorldEvent dynamicEvent ? endedDynamicEvents.Contains(dynamicEvent) : e.HasExpired(today));
+			foreach (DynamicWorldEvent dynamicEvent in endedDynamicEvents)
+			{
+				ManagerBehaviour<WorldEventManager>.instance.EndDynamicEvent(dynamicEvent, this);
+			}
 		}
 	}
 }

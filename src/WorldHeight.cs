@@ -88,6 +88,24 @@ namespace BelnoTor
 			h11 = _heights[Tile.GetIndex(x1, y1)];
 		}
 
+		/// <summary>
+		/// The corner heights of a drawing region, (REGION_SIZE + 1) squared, row by row; corners
+		/// past the world's edge repeat the last row and column.
+		/// </summary>
+		public void GetRegionHeights(int regionX, int regionY, byte[] result)
+		{
+			int side = WorldVisuals.REGION_SIZE + 1;
+			for (int j = 0; j < side; j++)
+			{
+				for (int i = 0; i < side; i++)
+				{
+					int x = Mathf.Min(regionX * WorldVisuals.REGION_SIZE + i, World.Size - 1);
+					int y = Mathf.Min(regionY * WorldVisuals.REGION_SIZE + j, World.Size - 1);
+					result[j * side + i] = _heights[Tile.GetIndex(x, y)];
+				}
+			}
+		}
+
 		public float GetHeightFloatTile(int tile)
 		{
 			return _heights[tile] * levelHeight;

@@ -23,6 +23,29 @@ namespace BelnoTor
 			this.dirs = dirs;
 		}
 
+		/// <summary>
+		/// The step cost function the graph was made with.
+		/// </summary>
+		public Func<int, int, int> costFnc
+		{
+			get
+			{
+				return this.getCost;
+			}
+		}
+
+		/// <summary>
+		/// The function adding the extra connections the graph was made with; does nothing when
+		/// there is none.
+		/// </summary>
+		public Action<int, List<int>> addConnectionsFnc
+		{
+			get
+			{
+				return this.getAdditionalConnections ?? ((int tile, List<int> result) => { });
+			}
+		}
+
 		public virtual int GetCost(int from, int to)
 		{
 			return this.getCost(from, to);

@@ -10,6 +10,7 @@ namespace BelnoTor
 	{
 		public WGComposition composition;
 		public bool enableStaticBatching;
+		public DriveLaneSide lane;
 		public float regionSize = 1f;
 
 		public int seed;

@@ -13,7 +13,10 @@ namespace BelnoTor
 		{
 			_water = new byte[size * size];
 			waterLevel = (WorldHeight.GROUND_LEVEL - 0.5f) * height.levelHeight;
+			waterBodies = new WaterBodies(this);
 		}
+
+		public WaterBodies waterBodies { get; }
 
 		/// <summary>
 		/// Height of the water surface in world units.
@@ -41,6 +44,16 @@ namespace BelnoTor
 		public bool IsWater(int tile)
 		{
 			return _water[tile] > 0;
+		}
+
+		/// <summary>
+		/// True when some but not all corners of the tile lie below the ground level.
+		/// </summary>
+		public bool IsPartiallyWater(int tile)
+		{
+			World.Height.GetCorners(tile, out byte h00, out byte h10, out byte h01, out byte h11);
+			int below = (h00 < WorldHeight.GROUND_LEVEL ? 1 : 0) + (h10 < WorldHeight.GROUND_LEVEL ? 1 : 0) + (h01 < WorldHeight.GROUND_LEVEL ? 1 : 0) + (h11 < WorldHeight.GROUND_LEVEL ? 1 : 0);
+			return below > 0 && below < 4;
 		}
 
 		public int GetWaterDepth(int tile)

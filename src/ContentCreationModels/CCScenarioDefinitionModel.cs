@@ -162,9 +162,9 @@ namespace BelnoTor.ContentCreationModels {
             public string[] products;
 
             public WorldEventEffectBuildSettings Get() => new WorldEventEffectBuildSettings {
-                recipes = recipes != null ? ContentCreationUtil.ResolveGameDataAssets<Recipe>(recipes).ToArray() : null,
-                buildings = buildings != null ? ContentCreationUtil.ResolveGameDataAssets<Building>(buildings).ToArray() : null,
-                products = products != null ? ContentCreationUtil.ResolveGameDataAssets<ProductDefinition>(products).ToArray() : null,
+                recipes = recipes != null ? ContentCreationUtil.ResolveGameDataAssets<Recipe>(recipes).ToList() : null,
+                buildings = buildings != null ? ContentCreationUtil.ResolveGameDataAssets<Building>(buildings).ToList() : null,
+                products = products != null ? ContentCreationUtil.ResolveGameDataAssets<ProductDefinition>(products).ToList() : null,
             };
 
             public static WorldEventBuildSettings FromRuntimeType(WorldEventEffectBuildSettings settings) => new WorldEventBuildSettings {

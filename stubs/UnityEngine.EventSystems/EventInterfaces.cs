@@ -14,4 +14,14 @@ namespace UnityEngine.EventSystems
 	{
 		void OnPointerDown(PointerEventData eventData);
 	}
+
+	public interface IPointerEnterHandler : IEventSystemHandler
+	{
+		void OnPointerEnter(PointerEventData eventData);
+	}
+
+	public interface IPointerExitHandler : IEventSystemHandler
+	{
+		void OnPointerExit(PointerEventData eventData);
+	}
 }

@@ -64,6 +64,15 @@ namespace UnityEngine
 			m_PlayEnds = Time.time + Duration(clip);
 		}
 
+		/// <summary>Plays the clip after delay seconds; it counts as playing from now until it has run its length after the delay.</summary>
+		public void PlayDelayed(float delay)
+		{
+			if (clip == null)
+				return;
+			m_Playing = true;
+			m_PlayEnds = Time.time + Math.Max(delay, 0f) + Duration(clip);
+		}
+
 		public void Stop()
 		{
 			m_Playing = false;

@@ -82,6 +82,8 @@ namespace UnityEngine
 
 	public class MeshRenderer : Renderer
 	{
+		public bool isPartOfStaticBatch { get; set; }
+
 		/// <summary>The mesh filter's mesh bounds in world space.</summary>
 		public override Bounds bounds
 		{

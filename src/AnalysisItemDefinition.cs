@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// A figure a building's analysis logs, e.g. the products a distributor handed out, with its
+	/// label in the building panel.
+	/// </summary>
+	[CreateAssetMenu(menuName = "Rise of Industry/Building/Analysis Item Definition")]
+	public class AnalysisItemDefinition : ScriptableObject
+	{
+		public AnalysisItemOverallProcessingType processingType;
+		public AnalysisItemType type;
+		public string uiLabel;
+	}
+}

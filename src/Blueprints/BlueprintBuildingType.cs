@@ -1,0 +1,14 @@
+namespace Blueprints
+{
+	/// <summary>
+	/// Kind of a building saved in a blueprint.
+	/// </summary>
+	public enum BlueprintBuildingType
+	{
+		Factory,
+		Farm,
+		Warehouse,
+		Gatherer,
+		Other
+	}
+}

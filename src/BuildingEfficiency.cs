@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// How well a building works: its base efficiency times a multiplier that grows by
+	/// bonusPerUnlock for each of its efficiency unlocks its owner has researched.
+	/// </summary>
+	public class BuildingEfficiency : BuildingBehaviour
+	{
+		public float baseEfficiency = 1f;
+
+		[GameDataObjectProperty(typeof(TechTreeUnlock))]
+		public List<TechTreeUnlock> unlocks = new List<TechTreeUnlock>();
+
+		public float bonusPerUnlock = 0.1f;
+
+		public float efficiencyMultiplier
+		{
+			get
+			{
+				IActor owner = building.buildingOwner;
+				if (owner == null || owner.techTree == null)
+				{
+					return 1f;
+				}
+				int unlocked = 0;
+				foreach (TechTreeUnlock unlock in unlocks)
+				{
+					if (owner.techTree.IsUnlocked(unlock))
+					{
+						unlocked++;
+					}
+				}
+				return 1f + bonusPerUnlock * unlocked;
+			}
+		}
+
+		public float efficiency => Mathf.Max(0f, baseEfficiency * efficiencyMultiplier);
+	}
+}

@@ -1,0 +1,45 @@
+namespace BelnoTor
+{
+	/// <summary>
+	/// A contract to deliver products by a due date for a price per unit; priceChange is the price's
+	/// difference to the market as a fraction.
+	/// </summary>
+	[SavegameSpecialSerialized]
+	public class DeliveryContract : Contract
+	{
+		[SavegameSerialized]
+		private float _price;
+
+		[SavegameSerialized]
+		private float _priceChange;
+
+		[SavegameSerialized]
+		private GameDate _dueDate;
+
+		public float price => _price;
+
+		public float priceChange => _priceChange;
+
+		public GameDate dueDate => _dueDate;
+
+		/// <summary>
+		/// Days left until the due date; 0 once it has passed.
+		/// </summary>
+		public int remainingDays => UnityEngine.Mathf.Max(0, _dueDate.CountDays() - ManagerBehaviour<TimeManager>.instance.today.CountDays());
+
+		public DeliveryContract() { }
+
+		public DeliveryContract(IActor issuer, int amount, ContractsTarget target, ProductDefinition product, float price, float priceChange, GameDate dueDate)
+			: base(issuer, amount, target, product)
+		{
+			_price = price;
+			_priceChange = priceChange;
+			_dueDate = dueDate;
+		}
+
+		public override string ToString()
+		{
+			return $"{amount} {product.productName}";
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace BelnoTor
+{
+	/// <summary>
+	/// Marks a building that makes products from other products.
+	/// </summary>
+	public class Factory : BuildingBehaviour
+	{
+	}
+}

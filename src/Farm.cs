@@ -1,0 +1,9 @@
+namespace BelnoTor
+{
+	/// <summary>
+	/// Marks a building that grows products on its fields.
+	/// </summary>
+	public class Farm : BuildingBehaviour
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace BelnoTor
+{
+	/// <summary>
+	/// Marks a building whose harvester modules gather raw resources.
+	/// </summary>
+	public class GathererHub : BuildingBehaviour
+	{
+	}
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// Pollution of each tile of the world.
+	/// </summary>
+	public class PollutionManager : ManagerBehaviour<PollutionManager>
+	{
+		/// <summary>
+		/// Which tiles a pollution effect reaches.
+		/// </summary>
+		public enum Terrain
+		{
+			ALL,
+			GROUND,
+			WATER
+		}
+
+		private float[] _pollution = new float[0];
+
+		/// <summary>
+		/// Pollution at the tile; the grid follows the size of the world.
+		/// </summary>
+		public float GetPollution(int tile)
+		{
+			if (_pollution.Length != World.Size * World.Size)
+			{
+				_pollution = new float[World.Size * World.Size];
+			}
+			return _pollution[tile];
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// A settlement's PR and marketing event: the effects it brings the actor it favours.
+	/// </summary>
+	[CreateAssetMenu(menuName = "Rise of Industry/PR and Marketing/Event")]
+	[SavegameGameDataObject]
+	public class PrAndMarketingEvent : ScriptableObject
+	{
+		public List<PrAndMarketingEventEffect> effects = new List<PrAndMarketingEventEffect>();
+	}
+}

@@ -1,0 +1,9 @@
+namespace BelnoTor
+{
+	public enum RegionPurchaseOfferState
+	{
+		NEW,
+		ACCEPTED,
+		REJECTED
+	}
+}

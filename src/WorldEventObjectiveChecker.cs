@@ -1,0 +1,21 @@
+namespace BelnoTor
+{
+	/// <summary>
+	/// Follows the progress of one dynamic event's objective for the actor the event runs for.
+	/// </summary>
+	[SavegameSpecialSerialized]
+	public abstract class WorldEventObjectiveChecker
+	{
+		protected IActor actor { get; private set; }
+
+		/// <summary>
+		/// Called once when the event starts.
+		/// </summary>
+		public virtual void Begin(DynamicWorldEvent dynamicEvent, IActor actor)
+		{
+			this.actor = actor;
+		}
+
+		public abstract bool IsCompleted(DynamicWorldEvent dynamicEvent);
+	}
+}

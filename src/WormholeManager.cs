@@ -1,0 +1,75 @@
+namespace BelnoTor
+{
+	/// <summary>
+	/// Finds where the terrain asks for a wormhole: from a tile a network may be built on,
+	/// straight through higher ground (a tunnel) or over water (a bridge) to the next such tile of
+	/// the same height.
+	/// </summary>
+	public class WormholeManager : ManagerBehaviour<WormholeManager>
+	{
+		/// <summary>
+		/// Longest wormhole searched for, in tiles.
+		/// </summary>
+		public int maxWormholeLength = 16;
+
+		/// <summary>
+		/// The first wormhole found from the tile, trying the four straight directions in order.
+		/// </summary>
+		public bool TryGetWormholeAtLocation(int tile, out WormholeType type, out int exit)
+		{
+			type = WormholeType.None;
+			exit = -1;
+			if (!Tile.IsValid(tile) || World.Block.IsBlocked(tile, BlockReason.CantBuildNetwork))
+			{
+				return false;
+			}
+			int height = World.Height.GetEdgeMaxHeight(tile);
+			Tile.GetCoordinates(tile, out int x, out int y);
+			for (int direction = 0; direction < 4; direction++)
+			{
+				WormholeType found = WormholeType.None;
+				for (int step = 1; step <= maxWormholeLength; step++)
+				{
+					int nx = x + Tile.dirX[direction] * step;
+					int ny = y + Tile.dirY[direction] * step;
+					if (!Tile.IsValid(nx, ny))
+					{
+						break;
+					}
+					int next = Tile.GetIndex(nx, ny);
+					WormholeType kind = GetObstacle(next, height);
+					if (step == 1)
+					{
+						found = kind;
+						if (found == WormholeType.None)
+						{
+							break;
+						}
+						continue;
+					}
+					if (kind == found)
+					{
+						continue;
+					}
+					if (kind == WormholeType.None && World.Height.GetEdgeMaxHeight(next) == height && !World.Block.IsBlocked(next, BlockReason.CantBuildNetwork))
+					{
+						type = found;
+						exit = next;
+						return true;
+					}
+					break;
+				}
+			}
+			return false;
+		}
+
+		private static WormholeType GetObstacle(int tile, int height)
+		{
+			if (World.Water.IsWater(tile))
+			{
+				return WormholeType.BRIDGE;
+			}
+			return World.Height.GetEdgeMaxHeight(tile) > height ? WormholeType.TUNNEL : WormholeType.None;
+		}
+	}
+}
