@@ -28,7 +28,12 @@ namespace BelnoTor
 			{
 				foreach (int target in targets)
 				{
-					if (network.vehiclePathfinder.FindPath(start, target).wasFound)
+					// The vehicle pathfinder may search on another thread; the answer is needed now.
+					Path path = network.vehiclePathfinder.FindPath(start, target);
+					path.WaitForReady(-1);
+					bool found = path.wasFound;
+					Pathfinding.pathPool.Return(path);
+					if (found)
 					{
 						return true;
 					}

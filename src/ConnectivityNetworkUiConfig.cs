@@ -7,7 +7,6 @@ namespace BelnoTor
 	/// How the construction bar offers a network: its tiers, bridges, tunnels and one-way variant,
 	/// found by the network's name.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Networks/UI Config")]
 	public class ConnectivityNetworkUiConfig : ScriptableObject
 	{
 		[Serializable]

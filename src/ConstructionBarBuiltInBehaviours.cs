@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Serialization;
-using BelnoTor.UI.BlueprintsPanel;
+using Blueprints;
 
 namespace BelnoTor
 {

@@ -46,7 +46,7 @@ namespace BelnoTor
 			}
 		}
 
-		public void Execute(bool fromHotkey)
+		public void Execute(bool fromHotkey = false)
 		{
 			// Non-executable commands do nothing and play no sound.
 			if (!executable)

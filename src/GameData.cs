@@ -170,7 +170,7 @@ namespace BelnoTor
 			return result;
 		}
 
-		public void GetAssets<T>(DataCategory category, List<T> result) where T : UnityEngine.Object
+		public List<T> GetAssets<T>(DataCategory category, List<T> result) where T : UnityEngine.Object
 		{
 			foreach (UnityEngine.Object asset in GetList(_byType, typeof(T)))
 			{
@@ -179,6 +179,8 @@ namespace BelnoTor
 					result.Add((T) asset);
 				}
 			}
+
+			return result;
 		}
 
 		/// <summary>
@@ -188,6 +190,22 @@ namespace BelnoTor
 		{
 			TryGetAsset(id, out T asset);
 			return asset;
+		}
+
+		/// <summary>
+		/// The asset of type T with the instance id, or null.
+		/// </summary>
+		public T GetAsset<T>(int instanceId) where T : UnityEngine.Object
+		{
+			foreach (UnityEngine.Object asset in GetList(_byType, typeof(T)))
+			{
+				if (asset.GetInstanceID() == instanceId)
+				{
+					return (T) asset;
+				}
+			}
+
+			return null;
 		}
 
 		public bool TryGetAsset<T>(string id, out T asset) where T : UnityEngine.Object

@@ -1,11 +1,37 @@
+using System.Collections.Generic;
+
 namespace BelnoTor
 {
 	/// <summary>
 	/// Storage of products in a building.
 	/// </summary>
-	public interface IProductStorage
+	public interface IProductStorage : IEnumerable<Product>
 	{
 		event StorageEvent onPut;
+
+		/// <summary>
+		/// Units stored over all products.
+		/// </summary>
+		int occupiedSlots { get; }
+
+		int freeSlots { get; }
+
+		bool isEmpty { get; }
+
+		/// <summary>
+		/// Capacity for the product, or for any product when null.
+		/// </summary>
+		int GetSlots(ProductDefinition definition = null);
+
+		/// <summary>
+		/// Empties the storage of the product, or of every product when null.
+		/// </summary>
+		void Clear(ProductDefinition product = null);
+
+		/// <summary>
+		/// Adds the products in stock to lst and returns it.
+		/// </summary>
+		List<ProductDefinition> WriteAvailableProducts(List<ProductDefinition> lst);
 
 		/// <summary>
 		/// Puts up to amount of the product and returns how much was put.

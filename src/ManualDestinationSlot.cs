@@ -23,6 +23,11 @@ namespace BelnoTor
 		public int maxAcceptedAtDestination;
 
 		/// <summary>
+		/// A paused slot ships nothing.
+		/// </summary>
+		public bool paused;
+
+		/// <summary>
 		/// The sending building.
 		/// </summary>
 		public BuildingLogistics origin => destinationManager != null ? destinationManager.logistics : null;

@@ -61,6 +61,7 @@ namespace BelnoTor
 				this._generation++;
 				this.wasFound = false;
 				this._isReady = true;
+				System.Threading.Monitor.PulseAll(this);
 			}
 		}
 
@@ -78,6 +79,26 @@ namespace BelnoTor
 				this.start = -1;
 				this.target = -1;
 				this._isReady = true;
+				System.Threading.Monitor.PulseAll(this);
+			}
+		}
+
+		/// <summary>
+		/// Blocks until a threaded search has filled the path, at most millisecondsTimeout (-1
+		/// waits as long as it takes); false when the time ran out first.
+		/// </summary>
+		public bool WaitForReady(int millisecondsTimeout)
+		{
+			lock (this)
+			{
+				while (!this._isReady)
+				{
+					if (!System.Threading.Monitor.Wait(this, millisecondsTimeout))
+					{
+						return this._isReady;
+					}
+				}
+				return true;
 			}
 		}
 

@@ -61,6 +61,18 @@ namespace BelnoTor
 			return path;
 		}
 
+		/// <summary>
+		/// A search with other arguments than the standard ones; null means the standard ones.
+		/// </summary>
+		public Path FindPath(int start, int target, PathfinderArguments arguments)
+		{
+			if (arguments == null || arguments == this.standardArguments)
+			{
+				return this.FindPath(start, target);
+			}
+			return new PathfinderInstance(this.pathfinder, this.graph, arguments, this.validator, this.additionalCost).FindPath(start, target);
+		}
+
 		private void Search(Path path, int generation)
 		{
 			Path found;
@@ -85,6 +97,7 @@ namespace BelnoTor
 				path.cost = found.cost;
 				path.wasFound = valid;
 				path.isReady = true;
+				Monitor.PulseAll(path);
 			}
 		}
 	}

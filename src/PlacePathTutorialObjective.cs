@@ -165,7 +165,7 @@ namespace BelnoTor
         private void InitializePathPreview()
         {
             _previewLayer = _networkInstance.layers.First(layer => layer.name == previewLayerName);
-            _previewLayer.PlacePath(_validTiles.ToList(), network: null, tier: null);
+            _previewLayer.PlacePath(_validTiles.ToList(), owner: null);
 
             var tierModule = _previewLayer.GetModule<TierModule>();
             tierModule?.SetTierPath(_validTiles, (byte) tier, null);

@@ -21,12 +21,20 @@ namespace BelnoTor
 			this.entries.AddRange(products);
 		}
 
-		public int Count
+		/// <summary>
+		/// The amount of the product over all entries.
+		/// </summary>
+		public int Count(ProductDefinition product)
 		{
-			get
+			int amount = 0;
+			foreach (Product entry in this.entries)
 			{
-				return this.entries.Count;
+				if (entry.definition == product)
+				{
+					amount += entry.amount;
+				}
 			}
+			return amount;
 		}
 
 		public IEnumerator<Product> GetEnumerator()

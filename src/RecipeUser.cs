@@ -8,7 +8,7 @@ namespace BelnoTor
 	/// storage and puts the results there, and remembers what it made on which day.
 	/// </summary>
 	[SavegameEntityComponent]
-	public class RecipeUser : BuildingBehaviour
+	public class RecipeUser : BuildingBehaviour, IDiscoverable
 	{
 		public Recipe[] availableRecipes = new Recipe[0];
 

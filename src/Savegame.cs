@@ -18,7 +18,7 @@ namespace BelnoTor
 
 		public static Savegame Deserialize(byte[] data)
 		{
-			return JsonConvert.DeserializeObject<Savegame>(Encoding.UTF8.GetString(data));
+			return JsonConvert.DeserializeObject<Savegame>(Encoding.UTF8.GetString(data), new GameDataReferenceConverter(false));
 		}
 	}
 }

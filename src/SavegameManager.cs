@@ -64,39 +64,6 @@ namespace BelnoTor
 			}
 		}
 
-		/// <summary>
-		/// Writes an asset of the game data as its SavegamePrefabIdentifier and finds it again on
-		/// load; any other engine object (an object of the scene) cannot be written.
-		/// </summary>
-		private class GameDataReferenceConverter : JsonConverter
-		{
-			public override bool CanConvert(Type objectType)
-			{
-				return typeof(UnityEngine.Object).IsAssignableFrom(objectType);
-			}
-
-			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
-			{
-				var asset = (UnityEngine.Object) value;
-				if (!GameData.instance.assets.Contains(asset))
-				{
-					throw new JsonSerializationException(asset.name + " is no asset of the game data.");
-				}
-
-				JToken.FromObject(SavegamePrefabIdentifier.Create(asset)).WriteTo(writer);
-			}
-
-			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
-			{
-				if (reader.TokenType == JsonToken.Null)
-				{
-					return null;
-				}
-
-				return JToken.ReadFrom(reader).ToObject<SavegamePrefabIdentifier>().GetPrefab();
-			}
-		}
-
 		private class UnsavableConverter : JsonConverter
 		{
 			public override bool CanConvert(Type objectType)
@@ -119,7 +86,7 @@ namespace BelnoTor
 		private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
 		{
 			ContractResolver = new SavedFieldsResolver(),
-			Converters = { new GameDataReferenceConverter() }
+			Converters = { new GameDataReferenceConverter(true) }
 		};
 
 		/// <summary>

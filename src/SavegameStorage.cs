@@ -8,7 +8,8 @@ namespace BelnoTor
 {
 	/// <summary>
 	/// The savegame files: one "name.sav" each in the Savegames folder of the persistent data path,
-	/// holding the savegame as UTF-8 JSON with its header beside the saved data.
+	/// holding the savegame as UTF-8 JSON with its header beside the saved data; assets of the game
+	/// data are written as references (see GameDataReferenceConverter).
 	/// </summary>
 	public static class SavegameStorage
 	{
@@ -28,7 +29,8 @@ namespace BelnoTor
 
 		public static void SaveSavegame(string name, Savegame savegame, SavegameHeader header)
 		{
-			JObject data = JObject.FromObject(savegame);
+			var serializer = JsonSerializer.Create(new JsonSerializerSettings { Converters = { new GameDataReferenceConverter(false) } });
+			JObject data = JObject.FromObject(savegame, serializer);
 			data["header"] = JObject.FromObject(header);
 			Directory.CreateDirectory(folder);
 			File.WriteAllText(GetSavegamePath(name), data.ToString(Formatting.None), new UTF8Encoding(false));

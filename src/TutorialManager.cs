@@ -101,21 +101,13 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// A path may be placed unless the running step leaves out some of its tiles.
+		/// While a place-path step runs, a path may be placed only as that step allows; tiles off
+		/// its route are cut away on placement by RemoveInvalidPathTiles.
 		/// </summary>
 		public bool CanPlacePath(List<int> path)
 		{
-			if (!isTutorialActive || !activeObjective)
-			{
-				return true;
-			}
-
-			List<int> tiles = ListPool<int>.Get();
-			tiles.AddRange(path);
-			activeObjective.RemoveInvalidPathTiles(tiles);
-			bool allowed = tiles.Count == path.Count;
-			ListPool<int>.Return(tiles);
-			return allowed;
+			PlacePathTutorialObjective placePath = activeObjective as PlacePathTutorialObjective;
+			return !isTutorialActive || !placePath || placePath.CanPlacePath(path);
 		}
 
 		/// <summary>

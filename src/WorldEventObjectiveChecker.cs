@@ -6,14 +6,17 @@ namespace BelnoTor
 	[SavegameSpecialSerialized]
 	public abstract class WorldEventObjectiveChecker
 	{
-		protected IActor actor { get; private set; }
+		[SavegameSerialized]
+		private IActor _actor;
+
+		protected IActor actor => _actor;
 
 		/// <summary>
 		/// Called once when the event starts.
 		/// </summary>
 		public virtual void Begin(DynamicWorldEvent dynamicEvent, IActor actor)
 		{
-			this.actor = actor;
+			_actor = actor;
 		}
 
 		public abstract bool IsCompleted(DynamicWorldEvent dynamicEvent);

@@ -8,7 +8,7 @@ namespace BelnoTor
 	[SavegameSpecialSerialized]
 	public class WorldEventObjectiveCheckerResearch : WorldEventObjectiveChecker
 	{
-		[SavegameSerialized]
+		[SavegameSerialized(isGameDataEntity = true)]
 		private List<TechTreeUnlock> _unlockedAtStart = new List<TechTreeUnlock>();
 
 		public override void Begin(DynamicWorldEvent dynamicEvent, IActor actor)

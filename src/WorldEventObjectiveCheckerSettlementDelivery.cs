@@ -4,7 +4,7 @@ namespace BelnoTor
 {
 	/// <summary>
 	/// Counts what the actor puts into the objective's target building for each product target
-	/// while the event runs.
+	/// while the event runs; after loading a savegame it watches the building again on first use.
 	/// </summary>
 	[SavegameSpecialSerialized]
 	public class WorldEventObjectiveCheckerSettlementDelivery : WorldEventObjectiveChecker, IDisposable
@@ -18,8 +18,17 @@ namespace BelnoTor
 		public override void Begin(DynamicWorldEvent dynamicEvent, IActor actor)
 		{
 			base.Begin(dynamicEvent, actor);
+			_delivered = new int[((SettlementDeliveryDynamicEventObjective)dynamicEvent.dynamicData.objective).productTargets.Length];
+			Watch(dynamicEvent);
+		}
+
+		private void Watch(DynamicWorldEvent dynamicEvent)
+		{
+			if (_objective != null)
+			{
+				return;
+			}
 			_objective = (SettlementDeliveryDynamicEventObjective)dynamicEvent.dynamicData.objective;
-			_delivered = new int[_objective.productTargets.Length];
 			Building target = _objective.GetTargetBuilding(dynamicEvent);
 			_storage = target ? target.storage : null;
 			if (_storage != null)
@@ -42,6 +51,7 @@ namespace BelnoTor
 		/// </summary>
 		public int NeededProductAmount(DynamicWorldEvent dynamicEvent, ProductDefinition definition)
 		{
+			Watch(dynamicEvent);
 			if (!_objective.FilterProduct(definition, out ObjectiveProductTarget target))
 			{
 				return 0;
@@ -51,6 +61,7 @@ namespace BelnoTor
 
 		public override bool IsCompleted(DynamicWorldEvent dynamicEvent)
 		{
+			Watch(dynamicEvent);
 			for (int i = 0; i < _objective.productTargets.Length; i++)
 			{
 				if (_delivered[i] < _objective.productTargets[i].amount)

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// How many of each product a storage takes in, keyed by the product's instance id.
+	/// </summary>
+	public class MaxAcceptedDictionary : Dictionary<int, int>
+	{
+	}
+}

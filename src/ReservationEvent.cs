@@ -1,0 +1,4 @@
+namespace BelnoTor
+{
+	public delegate void ReservationEvent(StorageReservationHandle reservation);
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// The reservations a storage holds.
+	/// </summary>
+	public class ReservationsSavegameHashset : HashSet<StorageReservationHandle>
+	{
+	}
+}
