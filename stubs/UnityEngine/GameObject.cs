@@ -84,6 +84,7 @@ namespace UnityEngine
 		internal Component AddComponentQuietly(Type componentType)
 		{
 			Component component = (Component)Activator.CreateInstance(componentType, true);
+			SerializedFields.FillNulls(component);
 			component.gameObject = this;
 			components.Add(component);
 			return component;

@@ -22,9 +22,6 @@ namespace UnityEngine
 		/// <summary>The prefab whose fields are being read, for "#PATH" references to its own parts.</summary>
 		private static GameObject prefabRoot;
 
-		/// <summary>The engine's limit on nested serializable classes.</summary>
-		private const int MaxDepth = 10;
-
 		internal static string FilePath(string path)
 		{
 			string file = Path.Combine(Application.dataPath, path + ".json");
@@ -118,31 +115,15 @@ namespace UnityEngine
 		}
 
 		/// <summary>Reads the fields the JSON holds; with <paramref name="emptyAbsent"/>, as in loading an asset, a field it leaves out and that is null gets an empty value.</summary>
-		private static void Fill(object target, JObject json, bool emptyAbsent = true, int depth = 0)
+		private static void Fill(object target, JObject json, bool emptyAbsent = true)
 		{
 			foreach (FieldInfo field in SerializedFields.Of(target.GetType(), false))
 			{
 				if (json.TryGetValue(field.Name, out JToken token))
 					field.SetValue(target, Read(token, field.FieldType));
-				else if (emptyAbsent && field.GetValue(target) == null)
-					field.SetValue(target, Empty(field.FieldType, depth));
 			}
-		}
-
-		/// <summary>What the engine gives a field the file leaves out and the object left null: an empty string, array or list, or a serializable class with its own fields filled so.</summary>
-		private static object Empty(Type type, int depth)
-		{
-			if (type == typeof(string))
-				return "";
-			if (type.IsArray)
-				return Array.CreateInstance(type.GetElementType(), 0);
-			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-				return Activator.CreateInstance(type);
-			if (typeof(Object).IsAssignableFrom(type) || depth >= MaxDepth || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
-				return null;
-			object value = Activator.CreateInstance(type, true);
-			Fill(value, new JObject(), true, depth + 1);
-			return value;
+			if (emptyAbsent)
+				SerializedFields.FillNulls(target);
 		}
 
 		private static object Read(JToken token, Type type)

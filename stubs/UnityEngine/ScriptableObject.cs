@@ -10,10 +10,11 @@ namespace UnityEngine
 			return (T)CreateInstance(typeof(T));
 		}
 
-		/// <summary>Creates the object, then runs its Awake and OnEnable as the engine does.</summary>
+		/// <summary>Creates the object with its serialized fields, then runs its Awake and OnEnable as the engine does.</summary>
 		public static ScriptableObject CreateInstance(Type type)
 		{
 			ScriptableObject obj = (ScriptableObject)Activator.CreateInstance(type, true);
+			SerializedFields.FillNulls(obj);
 			EngineLoop.ScriptableObjectCreated(obj);
 			return obj;
 		}

@@ -113,6 +113,31 @@ namespace UnityEngine
 			return instance;
 		}
 
+		/// <summary>What the engine gives the serialized fields it finds null on an object it makes: an empty string, array or list, or a serializable class filled so.</summary>
+		internal static void FillNulls(object target, int depth = 0)
+		{
+			foreach (FieldInfo f in Of(target.GetType(), false))
+			{
+				if (f.GetValue(target) == null)
+					f.SetValue(target, Empty(f.FieldType, depth));
+			}
+		}
+
+		private static object Empty(Type type, int depth)
+		{
+			if (type == typeof(string))
+				return "";
+			if (type.IsArray)
+				return Array.CreateInstance(type.GetElementType(), 0);
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+				return Activator.CreateInstance(type);
+			if (typeof(Object).IsAssignableFrom(type) || depth >= MaxDepth || type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+				return null;
+			object value = Activator.CreateInstance(type, true);
+			FillNulls(value, depth + 1);
+			return value;
+		}
+
 		private static object CreateInstance(Type type)
 		{
 			ConstructorInfo constructor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
