@@ -29,6 +29,10 @@ namespace BelnoTor.Host
 			typeof(SavegameManager), typeof(MapOverlayManager), typeof(ThemeManager),
 			typeof(CameraManager), typeof(InputManager), typeof(SoundManager), typeof(AudioManager),
 			typeof(ObjectIconManager), typeof(TextPopupManager), typeof(FullscreenPanelManager),
+			typeof(AuctionsManager), typeof(NotificationManager), typeof(PollutionManager), typeof(OverpassManager),
+			typeof(WormholeManager), typeof(EndGameManager), typeof(HelpManager),
+			typeof(Campaign.CampaignController), typeof(AutosaveManager), typeof(QuicksaveManager), typeof(EscapeControl),
+			typeof(CullManager), typeof(CustomUpdateManager), typeof(StaticBatching), typeof(AnalyticsManager),
 		};
 
 		/// <summary>Prefabs of data/ that the game scene holds a copy of (the players the game finds in the scene).</summary>
