@@ -17,5 +17,10 @@ namespace BelnoTor
 		/// Offers the settlement's next contract; false when none could be offered.
 		/// </summary>
 		bool OfferNewContract(OfferContractOptions options);
+
+		/// <summary>
+		/// Offers a new contract for the given product; false when none could be offered.
+		/// </summary>
+		bool OfferNewContract(ProductDefinition product);
 	}
 }
