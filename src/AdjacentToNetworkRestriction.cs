@@ -6,7 +6,6 @@ namespace BelnoTor
 	/// <summary>
 	/// Requires a tile of the named network right next to (not under) the building's footprint.
 	/// </summary>
-	[CreateAssetMenu(fileName = "Adjacent To Network", menuName = "Rise of Industry/Restrictions/Adjacent To Network")]
 	public class AdjacentToNetworkRestriction : BuildingPlacementRestriction
 	{
 		[NonLocalizedField]

@@ -6,7 +6,6 @@ namespace BelnoTor
 	/// A measure an AI building placement evaluator weighs sites or paths by; known by its asset
 	/// name.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/AI/Building Placement Evaluation Metric")]
 	public class AiBuildingPlacementEvaluationMetric : ScriptableObject
 	{
 	}

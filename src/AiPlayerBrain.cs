@@ -8,7 +8,6 @@ namespace BelnoTor
 	/// Decides an AI player's moves by running its behaviour tree: a turn lasts as long as the tree
 	/// answers Running.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/AI/AI Player Brain")]
 	[SavegameGameDataObject(gameDataType = "aiPlayerBrains")]
 	public class AiPlayerBrain : ScriptableObject
 	{

@@ -6,7 +6,6 @@ namespace BelnoTor
 	/// <summary>
 	/// The leanings of an AI rival, such as the buildings it won't run.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/AI/AI Player Personality")]
 	[SavegameGameDataObject(gameDataType = "aiPlayerPersonalities")]
 	public class AiPlayerPersonality : ScriptableObject
 	{

@@ -5,7 +5,6 @@ namespace BelnoTor
 	/// <summary>
 	/// Picks which AI player takes its turn on a day: the players take turns in order, one a day.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/AI/AI Scheduling Strategy")]
 	public class AiSchedulingStrategy : ScriptableObject
 	{
 		public AiSchedulingStrategyState CreateEmptyState()

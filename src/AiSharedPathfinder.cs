@@ -7,7 +7,6 @@ namespace BelnoTor
 	/// Finds where roads can be laid: A* over the tiles in the four straight directions, cheap
 	/// along existing and planned roads, impossible through tiles roads cannot be built on.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/AI/Shared Pathfinder")]
 	public class AiSharedPathfinder : ScriptableObject, IAiSharedPathfinder
 	{
 		public int panic = 50000;

@@ -6,7 +6,6 @@ namespace BelnoTor
 	/// A figure a building's analysis logs, e.g. the products a distributor handed out, with its
 	/// label in the building panel.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Building/Analysis Item Definition")]
 	public class AnalysisItemDefinition : ScriptableObject
 	{
 		public AnalysisItemOverallProcessingType processingType;

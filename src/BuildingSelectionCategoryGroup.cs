@@ -6,7 +6,6 @@ namespace BelnoTor
 	/// A group of building categories offered together when a building is chosen (e.g. as a
 	/// destination), in uiOrder.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Building/Selection Category Group")]
 	public class BuildingSelectionCategoryGroup : ScriptableObject
 	{
 		public string groupName;

@@ -6,7 +6,6 @@ namespace BelnoTor
 	/// <summary>
 	/// Requires the owner to pay the building's cost for it on that tile without going into debt.
 	/// </summary>
-	[CreateAssetMenu(fileName = "Can Afford", menuName = "Rise of Industry/Restrictions/Can Afford")]
 	public class CanAffordRestriction : BuildingPlacementRestriction
 	{
 		public override bool ValidatePlacement(Building prefab, IActor owner, PlacementContext context, int tile, Direction rotation, List<int> affectedTiles)

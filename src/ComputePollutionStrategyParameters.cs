@@ -6,7 +6,6 @@ namespace BelnoTor
 	/// Tuning of the pollution computation: how pollution spreads and fades over ground and
 	/// water, what traffic adds and how cleaning works.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Pollution/Compute Pollution Strategy Parameters")]
 	public class ComputePollutionStrategyParameters : ScriptableObject
 	{
 		public float distanceAttenuation;

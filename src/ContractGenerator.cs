@@ -6,7 +6,6 @@ namespace BelnoTor
 	/// Settings for the delivery contracts settlements offer: duration in days, price change,
 	/// penalty share, difficulty, how often the product cache is refreshed and the name template.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Contracts/Contract Generator")]
 	public class ContractGenerator : ScriptableObject
 	{
 		public RangedInt durationRange = new RangedInt(90, 180);

@@ -10,7 +10,6 @@ namespace BelnoTor
 	/// public fields and properties of the arguments object passed to Evaluate. It knows
 	/// + - * / ^, brackets, and the functions min, max, abs, sqrt, floor, ceil and round.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Formula")]
 	public class Formula : ScriptableObject
 	{
 		[TextArea]

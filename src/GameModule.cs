@@ -7,7 +7,6 @@ namespace BelnoTor
 	/// A playable game module (the base game or an expansion): its id, the world generation it
 	/// uses by default and the assets it brings into the game data.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Game Module")]
 	public class GameModule : ScriptableObject
 	{
 		public string id;

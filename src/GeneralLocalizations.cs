@@ -6,7 +6,6 @@ namespace BelnoTor
 	/// <summary>
 	/// Texts shared by several screens and by world generation messages.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Localization/General Localizations")]
 	public class GeneralLocalizations : ScriptableObject
 	{
 		[Serializable]

@@ -5,7 +5,6 @@ namespace BelnoTor
 	/// <summary>
 	/// Grants the actor a permit for the settlement's region.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/PR and Marketing/Grant Permit Effect")]
 	public class GrantPermitPrAndMarketingEventEffectType : PrAndMarketingEventEffectType
 	{
 		[GameDataObjectProperty(typeof(PermitType))]

@@ -5,7 +5,6 @@ namespace BelnoTor
 	/// <summary>
 	/// A game action bound to keys, or to an input axis named unityButtonKey.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Input Button")]
 	public class InputButton : ScriptableObject
 	{
 		public string unityButtonKey;

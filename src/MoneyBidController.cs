@@ -7,7 +7,6 @@ namespace BelnoTor
 	/// auctioneer.
 	/// </summary>
 	[System.Serializable]
-	[CreateAssetMenu(menuName = "Rise of Industry/Auctions/MoneyBidController")]
 	[SavegameGameDataObject]
 	public class MoneyBidController : BidController
 	{

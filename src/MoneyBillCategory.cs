@@ -5,7 +5,6 @@ namespace BelnoTor
 	/// <summary>
 	/// What a payment was for; bills are summed per category.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Money Bill Category")]
 	[SavegameGameDataObject(gameDataType = "moneyBillCategories")]
 	public class MoneyBillCategory : ScriptableObject
 	{

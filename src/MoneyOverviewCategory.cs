@@ -6,7 +6,6 @@ namespace BelnoTor
 	/// <summary>
 	/// A group of bill categories in the money overview.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Money Overview Category")]
 	public class MoneyOverviewCategory : ScriptableObject
 	{
 		public enum Type

@@ -6,7 +6,6 @@ namespace BelnoTor
 	/// <summary>
 	/// Template of a notice: its icon, and its text with places for the notice's arguments.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Notification Specification")]
 	[SavegameGameDataObject]
 	public class NotificationSpecification : ScriptableObject
 	{

@@ -5,7 +5,6 @@ namespace BelnoTor
 	/// <summary>
 	/// A kind of permit an actor needs to build or buy certain buildings.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Permit Type")]
 	public class PermitType : ScriptableObject
 	{
 		public string displayName;

@@ -7,7 +7,6 @@ namespace BelnoTor
 	/// Scores placements: sites near the connection target and with short road paths score best.
 	/// Sites farther than maxDistance, or needing more road than maxPathLength, are discarded.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/AI/Placement Evaluator")]
 	public class PlacementEvaluator : ScriptableObject
 	{
 		public float maxDistance = 64f;

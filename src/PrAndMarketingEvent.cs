@@ -6,7 +6,6 @@ namespace BelnoTor
 	/// <summary>
 	/// A settlement's PR and marketing event: the effects it brings the actor it favours.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/PR and Marketing/Event")]
 	[SavegameGameDataObject]
 	public class PrAndMarketingEvent : ScriptableObject
 	{

@@ -10,7 +10,6 @@ namespace BelnoTor
 	/// first: the tiles the decorators suggest, then the context's region, else the tiles within
 	/// searchRadius of the hub or of the connection target.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/AI/Region Placement Finder")]
 	public class RegionPlacementFinder : PlacementFinder
 	{
 		public int searchRadius = 16;

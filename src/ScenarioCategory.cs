@@ -6,7 +6,6 @@ namespace BelnoTor
 	/// <summary>
 	/// Groups scenarios, objectives and constraints; supplies their default texts and icon.
 	/// </summary>
-	[CreateAssetMenu(fileName = "New Scenario Category", menuName = "Rise of Industry/Scenarios/Category")]
 	[LocalizedType]
 	[SavegameGameDataObject(gameDataType = "scenarioCategories")]
 	public class ScenarioCategory : ScriptableObject

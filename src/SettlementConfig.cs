@@ -7,7 +7,6 @@ namespace BelnoTor
 	/// Settings shared by the settlements of the types it supports: the prefab they are made from,
 	/// the urban area around the town center and the rules of population growth.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Settlements/SettlementConfig")]
 	[SavegameGameDataObject(gameDataType = "settlementConfigs")]
 	public class SettlementConfig : ScriptableObject
 	{

@@ -6,7 +6,6 @@ namespace BelnoTor
 	/// <summary>
 	/// Names handed to new regions and their settlements, in a per-world shuffled order.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Settlements/Settlement Name List")]
 	public class SettlementNameList : ScriptableObject
 	{
 		public string displayName;

@@ -7,7 +7,6 @@ namespace BelnoTor
 	/// <summary>
 	/// A kind of settlement: its town centre, decorations and the shops it builds per tier.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Settlements/Settlement Type")]
 	public class SettlementType : ScriptableObject
 	{
 		[Serializable]

@@ -7,7 +7,6 @@ namespace BelnoTor
 	/// Founds a settlement in every region that the resources step gave a settlement type, named
 	/// after its region, using the first settlement config that supports the type.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/WG/Operations/Settlements")]
 	public class SettlementsWGOperation : WGOperation
 	{
 		public RangedInt initialPopulation = new RangedInt(100, 300);

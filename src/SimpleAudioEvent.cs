@@ -5,7 +5,6 @@ namespace BelnoTor
 	/// <summary>
 	/// Plays one of its clips at random, with a volume and pitch picked from their ranges.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Audio/Simple Audio Event")]
 	public class SimpleAudioEvent : AudioEvent
 	{
 		public AudioClip[] clips = new AudioClip[0];

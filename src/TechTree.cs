@@ -6,7 +6,6 @@ namespace BelnoTor
 	/// <summary>
 	/// A named tree of technologies; its unlocks are those placed in it.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Tech Tree/Tree")]
 	[SavegameGameDataObject(gameDataType = "techTrees")]
 	public class TechTree : ScriptableObject
 	{

@@ -6,7 +6,6 @@ namespace BelnoTor
 	/// <summary>
 	/// Category of the tech tree; unlocks whose category is this one or below it belong to it.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Tech Tree/Category")]
 	public class TechTreeCategory : DataCategory
 	{
 		public ThemedSVGAsset icon;

@@ -6,7 +6,6 @@ namespace BelnoTor
 	/// <summary>
 	/// Technology that allows using recipes.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Tech Tree/Recipe Unlock")]
 	public class TechTreeRecipeUnlock : TechTreeUnlock
 	{
 		[GameDataObjectProperty(typeof(Recipe))]

@@ -7,7 +7,6 @@ namespace BelnoTor
 	/// <summary>
 	/// A visual theme: named UI colours and replacement visualizations for game objects.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Theme")]
 	public class Theme : ScriptableObject
 	{
 		[Serializable]

@@ -7,7 +7,6 @@ namespace BelnoTor
 	/// The visualizations to choose from for a target asset in a variation category under the
 	/// given themes; a fallback group serves when no other one fits.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Visuals/Visualization Group")]
 	public class VisualizationGroup : ScriptableObject
 	{
 		public bool fallback;

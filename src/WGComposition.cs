@@ -6,7 +6,6 @@ namespace BelnoTor
 	/// <summary>
 	/// The world generation operations that make up a world, in the order they run.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/WG/Composition")]
 	public class WGComposition : ScriptableObject
 	{
 		public List<WGOperation> operations = new List<WGOperation>();

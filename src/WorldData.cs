@@ -9,7 +9,6 @@ namespace BelnoTor
 	/// with their resource sites and settlements, resources, roads, buildings and the state's road
 	/// connections.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/WG/World Data")]
 	public class WorldData : ScriptableObject
 	{
 		[Serializable]
