@@ -20,8 +20,6 @@ namespace BelnoTor
 
 		public float priceChange => _priceChange;
 
-		public GameDate dueDate => _dueDate;
-
 		/// <summary>
 		/// Days left until the due date; 0 once it has passed.
 		/// </summary>

@@ -21,8 +21,6 @@ namespace BelnoTor
 		private Action _option1Callback;
 		private Action _option2Callback;
 
-		public bool isOpen => gameObject.activeSelf;
-
 		private void Awake()
 		{
 			option1Button.onClick.AddListener(ChooseOption1);

@@ -77,18 +77,6 @@ namespace BelnoTor
 			}
 		}
 
-		public void RemoveTile(int tile)
-		{
-			if (_tileSet.Remove(tile))
-			{
-				_tiles.Remove(tile);
-				if (!World.Water.IsWater(tile))
-				{
-					landTileCount--;
-				}
-			}
-		}
-
 		public void AddResourceSite(ResourceSite site)
 		{
 			site.Initialize(this, false);

@@ -27,10 +27,6 @@ namespace BelnoTor
 
 		public GameDate startDate => _startDate;
 
-		public GameDate endDate => _endDate;
-
-		public bool permanent => _permanent;
-
 		protected WorldEventBase() { }
 
 		protected WorldEventBase(WorldEventDataBase data, Region region, GameDate startDate, int durationDays, bool permanent)

@@ -60,13 +60,7 @@ namespace Campaign
         private CampaignConfig _campaign;
         private float _nextCheckTime;
 
-        public CampaignConfig campaign => _campaign;
-
-        public CampaignStatistics statistics => _statistics;
-
         public CampaignStep currentStep => _campaign != null && _currentStepIndex >= 0 && _currentStepIndex < _campaign.steps.Length ? _campaign.steps[_currentStepIndex] : null;
-
-        public bool isFinished => _campaign != null && _currentStepIndex >= _campaign.steps.Length;
 
         /// <summary>
         /// Without a campaign in the world's parameters nothing runs. A new game starts the first

@@ -15,18 +15,6 @@ namespace BehaviorDesigner.Runtime
 		/// <summary>Status the root answered on the last tick; Inactive before the first.</summary>
 		public TaskStatus ExecutionStatus { get; private set; }
 
-		/// <summary>The tree's root; setting it joins every task to this tree and its variables.</summary>
-		public Task RootTask
-		{
-			get { return rootTask; }
-			set
-			{
-				rootTask = value;
-				ExecutionStatus = TaskStatus.Inactive;
-				rootTask?.Attach(this);
-			}
-		}
-
 		public SharedVariable GetVariable(string name)
 		{
 			return variables.TryGetValue(name, out SharedVariable variable) ? variable : null;

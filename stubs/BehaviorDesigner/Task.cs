@@ -57,9 +57,4 @@ namespace BehaviorDesigner.Runtime.Tasks
 	public abstract class Action : Task
 	{
 	}
-
-	/// <summary>A task that checks something: Success when it holds, Failure otherwise.</summary>
-	public abstract class Conditional : Task
-	{
-	}
 }

@@ -24,15 +24,4 @@ namespace BehaviorDesigner.Runtime.Tasks
 
 		public string Name { get; }
 	}
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public class TaskDescriptionAttribute : Attribute
-	{
-		public TaskDescriptionAttribute(string description)
-		{
-			Description = description;
-		}
-
-		public string Description { get; }
-	}
 }

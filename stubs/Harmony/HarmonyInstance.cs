@@ -13,8 +13,6 @@ namespace Harmony
 			patcher = new Patcher(id);
 		}
 
-		public string Id => patcher.Id;
-
 		public static HarmonyInstance Create(string id)
 		{
 			return new HarmonyInstance(id);

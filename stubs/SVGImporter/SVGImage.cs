@@ -6,13 +6,5 @@ namespace SVGImporter
 {
 	public class SVGImage : MaskableGraphic
 	{
-		[SerializeField]
-		private SVGAsset _vectorGraphics;
-
-		public SVGAsset vectorGraphics
-		{
-			get { return _vectorGraphics; }
-			set { _vectorGraphics = value; }
-		}
 	}
 }

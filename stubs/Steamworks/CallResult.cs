@@ -32,11 +32,6 @@ namespace Steamworks
 			CallResultRegistry.Wait(call.m_SteamAPICall, this);
 		}
 
-		public bool IsActive()
-		{
-			return call.m_SteamAPICall != 0;
-		}
-
 		public void Cancel()
 		{
 			if (call.m_SteamAPICall != 0)
@@ -51,34 +46,9 @@ namespace Steamworks
 		}
 	}
 
-	/// <summary>Receives every result of its type that SteamAPI.RunCallbacks hands out, until unregistered.</summary>
+	/// <summary>A handler for every result of its type; the game only declares one, so it holds nothing.</summary>
 	public sealed class Callback<T>
 	{
-		public delegate void DispatchDelegate(T param);
-
-		private readonly DispatchDelegate func;
-
-		private Callback(DispatchDelegate func)
-		{
-			this.func = func;
-		}
-
-		public static Callback<T> Create(DispatchDelegate func)
-		{
-			Callback<T> callback = new Callback<T>(func);
-			CallbackRegistry.Add(typeof(T), callback.Dispatch);
-			return callback;
-		}
-
-		public void Unregister()
-		{
-			CallbackRegistry.Remove(typeof(T), Dispatch);
-		}
-
-		private void Dispatch(object result)
-		{
-			func((T)result);
-		}
 	}
 
 	internal interface ICallResult
@@ -121,55 +91,6 @@ namespace Steamworks
 				waiting.Remove(call);
 			}
 			handler.Deliver(result);
-		}
-
-		internal static void Clear()
-		{
-			lock (waiting)
-				waiting.Clear();
-		}
-	}
-
-	internal static class CallbackRegistry
-	{
-		private static readonly Dictionary<Type, List<Action<object>>> listeners = new Dictionary<Type, List<Action<object>>>();
-
-		internal static void Add(Type type, Action<object> listener)
-		{
-			lock (listeners)
-			{
-				if (!listeners.TryGetValue(type, out List<Action<object>> list))
-					listeners[type] = list = new List<Action<object>>();
-				list.Add(listener);
-			}
-		}
-
-		internal static void Remove(Type type, Action<object> listener)
-		{
-			lock (listeners)
-			{
-				if (listeners.TryGetValue(type, out List<Action<object>> list))
-					list.Remove(listener);
-			}
-		}
-
-		internal static void Post(object result)
-		{
-			Action<object>[] targets;
-			lock (listeners)
-			{
-				if (!listeners.TryGetValue(result.GetType(), out List<Action<object>> list))
-					return;
-				targets = list.ToArray();
-			}
-			foreach (Action<object> target in targets)
-				target(result);
-		}
-
-		internal static void Clear()
-		{
-			lock (listeners)
-				listeners.Clear();
 		}
 	}
 }

@@ -5,13 +5,11 @@ namespace Steamworks
 	{
 		public EResult m_eResult;
 		public PublishedFileId_t m_nPublishedFileId;
-		public bool m_bUserNeedsToAcceptWorkshopLegalAgreement;
 	}
 
 	public struct SubmitItemUpdateResult_t
 	{
 		public EResult m_eResult;
-		public bool m_bUserNeedsToAcceptWorkshopLegalAgreement;
 		public PublishedFileId_t m_nPublishedFileId;
 	}
 

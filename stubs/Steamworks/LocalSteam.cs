@@ -57,16 +57,6 @@ namespace Steamworks
 			}
 		}
 
-		/// <summary>For tests: forgets owned DLCs, pending calls, handlers and the folder set here.</summary>
-		public static void Reset()
-		{
-			lock (ownedDlcs)
-				ownedDlcs.Clear();
-			workshopFolderOverride = null;
-			SteamAPI.Reset();
-			SteamUGC.Reset();
-		}
-
 		internal static bool IsDlcOwned(AppId_t dlc)
 		{
 			lock (ownedDlcs)

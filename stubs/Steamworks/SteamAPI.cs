@@ -37,7 +37,7 @@ namespace Steamworks
 			isInitialized = false;
 		}
 
-		/// <summary>Delivers each finished result whose CallResult is set, and posts it to callbacks of its type.</summary>
+		/// <summary>Delivers each finished result whose CallResult is set.</summary>
 		public static void RunCallbacks()
 		{
 			List<KeyValuePair<ulong, object>> ready = new List<KeyValuePair<ulong, object>>();
@@ -52,10 +52,7 @@ namespace Steamworks
 					finished.Remove(pair);
 			}
 			foreach (KeyValuePair<ulong, object> pair in ready)
-			{
 				CallResultRegistry.Deliver(pair.Key, pair.Value);
-				CallbackRegistry.Post(pair.Value);
-			}
 		}
 
 		/// <summary>Records the result of a call that just finished and returns the call's handle.</summary>
@@ -67,15 +64,6 @@ namespace Steamworks
 				finished.Add(new KeyValuePair<ulong, object>(call.m_SteamAPICall, result));
 				return call;
 			}
-		}
-
-		internal static void Reset()
-		{
-			lock (gate)
-				finished.Clear();
-			CallResultRegistry.Clear();
-			CallbackRegistry.Clear();
-			isInitialized = false;
 		}
 	}
 }

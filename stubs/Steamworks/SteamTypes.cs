@@ -31,8 +31,6 @@ namespace Steamworks
 	[Serializable]
 	public struct PublishedFileId_t : IEquatable<PublishedFileId_t>
 	{
-		public static readonly PublishedFileId_t Invalid = new PublishedFileId_t(0);
-
 		public ulong m_PublishedFileId;
 
 		public PublishedFileId_t(ulong value)
@@ -72,8 +70,6 @@ namespace Steamworks
 	[Serializable]
 	public struct UGCUpdateHandle_t
 	{
-		public static readonly UGCUpdateHandle_t Invalid = new UGCUpdateHandle_t(0);
-
 		public ulong m_UGCUpdateHandle;
 
 		public UGCUpdateHandle_t(ulong value)
@@ -87,8 +83,6 @@ namespace Steamworks
 	[Serializable]
 	public struct UGCQueryHandle_t
 	{
-		public static readonly UGCQueryHandle_t Invalid = new UGCQueryHandle_t(0);
-
 		public ulong m_UGCQueryHandle;
 
 		public UGCQueryHandle_t(ulong value)

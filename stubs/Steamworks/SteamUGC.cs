@@ -249,15 +249,6 @@ namespace Steamworks
 				return queries.Remove(handle.m_UGCQueryHandle);
 		}
 
-		internal static void Reset()
-		{
-			lock (gate)
-			{
-				updates.Clear();
-				queries.Clear();
-			}
-		}
-
 		private static bool Change(UGCUpdateHandle_t handle, Action<Update> change)
 		{
 			lock (gate)

@@ -46,30 +46,6 @@ namespace TMPro
 			}
 		}
 
-		/// <summary>True while the field is the selected UI object and can be typed in.</summary>
-		public bool isFocused => HasFocus();
-
-		/// <summary>Selects the field so it takes typing.</summary>
-		public void ActivateInputField()
-		{
-			if (EventSystem.current != null)
-				EventSystem.current.SetSelectedGameObject(gameObject);
-		}
-
-		public void SetTextWithoutNotify(string input)
-		{
-			SetText(input, false);
-		}
-
-		/// <summary>Ends editing as the player leaving the field would.</summary>
-		public void DeactivateInputField()
-		{
-			if (!isFocused)
-				return;
-			EventSystem.current.SetSelectedGameObject(null);
-			onEndEdit.Invoke(m_Text);
-		}
-
 		private void SetText(string input, bool sendCallback)
 		{
 			string newText = input ?? string.Empty;

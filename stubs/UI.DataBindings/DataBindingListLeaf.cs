@@ -19,8 +19,6 @@ namespace UI.DataBindings
 
 		private readonly List<DataBindingListElement> elements = new List<DataBindingListElement>();
 
-		public IReadOnlyList<DataBindingListElement> shownElements => elements;
-
 		/// <summary>Removes every element; the next update builds them again.</summary>
 		public void Clear()
 		{

@@ -9,22 +9,5 @@ namespace UnityEngine.EventSystems
 		{
 			this.eventSystem = eventSystem;
 		}
-
-		public bool used { get; private set; }
-
-		public GameObject selectedObject
-		{
-			get { return eventSystem != null ? eventSystem.currentSelectedGameObject : null; }
-			set
-			{
-				if (eventSystem != null)
-					eventSystem.SetSelectedGameObject(value);
-			}
-		}
-
-		public void Use()
-		{
-			used = true;
-		}
 	}
 }

@@ -31,10 +31,5 @@ namespace UnityEngine.EventSystems
 		{
 			return pointerOverGameObject != null && pointerOverGameObject.activeInHierarchy && BaseRaycaster.CanHit(pointerOverGameObject);
 		}
-
-		public void SetSelectedGameObject(GameObject selected)
-		{
-			currentSelectedGameObject = selected;
-		}
 	}
 }

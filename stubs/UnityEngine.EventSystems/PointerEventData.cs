@@ -17,11 +17,5 @@ namespace UnityEngine.EventSystems
 		public InputButton button { get; set; }
 
 		public Vector2 position { get; set; }
-
-		public int clickCount { get; set; }
-
-		public GameObject pointerPress { get; set; }
-
-		public GameObject pointerEnter { get; set; }
 	}
 }

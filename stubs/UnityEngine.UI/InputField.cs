@@ -1,4 +1,4 @@
-// Stands in for the Unity engine's UI InputField: an editable text that has focus while selected.
+// Stands in for the Unity engine's UI InputField: an editable text.
 
 namespace UnityEngine.UI
 {
@@ -12,8 +12,5 @@ namespace UnityEngine.UI
 			get { return m_Text; }
 			set { m_Text = value ?? string.Empty; }
 		}
-
-		/// <summary>True while the field is the selected UI object and can be typed in.</summary>
-		public bool isFocused => HasFocus();
 	}
 }

@@ -29,13 +29,6 @@ namespace UnityEngine.UI
 			return true;
 		}
 
-		/// <summary>Whether the event system has this control selected while it can be used.</summary>
-		protected bool HasFocus()
-		{
-			EventSystem system = EventSystem.current;
-			return system != null && system.currentSelectedGameObject == gameObject && IsActive() && IsInteractable();
-		}
-
 		/// <summary>Whether a pointer event should work the control: left button, active and interactable.</summary>
 		protected bool AcceptsClick(PointerEventData eventData)
 		{

@@ -43,30 +43,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		public bool AnyTogglesOn()
-		{
-			return toggles.Any(t => t.isOn);
-		}
-
-		public IEnumerable<Toggle> ActiveToggles()
-		{
-			return toggles.Where(t => t.isOn);
-		}
-
-		public void SetAllTogglesOff(bool sendCallback = true)
-		{
-			bool oldAllowSwitchOff = m_AllowSwitchOff;
-			m_AllowSwitchOff = true;
-			foreach (Toggle toggle in toggles.ToArray())
-			{
-				if (sendCallback)
-					toggle.isOn = false;
-				else
-					toggle.SetIsOnWithoutNotify(false);
-			}
-			m_AllowSwitchOff = oldAllowSwitchOff;
-		}
-
 		internal bool IsOnlyToggleOn(Toggle toggle)
 		{
 			return toggles.Contains(toggle) && toggles.All(t => t == toggle || !t.isOn);

@@ -23,11 +23,6 @@ namespace UnityEngine
 		public float inTangent;
 		public float outTangent;
 
-		public Keyframe(float time, float value)
-			: this(time, value, 0f, 0f)
-		{
-		}
-
 		public Keyframe(float time, float value, float inTangent, float outTangent)
 		{
 			this.time = time;
@@ -69,19 +64,10 @@ namespace UnityEngine
 			}
 		}
 
-		public int length => m_Keys.Length;
-
-		public Keyframe this[int index] => m_Keys[index];
-
 		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
 		{
 			float slope = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-		}
-
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 
 		private static float Wrap(float time, float start, float end, WrapMode mode)
@@ -137,9 +123,7 @@ namespace UnityEngine
 	public sealed class AnimationClip : Object
 	{
 		public float length { get; set; }
-		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; }
 	}
 
 	/// <summary>Playback state of one clip on a legacy Animation.</summary>
@@ -148,9 +132,6 @@ namespace UnityEngine
 	{
 		public string name { get; set; }
 		public AnimationClip clip { get; internal set; }
-		public bool enabled { get; set; }
-		public float weight { get; set; } = 1f;
-		public float speed { get; set; } = 1f;
 		public float time { get; set; }
 		public WrapMode wrapMode { get; set; }
 
@@ -171,9 +152,6 @@ namespace UnityEngine
 		private AnimationClip m_Clip;
 		private List<AnimationState> m_States = new List<AnimationState>();
 
-		public bool playAutomatically { get; set; } = true;
-		public WrapMode wrapMode { get; set; }
-
 		/// <summary>The default clip; setting it adds a state for it.</summary>
 		public AnimationClip clip
 		{
@@ -188,44 +166,10 @@ namespace UnityEngine
 
 		public AnimationState this[string name] => m_States.Find(s => s.name == name);
 
-		public bool isPlaying => m_States.Exists(s => s.enabled);
-
-		public int GetClipCount() => m_States.Count;
-
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			m_States.RemoveAll(s => s.name == newName);
 			m_States.Add(new AnimationState { name = newName, clip = clip, wrapMode = clip.wrapMode });
-		}
-
-		public bool Play() => m_Clip != null && Play(m_Clip.name);
-
-		/// <summary>Starts the named state from its beginning and stops the others.</summary>
-		public bool Play(string animation)
-		{
-			AnimationState state = this[animation];
-			if (state == null)
-				return false;
-			foreach (AnimationState s in m_States)
-				s.enabled = false;
-			state.enabled = true;
-			state.time = 0f;
-			return true;
-		}
-
-		public bool IsPlaying(string name)
-		{
-			AnimationState state = this[name];
-			return state != null && state.enabled;
-		}
-
-		public void Stop()
-		{
-			foreach (AnimationState s in m_States)
-			{
-				s.enabled = false;
-				s.time = 0f;
-			}
 		}
 	}
 
@@ -237,15 +181,6 @@ namespace UnityEngine
 		internal float m_Speed;
 
 		public int shortNameHash => m_Name;
-		public int fullPathHash => m_FullPath;
-		public float normalizedTime => m_NormalizedTime;
-		public float speed => m_Speed;
-
-		public bool IsName(string name)
-		{
-			int hash = Animator.StringToHash(name);
-			return hash == m_Name || hash == m_FullPath;
-		}
 	}
 
 	/// <summary>Holds the state each layer was last told to play; there is no controller here to move it on.</summary>

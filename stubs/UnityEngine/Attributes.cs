@@ -95,11 +95,6 @@ namespace UnityEngine
 		{
 			lines = 3;
 		}
-
-		public MultilineAttribute(int lines)
-		{
-			this.lines = lines;
-		}
 	}
 
 	/// <summary>Lets the editor create the ScriptableObject from its Assets menu.</summary>

@@ -6,7 +6,6 @@ namespace UnityEngine
 	public sealed class AudioClip : Object
 	{
 		public int samples { get; private set; }
-		public int channels { get; private set; } = 1;
 		public int frequency { get; private set; } = 44100;
 
 		/// <summary>Seconds the clip lasts.</summary>
@@ -14,11 +13,6 @@ namespace UnityEngine
 
 		private AudioClip()
 		{
-		}
-
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-		{
-			return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
 		}
 	}
 
@@ -31,10 +25,7 @@ namespace UnityEngine
 
 		public AudioClip clip { get; set; }
 		public bool loop { get; set; }
-		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
 		public float pitch { get; set; } = 1f;
-		public float spatialBlend { get; set; }
 		public int priority { get; set; } = 128;
 
 		public float volume
@@ -43,26 +34,7 @@ namespace UnityEngine
 			set => m_Volume = Mathf.Clamp01(value);
 		}
 
-		/// <summary>True from Play until Stop, or until the clip (or the last one-shot) has run its length on the game clock.</summary>
-		public bool isPlaying
-		{
-			get
-			{
-				bool main = m_Playing && (loop || m_PlayEnds < 0f || Time.time < m_PlayEnds);
-				bool oneShot = m_OneShotEnds >= 0f && Time.time < m_OneShotEnds;
-				return isActiveAndEnabled && (main || oneShot);
-			}
-		}
-
 		private float Duration(AudioClip c) => c.length / Math.Max(Math.Abs(pitch), 1E-06f);
-
-		public void Play()
-		{
-			if (clip == null)
-				return;
-			m_Playing = true;
-			m_PlayEnds = Time.time + Duration(clip);
-		}
 
 		/// <summary>Plays the clip after delay seconds; it counts as playing from now until it has run its length after the delay.</summary>
 		public void PlayDelayed(float delay)
@@ -78,8 +50,6 @@ namespace UnityEngine
 			m_Playing = false;
 			m_OneShotEnds = -1f;
 		}
-
-		public void Pause() => m_Playing = false;
 
 		public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
 

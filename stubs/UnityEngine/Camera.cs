@@ -59,12 +59,6 @@ namespace UnityEngine
 			return transform.position + transform.rotation * ViewportToLocal(position);
 		}
 
-		/// <summary>The world point at screen position (pixels) and position.z units in front of the camera.</summary>
-		public Vector3 ScreenToWorldPoint(Vector3 position)
-		{
-			return ViewportToWorldPoint(ScreenToViewportPoint(position));
-		}
-
 		public Vector3 ScreenToViewportPoint(Vector3 position) => new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z);
 
 		/// <summary>A ray from the near plane through the viewport point.</summary>

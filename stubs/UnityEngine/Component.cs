@@ -33,12 +33,6 @@ namespace UnityEngine
 			}
 		}
 
-		public string tag
-		{
-			get { return owner.tag; }
-			set { owner.tag = value; }
-		}
-
 		public bool CompareTag(string tag)
 		{
 			return owner.CompareTag(tag);
@@ -58,10 +52,6 @@ namespace UnityEngine
 
 		public T GetComponentInChildren<T>(bool includeInactive) => owner.GetComponentInChildren<T>(includeInactive);
 
-		public Component GetComponentInChildren(Type type) => owner.GetComponentInChildren(type);
-
-		public Component GetComponentInChildren(Type type, bool includeInactive) => owner.GetComponentInChildren(type, includeInactive);
-
 		public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
@@ -76,17 +66,7 @@ namespace UnityEngine
 
 		public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
 
-		public T GetComponentInParent<T>(bool includeInactive) => owner.GetComponentInParent<T>(includeInactive);
-
-		public Component GetComponentInParent(Type type) => owner.GetComponentInParent(type);
-
 		public T[] GetComponentsInParent<T>() => owner.GetComponentsInParent<T>();
-
-		public T[] GetComponentsInParent<T>(bool includeInactive) => owner.GetComponentsInParent<T>(includeInactive);
-
-		public void SendMessage(string methodName) => owner.SendMessage(methodName);
-
-		public void SendMessage(string methodName, object value) => owner.SendMessage(methodName, value);
 
 		public void SendMessage(string methodName, SendMessageOptions options) => owner.SendMessage(methodName, options);
 

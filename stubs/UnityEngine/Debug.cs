@@ -21,22 +21,12 @@ namespace UnityEngine
 			Write(LogType.Log, message, null);
 		}
 
-		public static void Log(object message, Object context)
-		{
-			Write(LogType.Log, message, null);
-		}
-
 		public static void LogFormat(string format, params object[] args)
 		{
 			Write(LogType.Log, string.Format(format, args), null);
 		}
 
 		public static void LogWarning(object message)
-		{
-			Write(LogType.Warning, message, null);
-		}
-
-		public static void LogWarning(object message, Object context)
 		{
 			Write(LogType.Warning, message, null);
 		}
@@ -64,23 +54,6 @@ namespace UnityEngine
 		public static void LogException(Exception exception)
 		{
 			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
-		}
-
-		public static void LogException(Exception exception, Object context)
-		{
-			LogException(exception);
-		}
-
-		public static void Assert(bool condition)
-		{
-			if (!condition)
-				Write(LogType.Assert, "Assertion failed", null);
-		}
-
-		public static void Assert(bool condition, object message)
-		{
-			if (!condition)
-				Write(LogType.Assert, message, null);
 		}
 
 		private static void Write(LogType type, object message, string stackTrace)

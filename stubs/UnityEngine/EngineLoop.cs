@@ -322,26 +322,6 @@ namespace UnityEngine
 			return coroutine;
 		}
 
-		internal static void StopCoroutine(MonoBehaviour owner, Coroutine routine)
-		{
-			if (routine != null && routine.owner == owner)
-				Finish(routine);
-		}
-
-		internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (Coroutine c in coroutines.ToArray())
-			{
-				if (c.owner == owner && c.routine == routine)
-					Finish(c);
-			}
-		}
-
-		internal static void StopAllCoroutines(MonoBehaviour owner)
-		{
-			StopAllCoroutinesOf(owner);
-		}
-
 		private static void StopAllCoroutinesOf(Component owner)
 		{
 			foreach (Coroutine c in coroutines.ToArray())

@@ -32,16 +32,12 @@ namespace UnityEngine.Events
 		protected Delegate[] Snapshot() => listeners.ToArray();
 
 		public void RemoveAllListeners() => listeners.Clear();
-
-		public int GetListenerCount() => listeners.Count;
 	}
 
 	[Serializable]
 	public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) => AddDelegate(call);
-
-		public void RemoveListener(UnityAction call) => RemoveDelegate(call);
 
 		public void Invoke()
 		{
@@ -55,8 +51,6 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction<T0> call) => AddDelegate(call);
 
-		public void RemoveListener(UnityAction<T0> call) => RemoveDelegate(call);
-
 		public void Invoke(T0 arg0)
 		{
 			foreach (Delegate d in Snapshot())
@@ -68,28 +62,12 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0, T1> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0, T1> call) => AddDelegate(call);
-
-		public void RemoveListener(UnityAction<T0, T1> call) => RemoveDelegate(call);
-
-		public void Invoke(T0 arg0, T1 arg1)
-		{
-			foreach (Delegate d in Snapshot())
-				((UnityAction<T0, T1>)d)(arg0, arg1);
-		}
 	}
 
 	[Serializable]
 	public class UnityEvent<T0, T1, T2> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0, T1, T2> call) => AddDelegate(call);
-
-		public void RemoveListener(UnityAction<T0, T1, T2> call) => RemoveDelegate(call);
-
-		public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-		{
-			foreach (Delegate d in Snapshot())
-				((UnityAction<T0, T1, T2>)d)(arg0, arg1, arg2);
-		}
 	}
 
 	[Serializable]

@@ -23,28 +23,6 @@ namespace UnityEngine
 
 		public static Vector2 mouseScrollDelta { get; private set; }
 
-		public static bool anyKey
-		{
-			get
-			{
-				foreach (KeyValuePair<KeyCode, KeyState> pair in keys)
-					if (pair.Value.held && pair.Value.changedFrame <= Time.frameCount)
-						return true;
-				return false;
-			}
-		}
-
-		public static bool anyKeyDown
-		{
-			get
-			{
-				foreach (KeyValuePair<KeyCode, KeyState> pair in keys)
-					if (pair.Value.held && pair.Value.changedFrame == Time.frameCount)
-						return true;
-				return false;
-			}
-		}
-
 		/// <summary>Host/test side: presses (true) or releases (false) a key; mouse buttons are KeyCode.Mouse0 and up.</summary>
 		public static void SetKey(KeyCode key, bool pressed)
 		{
@@ -91,8 +69,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 
 		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-
-		public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float value) ? value : 0f;
 
 		public static float GetAxisRaw(string axisName) => axes.TryGetValue(axisName, out float value) ? value : 0f;
 	}

@@ -7,28 +7,12 @@ namespace UnityEngine
 	public sealed class Shader : Object
 	{
 		private static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
-		private static readonly Dictionary<string, Shader> shaders = new Dictionary<string, Shader>();
 		private static readonly Dictionary<int, float> globalFloats = new Dictionary<int, float>();
 
 		/// <summary>The render queue materials of this shader use unless they set their own.</summary>
 		public int renderQueue { get; set; } = 2000;
 
 		public int passCount { get; set; } = 1;
-
-		private Shader(string name)
-		{
-			this.name = name;
-		}
-
-		/// <summary>The shader of this name: one object per name.</summary>
-		public static Shader Find(string name)
-		{
-			if (string.IsNullOrEmpty(name))
-				return null;
-			if (!shaders.TryGetValue(name, out Shader shader) || !shader)
-				shaders[name] = shader = new Shader(name);
-			return shader;
-		}
 
 		/// <summary>A number for a property name, the same for the same name for the whole run.</summary>
 		public static int PropertyToID(string name)
@@ -39,12 +23,6 @@ namespace UnityEngine
 		}
 
 		public static void SetGlobalFloat(string name, float value) => globalFloats[PropertyToID(name)] = value;
-
-		public static void SetGlobalFloat(int nameID, float value) => globalFloats[nameID] = value;
-
-		public static float GetGlobalFloat(string name) => GetGlobalFloat(PropertyToID(name));
-
-		public static float GetGlobalFloat(int nameID) => globalFloats.TryGetValue(nameID, out float value) ? value : 0f;
 	}
 
 	/// <summary>One named value of a kind a shader takes.</summary>
@@ -98,12 +76,8 @@ namespace UnityEngine
 		public void SetColor(int id, Color value) => Set(colors, new ShaderValue { id = id, color = value });
 		public void SetVector(int id, Vector4 value) => Set(vectors, new ShaderValue { id = id, vector = value });
 		public void SetTexture(int id, Texture value) => Set(textures, new ShaderValue { id = id, texture = value });
-		public float GetFloat(int id) => TryGet(floats, id, out ShaderValue v) ? v.number : 0f;
 		public Color GetColor(int id) => TryGet(colors, id, out ShaderValue v) ? v.color : new Color(0f, 0f, 0f, 0f);
-		public Vector4 GetVector(int id) => TryGet(vectors, id, out ShaderValue v) ? v.vector : Vector4.zero;
 		public Texture GetTexture(int id) => TryGet(textures, id, out ShaderValue v) ? v.texture : null;
-
-		public bool Has(int id) => TryGet(floats, id, out _) || TryGet(colors, id, out _) || TryGet(vectors, id, out _) || TryGet(textures, id, out _);
 
 		public bool IsEmpty => floats.Count == 0 && colors.Count == 0 && vectors.Count == 0 && textures.Count == 0;
 
@@ -176,76 +150,21 @@ namespace UnityEngine
 			set => SetTexture(MainTexId, value);
 		}
 
-		public string[] shaderKeywords
-		{
-			get => keywords.ToArray();
-			set => keywords = new List<string>(value);
-		}
-
 		/// <summary>Readies the shader pass for immediate drawing; false when the shader has no such pass.</summary>
 		public bool SetPass(int pass) => shader != null && pass >= 0 && pass < shader.passCount;
 
-		public bool HasProperty(string name) => properties.Has(Shader.PropertyToID(name));
-		public bool HasProperty(int nameID) => properties.Has(nameID);
-
 		public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
 		public void SetFloat(int nameID, float value) => properties.SetFloat(nameID, value);
-		public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-		public float GetFloat(int nameID) => properties.GetFloat(nameID);
 
 		/// <summary>Ints are floats in a shader, as in the engine.</summary>
 		public void SetInt(string name, int value) => SetFloat(name, value);
-		public void SetInt(int nameID, int value) => SetFloat(nameID, value);
-		public int GetInt(string name) => (int)GetFloat(name);
-		public int GetInt(int nameID) => (int)GetFloat(nameID);
-
-		public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
 		public void SetColor(int nameID, Color value) => properties.SetColor(nameID, value);
-		public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
 		public Color GetColor(int nameID) => properties.GetColor(nameID);
 
 		public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
 		public void SetVector(int nameID, Vector4 value) => properties.SetVector(nameID, value);
-		public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
-		public Vector4 GetVector(int nameID) => properties.GetVector(nameID);
-
-		public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
 		public void SetTexture(int nameID, Texture value) => properties.SetTexture(nameID, value);
-		public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
 		public Texture GetTexture(int nameID) => properties.GetTexture(nameID);
-
-		public void EnableKeyword(string keyword)
-		{
-			if (!keywords.Contains(keyword))
-				keywords.Add(keyword);
-		}
-
-		public void DisableKeyword(string keyword) => keywords.Remove(keyword);
-
-		public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
-
-		public void SetOverrideTag(string tag, string val)
-		{
-			int index = tagNames.IndexOf(tag);
-			if (index >= 0)
-			{
-				tagNames.RemoveAt(index);
-				tagValues.RemoveAt(index);
-			}
-			if (!string.IsNullOrEmpty(val))
-			{
-				tagNames.Add(tag);
-				tagValues.Add(val);
-			}
-		}
-
-		public string GetTag(string tag, bool searchFallbacks) => GetTag(tag, searchFallbacks, string.Empty);
-
-		public string GetTag(string tag, bool searchFallbacks, string defaultValue)
-		{
-			int index = tagNames.IndexOf(tag);
-			return index >= 0 ? tagValues[index] : defaultValue;
-		}
 	}
 
 	/// <summary>Per-draw property overrides.</summary>
@@ -257,24 +176,7 @@ namespace UnityEngine
 
 		public void Clear() => properties.Clear();
 
-		public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
-		public void SetFloat(int nameID, float value) => properties.SetFloat(nameID, value);
-		public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-		public float GetFloat(int nameID) => properties.GetFloat(nameID);
-
 		public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
 		public void SetColor(int nameID, Color value) => properties.SetColor(nameID, value);
-		public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-		public Color GetColor(int nameID) => properties.GetColor(nameID);
-
-		public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
-		public void SetVector(int nameID, Vector4 value) => properties.SetVector(nameID, value);
-		public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
-		public Vector4 GetVector(int nameID) => properties.GetVector(nameID);
-
-		public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
-		public void SetTexture(int nameID, Texture value) => properties.SetTexture(nameID, value);
-		public Texture GetTexture(string name) => GetTexture(Shader.PropertyToID(name));
-		public Texture GetTexture(int nameID) => properties.GetTexture(nameID);
 	}
 }

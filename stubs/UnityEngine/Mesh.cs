@@ -42,8 +42,6 @@ namespace UnityEngine
 
 		public bool isDynamic { get; private set; }
 
-		public int vertexCount => m_Vertices.Length;
-
 		public int subMeshCount
 		{
 			get => m_SubMeshes.Count;
@@ -64,28 +62,6 @@ namespace UnityEngine
 				m_Vertices = (Vector3[])value.Clone();
 				RecalculateBounds();
 			}
-		}
-
-		public Vector3[] normals
-		{
-			get => (Vector3[])m_Normals.Clone();
-			set => m_Normals = (Vector3[])value.Clone();
-		}
-
-		public Color[] colors
-		{
-			get => (Color[])m_Colors.Clone();
-			set => m_Colors = (Color[])value.Clone();
-		}
-
-		public Vector2[] uv
-		{
-			get
-			{
-				UvChannel c = m_Uvs.Find(u => u.channel == 0);
-				return c != null ? (Vector2[])c.values.Clone() : new Vector2[0];
-			}
-			set => SetUVs(0, new List<Vector2>(value));
 		}
 
 		/// <summary>All triangle-list indices of all sub-meshes.</summary>
@@ -149,25 +125,13 @@ namespace UnityEngine
 
 		public void SetNormals(List<Vector3> inNormals) => m_Normals = inNormals.ToArray();
 
-		public void SetColors(List<Color> inColors) => m_Colors = inColors.ToArray();
-
 		public void SetUVs(int channel, List<Vector2> uvs)
 		{
 			m_Uvs.RemoveAll(u => u.channel == channel);
 			m_Uvs.Add(new UvChannel { channel = channel, values = uvs.ToArray() });
 		}
 
-		public void GetUVs(int channel, List<Vector2> uvs)
-		{
-			uvs.Clear();
-			UvChannel c = m_Uvs.Find(u => u.channel == channel);
-			if (c != null)
-				uvs.AddRange(c.values);
-		}
-
 		public void SetTriangles(List<int> triangles, int submesh) => SetIndices(triangles.ToArray(), MeshTopology.Triangles, submesh);
-
-		public void SetTriangles(int[] triangles, int submesh) => SetIndices(triangles, MeshTopology.Triangles, submesh);
 
 		public void SetIndices(int[] indices, MeshTopology topology, int submesh)
 		{
@@ -178,12 +142,6 @@ namespace UnityEngine
 				subMeshCount = submesh + 1;
 			m_SubMeshes[submesh] = new SubMesh { indices = (int[])indices.Clone(), topology = topology };
 		}
-
-		public int[] GetIndices(int submesh) => (int[])m_SubMeshes[submesh].indices.Clone();
-
-		public int[] GetTriangles(int submesh) => m_SubMeshes[submesh].topology == MeshTopology.Triangles ? (int[])m_SubMeshes[submesh].indices.Clone() : new int[0];
-
-		public MeshTopology GetTopology(int submesh) => m_SubMeshes[submesh].topology;
 
 		public void RecalculateBounds()
 		{

@@ -12,20 +12,5 @@ namespace UnityEngine
 		{
 			return EngineLoop.StartCoroutine(this, routine);
 		}
-
-		public void StopCoroutine(Coroutine routine)
-		{
-			EngineLoop.StopCoroutine(this, routine);
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			EngineLoop.StopCoroutine(this, routine);
-		}
-
-		public void StopAllCoroutines()
-		{
-			EngineLoop.StopAllCoroutines(this);
-		}
 	}
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
 		{
 			public Vector3 shapeScale = Vector3.one;
 			public List<Burst> bursts = new List<Burst>();
-			public bool emissionEnabled = true;
 		}
 
 		private Settings m_Settings = new Settings();
@@ -28,10 +27,6 @@ namespace UnityEngine
 		public bool playOnAwake { get; set; } = true;
 
 		public bool isEmitting => gameObject.activeInHierarchy && (m_Started ? m_Emitting : playOnAwake);
-
-		public bool isPlaying => isEmitting;
-
-		public bool isStopped => !isEmitting;
 
 		public ShapeModule shape => new ShapeModule(this);
 
@@ -54,8 +49,6 @@ namespace UnityEngine
 				system.m_Emitting = true;
 			}
 		}
-
-		public void Stop() => Stop(true, ParticleSystemStopBehavior.StopEmitting);
 
 		public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
 		{
@@ -113,14 +106,6 @@ namespace UnityEngine
 				m_System = system;
 			}
 
-			public bool enabled
-			{
-				get => m_System.m_Settings.emissionEnabled;
-				set => m_System.m_Settings.emissionEnabled = value;
-			}
-
-			public int burstCount => m_System.m_Settings.bursts.Count;
-
 			/// <summary>Sets the burst at index, growing the list when index is just past its end.</summary>
 			public void SetBurst(int index, Burst burst)
 			{
@@ -130,8 +115,6 @@ namespace UnityEngine
 				else
 					bursts[index] = burst;
 			}
-
-			public Burst GetBurst(int index) => m_System.m_Settings.bursts[index];
 		}
 	}
 }

@@ -24,9 +24,6 @@ namespace UnityEngine
 		public static implicit operator int(LayerMask mask) => mask.m_Mask;
 		public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
-		/// <summary>Host side: names a user layer (8..31), as the project's tag and layer settings would.</summary>
-		public static void DefineLayer(int layer, string layerName) => names[layer] = layerName;
-
 		/// <summary>The layer's number, or -1 for a name no layer has.</summary>
 		public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
 

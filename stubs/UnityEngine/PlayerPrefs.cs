@@ -48,11 +48,6 @@ namespace UnityEngine
 				Save();
 		}
 
-		public static int GetInt(string key)
-		{
-			return GetInt(key, 0);
-		}
-
 		public static int GetInt(string key, int defaultValue)
 		{
 			return Values.TryGetValue(key, out object value) && value is int i ? i : defaultValue;

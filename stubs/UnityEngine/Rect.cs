@@ -42,24 +42,6 @@ namespace UnityEngine
 			set { m_Width = value.x; m_Height = value.y; }
 		}
 
-		public Vector2 center
-		{
-			get => new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f);
-			set { m_XMin = value.x - m_Width / 2f; m_YMin = value.y - m_Height / 2f; }
-		}
-
-		public Vector2 min
-		{
-			get => new Vector2(xMin, yMin);
-			set { xMin = value.x; yMin = value.y; }
-		}
-
-		public Vector2 max
-		{
-			get => new Vector2(xMax, yMax);
-			set { xMax = value.x; yMax = value.y; }
-		}
-
 		/// <summary>Moving the minimum edge keeps the maximum edge in place.</summary>
 		public float xMin
 		{

@@ -141,15 +141,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetPosition(int index, Vector3 position)
-		{
-			Vector3[] copy = (Vector3[])m_Positions.Clone();
-			copy[index] = position;
-			m_Positions = copy;
-		}
-
-		public Vector3 GetPosition(int index) => m_Positions[index];
-
 		/// <summary>Sets the first positionCount points from the array (no more than it holds).</summary>
 		public void SetPositions(Vector3[] positions)
 		{

@@ -6,15 +6,6 @@ namespace UnityEngine
 		public static int width { get; private set; } = 1920;
 
 		public static int height { get; private set; } = 1080;
-
-		public static bool fullScreen { get; set; }
-
-		public static void SetResolution(int width, int height, bool fullscreen)
-		{
-			Screen.width = width;
-			Screen.height = height;
-			fullScreen = fullscreen;
-		}
 	}
 
 	public enum CursorMode
@@ -23,19 +14,8 @@ namespace UnityEngine
 		ForceSoftware = 1
 	}
 
-	public enum CursorLockMode
-	{
-		None = 0,
-		Locked = 1,
-		Confined = 2
-	}
-
 	public static class Cursor
 	{
-		public static bool visible { get; set; } = true;
-
-		public static CursorLockMode lockState { get; set; }
-
 		/// <summary>The image last set (null for the system arrow), its hotspot and mode.</summary>
 		public static Texture2D texture { get; private set; }
 

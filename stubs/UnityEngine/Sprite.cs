@@ -9,17 +9,6 @@ namespace UnityEngine
 		public Vector2 pivot { get; private set; }
 		public float pixelsPerUnit { get; private set; }
 
-		/// <summary>Size in world units, centred per the pivot.</summary>
-		public Bounds bounds
-		{
-			get
-			{
-				Vector2 size = rect.size / pixelsPerUnit;
-				Vector2 centre = (rect.size * 0.5f - pivot) / pixelsPerUnit;
-				return new Bounds(new Vector3(centre.x, centre.y, 0f), new Vector3(size.x, size.y, 0f));
-			}
-		}
-
 		private Sprite()
 		{
 		}

@@ -23,8 +23,6 @@ namespace UnityEngine
 
 		public string text => Encoding.UTF8.GetString(data);
 
-		public byte[] bytes => (byte[])data.Clone();
-
 		public override string ToString()
 		{
 			return text;

@@ -150,10 +150,6 @@ namespace UnityEngine
 		{
 		}
 
-		public void Apply(bool updateMipmaps)
-		{
-		}
-
 		/// <summary>Byte formats keep 8 bits a channel: a colour set is read back as the format would store it.</summary>
 		private Color Quantize(Color c)
 		{
@@ -288,11 +284,6 @@ namespace UnityEngine
 		public int depth { get; set; }
 		public RenderTextureFormat format { get; set; }
 		public int antiAliasing { get; set; } = 1;
-
-		public RenderTexture(int width, int height, int depth)
-			: this(width, height, depth, RenderTextureFormat.Default)
-		{
-		}
 
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
 		{

@@ -22,13 +22,6 @@ namespace UnityEngine
 			this.w = w;
 		}
 
-		public Vector4(float x, float y, float z)
-			: this(x, y, z, 0f)
-		{
-		}
-
-		public static Vector4 zero => new Vector4(0f, 0f, 0f, 0f);
-
 		public float sqrMagnitude => x * x + y * y + z * z + w * w;
 
 		public static Vector4 operator +(Vector4 a, Vector4 b) => new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);

@@ -20,18 +20,6 @@ namespace UnityEngine
 		public static Vector2Int up => new Vector2Int(0, 1);
 		public static Vector2Int down => new Vector2Int(0, -1);
 		public static Vector2Int left => new Vector2Int(-1, 0);
-		public static Vector2Int right => new Vector2Int(1, 0);
-
-		public float magnitude => (float)Math.Sqrt(x * x + y * y);
-		public int sqrMagnitude => x * x + y * y;
-
-		public void Set(int newX, int newY)
-		{
-			x = newX;
-			y = newY;
-		}
-
-		public static float Distance(Vector2Int a, Vector2Int b) => (a - b).magnitude;
 
 		public static Vector2Int operator +(Vector2Int a, Vector2Int b) => new Vector2Int(a.x + b.x, a.y + b.y);
 		public static Vector2Int operator -(Vector2Int a, Vector2Int b) => new Vector2Int(a.x - b.x, a.y - b.y);
@@ -65,9 +53,6 @@ namespace UnityEngine
 
 		public static Vector3Int zero => new Vector3Int(0, 0, 0);
 		public static Vector3Int one => new Vector3Int(1, 1, 1);
-
-		public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
-		public int sqrMagnitude => x * x + y * y + z * z;
 
 		public static Vector3Int operator +(Vector3Int a, Vector3Int b) => new Vector3Int(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3Int operator -(Vector3Int a, Vector3Int b) => new Vector3Int(a.x - b.x, a.y - b.y, a.z - b.z);
