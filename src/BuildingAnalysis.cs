@@ -22,11 +22,15 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Logs a value of the item for today.
+		/// Logs a value of the item for today; items not started with InitializeAnalysisItemDefUsage
+		/// are not kept.
 		/// </summary>
 		public void LogAnalysisData(AnalysisItemDefinition itemDefinition, float value)
 		{
-			_items.GetSafe(itemDefinition, null).Add(new KeyValuePair<GameDate, float>(ManagerBehaviour<TimeManager>.instance.today, value));
+			if (itemDefinition != null && _items.TryGetValue(itemDefinition, out List<KeyValuePair<GameDate, float>> values))
+			{
+				values.Add(new KeyValuePair<GameDate, float>(ManagerBehaviour<TimeManager>.instance.today, value));
+			}
 		}
 	}
 }

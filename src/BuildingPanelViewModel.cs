@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace BelnoTor
@@ -8,5 +9,26 @@ namespace BelnoTor
 	public class BuildingPanelViewModel : MonoBehaviour
 	{
 		public Building building { get; set; }
+
+		private readonly Dictionary<BuildingPanelModule, BuildingPanelModule> _modules = new Dictionary<BuildingPanelModule, BuildingPanelModule>();
+
+		/// <summary>
+		/// Shows the module's content in the panel, made on first use, and hides the other modules.
+		/// </summary>
+		public BuildingPanelModule SelectModule(BuildingPanelModule module)
+		{
+			if (!_modules.TryGetValue(module, out BuildingPanelModule content))
+			{
+				content = Instantiate(module, transform);
+				_modules.Add(module, content);
+			}
+
+			foreach (BuildingPanelModule shown in _modules.Values)
+			{
+				shown.gameObject.SetActive(shown == content);
+			}
+
+			return content;
+		}
 	}
 }

@@ -30,6 +30,21 @@ namespace BelnoTor
 		}
 
 		/// <summary>
+		/// The first slot that has no destination, or null when every slot has one.
+		/// </summary>
+		public ManualDestinationSlot GetSlotWithoutDestination()
+		{
+			foreach (ManualDestinationSlot slot in slots)
+			{
+				if (slot.destination == null)
+				{
+					return slot;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
 		/// The first slot that has no destination, or a new slot when every slot has one.
 		/// </summary>
 		public ManualDestinationSlot GetOrAddSlotWithoutDestination()

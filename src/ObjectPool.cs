@@ -12,24 +12,32 @@ namespace BelnoTor
 		private readonly Stack<T> _free = new Stack<T>();
 		private readonly Func<T> _factory;
 		private readonly Action<T> _onReturn;
+		private readonly Action<T> _onGet;
 
-		public ObjectPool(Func<T> factory, Action<T> onReturn = null)
+		/// <summary>
+		/// onReturn runs on each object given back, onGet on each object handed out.
+		/// </summary>
+		public ObjectPool(Func<T> factory, Action<T> onReturn = null, Action<T> onGet = null)
 		{
 			_factory = factory;
 			_onReturn = onReturn;
+			_onGet = onGet;
 		}
 
 		public T Get()
 		{
+			T obj = null;
 			lock (_free)
 			{
 				if (_free.Count > 0)
 				{
-					return _free.Pop();
+					obj = _free.Pop();
 				}
 			}
 
-			return _factory();
+			obj = obj ?? _factory();
+			_onGet?.Invoke(obj);
+			return obj;
 		}
 
 		public void Return(T obj)
