@@ -198,27 +198,10 @@ namespace UnityEngine
 
 		public float speed { get; set; } = 1f;
 
-		private static uint[] crcTable;
-
 		/// <summary>The number the engine uses for a state or parameter name (a CRC-32 of its text).</summary>
 		public static int StringToHash(string name)
 		{
-			if (crcTable == null)
-			{
-				uint[] table = new uint[256];
-				for (uint n = 0; n < 256; n++)
-				{
-					uint c = n;
-					for (int k = 0; k < 8; k++)
-						c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
-					table[n] = c;
-				}
-				crcTable = table;
-			}
-			uint crc = 0xFFFFFFFFu;
-			foreach (byte b in Encoding.UTF8.GetBytes(name ?? string.Empty))
-				crc = crcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
-			return (int)(crc ^ 0xFFFFFFFFu);
+			return (int)(PngCodec.Crc(0xFFFFFFFFu, Encoding.UTF8.GetBytes(name ?? string.Empty)) ^ 0xFFFFFFFFu);
 		}
 
 		private LayerState Layer(int layer)

@@ -284,7 +284,8 @@ namespace UnityEngine
 			WriteInt(s, (int)crc);
 		}
 
-		private static uint Crc(uint crc, byte[] bytes)
+		/// <summary>Carries a CRC-32 (as PNG chunks and the animator's name hashes use it) over the bytes.</summary>
+		internal static uint Crc(uint crc, byte[] bytes)
 		{
 			if (crcTable == null)
 			{
