@@ -49,5 +49,19 @@ namespace BelnoTor
 			}
 			return result;
 		}
+
+		/// <summary>
+		/// The connections of the building to the named network, in their order.
+		/// </summary>
+		public IEnumerable<Connection> FindConnectionsForNetwork(string networkName)
+		{
+			foreach (Connection connection in this.connections)
+			{
+				if (connection.network == networkName)
+				{
+					yield return connection;
+				}
+			}
+		}
 	}
 }

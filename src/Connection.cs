@@ -34,6 +34,17 @@ namespace BelnoTor
 		/// </summary>
 		public bool preventDemolish;
 
+		/// <summary>
+		/// The game's network of that name; null when there is none.
+		/// </summary>
+		public ConnectivityNetwork networkManager
+		{
+			get
+			{
+				return ManagerBehaviour<ConnectivityNetworkManager>.instance.GetNetwork(this.network);
+			}
+		}
+
 		public Direction GetConnectionDirection(Direction extraRotation)
 		{
 			return Connection.Rotate(this.direction, extraRotation);

@@ -24,7 +24,7 @@ namespace BelnoTor
                 return;
             }
 
-            var visualized = HashSetPool<NetworkManager>.Get();
+            var visualized = HashSetPool<ConnectivityNetwork>.Get();
             
             for (int i = 0; i < fleets.Length; i++)
             {
@@ -34,7 +34,7 @@ namespace BelnoTor
                 // Only the first connection for a network is shown. Fleets sharing a network are
                 // drawn once, tracked by visualized.
                 var connection = connections.FindConnectionsForNetwork(vehiclePrefab.networkName).FirstOrDefault();
-                NetworkManager networkManager = connection != null ? connection.networkManager : null;
+                ConnectivityNetwork networkManager = connection != null ? connection.networkManager : null;
                 if (connection != null && networkManager != null && !visualized.Contains(networkManager))
                 {
                     var go = new GameObject($"{networkManager.networkName} visualization");
@@ -72,7 +72,7 @@ namespace BelnoTor
                 }
             }
 
-            HashSetPool<NetworkManager>.Return(visualized);
+            HashSetPool<ConnectivityNetwork>.Return(visualized);
         }
 
     }

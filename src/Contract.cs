@@ -57,6 +57,11 @@ namespace BelnoTor
 
 		public virtual bool completed => _delivered >= _amount;
 
+		/// <summary>
+		/// Still open: neither deprecated nor completed.
+		/// </summary>
+		public bool active => !_deprecated && !completed;
+
 		[SavegameSerialized]
 		protected IActor _issuer;
 		[SavegameSerialized]

@@ -2,7 +2,7 @@ namespace BelnoTor
 {
 	/// <summary>
 	/// A contract to deliver products by a due date for a price per unit; priceChange is the price's
-	/// difference to the market as a fraction.
+	/// difference to the market as a fraction, penalty the money owed when it is not delivered.
 	/// </summary>
 	[SavegameSpecialSerialized]
 	public class DeliveryContract : Contract
@@ -16,9 +16,14 @@ namespace BelnoTor
 		[SavegameSerialized]
 		private GameDate _dueDate;
 
+		[SavegameSerialized]
+		private float _penalty;
+
 		public float price => _price;
 
 		public float priceChange => _priceChange;
+
+		public float penalty => _penalty;
 
 		/// <summary>
 		/// Days left until the due date; 0 once it has passed.
@@ -27,12 +32,13 @@ namespace BelnoTor
 
 		public DeliveryContract() { }
 
-		public DeliveryContract(IActor issuer, int amount, ContractsTarget target, ProductDefinition product, float price, float priceChange, GameDate dueDate)
+		public DeliveryContract(IActor issuer, int amount, ContractsTarget target, ProductDefinition product, float price, float priceChange, GameDate dueDate, float penalty)
 			: base(issuer, amount, target, product)
 		{
 			_price = price;
 			_priceChange = priceChange;
 			_dueDate = dueDate;
+			_penalty = penalty;
 		}
 
 		public override string ToString()

@@ -30,5 +30,13 @@ namespace BelnoTor
 			}
 			return _pollution[tile];
 		}
+
+		/// <summary>
+		/// Lowers the tile's pollution by the amount, not below zero.
+		/// </summary>
+		public void Clean(int tile, float amount)
+		{
+			_pollution[tile] = Mathf.Max(0f, GetPollution(tile) - amount);
+		}
 	}
 }

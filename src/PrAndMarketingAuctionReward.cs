@@ -4,7 +4,8 @@ using UnityEngine;
 namespace BelnoTor
 {
 	/// <summary>
-	/// A settlement's PR and marketing event, whose effects go to the auction's winner.
+	/// A settlement's PR and marketing event, whose effects go to the auction's winner; the event
+	/// then runs in the settlement for the winner.
 	/// </summary>
 	[SavegameSpecialSerialized]
 	public class PrAndMarketingAuctionReward : IAuctionReward
@@ -32,6 +33,11 @@ namespace BelnoTor
 			foreach (PrAndMarketingEventEffect effect in rewardEvent.effects)
 			{
 				effect.type.Apply(actor, settlement);
+			}
+			PrAndMarketingEventSource eventSource = settlement.GetComponent<PrAndMarketingEventSource>();
+			if (eventSource)
+			{
+				eventSource.StartEvent(rewardEvent, actor);
 			}
 		}
 

@@ -1,10 +1,12 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace BelnoTor
 {
 	/// <summary>
-	/// A settlement shop: takes in the products it sells while its storage has room, and keeps a
-	/// record of each sale by seller, product, count and money.
+	/// A settlement shop: takes in the products it sells while its storage has room, buys what a
+	/// seller puts into its storage, and keeps a record of each sale by seller, product, count and
+	/// money.
 	/// </summary>
 	[SavegameEntityComponent]
 	public class Shop : BuildingBehaviour
@@ -56,6 +58,50 @@ namespace BelnoTor
 				return 0;
 			}
 			return storage.FreeSpace(product);
+		}
+
+		/// <summary>
+		/// Added to the price factor: the share of the product's slots that is still in demand,
+		/// less one, so an empty storage adds nothing and a full one takes the whole price. The same
+		/// for every seller.
+		/// </summary>
+		public float GetShopModifier(ProductDefinition product, IActor actor)
+		{
+			int slots = storage.GetSlots(product);
+			return slots > 0 ? (float) GetDemand(product, actor) / slots - 1f : -1f;
+		}
+
+		private void Awake()
+		{
+			storage.onPut += OnStoragePut;
+		}
+
+		private void OnDestroy()
+		{
+			storage.onPut -= OnStoragePut;
+		}
+
+		/// <summary>
+		/// A put by a seller is a sale: the owner pays the market price times
+		/// (1 + market modifier + shop modifier) times the seller's price modifier per unit, and
+		/// the sale is recorded and announced. Puts without an actor buy nothing.
+		/// </summary>
+		private void OnStoragePut(ProductDefinition product, int amount, IActor seller)
+		{
+			if (seller == null)
+			{
+				return;
+			}
+			float factor = (1f + ManagerBehaviour<GlobalMarket>.instance.GetPricingInfo(product).modifier + GetShopModifier(product, seller)) * seller.modifiers.GetProductPriceModifier(product, null);
+			int money = Mathf.RoundToInt(ManagerBehaviour<GlobalMarket>.instance.GetFinalPrice(product, seller) * factor * amount);
+			MoneyManager moneyManager = ManagerBehaviour<MoneyManager>.instance;
+			moneyManager.EasyMoneySend(building.GetOwner().money, seller.money, money, moneyManager.productTradeCategory, new Vector3?(transform.position), 0f);
+			RecordSale(seller, product, amount, money);
+			ManagerBehaviour<EventDispatcher>.instance.DispatchEvent(new GameActionPerformedEvent(new ProductSoldGameAction(seller, product, this), seller));
+			if (seller == Player.localPlayer)
+			{
+				ManagerBehaviour<EventDispatcher>.instance.DispatchEvent(new PlayersProductSoldByShopEvent(product, amount, money));
+			}
 		}
 
 		public int GetSoldCount(IActor actor, ProductDefinition product, GamePeriod period)

@@ -8,5 +8,9 @@ namespace BelnoTor
 	[SavegameGameDataObject(gameDataType = "vehicles")]
 	public class Vehicle : MonoBehaviour
 	{
+		/// <summary>
+		/// Name of the connectivity network the vehicle drives on.
+		/// </summary>
+		public string networkName;
 	}
 }

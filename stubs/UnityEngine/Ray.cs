@@ -36,6 +36,13 @@ namespace UnityEngine
 		private Vector3 m_Normal;
 		private float m_Distance;
 
+		/// <summary>The plane through inPoint facing inNormal.</summary>
+		public Plane(Vector3 inNormal, Vector3 inPoint)
+		{
+			m_Normal = inNormal.normalized;
+			m_Distance = -Vector3.Dot(m_Normal, inPoint);
+		}
+
 		public Vector3 normal { get => m_Normal; set => m_Normal = value; }
 
 		public float GetDistanceToPoint(Vector3 point) => Vector3.Dot(m_Normal, point) + m_Distance;
