@@ -6,7 +6,5 @@ namespace BelnoTor
 	public class ContractResultUIView
 	{
 		public float money;
-
-		public string moneyString => Currency.ToString(money, CurrencyFormat.AUTO);
 	}
 }

@@ -49,12 +49,10 @@ namespace BelnoTor
 		/// </summary>
 		public ManualDestinationSlot GetOrAddSlotWithoutDestination()
 		{
-			foreach (ManualDestinationSlot slot in slots)
+			ManualDestinationSlot slot = GetSlotWithoutDestination();
+			if (slot != null)
 			{
-				if (slot.destination == null)
-				{
-					return slot;
-				}
+				return slot;
 			}
 			var added = new ManualDestinationSlot { destinationManager = this };
 			slots.Add(added);

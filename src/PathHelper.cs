@@ -57,46 +57,35 @@ namespace BelnoTor
 
 		/// <summary>
 		/// What a tile of a vehicle path gives its waypoint: the tile, the point vehicles pass
-		/// (the tile centre until a lane is chosen), the plane of its ground, whether the step to
-		/// the next tile goes through a bridge or tunnel, and whether the tile is one-way.
+		/// (the tile centre until a lane is chosen), the plane of its ground and whether the tile
+		/// is one-way.
 		/// </summary>
 		public struct WaypointTileData
 		{
 			public int index;
 			public Vector3 position;
 			public Plane plane;
-			public bool isWormhole;
 			public bool isOneWay;
 		}
 
 		/// <summary>
 		/// Sideways distance of a lane's middle from the middle of the road, per lane.
 		/// </summary>
-		public const float LANE_OFFSET = 0.25f;
+		private const float LANE_OFFSET = 0.25f;
 
 		/// <summary>
-		/// Adds the waypoint data of each tile of the path, in order. Without a tunnel and bridge
-		/// module any step to a tile that is not a neighbour counts as a bridge or tunnel.
+		/// Adds the waypoint data of each tile of the path, in order.
 		/// </summary>
 		public static void GenerateWaypointData(List<int> path, ConnectivityNetwork network, TunnelBridgeModule tunnelBridge, OneWayTraversabilityModule oneWay, List<WaypointTileData> result)
 		{
 			for (int i = 0; i < path.Count; i++)
 			{
 				int tile = path[i];
-				bool isWormhole = false;
-				if (i + 1 < path.Count)
-				{
-					int exit;
-					isWormhole = tunnelBridge != null
-						? tunnelBridge.TryGetBridgeOrTunnelExit(tile, out exit) && exit == path[i + 1]
-						: !Tile.IsAdjacent(tile, path[i + 1]);
-				}
 				result.Add(new WaypointTileData
 				{
 					index = tile,
 					position = Tile.GetPositionTileCenter(tile),
 					plane = PathHelper.GetGroundPlane(tile),
-					isWormhole = isWormhole,
 					isOneWay = oneWay != null && oneWay.IsOneWayTile(tile)
 				});
 			}

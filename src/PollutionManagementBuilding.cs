@@ -1,5 +1,3 @@
-using UnityEngine;
-
 namespace BelnoTor
 {
 	/// <summary>
@@ -91,15 +89,11 @@ namespace BelnoTor
 		private void Clean(float amount)
 		{
 			Tile.GetCoordinates(building.tile, out int cx, out int cy);
-			for (int x = Mathf.Max(0, cx - range); x <= Mathf.Min(World.Size - 1, cx + range); x++)
+			foreach (int tile in TerrainHelper.GetTilesInRadius(cx, cy, range))
 			{
-				for (int y = Mathf.Max(0, cy - range); y <= Mathf.Min(World.Size - 1, cy + range); y++)
+				if (terrain == PollutionManager.Terrain.ALL || (terrain == PollutionManager.Terrain.WATER) == World.Water.IsWater(tile))
 				{
-					int tile = Tile.GetIndex(x, y);
-					if (terrain == PollutionManager.Terrain.ALL || (terrain == PollutionManager.Terrain.WATER) == World.Water.IsWater(tile))
-					{
-						ManagerBehaviour<PollutionManager>.instance.Clean(tile, amount);
-					}
+					ManagerBehaviour<PollutionManager>.instance.Clean(tile, amount);
 				}
 			}
 		}

@@ -92,12 +92,7 @@ namespace BelnoTor
 
 		private StandardDemolishableRenderer GetModelRenderer()
 		{
-			if (this.visualization == null)
-			{
-				return null;
-			}
-			StandardDemolishableRenderer renderer = this.visualization.GetComponent<StandardDemolishableRenderer>();
-			return renderer != null ? renderer : this.visualization.AddComponent<StandardDemolishableRenderer>();
+			return this.visualization != null ? this.visualization.GetOrAddComponent<StandardDemolishableRenderer>() : null;
 		}
 
 		public void Clear()

@@ -137,14 +137,11 @@ namespace BelnoTor
 
 		private static bool IsUnlockedForLocalPlayer(ProductDefinition product)
 		{
-			foreach (Recipe recipe in GameData.instance.GetAssets<Recipe>())
+			foreach (Recipe recipe in RecipeDatabase.instance.GetRecipes(product))
 			{
-				foreach (Product result in recipe.result.entries)
+				if (Player.localPlayer.techTree.IsRecipeUnlocked(recipe))
 				{
-					if (result.definition == product && Player.localPlayer.techTree.IsRecipeUnlocked(recipe))
-					{
-						return true;
-					}
+					return true;
 				}
 			}
 			return false;
