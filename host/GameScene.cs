@@ -62,12 +62,7 @@ namespace BelnoTor.Host
 			scene.managers.SetActive(false);
 			foreach (Type type in ManagerTypes)
 			{
-				Component manager = scene.managers.AddComponent(type);
-				string settings = System.IO.Path.Combine(Application.dataPath, "Scene", type.Name + ".json");
-				if (File.Exists(settings))
-				{
-					JsonUtility.FromJsonOverwrite(File.ReadAllText(settings), manager);
-				}
+				AddWithSettings(scene.managers, type);
 			}
 
 			GameModuleRepository repository = scene.managers.GetComponent<GameModuleRepository>();
@@ -92,7 +87,21 @@ namespace BelnoTor.Host
 			}
 
 			scene.speedControlsUi = CreateSpeedControlsUi(scene.managers.GetComponent<SpeedControls>());
+			BuildingUi.Create(scene.managers);
 			return scene;
+		}
+
+		/// <summary>Adds a component of the scene with its settings from data/Scene/TYPE.json, if there are any.</summary>
+		public static Component AddWithSettings(GameObject gameObject, Type type)
+		{
+			Component component = gameObject.AddComponent(type);
+			string settings = System.IO.Path.Combine(Application.dataPath, "Scene", type.Name + ".json");
+			if (File.Exists(settings))
+			{
+				JsonUtility.FromJsonOverwrite(File.ReadAllText(settings), component);
+			}
+
+			return component;
 		}
 
 		/// <summary>The speed buttons of the game's UI: one per speed level, and the pause button.</summary>

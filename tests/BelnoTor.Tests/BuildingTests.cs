@@ -1,0 +1,104 @@
+using System.Collections.Generic;
+using System.Linq;
+using BelnoTor.Host;
+using UnityEngine;
+using Xunit;
+
+namespace BelnoTor.Tests
+{
+	[Collection("Engine")]
+	public class BuildingTests
+	{
+		private static GameScene NewGame()
+		{
+			GameScene scene = GameSceneFixture.NewGame(7, 64, aiCount: 0);
+			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
+			return scene;
+		}
+
+		private static double Balance(IActor actor) => ManagerBehaviour<MoneyManager>.instance.GetBalance(actor.money);
+
+		private static ConstructionBarViewModel Bar => Object.FindObjectOfType<ConstructionBarViewModel>();
+
+		/// <summary>The entry of the open menu that builds the building of the given name.</summary>
+		private static BuildingConstructionBarMenuEntryViewModel Entry(string buildingName)
+		{
+			return Bar.menu.groups.SelectMany(g => g.entries).OfType<BuildingConstructionBarMenuEntryViewModel>().First(e => e.building.buildingName == buildingName);
+		}
+
+		/// <summary>A tile whose square of the given size around it is free land of one region.</summary>
+		private static int FreeTile(int size, int skip = 0)
+		{
+			WorldBlock block = ManagerBehaviour<World>.instance.block;
+			for (int y = 4; y < World.Size - 4; y++)
+			{
+				for (int x = 4; x < World.Size - 4; x++)
+				{
+					int tile = Tile.GetIndex(x, y);
+					Region region = RegionManager.instance.GetRegionByTile(tile);
+					bool free = true;
+					for (int dy = -size; dy <= size && free; dy++)
+					{
+						for (int dx = -size; dx <= size && free; dx++)
+						{
+							int t = Tile.GetIndex(x + dx, y + dy);
+							free = !block.IsBlocked(t, BlockReason.CantBuild) && RegionManager.instance.GetRegionByTile(t) == region;
+						}
+					}
+
+					if (free && skip-- == 0)
+					{
+						return tile;
+					}
+				}
+			}
+
+			return -1;
+		}
+
+		/// <summary>Points at the tile, as the camera sees it, and runs a frame.</summary>
+		private static void PointAt(int tile)
+		{
+			Input.SetMousePosition(Camera.main.WorldToScreenPoint(Tile.GetPosition(tile)));
+			EngineLoop.RunFrame();
+		}
+
+		/// <summary>Clicks the left button over the tile and runs frames until the click has done its work.</summary>
+		private static void ClickAt(int tile, int frames = 120)
+		{
+			PointAt(tile);
+			Input.SetMouseButton(0, true);
+			EngineLoop.RunFrame();
+			Input.SetMouseButton(0, false);
+			for (int i = 0; i < frames; i++)
+			{
+				EngineLoop.RunFrame();
+			}
+		}
+
+		private static Building PlaceHeadquarters()
+		{
+			int tile = FreeTile(2);
+			Entry("Headquarters").Invoke();
+			ClickAt(tile);
+			return Player.localPlayer.hq;
+		}
+
+		[Fact]
+		public void TheConstructionBarEntryPlacesABuildingForItsCost()
+		{
+			NewGame();
+			double before = Balance(Player.localPlayer);
+
+			// A new game opens the administrative menu for the headquarters.
+			Assert.True(Bar.menu.isOpen);
+			Building hq = PlaceHeadquarters();
+
+			Assert.NotNull(hq);
+			Assert.Same(Player.localPlayer, hq.buildingOwner);
+			Assert.Contains(hq, Player.localPlayer.buildings);
+			Assert.Equal(before - 20000, Balance(Player.localPlayer));
+			Assert.False(BuildBuildingMode.instance.enabled);
+		}
+	}
+}
