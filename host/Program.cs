@@ -31,6 +31,11 @@ namespace BelnoTor.Host
 				return 2;
 			}
 
+			if (ModLoading.Load(Console.WriteLine).loadingModsFailed)
+			{
+				return 1;
+			}
+
 			GameScene scene = GameScene.Build();
 			WGComposition composition = options.TryGetValue("composition", out string path) ? Resources.Load<WGComposition>(path) : null;
 			if (options.ContainsKey("composition") && !composition)

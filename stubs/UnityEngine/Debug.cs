@@ -14,7 +14,8 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool isDebugBuild => true;
+		/// <summary>The host runs as the released player, not a development build.</summary>
+		public static bool isDebugBuild => false;
 
 		public static void Log(object message)
 		{

@@ -31,12 +31,18 @@ namespace BelnoTor.Tests
 			return scene;
 		}
 
-		public static GameScene BuildScene()
+		/// <summary>The game scene; with a mods folder, after the host's mod loading from it.</summary>
+		public static GameScene BuildScene(string modsPath = null, Action<string> print = null)
 		{
 			EngineLoop.Reset();
 			if (GameData.instance)
 			{
 				UnityEngine.Object.DestroyImmediate(GameData.instance);
+			}
+
+			if (modsPath != null)
+			{
+				ModLoading.Load(print ?? (status => { }), modsPath);
 			}
 
 			return GameScene.Build();

@@ -1,0 +1,280 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BelnoTor.Host;
+using Newtonsoft.Json;
+using Steamworks;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace BelnoTor.Tests
+{
+	/// <summary>A test mod's code: records when the mod loader calls it.</summary>
+	public class RecordingMod : Mod
+	{
+		public static readonly List<string> calls = new List<string>();
+
+		public override void OnModWasLoaded()
+		{
+			calls.Add("loaded");
+		}
+
+		public override void OnAllModsLoaded()
+		{
+			calls.Add("all loaded");
+		}
+	}
+
+	/// <summary>
+	/// Mods from a temporary mods folder and workshop, loaded by the host's start; mod names carry
+	/// a tag of their own, since the enabled state and order persist in the player preferences.
+	/// </summary>
+	[Collection("Engine")]
+	public class ModTests : IDisposable
+	{
+		private const string SteelContent = @"[
+			{""type"": ""BelnoTor.ProductDefinition"", ""object"": {""name"": ""Steel"", ""displayName"": ""Steel""}},
+			{""type"": ""BelnoTor.Building"", ""object"": {""name"": ""SteelMill"", ""buildingName"": ""Steel mill"", ""baseCost"": 20000,
+				""spawnDust"": ""Dust"", ""topoXMaxOffset"": 1, ""topoYMaxOffset"": 1, ""connections"": [], ""restrictions"": []}},
+			{""type"": ""BelnoTor.Recipe"", ""object"": {""name"": ""SteelRecipe"", ""displayName"": ""Steel"", ""gameDays"": 2, ""requiredModules"": [""SteelMill""],
+				""ingredients"": [{""productName"": ""IronOre"", ""amount"": 2}], ""result"": [{""productName"": ""Steel"", ""amount"": 1}]}}
+		]";
+
+		private readonly string mods = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "belnotor-mods-" + Guid.NewGuid().ToString("N"));
+		private readonly string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+		private readonly List<string> printed = new List<string>();
+
+		public ModTests()
+		{
+			LocalSteam.workshopFolder = System.IO.Path.Combine(mods, "workshop");
+			Directory.CreateDirectory(mods);
+		}
+
+		public void Dispose()
+		{
+			LocalSteam.workshopFolder = null;
+			LocalSteam.SetDlcOwned(new AppId_t(0), false);
+			Directory.Delete(mods, true);
+		}
+
+		private string Name(string name)
+		{
+			return name + tag;
+		}
+
+		private string WriteMod(string folder, string name, string content = null, params string[] dependencies)
+		{
+			string path = System.IO.Path.Combine(mods, folder);
+			Directory.CreateDirectory(path);
+			if (name != null)
+			{
+				var desc = new ModDesc { name = Name(name), description = "A test mod", versionString = "1.0", dependencies = dependencies.Select(Name).ToList() };
+				File.WriteAllText(System.IO.Path.Combine(path, "desc.json"), JsonConvert.SerializeObject(desc));
+			}
+
+			if (content != null)
+			{
+				Directory.CreateDirectory(System.IO.Path.Combine(path, "content"));
+				File.WriteAllText(System.IO.Path.Combine(path, "content", "content.json"), content);
+			}
+
+			return path;
+		}
+
+		private ModLoader Load()
+		{
+			GameSceneFixture.BuildScene(mods, printed.Add);
+			return CachedManagerBehaviour<ModLoader>.instance;
+		}
+
+		private string[] Names(IEnumerable<ModInstance> instances)
+		{
+			return instances.Select(mod => mod.description.name.Replace(tag, "")).ToArray();
+		}
+
+		[Fact]
+		public void ModsLoadTheirCodeAssetsAndContentAndTheGameUsesTheirProductRecipeAndBuilding()
+		{
+			string steel = WriteMod("Steel", "Steel", SteelContent);
+			Directory.CreateDirectory(System.IO.Path.Combine(steel, "code"));
+			File.Copy(typeof(RecordingMod).Assembly.Location, System.IO.Path.Combine(steel, "code", "Recording.dll"));
+			Directory.CreateDirectory(System.IO.Path.Combine(steel, "assets"));
+			var icon = new Texture2D(2, 2);
+			File.WriteAllBytes(System.IO.Path.Combine(steel, "assets", "SteelIcon.png"), icon.EncodeToPNG());
+			RecordingMod.calls.Clear();
+
+			GameScene scene = GameSceneFixture.BuildScene(mods, printed.Add);
+			scene.StartNewGame(scene.CreateWorldParameters(7, 64, 2), GameScene.LoadDifficulty("Normal"));
+
+			Assert.Equal(new[] { "loaded", "all loaded" }, RecordingMod.calls);
+			Assert.Contains(printed, line => line.StartsWith("Loading mod " + Name("Steel")));
+			ModLoader loader = CachedManagerBehaviour<ModLoader>.instance;
+			Assert.NotNull(loader.assets.GetAsset<Sprite>("SteelIcon"));
+			ProductDefinition product = GameData.instance.GetAsset<ProductDefinition>("Steel");
+			Building mill = GameData.instance.GetAsset<Building>("SteelMill");
+			Assert.Equal("Steel mill", mill.buildingName);
+			Assert.NotNull(mill.spawnDust);
+			Recipe recipe = Assert.Single(RecipeDatabase.instance.GetRecipes(product));
+			Assert.Same(GameData.instance.GetAsset<ProductDefinition>("IronOre"), recipe.firstIngredient);
+			Assert.Equal(new[] { mill }, recipe.requiredModules);
+			Assert.True(scene.RunUntilWorldReady());
+			Assert.Same(product, GameData.instance.GetAsset<ProductDefinition>("Steel"));
+		}
+
+		[Fact]
+		public void IndependentModsFollowTheStoredOrderAndDependentModsComeAfterTheirDependencies()
+		{
+			WriteMod("A", "A");
+			WriteMod("B", "B", null, "C");
+			WriteMod("C", "C");
+			WriteMod("D", "D", null, "B");
+			ModLoader loader = Load();
+			List<ModInstance> independent = loader.allMods.Where(mod => mod.description.dependencies.Count == 0).OrderBy(mod => mod.description.name).ToList();
+			loader.SetModOrder(independent);
+			Assert.Equal(new[] { "A", "C", "B", "D" }, Names(Load().loadedMods));
+
+			independent.Reverse();
+			loader.SetModOrder(independent);
+
+			Assert.Equal(new[] { "C", "A", "B", "D" }, Names(Load().loadedMods));
+		}
+
+		[Fact]
+		public void AFolderWithoutDescIsSkipped()
+		{
+			WriteMod("NotAMod", null, SteelContent);
+			WriteMod("Steel", "Steel", SteelContent);
+
+			ModLoader loader = Load();
+
+			Assert.False(loader.loadingModsFailed);
+			Assert.Equal(new[] { "Steel" }, Names(loader.allMods));
+		}
+
+		[Fact]
+		public void ABrokenDescStopsLoadingAndThePopupShowsTheError()
+		{
+			WriteMod("Steel", "Steel", SteelContent);
+			File.WriteAllText(System.IO.Path.Combine(WriteMod("Broken", null), "desc.json"), "{ \"name\": ");
+
+			ModLoader loader = Load();
+
+			ErrorPopupViewModel popup = UnityEngine.Object.FindObjectOfType<ErrorPopupViewModel>();
+			Assert.True(loader.loadingModsFailed);
+			Assert.True(popup.visible);
+			Assert.False(popup.faultyModKnown);
+			Assert.Equal(System.IO.Path.Combine(mods, "Broken"), popup.modPath);
+			Assert.Empty(loader.loadedMods.SelectMany(mod => mod.mods));
+			Assert.Null(GameData.instance.GetAsset<ProductDefinition>("Steel"));
+			Assert.Contains(printed, line => line.StartsWith("Mod error at " + popup.modPath));
+		}
+
+		[Fact]
+		public void AMissingDependencyStopsLoadingShowsTheErrorAndDisablesTheMod()
+		{
+			WriteMod("Tools", "Tools", null, "Steel");
+
+			ModLoader loader = Load();
+
+			ErrorPopupViewModel popup = UnityEngine.Object.FindObjectOfType<ErrorPopupViewModel>();
+			Assert.True(popup.visible);
+			Assert.Equal(Name("Tools"), popup.modName);
+			Assert.Contains(Name("Steel"), popup.error);
+			Assert.Equal(new[] { "Tools" }, Names(Load().disabledMods));
+		}
+
+		[Fact]
+		public void ContentThatCannotBeReadIsReportedAndItsModDisabled()
+		{
+			WriteMod("Bad", "Bad", @"{""type"": ""BelnoTor.NoSuchThing"", ""object"": {}}");
+			WriteMod("Steel", "Steel", SteelContent);
+
+			ModLoader loader = Load();
+
+			ErrorPopupViewModel popup = UnityEngine.Object.FindObjectOfType<ErrorPopupViewModel>();
+			Assert.Equal(Name("Bad"), popup.modName);
+			Assert.Contains("BelnoTor.NoSuchThing", popup.error);
+			Assert.Null(GameData.instance.GetAsset<ProductDefinition>("Steel"));
+			ModLoader again = Load();
+			Assert.False(again.loadingModsFailed);
+			Assert.Equal(new[] { "Steel" }, Names(again.loadedMods));
+		}
+
+		[Fact]
+		public void TheModManagerListsReordersEnablesAndDisablesModsAndAsksForARestart()
+		{
+			WriteMod("A", "A");
+			WriteMod("B", "B");
+			WriteMod("Steel", "Steel", SteelContent);
+			Load();
+			MainMenu menu = CachedManagerBehaviour<MainMenu>.instance;
+			GameObject gameModes = menu.views.First(view => view.id == MainMenu.ViewId.GAME_MODES).root;
+			GameObject modManagerRoot = menu.views.First(view => view.id == MainMenu.ViewId.MOD_MANAGER).root;
+
+			gameModes.transform.Find("Mods").GetComponent<Button>().onClick.Invoke();
+
+			ModManagerViewModel modManager = modManagerRoot.GetComponent<ModManagerViewModel>();
+			Assert.True(modManagerRoot.activeSelf);
+			Assert.False(modManager._mainNavigation.gameObject.activeSelf);
+			string[] listed = modManager.mods.Select(mod => mod.name).ToArray();
+			Assert.Equal(new[] { "A", "B", "Steel" }.Select(Name), listed.OrderBy(name => name));
+			Assert.False(modManager.mods[0].canMoveUp);
+
+			modManager.MoveModDown(modManager.mods[0]);
+			modManager.mods.First(mod => mod.name == Name("Steel")).ToggleEnabledState();
+			modManagerRoot.transform.Find("Back").GetComponent<Button>().onClick.Invoke();
+
+			Assert.Equal(new[] { listed[1], listed[0], listed[2] }, modManager.mods.Select(mod => mod.name));
+			Assert.True(menu.dialog.gameObject.activeSelf);
+			Assert.Equal(menu.dialogs.modsChanged.title, menu.dialog.titleText.text);
+			menu.dialog.option2Button.onClick.Invoke();
+			Assert.True(gameModes.activeSelf);
+			Assert.False(modManagerRoot.activeSelf);
+
+			ModLoader restarted = Load();
+			Assert.Equal(new[] { listed[1], listed[0], listed[2] }.Where(name => name != Name("Steel")), restarted.loadedMods.Select(mod => mod.description.name));
+			Assert.Equal(new[] { "Steel" }, Names(restarted.disabledMods));
+			Assert.Null(GameData.instance.GetAsset<ProductDefinition>("Steel"));
+		}
+
+		[Fact]
+		public void LeavingTheModManagerWithoutChangesAsksNothing()
+		{
+			WriteMod("A", "A");
+			Load();
+			MainMenu menu = CachedManagerBehaviour<MainMenu>.instance;
+			menu.NavigateTo(MainMenu.ViewId.MOD_MANAGER);
+			GameObject modManagerRoot = menu.views.First(view => view.id == MainMenu.ViewId.MOD_MANAGER).root;
+
+			modManagerRoot.transform.Find("Back").GetComponent<Button>().onClick.Invoke();
+
+			Assert.False(menu.dialog.gameObject.activeSelf);
+			Assert.False(modManagerRoot.activeSelf);
+		}
+
+		[Fact]
+		public void WorkshopModsAreFoundThroughTheSubscribedItems()
+		{
+			WriteMod(System.IO.Path.Combine("workshop", "4711"), "Steel", SteelContent);
+
+			ModLoader loader = Load();
+
+			Assert.Equal(new[] { "Steel" }, Names(loader.loadedMods));
+			Assert.NotNull(GameData.instance.GetAsset<ProductDefinition>("Steel"));
+		}
+
+		[Fact]
+		public void AModuleWhoseDlcIsNotOwnedDoesNotLoadAndTheBaseModuleAlwaysDoes()
+		{
+			ModLoader loader = Load();
+
+			Assert.NotNull(loader.assets.GetAsset<GameObject>("Dust"));
+			Assert.Null(loader.assets.GetAsset<GameObject>("ExpansionVisualization"));
+
+			LocalSteam.SetDlcOwned(new AppId_t(0), true);
+			Assert.NotNull(Load().assets.GetAsset<GameObject>("ExpansionVisualization"));
+		}
+	}
+}
