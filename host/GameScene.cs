@@ -88,6 +88,7 @@ namespace BelnoTor.Host
 
 			scene.speedControlsUi = CreateSpeedControlsUi(scene.managers.GetComponent<SpeedControls>());
 			BuildingUi.Create(scene.managers);
+			ProductionUi.Build();
 			return scene;
 		}
 

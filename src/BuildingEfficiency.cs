@@ -7,7 +7,7 @@ namespace BelnoTor
 	/// How well a building works: its base efficiency times a multiplier that grows by
 	/// bonusPerUnlock for each of its efficiency unlocks its owner has researched.
 	/// </summary>
-	public class BuildingEfficiency : BuildingBehaviour
+	public class BuildingEfficiency : BuildingBehaviour, IQueryInfoProvider
 	{
 		public float baseEfficiency = 1f;
 
@@ -38,5 +38,10 @@ namespace BelnoTor
 		}
 
 		public float efficiency => Mathf.Max(0f, baseEfficiency * efficiencyMultiplier);
+
+		public void CollectParameters(List<IQueryParameter> parameters)
+		{
+			parameters.Add(new QueryParameter { name = "Efficiency", valueGetter = context => efficiency.ToString("P0") });
+		}
 	}
 }

@@ -1,13 +1,54 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace BelnoTor
 {
 	/// <summary>
-	/// Destinations the player set by hand for the building's deliveries, one per slot.
+	/// Destinations the player set by hand for the building's deliveries, one per slot. At the end
+	/// of each day every slot with a product and a destination that is not paused moves what the
+	/// building holds of the product above minStoredAtSource to the destination, as far as the
+	/// destination has room and holds less than maxAcceptedAtDestination; the owner is the putter,
+	/// so a shop buys it.
 	/// </summary>
 	public class ManualDestinationManager : BuildingBehaviour
 	{
 		public List<ManualDestinationSlot> slots = new List<ManualDestinationSlot>();
+
+		private void Start()
+		{
+			ManagerBehaviour<TimeManager>.instance.onDayEnd += Deliver;
+		}
+
+		private void OnDestroy()
+		{
+			if (ManagerBehaviour<TimeManager>.instance)
+			{
+				ManagerBehaviour<TimeManager>.instance.onDayEnd -= Deliver;
+			}
+		}
+
+		private void Deliver(GameDate today)
+		{
+			IActor owner = building.buildingOwner;
+			foreach (ManualDestinationSlot slot in slots)
+			{
+				if (!slot.hasValidDestinationAndProduct || slot.paused || storage == null || slot.destination.storage == null)
+				{
+					continue;
+				}
+				IProductStorage target = slot.destination.storage;
+				int room = target.FreeSpace(slot.product);
+				if (slot.maxAcceptedAtDestination > 0)
+				{
+					room = Mathf.Min(room, slot.maxAcceptedAtDestination - target.Count(slot.product));
+				}
+				int amount = Mathf.Min(storage.Count(slot.product) - slot.minStoredAtSource, room);
+				if (amount > 0)
+				{
+					target.Put(slot.product, storage.Pull(slot.product, amount, owner), owner);
+				}
+			}
+		}
 
 		public bool HasSlot(ProductDefinition product, BuildingLogistics destination)
 		{

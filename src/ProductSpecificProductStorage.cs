@@ -11,7 +11,7 @@ namespace BelnoTor {
   /// so missing keys read as zero.
   /// </summary>
   [SavegameEntityComponent]
-  public class ProductSpecificProductStorage : MonoBehaviour, IProductStorage, IBuildingCreatedCallbackReceiver {
+  public class ProductSpecificProductStorage : MonoBehaviour, IProductStorage, IBuildingCreatedCallbackReceiver, IQueryInfoProvider {
     [SavegameSerialized] private StorageSavegameDictionary _storage = new StorageSavegameDictionary();
     [SavegameSerialized] private MaxAcceptedDictionary _maxAcceptedMap = new MaxAcceptedDictionary();
     [SavegameSerialized] private ReservationsSavegameHashset _reservations = new ReservationsSavegameHashset();
@@ -410,6 +410,15 @@ namespace BelnoTor {
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() {
       return GetEnumerator();
+    }
+
+    /// <summary>
+    /// The query tool shows each stored product with its amount and the slots.
+    /// </summary>
+    public void CollectParameters(List<IQueryParameter> parameters) {
+      parameters.Add(new QueryParameter {
+        name = "Storage", valueGetter = context => string.Join(", ", this.Select(p => p.definition.productName + " " + p.amount + "/" + slots))
+      });
     }
 
     public void OnCreated(Building building) {

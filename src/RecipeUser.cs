@@ -5,10 +5,12 @@ namespace BelnoTor
 	/// <summary>
 	/// A building that makes products by a recipe. At the end of each day it works on the
 	/// current recipe; after the recipe's days it takes the ingredients from the building's
-	/// storage and puts the results there, and remembers what it made on which day.
+	/// storage and puts the results there, and remembers what it made on which day. A recipe the
+	/// owner has not unlocked does not run; a harvester's recipe needs a node of its first result in
+	/// range and mines the results from it.
 	/// </summary>
 	[SavegameEntityComponent]
-	public class RecipeUser : BuildingBehaviour, IDiscoverable
+	public class RecipeUser : BuildingBehaviour, IDiscoverable, IQueryInfoProvider
 	{
 		public Recipe[] availableRecipes = new Recipe[0];
 
@@ -65,7 +67,10 @@ namespace BelnoTor
 		{
 			Recipe recipe = this._currentRecipe;
 			IProductStorage productStorage = base.storage;
-			bool canWork = recipe != null && productStorage != null && base.building.IsStateFlagSet(BuildingStateFlags.UserEnabled) && this.HasIngredients(productStorage, recipe);
+			IActor owner = base.building.buildingOwner;
+			Harvester harvester = base.building.harvester;
+			bool canWork = recipe != null && productStorage != null && base.building.IsStateFlagSet(BuildingStateFlags.UserEnabled) && this.HasIngredients(productStorage, recipe)
+				&& (owner?.techTree == null || owner.techTree.IsRecipeUnlocked(recipe)) && (!harvester || harvester.HasResource(recipe.firstResult));
 			base.building.SetStateFlag(BuildingStateFlags.CanWork, canWork);
 			base.building.SetStateFlag(BuildingStateFlags.IsWorking, canWork);
 			if (!canWork)
@@ -78,13 +83,16 @@ namespace BelnoTor
 				return;
 			}
 			this._progressDays = 0f;
-			IActor owner = base.building.buildingOwner;
 			foreach (Product ingredient in recipe.ingredients)
 			{
 				productStorage.Pull(ingredient.definition, ingredient.amount, owner);
 			}
 			foreach (Product result in recipe.result)
 			{
+				if (harvester)
+				{
+					harvester.Harvest(result.amount);
+				}
 				int put = productStorage.Put(result.definition, result.amount, owner);
 				if (put > 0)
 				{
@@ -103,6 +111,14 @@ namespace BelnoTor
 				}
 			}
 			return true;
+		}
+
+		/// <summary>
+		/// The query tool shows the recipe and the days worked on it.
+		/// </summary>
+		public void CollectParameters(List<IQueryParameter> parameters)
+		{
+			parameters.Add(new QueryParameter { name = "Recipe", valueGetter = context => this._currentRecipe ? this._currentRecipe.Title + " (" + this._progressDays + "/" + this._currentRecipe.gameDays + " days)" : "None" });
 		}
 
 		/// <summary>

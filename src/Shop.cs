@@ -61,14 +61,19 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Added to the price factor: the share of the product's slots that is still in demand,
-		/// less one, so an empty storage adds nothing and a full one takes the whole price. The same
-		/// for every seller.
+		/// Added to the price factor (see SellingCondition and OnStoragePut): the share of the
+		/// product's slots that is still in demand, less one, so an empty storage adds nothing and a
+		/// full one takes the whole price. The same for every seller.
 		/// </summary>
 		public float GetShopModifier(ProductDefinition product, IActor actor)
 		{
+			return GetShopModifier(product, GetDemand(product, actor));
+		}
+
+		private float GetShopModifier(ProductDefinition product, int demand)
+		{
 			int slots = storage.GetSlots(product);
-			return slots > 0 ? (float) GetDemand(product, actor) / slots - 1f : -1f;
+			return slots > 0 ? (float) demand / slots - 1f : -1f;
 		}
 
 		private void Awake()
@@ -84,7 +89,9 @@ namespace BelnoTor
 		/// <summary>
 		/// A put by a seller is a sale: the owner pays the market price times
 		/// (1 + market modifier + shop modifier) times the seller's price modifier per unit, and
-		/// the sale is recorded and announced. Puts without an actor buy nothing.
+		/// the sale is recorded and announced. The shop modifier is the one of the demand before
+		/// the put, so goods that fill an empty shop sell at the full price. Puts without an actor
+		/// buy nothing.
 		/// </summary>
 		private void OnStoragePut(ProductDefinition product, int amount, IActor seller)
 		{
@@ -92,7 +99,8 @@ namespace BelnoTor
 			{
 				return;
 			}
-			float factor = (1f + ManagerBehaviour<GlobalMarket>.instance.GetPricingInfo(product).modifier + GetShopModifier(product, seller)) * seller.modifiers.GetProductPriceModifier(product, null);
+			int demandBefore = sold.Contains(product) ? Mathf.Min(storage.GetSlots(product), GetDemand(product, seller) + amount) : 0;
+			float factor = (1f + ManagerBehaviour<GlobalMarket>.instance.GetPricingInfo(product).modifier + GetShopModifier(product, demandBefore)) * seller.modifiers.GetProductPriceModifier(product, null);
 			int money = Mathf.RoundToInt(ManagerBehaviour<GlobalMarket>.instance.GetFinalPrice(product, seller) * factor * amount);
 			MoneyManager moneyManager = ManagerBehaviour<MoneyManager>.instance;
 			moneyManager.EasyMoneySend(building.GetOwner().money, seller.money, money, moneyManager.productTradeCategory, new Vector3?(transform.position), 0f);

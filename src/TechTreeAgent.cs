@@ -17,7 +17,20 @@ namespace BelnoTor
 
 		public event Action<TechTreeUnlock> onUnlocked;
 
-		public TechTreeResearch research => _research ?? (_research = new TechTreeResearch(this));
+		public TechTreeResearch research => _research ?? (_research = new TechTreeResearch(this, actor));
+
+		private void Start()
+		{
+			ManagerBehaviour<TimeManager>.instance.onDayEnd += research.OnDayEnd;
+		}
+
+		private void OnDestroy()
+		{
+			if (ManagerBehaviour<TimeManager>.instance)
+			{
+				ManagerBehaviour<TimeManager>.instance.onDayEnd -= research.OnDayEnd;
+			}
+		}
 
 		public bool IsUnlocked(TechTreeUnlock unlock)
 		{

@@ -24,6 +24,12 @@ namespace BelnoTor
 			set { _isEnabled = value; }
 		}
 
+		/// <summary>
+		/// The bill category of research payments.
+		/// </summary>
+		[GameDataObjectProperty(typeof(MoneyBillCategory))]
+		public MoneyBillCategory researchCategory;
+
 		public bool isInitialized { get; private set; }
 
 		public event Action<TechTreeManager, bool> initialized;

@@ -6,7 +6,7 @@ namespace BelnoTor
 {
 	/// <summary>
 	/// One technology of the tech tree; it can sit in several trees and needs its required unlocks
-	/// first.
+	/// first. Researching it costs researchCost and takes researchDays.
 	/// </summary>
 	[SavegameGameDataObject(gameDataType = "techTreeUnlocks")]
 	public class TechTreeUnlock : ScriptableObject
@@ -19,6 +19,12 @@ namespace BelnoTor
 		}
 
 		public int tier;
+
+		/// <summary>
+		/// Money paid when the research starts, and the days it then takes.
+		/// </summary>
+		public double researchCost;
+		public int researchDays = 1;
 		public List<TechTreePlacement> trees = new List<TechTreePlacement>();
 
 		[GameDataObjectProperty(typeof(TechTreeUnlock))]

@@ -1,0 +1,41 @@
+using UI.DataBindings;
+using UnityEngine;
+
+namespace BelnoTor.Host
+{
+	/// <summary>
+	/// The production objects of the game scene: the query tool's window, a building panel with the
+	/// storage and pollution cleaning modules, and the research tab, each closed until the player
+	/// opens it.
+	/// </summary>
+	public static class ProductionUi
+	{
+		public static void Build()
+		{
+			var queryTool = new GameObject("QueryToolUI");
+			queryTool.SetActive(false);
+			QueryToolUI ui = queryTool.AddComponent<QueryToolUI>();
+			queryTool.AddComponent<QueryTool>();
+			ui.window = new GameObject("Window");
+			ui.window.transform.SetParent(queryTool.transform, false);
+			ui.window.SetActive(false);
+			ui.listLeaf = ui.window.AddComponent<DataBindingListLeaf>();
+			ui.listLeaf.source = ui;
+			ui.listLeaf.path = nameof(QueryToolUI.parameters);
+			var parameter = new GameObject("Parameter");
+			parameter.SetActive(false);
+			parameter.transform.SetParent(queryTool.transform, false);
+			ui.listLeaf.elementPrefab = parameter.AddComponent<DataBindingListElement>();
+			queryTool.SetActive(true);
+
+			var panel = new GameObject("BuildingPanel", typeof(BuildingPanelViewModel));
+			panel.SetActive(false);
+			new GameObject("Storage", typeof(ProductStorageUIView)).transform.SetParent(panel.transform, false);
+			new GameObject("Pollution", typeof(PollutionUIView)).transform.SetParent(panel.transform, false);
+
+			var research = new GameObject("ResearchPanel");
+			research.SetActive(false);
+			research.AddComponent<ResearchPanelViewModel>();
+		}
+	}
+}

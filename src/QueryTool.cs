@@ -1,0 +1,22 @@
+using UnityEngine;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// Beside the QueryToolUI: while its window is open, the building under the pointer is the one
+	/// whose information it shows.
+	/// </summary>
+	public class QueryTool : MonoBehaviour
+	{
+		private void Update()
+		{
+			QueryToolUI ui = ManagerBehaviour<QueryToolUI>.instance;
+			int tile = MousePos.tileIndex;
+			if (!ui.active || tile < 0 || !ManagerBehaviour<BuildingManager>.instance.TryGetBuilding(tile, out Building building) || ui.currentContext == building)
+			{
+				return;
+			}
+			ui.ShowInfo(new QueryInfo { title = building.buildingName }, null, building);
+		}
+	}
+}
