@@ -9,6 +9,23 @@ namespace BelnoTor.Tests
 	[Collection("Engine")]
 	public class BuildingTests
 	{
+		private static void PressKey(KeyCode key)
+		{
+			Input.SetKey(key, true);
+			EngineLoop.RunFrame();
+			Input.SetKey(key, false);
+			EngineLoop.RunFrame();
+		}
+
+		private static Building PlaceHarvester(Region region)
+		{
+			RunCommand("Gatherers");
+			Entry("Harvester").Invoke();
+			int tile = FreeTile(2, r => r == region);
+			ClickAt(tile);
+			return ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
+		}
+
 		private static GameScene NewGame()
 		{
 			GameScene scene = GameSceneFixture.NewGame(7, 64, aiCount: 0);
@@ -26,8 +43,8 @@ namespace BelnoTor.Tests
 			return Bar.menu.groups.SelectMany(g => g.entries).OfType<BuildingConstructionBarMenuEntryViewModel>().First(e => e.building.buildingName == buildingName);
 		}
 
-		/// <summary>A tile whose square of the given size around it is free land of one region.</summary>
-		private static int FreeTile(int size, int skip = 0)
+		/// <summary>A tile whose square of the given size around it is free land of one region that passes the test.</summary>
+		private static int FreeTile(int size, System.Func<Region, bool> regionTest = null)
 		{
 			WorldBlock block = ManagerBehaviour<World>.instance.block;
 			for (int y = 4; y < World.Size - 4; y++)
@@ -46,7 +63,7 @@ namespace BelnoTor.Tests
 						}
 					}
 
-					if (free && skip-- == 0)
+					if (free && (regionTest == null || regionTest(region)))
 					{
 						return tile;
 					}
@@ -76,6 +93,14 @@ namespace BelnoTor.Tests
 			}
 		}
 
+		/// <summary>Runs the command of the construction bar as its button does.</summary>
+		private static void RunCommand(string commandName)
+		{
+			Bar.commands.First(c => c.command.commandName == commandName).Execute();
+		}
+
+		private static string Tooltip => SimpleTooltip.instance.text;
+
 		private static Building PlaceHeadquarters()
 		{
 			int tile = FreeTile(2);
@@ -99,6 +124,61 @@ namespace BelnoTor.Tests
 			Assert.Contains(hq, Player.localPlayer.buildings);
 			Assert.Equal(before - 20000, Balance(Player.localPlayer));
 			Assert.False(BuildBuildingMode.instance.enabled);
+		}
+	
+		[Fact]
+		public void ABlockedTileAMissingPermitOrTooLittleMoneyRefusesWithItsReasonAndTakesNothing()
+		{
+			NewGame();
+			Building hq = PlaceHeadquarters();
+			RunCommand("Gatherers");
+			Entry("Harvester").Invoke();
+			double before = Balance(Player.localPlayer);
+
+			ClickAt(hq.tile);
+			Assert.Contains("THE GROUND IS BLOCKED", Tooltip);
+
+			ClickAt(FreeTile(2, r => r != hq.region));
+			Assert.Contains("YOU NEED THE FULL PERMIT OF THIS REGION", Tooltip);
+			Assert.Equal(before, Balance(Player.localPlayer));
+
+			ManagerBehaviour<MoneyManager>.instance.EasyMoneySend(Player.localPlayer.money, State.instance.money, before - 100, ManagerBehaviour<MoneyManager>.instance.buildingConstructionCategory);
+			ClickAt(FreeTile(2, r => r == hq.region));
+			Assert.Contains("YOU CANNOT AFFORD THIS", Tooltip);
+
+			Assert.Equal(100, Balance(Player.localPlayer));
+			Assert.Equal(1, Player.localPlayer.buildings.count);
+			Assert.True(BuildBuildingMode.instance.enabled);
+		}
+	
+		[Fact]
+		public void UndoWhilePausedRemovesTheLastPlacedBuildingAndRefundsItUntilTheGameRuns()
+		{
+			GameScene scene = NewGame();
+			Building hq = PlaceHeadquarters();
+			scene.speedControlsUi.SetLevel(-1);
+			EngineLoop.RunFrame();
+			double before = Balance(Player.localPlayer);
+			Building first = PlaceHarvester(hq.region);
+			double afterFirst = Balance(Player.localPlayer);
+			Building second = PlaceHarvester(hq.region);
+			Assert.True(first && second && first != second);
+
+			PressKey(KeyCode.Backspace);
+			Assert.False(second);
+			Assert.True(first);
+			Assert.Equal(afterFirst, Balance(Player.localPlayer));
+
+			RunCommand("Undo");
+			Assert.False(first);
+			Assert.Equal(before, Balance(Player.localPlayer));
+
+			PlaceHarvester(hq.region);
+			Assert.True(ManagerBehaviour<BuildModeUndo>.instance.canUndo);
+			scene.speedControlsUi.SetLevel(0);
+			EngineLoop.RunFrame();
+			Assert.False(ManagerBehaviour<BuildModeUndo>.instance.canUndo);
+			Assert.False(Bar.commands.First(c => c.command.commandName == "Undo").isEnabled);
 		}
 	}
 }
