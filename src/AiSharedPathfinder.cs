@@ -5,7 +5,8 @@ namespace BelnoTor
 {
 	/// <summary>
 	/// Finds where roads can be laid: A* over the tiles in the four straight directions, cheap
-	/// along existing and planned roads, impossible through tiles roads cannot be built on.
+	/// along existing and planned roads, impossible through tiles roads cannot be built on, and
+	/// across water or through hills by the bridges and tunnels the terrain allows.
 	/// </summary>
 	public class AiSharedPathfinder : ScriptableObject, IAiSharedPathfinder
 	{
@@ -26,13 +27,18 @@ namespace BelnoTor
 		/// </summary>
 		public int borderCandidates = 8;
 
+		/// <summary>
+		/// Cost of each tile a bridge or tunnel spans.
+		/// </summary>
+		public int bridgeStepCost = 30;
+
 		private PathfinderInstance _pathfinder;
 		private List<int> _blockedTiles;
 		private readonly HashSet<int> _plannedTiles = new HashSet<int>();
 
 		public void Initialize()
 		{
-			var graph = new WorldJITPathfinderGraph(GetCost, null, Tile.dir4I);
+			var graph = new WorldJITPathfinderGraph(GetCost, GetWormholes, Tile.dir4I);
 			var arguments = new PathfinderArguments
 			{
 				heuristics = Pathfinding.ManhattanHeuristic,
@@ -175,7 +181,23 @@ namespace BelnoTor
 				return int.MaxValue;
 			}
 
+			if (!Tile.IsAdjacent(from, to))
+			{
+				return bridgeStepCost * Tile.AxisDistance(from, to);
+			}
+
 			return (blocked & BlockReason.Slope) != 0 ? Pathfinding.StepCost + slopeStepCost : Pathfinding.StepCost;
+		}
+
+		private void GetWormholes(int tile, List<int> result)
+		{
+			for (int direction = 0; direction < 4; direction++)
+			{
+				if (ManagerBehaviour<WormholeManager>.instance.TryGetWormhole(tile, direction, out WormholeType type, out int exit))
+				{
+					result.Add(exit);
+				}
+			}
 		}
 	}
 }

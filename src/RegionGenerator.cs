@@ -33,11 +33,10 @@ namespace BelnoTor
             // 1. Collect all potential tiles for the center of the region
 
             Int2 tile = Int2.zero;
-            // Starts at one step in, not at zero, so no candidate sits on the world edge; y stops
-            // below World.Size while x may reach it.
+            // Starts at one step in, not at zero, so no candidate sits on the world edge.
             for (tile.y = tileEvaluationParameters.samplingStep; tile.y < World.Size; tile.y += tileEvaluationParameters.samplingStep)
             {
-                for (tile.x = tileEvaluationParameters.samplingStep; tile.x <= World.Size; tile.x += tileEvaluationParameters.samplingStep)
+                for (tile.x = tileEvaluationParameters.samplingStep; tile.x < World.Size; tile.x += tileEvaluationParameters.samplingStep)
                 {
                     // Linear scan over groups per sample; each group's tiles is a HashSet, so each
                     // Contains check is cheap.

@@ -8,11 +8,6 @@ namespace BelnoTor
 	/// </summary>
 	public class TunnelBridgeModule : ConnectivityNetworkLayerModule
 	{
-		/// <summary>
-		/// The kind of link that placed paths create for their jumps.
-		/// </summary>
-		public WormholeType placingType = WormholeType.BRIDGE;
-
 		public double bridgeTileCost = 100.0;
 		public double tunnelTileCost = 150.0;
 
@@ -31,7 +26,7 @@ namespace BelnoTor
 			{
 				if (!Tile.IsAdjacent(path[i - 1], path[i]) && Tile.GetDirectionNonAdjacent(path[i - 1], path[i]) < 4)
 				{
-					AddWormhole(path[i - 1], path[i], placingType);
+					AddWormhole(path[i - 1], path[i], WormholeManager.GetLinkType(path[i - 1], path[i]));
 				}
 			}
 		}
@@ -53,6 +48,14 @@ namespace BelnoTor
 			{
 				lst.Add(exit);
 			}
+		}
+
+		/// <summary>
+		/// Vehicles cross a built link as they would the tiles it spans.
+		/// </summary>
+		public override int OnVehiclePathfinderGetCost(int from, int to, int currentCost)
+		{
+			return _exitByEntrance.TryGetValue(from, out int exit) && exit == to ? Pathfinding.StepCost * Tile.AxisDistance(from, to) : currentCost;
 		}
 
 		public override void OnBuildPathfinderGetAdditionalConnections(int tile, List<int> lst)
@@ -86,7 +89,8 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Price of the jumps of the path that are not built yet, as links of placingType.
+		/// Price of the jumps of the path that are not built yet, as the bridges or tunnels the
+		/// terrain between asks for.
 		/// </summary>
 		public override double GetPathCost(List<int> path)
 		{
@@ -95,7 +99,7 @@ namespace BelnoTor
 			{
 				if (!Tile.IsAdjacent(path[i - 1], path[i]) && !(_exitByEntrance.TryGetValue(path[i - 1], out int exit) && exit == path[i]))
 				{
-					cost += CalculateWormholeCost(path[i - 1], path[i], placingType);
+					cost += CalculateWormholeCost(path[i - 1], path[i], WormholeManager.GetLinkType(path[i - 1], path[i]));
 				}
 			}
 
@@ -145,6 +149,8 @@ namespace BelnoTor
 			_exitByEntrance[exit] = entrance;
 			_typeByEntrance[entrance] = type;
 			_typeByEntrance[exit] = type;
+			layer.QueueTileCacheUpdate(entrance);
+			layer.QueueTileCacheUpdate(exit);
 		}
 
 		private static bool IsOnSegment(int tile, int start, int end)

@@ -17,6 +17,24 @@ namespace BelnoTor
 		/// </summary>
 		public bool TryGetWormholeAtLocation(int tile, out WormholeType type, out int exit)
 		{
+			for (int direction = 0; direction < 4; direction++)
+			{
+				if (TryGetWormhole(tile, direction, out type, out exit))
+				{
+					return true;
+				}
+			}
+			type = WormholeType.None;
+			exit = -1;
+			return false;
+		}
+
+		/// <summary>
+		/// The wormhole from the tile in one straight direction: over water or through higher
+		/// ground to the first tile of the same height a network may be built on.
+		/// </summary>
+		public bool TryGetWormhole(int tile, int direction, out WormholeType type, out int exit)
+		{
 			type = WormholeType.None;
 			exit = -1;
 			if (!Tile.IsValid(tile) || World.Block.IsBlocked(tile, BlockReason.CantBuildNetwork))
@@ -25,42 +43,57 @@ namespace BelnoTor
 			}
 			int height = World.Height.GetEdgeMaxHeight(tile);
 			Tile.GetCoordinates(tile, out int x, out int y);
-			for (int direction = 0; direction < 4; direction++)
+			WormholeType found = WormholeType.None;
+			for (int step = 1; step <= maxWormholeLength; step++)
 			{
-				WormholeType found = WormholeType.None;
-				for (int step = 1; step <= maxWormholeLength; step++)
+				int nx = x + Tile.dirX[direction] * step;
+				int ny = y + Tile.dirY[direction] * step;
+				if (!Tile.IsValid(nx, ny))
 				{
-					int nx = x + Tile.dirX[direction] * step;
-					int ny = y + Tile.dirY[direction] * step;
-					if (!Tile.IsValid(nx, ny))
-					{
-						break;
-					}
-					int next = Tile.GetIndex(nx, ny);
-					WormholeType kind = GetObstacle(next, height);
-					if (step == 1)
-					{
-						found = kind;
-						if (found == WormholeType.None)
-						{
-							break;
-						}
-						continue;
-					}
-					if (kind == found)
-					{
-						continue;
-					}
-					if (kind == WormholeType.None && World.Height.GetEdgeMaxHeight(next) == height && !World.Block.IsBlocked(next, BlockReason.CantBuildNetwork))
-					{
-						type = found;
-						exit = next;
-						return true;
-					}
-					break;
+					return false;
 				}
+				int next = Tile.GetIndex(nx, ny);
+				WormholeType kind = GetObstacle(next, height);
+				if (step == 1)
+				{
+					found = kind;
+					if (found == WormholeType.None)
+					{
+						return false;
+					}
+					continue;
+				}
+				if (kind == found)
+				{
+					continue;
+				}
+				if (kind == WormholeType.None && World.Height.GetEdgeMaxHeight(next) == height && !World.Block.IsBlocked(next, BlockReason.CantBuildNetwork))
+				{
+					type = found;
+					exit = next;
+					return true;
+				}
+				return false;
 			}
 			return false;
+		}
+
+		/// <summary>
+		/// What lies between two tiles in line: a bridge over water or lower ground, a tunnel
+		/// through ground higher than the entrance.
+		/// </summary>
+		public static WormholeType GetLinkType(int entrance, int exit)
+		{
+			int height = World.Height.GetEdgeMaxHeight(entrance);
+			Direction direction = (Direction)Tile.GetDirectionNonAdjacent(entrance, exit);
+			for (int tile = Tile.Move(entrance, direction); tile != exit; tile = Tile.Move(tile, direction))
+			{
+				if (GetObstacle(tile, height) == WormholeType.TUNNEL)
+				{
+					return WormholeType.TUNNEL;
+				}
+			}
+			return WormholeType.BRIDGE;
 		}
 
 		private static WormholeType GetObstacle(int tile, int height)
