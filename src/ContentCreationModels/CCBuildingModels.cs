@@ -164,6 +164,10 @@ namespace BelnoTor.ContentCreationModels
 			obj.buildingPanelHeaderImage = new ThemedSprite(ContentCreationUtil.ResolveAsset<Sprite>(headerImage));
 			obj.placementAudioEvent = new ThemedAudioEvent(CreatePlacementAudioEvent());
 			obj.category = ContentCreationUtil.ResolveGameDataAsset<DataCategory>(category);
+			if (tags != null)
+			{
+				obj.tags = ContentCreationUtil.ResolveGameDataAssets<BuildingTag>(tags).ToArray();
+			}
 			obj.onlyEnabledOnBuildingRunning = onlyEnabledOnBuildingRunning
 				.Select(x => Utils.FindChildWithNameStartingWith(go, x)).Where(x => x).Select(x => x.gameObject).ToArray();
 			// Constructed buildings start with no state flags set.

@@ -44,6 +44,7 @@ namespace BelnoTor.ContentCreationModels
             obj.category = ContentCreationUtil.ResolveGameDataAsset<DataCategory>(category);
             obj.icon = ContentCreationUtil.ResolveGameDataAsset<UnityEngine.Sprite>(icon);
             obj.svgIcon = ContentCreationUtil.ResolveAsset<SVGImporter.SVGAsset>(svgIcon);
+            obj.visualRepresentation = ContentCreationUtil.ResolveAsset<UnityEngine.GameObject>(visualRepresentation);
             // The price is a reference to a Formula asset named by priceFormula, not a number.
             obj.price = ContentCreationUtil.ResolveGameDataAsset<Formula>(priceFormula);
         }

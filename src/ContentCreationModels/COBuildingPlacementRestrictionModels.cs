@@ -52,6 +52,16 @@ namespace BelnoTor.ContentCreationModels
 		public bool validateConnectionTiles = true;
 		public bool validateAffectedTilesWithNoTag = true;
 		public string waterTag = "Water";
+
+		public override void LoadData()
+		{
+			base.LoadData();
+
+			obj.minimumWaterDepth = minimumWaterDepth;
+			obj.validateConnectionTiles = validateConnectionTiles;
+			obj.validateAffectedTilesWithNoTag = validateAffectedTilesWithNoTag;
+			obj.waterTag = waterTag;
+		}
 	}
 
 	/// <summary>

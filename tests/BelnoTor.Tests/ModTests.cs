@@ -42,6 +42,23 @@ namespace BelnoTor.Tests
 				""ingredients"": [{""productName"": ""IronOre"", ""amount"": 2}], ""result"": [{""productName"": ""Steel"", ""amount"": 1}]}}
 		]";
 
+		private const string ContentModels = @"[
+			{""type"": ""BelnoTor.ProductTag"", ""object"": {""name"": ""Metal"", ""onlyImplicit"": true, ""impliedTags"": []}},
+			{""type"": ""BelnoTor.ProductTag"", ""object"": {""name"": ""Alloy"", ""impliedTags"": [""Metal""]}},
+			{""type"": ""BelnoTor.DataCategory"", ""object"": {""name"": ""Materials"", ""displayName"": ""Materials""}},
+			{""type"": ""BelnoTor.DataCategory"", ""object"": {""name"": ""Metals"", ""displayName"": ""Metals"", ""parentCategory"": ""Materials""}},
+			{""type"": ""BelnoTor.Formula"", ""object"": {""name"": ""SteelPrice"", ""formula"": ""40 + 60""}},
+			{""type"": ""BelnoTor.ProductDefinition"", ""object"": {""name"": ""Steel"", ""displayName"": ""Steel ingots"", ""isEndgameProduct"": true,
+				""tags"": [""Alloy""], ""category"": ""Metals"", ""priceFormula"": ""SteelPrice"", ""visualRepresentation"": ""Dust""}},
+			{""type"": ""BelnoTor.BuildingTag"", ""object"": {""name"": ""Heavy""}},
+			{""type"": ""BelnoTor.CanBuildAtExRestriction"", ""object"": {""name"": ""OnDeepWater"", ""validationError"": ""Too shallow"",
+				""minimumWaterDepth"": 2, ""waterTag"": ""Sea"", ""validateConnectionTiles"": false}},
+			{""type"": ""BelnoTor.Building"", ""object"": {""name"": ""SteelMill"", ""buildingName"": ""Steel mill"", ""spawnDust"": ""Dust"", ""tags"": [""Heavy""],
+				""restrictions"": [""OnDeepWater""], ""nameFormat"": ""%n no. %i"", ""topoXMaxOffset"": 2, ""topoYMaxOffset"": 1, ""connections"": []}},
+			{""type"": ""BelnoTor.ContractGenerator"", ""object"": {""name"": ""Contracts"", ""penaltyPercentage"": 0.25}},
+			{""type"": ""BelnoTor.Settlement"", ""object"": {""name"": ""Hamlet"", ""contractGenerator"": ""Contracts""}}
+		]";
+
 		private readonly string mods = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "belnotor-mods-" + Guid.NewGuid().ToString("N"));
 		private readonly string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
 		private readonly List<string> printed = new List<string>();
@@ -121,6 +138,38 @@ namespace BelnoTor.Tests
 			Assert.Equal(new[] { mill }, recipe.requiredModules);
 			Assert.True(scene.RunUntilWorldReady());
 			Assert.Same(product, GameData.instance.GetAsset<ProductDefinition>("Steel"));
+		}
+
+		[Fact]
+		public void EachContentModelMapsItsJsonOntoTheGameData()
+		{
+			WriteMod("Content", "Content", ContentModels);
+
+			ModLoader loader = Load();
+
+			GameData data = GameData.instance;
+			ProductTag metal = data.GetAsset<ProductTag>("Metal");
+			ProductDefinition steel = data.GetAsset<ProductDefinition>("Steel");
+			DataCategory materials = data.GetAsset<DataCategory>("Materials");
+			Assert.True(metal.onlyImplicit);
+			Assert.Equal("Steel ingots", steel.productName);
+			Assert.True(steel.endGameProduct);
+			Assert.True(steel.HasTag(metal));
+			Assert.Equal(100, steel.price.Evaluate(null));
+			Assert.Same(loader.assets.GetAsset<GameObject>("Dust"), steel.visualRepresentation);
+			Assert.Same(materials, data.GetAsset<DataCategory>("Metals").parentCategory);
+			Assert.Equal(new[] { steel }, data.GetAssets<ProductDefinition>(materials));
+
+			Building mill = data.GetAsset<Building>("SteelMill");
+			Assert.True(mill.HasTag(data.GetAsset<BuildingTag>("Heavy")));
+			Assert.Equal("%n no. %i", mill.GetComponent<BuildingNameGenerator>().nameFormat);
+			Assert.Equal(new[] { 0, 2, 0, 1 }, new[] { mill.topology.xMinOffset, mill.topology.xMaxOffset, mill.topology.yMinOffset, mill.topology.yMaxOffset });
+			var deepWater = Assert.IsType<CanBuildAtExRestriction>(Assert.Single(mill.GetComponent<BuildingPlacementValidator>().restrictions));
+			Assert.Equal(new object[] { "Too shallow", 2, "Sea", false }, new object[] { deepWater.validationError, deepWater.minimumWaterDepth, deepWater.waterTag, deepWater.validateConnectionTiles });
+
+			ContractGenerator contracts = data.GetAsset<ContractGenerator>("Contracts");
+			Assert.Equal(0.25f, contracts.penaltyPercentage);
+			Assert.Same(contracts, data.GetAsset<Settlement>("Hamlet").GetComponent<SettlementContractManager>().contractGenerator);
 		}
 
 		[Fact]
