@@ -89,6 +89,7 @@ namespace BelnoTor.Host
 			scene.speedControlsUi = CreateSpeedControlsUi(scene.managers.GetComponent<SpeedControls>());
 			BuildingUi.Create(scene.managers);
 			ProductionUi.Build();
+			EconomyUi.Build();
 			return scene;
 		}
 

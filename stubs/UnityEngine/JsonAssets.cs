@@ -13,7 +13,7 @@ namespace UnityEngine
 	/// serialized fields by name. A prefab's type is UnityEngine.GameObject, or the component of its root that stands for
 	/// it (as a prefab in game data does), with "components" (objects as above) and "children" (prefabs). A field that
 	/// refers to an asset holds "@PATH", or holds the asset inline as an object; in a prefab, "#" refers to its root and
-	/// "#CHILD/PATH" to an object below it.
+	/// "#CHILD/PATH" to an object below it. An asset with a field of its own named "type" gives its type as "$type".
 	/// </summary>
 	internal static class JsonAssets
 	{
@@ -61,7 +61,8 @@ namespace UnityEngine
 		/// <summary>Makes the object a JSON object describes; <paramref name="made"/> learns of it before its fields are read, so assets may refer to each other.</summary>
 		private static Object Create(JObject json, Type fieldType, string defaultName, Action<Object> made)
 		{
-			Type type = json["type"] != null ? FindType((string)json["type"]) : fieldType;
+			JToken typeName = json["$type"] ?? json["type"];
+			Type type = typeName != null ? FindType((string)typeName) : fieldType;
 			string name = (string)json["name"] ?? defaultName;
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{

@@ -1,0 +1,132 @@
+using System.Linq;
+using BelnoTor.Host;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace BelnoTor.Tests
+{
+	/// <summary>The economy's jobs from the host's scene, then the rules they rest on.</summary>
+	[Collection("Engine")]
+	public class EconomyTests
+	{
+		private static MoneyManager money => ManagerBehaviour<MoneyManager>.instance;
+
+		private static double balance => money.GetBalance(Player.localPlayer.money);
+
+		private static GameScene ReadyGame(int aiCount = 2)
+		{
+			GameScene scene = GameSceneFixture.NewGame(7, 64, null, aiCount);
+			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
+			return scene;
+		}
+
+		private static void Click(Component panel, string button)
+		{
+			Transform found = panel.transform.Find(button);
+			Assert.True(found != null, "No button " + button + " on " + panel.name);
+			found.GetComponent<Button>().onClick.Invoke();
+		}
+
+		private static T Panel<T>() where T : Object
+		{
+			return Object.FindObjectOfType<T>();
+		}
+
+		/// <summary>Runs days until the next month has started.</summary>
+		private static void RunToNextMonth(GameScene scene)
+		{
+			int month = ManagerBehaviour<TimeManager>.instance.today.Month;
+			while (ManagerBehaviour<TimeManager>.instance.today.Month == month)
+			{
+				scene.RunDays(1);
+			}
+		}
+
+		[Fact]
+		public void APaymentIsBookedAsABillOfItsCategoryAndShownThroughTheCurrencyFormatter()
+		{
+			ReadyGame();
+			double before = balance;
+			GameDate today = ManagerBehaviour<TimeManager>.instance.today;
+
+			money.EasyMoneySend(Player.localPlayer.money, State.instance.money, 1500, money.buildingConstructionCategory, Vector3.zero);
+			EngineLoop.RunFrame();
+
+			Assert.Equal(before - 1500, balance);
+			Assert.Equal(1500, Player.localPlayer.money.GetExpenses(today, today, money.buildingConstructionCategory));
+			Assert.Equal(0, Player.localPlayer.money.GetExpenses(today, today, money.upkeepCategory));
+			MoneyOverviewCategory group = GameData.instance.GetAssets<MoneyOverviewCategory>().Single(c => c.billCategories.Contains(money.buildingConstructionCategory));
+			Assert.Equal(MoneyOverviewCategory.Type.ONE_TIME, group.type);
+			TMP_Text popup = ManagerBehaviour<TextPopupManager>.instance.GetComponentInChildren<TMP_Text>();
+			Assert.Equal("$1,500", popup.text);
+			Assert.Equal(Color.red, popup.color);
+		}
+
+		[Fact]
+		public void TheCurrencyFormatterShortensToThousandsAndMillionsAndSignsLosses()
+		{
+			CurrencyFormatter formatter = ScriptableObject.CreateInstance<DefaultCurrencyFormatter>();
+
+			Assert.Equal("$1.23M", formatter.Format(1234567f, CurrencyFormat.SHORT));
+			Assert.Equal("- $2.5k", formatter.Format(-2500f, CurrencyFormat.SHORT));
+			Assert.Equal("$999", formatter.Format(999.9f, CurrencyFormat.SHORT));
+			Assert.Equal("- $1,234", formatter.Format(-1234f, CurrencyFormat.NUMBER));
+			Assert.Equal("Costs $2,000 a month", formatter.FormatText("Costs {currency:2000} a month", CurrencyFormat.NUMBER));
+		}
+
+		[Fact]
+		public void TheLoansPanelTakesASettlementLoanWhoseInstalmentsArePaidMonthlyAndWhichIsRepaidEarly()
+		{
+			GameScene scene = ReadyGame();
+			LoansPanelUIViewModel panel = Panel<LoansPanelUIViewModel>();
+			double before = balance;
+
+			Click(panel, "SettlementLoans");
+			Click(panel, "Offer0");
+			Click(panel, "LessAmount");
+			float amount = panel.selectedLoan.selectedAmount;
+			Click(panel, "Confirm");
+
+			Loan loan = Player.localPlayer.loans.loans.Single();
+			Assert.Equal(240000, amount);
+			Assert.Equal(before + amount, balance);
+			float instalment = loan.GetMonthlyPaymentAmount(Player.localPlayer);
+			Assert.Equal(amount * 1.15f / 36, instalment, 2);
+
+			double beforeMonth = balance;
+			RunToNextMonth(scene);
+			Assert.Equal(beforeMonth - instalment, balance, 0);
+			Assert.Equal(35, loan.remainingPayments);
+			GameDate today = ManagerBehaviour<TimeManager>.instance.today;
+			Assert.Equal(instalment, Player.localPlayer.money.GetExpenses(today, today, Player.localPlayer.Get<LoansAgent>().loanPaymentsBillCategory), 0);
+
+			double beforeRepaying = balance;
+			Click(panel, "Repay0");
+			Assert.Empty(Player.localPlayer.loans.loans);
+			Assert.Equal(beforeRepaying - amount * 35 / 36, balance, 0);
+		}
+
+		[Fact]
+		public void ALoanPastTheLimitAndARepaymentWithoutTheMoneyAreRefused()
+		{
+			ReadyGame();
+			LoansPanelUIViewModel panel = Panel<LoansPanelUIViewModel>();
+			for (int i = 0; i < 4; i++)
+			{
+				Click(panel, "Offer0");
+				Click(panel, "Confirm");
+			}
+
+			Assert.Equal(3, Player.localPlayer.loans.loans.Count);
+			Assert.False(panel.canTakeNewLoan);
+
+			money.EasyMoneySend(Player.localPlayer.money, State.instance.money, balance - 1000, money.cheatCategory);
+			Click(panel, "Repay0");
+
+			Assert.Equal(3, Player.localPlayer.loans.loans.Count);
+			Assert.Equal(1000, balance);
+		}
+	}
+}
