@@ -4,9 +4,10 @@ using System.Collections.Generic;
 namespace BelnoTor
 {
 	/// <summary>
-	/// Registry of all placed buildings, and of which building stands on which tile.
+	/// Registry of all placed buildings, and of which building stands on which tile; it hands the
+	/// demolish manager the buildings an actor may demolish.
 	/// </summary>
-	public class BuildingManager : ManagerBehaviour<BuildingManager>
+	public class BuildingManager : ManagerBehaviour<BuildingManager>, IDemolishableProvider
 	{
 		public List<Building> buildingsList = new List<Building>();
 
@@ -74,6 +75,28 @@ namespace BelnoTor
 			if (action != null)
 			{
 				action(building);
+			}
+		}
+
+		private void Start()
+		{
+			ManagerBehaviour<DemolishManager>.instance.RegisterProvider(this);
+		}
+
+		/// <summary>
+		/// The actor's building on the tile, unless its prefab says it cannot be demolished.
+		/// </summary>
+		public void GetDemolishables(IActor actor, int tile, List<IDemolishable> preAlloc, HashSet<IDemolishable> lookup)
+		{
+			Building building;
+			if (!this.TryGetBuilding(tile, out building) || building.GetControlledBy() != actor)
+			{
+				return;
+			}
+			IBuildModeInfo info = building.GetComponent<IBuildModeInfo>();
+			if ((info == null || info.CanBeDemolished()) && (lookup == null || lookup.Add(building)))
+			{
+				preAlloc.Add(building);
 			}
 		}
 

@@ -8,5 +8,7 @@ namespace BelnoTor
 		bool CanBeDuplicated();
 
 		bool CanBeUndone();
+
+		bool CanBeDemolished();
 	}
 }

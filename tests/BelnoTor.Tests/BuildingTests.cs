@@ -101,6 +101,24 @@ namespace BelnoTor.Tests
 
 		private static string Tooltip => SimpleTooltip.instance.text;
 
+		/// <summary>Drags the pointer with the left button held from one tile to another.</summary>
+		private static void Drag(int from, int to)
+		{
+			PointAt(from);
+			Input.SetMouseButton(0, true);
+			EngineLoop.RunFrame();
+			PointAt(to);
+			Input.SetMouseButton(0, false);
+			EngineLoop.RunFrame();
+			EngineLoop.RunFrame();
+		}
+
+		private static void ClickButton(Component parent, string name)
+		{
+			parent.transform.Find(name).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			EngineLoop.RunFrame();
+		}
+
 		private static Building PlaceHeadquarters()
 		{
 			int tile = FreeTile(2);
@@ -179,6 +197,31 @@ namespace BelnoTor.Tests
 			EngineLoop.RunFrame();
 			Assert.False(ManagerBehaviour<BuildModeUndo>.instance.canUndo);
 			Assert.False(Bar.commands.First(c => c.command.commandName == "Undo").isEnabled);
+		}
+	
+		[Fact]
+		public void DemolishingADraggedRectangleAsksFirstAndRefundsTheSumOnce()
+		{
+			NewGame();
+			Building hq = PlaceHeadquarters();
+			Building first = PlaceHarvester(hq.region);
+			Building second = PlaceHarvester(hq.region);
+			double before = Balance(Player.localPlayer);
+			Vector2Int[] tiles = new[] { hq, first, second }.Select(b => Tile.GetCoordinatesVector(b.tile)).ToArray();
+
+			PressKey(KeyCode.X);
+			Assert.True(DemolishBuildMode.instance.enabled);
+			ConfirmationPopup popup = DemolishBuildMode.instance.popup;
+			Drag(Tile.GetIndex(tiles.Min(t => t.x) - 1, tiles.Min(t => t.y) - 1), Tile.GetIndex(tiles.Max(t => t.x) + 2, tiles.Max(t => t.y) + 2));
+			Assert.True(popup.visible);
+			Assert.Equal(7500, popup.refundAmount);
+			Assert.True(first);
+
+			ClickButton(popup, "Confirm");
+			Assert.False(first);
+			Assert.False(second);
+			Assert.True(hq);
+			Assert.Equal(before + 7500, Balance(Player.localPlayer));
 		}
 	}
 }
