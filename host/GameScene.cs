@@ -40,6 +40,7 @@ namespace BelnoTor.Host
 
 		public GameObject managers { get; private set; }
 		public SpeedControlsViewModel speedControlsUi { get; private set; }
+		public TMPro.TMP_Dropdown languageChoice { get; private set; }
 		public GameModule module { get; private set; }
 		public readonly List<string> log = new List<string>();
 		private bool worldReadyEventReceived;
@@ -90,6 +91,7 @@ namespace BelnoTor.Host
 			BuildingUi.Create(scene.managers);
 			ProductionUi.Build();
 			EconomyUi.Build();
+			scene.languageChoice = LocalizationUi.Build(scene.managers);
 			return scene;
 		}
 

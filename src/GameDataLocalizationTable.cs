@@ -30,7 +30,13 @@ namespace BelnoTor
 
         protected override IEnumerable<LocalizationTableEntry> GetExportedEntries()
         {
-            return new List<LocalizationTableEntry>();
+            var result = new List<LocalizationTableEntry>();
+            foreach (var asset in GameData.editorInstance.assets)
+            {
+                GetLocalizerFor(asset)?.InitializeTable(asset, result);
+            }
+
+            return result;
         }
     }
 }

@@ -6,6 +6,7 @@ namespace BelnoTor
 
     public class ImportedLanguage : ScriptableObject
     {
+        [NonLocalizedField]
         public LanguageData.LanguageKey[] keys;
 
         public static ImportedLanguage FromFile(string path)

@@ -26,6 +26,7 @@ namespace BelnoTor
         /// </summary>
         public int priority;
         public Language language;
+        [NonLocalizedField]
         public LanguageKey[] keys;
 
         [ContextMenu("Export")]

@@ -79,6 +79,7 @@ namespace BelnoTor
         /// group is the table's name and the length comes from a LocalizationLengthPatternTable
         /// beside this table (0 without one). ImportedLanguage reads such a file back.
         /// </summary>
+        [ContextMenu("Export")]
         protected void Export()
         {
             var lengthTable = GetComponent<LocalizationLengthPatternTable>();

@@ -3,6 +3,7 @@ namespace BelnoTor
 	/// <summary>
 	/// Texts of the running game: loading steps and the reasons an action is refused.
 	/// </summary>
+	[LocalizedType]
 	public class LocalizedTextTable : ManagerBehaviour<LocalizedTextTable>
 	{
 		public string mapCleanUp = "Cleaning up the map";

@@ -54,6 +54,11 @@ namespace TMPro
 			set { Set(value, true); }
 		}
 
+		public void SetValueWithoutNotify(int input)
+		{
+			Set(input, false);
+		}
+
 		public void AddOptions(List<string> optionTexts)
 		{
 			foreach (string optionText in optionTexts)

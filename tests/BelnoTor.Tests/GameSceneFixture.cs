@@ -35,6 +35,8 @@ namespace BelnoTor.Tests
 		public static GameScene BuildScene(string modsPath = null, Action<string> print = null)
 		{
 			EngineLoop.Reset();
+			// A new start of the engine reloads the scripts, which clears I18n's flag that the last run quit.
+			typeof(I18n).GetField("_quittingApp", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			if (GameData.instance)
 			{
 				UnityEngine.Object.DestroyImmediate(GameData.instance);
