@@ -73,6 +73,16 @@ namespace BelnoTor
 				model.Key.Validate();
 			}
 
+			// The entities were added before their data was filled in, so each is filed again
+			// under the category it has now.
+			foreach (Object constructed in _constructedObjects)
+			{
+				if (constructed is IGameDataObject gameDataObject)
+				{
+					data.UpdateAssetCategory(gameDataObject);
+				}
+			}
+
 			data.NotifyLoaded();
 			StartLoadingMod();
 		}

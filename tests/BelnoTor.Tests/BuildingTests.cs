@@ -38,13 +38,13 @@ namespace BelnoTor.Tests
 		private static ConstructionBarViewModel Bar => Object.FindObjectOfType<ConstructionBarViewModel>();
 
 		/// <summary>The entry of the open menu that builds the building of the given name.</summary>
-		private static BuildingConstructionBarMenuEntryViewModel Entry(string buildingName)
+		internal static BuildingConstructionBarMenuEntryViewModel Entry(string buildingName)
 		{
 			return Bar.menu.groups.SelectMany(g => g.entries).OfType<BuildingConstructionBarMenuEntryViewModel>().First(e => e.building.buildingName == buildingName);
 		}
 
 		/// <summary>A tile whose square of the given size around it is free land of one region that passes the test.</summary>
-		private static int FreeTile(int size, System.Func<Region, bool> regionTest = null)
+		internal static int FreeTile(int size, System.Func<Region, bool> regionTest = null)
 		{
 			WorldBlock block = ManagerBehaviour<World>.instance.block;
 			for (int y = 4; y < World.Size - 4; y++)
@@ -81,7 +81,7 @@ namespace BelnoTor.Tests
 		}
 
 		/// <summary>Clicks the left button over the tile and runs frames until the click has done its work.</summary>
-		private static void ClickAt(int tile, int frames = 120)
+		internal static void ClickAt(int tile, int frames = 120)
 		{
 			PointAt(tile);
 			Input.SetMouseButton(0, true);
@@ -94,7 +94,7 @@ namespace BelnoTor.Tests
 		}
 
 		/// <summary>Runs the command of the construction bar as its button does.</summary>
-		private static void RunCommand(string commandName)
+		internal static void RunCommand(string commandName)
 		{
 			Bar.commands.First(c => c.command.commandName == commandName).Execute();
 		}
@@ -119,7 +119,7 @@ namespace BelnoTor.Tests
 			EngineLoop.RunFrame();
 		}
 
-		private static Building PlaceHeadquarters()
+		internal static Building PlaceHeadquarters()
 		{
 			int tile = FreeTile(2);
 			Entry("Headquarters").Invoke();

@@ -37,7 +37,9 @@ namespace BelnoTor.Tests
 		private const string SteelContent = @"[
 			{""type"": ""BelnoTor.ProductDefinition"", ""object"": {""name"": ""Steel"", ""displayName"": ""Steel""}},
 			{""type"": ""BelnoTor.Building"", ""object"": {""name"": ""SteelMill"", ""buildingName"": ""Steel mill"", ""baseCost"": 20000,
-				""spawnDust"": ""Dust"", ""topoXMaxOffset"": 1, ""topoYMaxOffset"": 1, ""connections"": [], ""restrictions"": []}},
+				""spawnDust"": ""Dust"", ""topoXMaxOffset"": 1, ""topoYMaxOffset"": 1, ""connections"": [], ""category"": ""Factories"", ""restrictions"": [""MillGround"", ""MillPermit""]}},
+			{""type"": ""BelnoTor.CanBuildAtRestriction"", ""object"": {""name"": ""MillGround"", ""validationError"": ""Blocked""}},
+			{""type"": ""BelnoTor.OwnsPermitRestriction"", ""object"": {""name"": ""MillPermit"", ""validationError"": ""No permit"", ""validateAffectedTilesWithTags"": []}},
 			{""type"": ""BelnoTor.Recipe"", ""object"": {""name"": ""SteelRecipe"", ""displayName"": ""Steel"", ""gameDays"": 2, ""requiredModules"": [""SteelMill""],
 				""ingredients"": [{""productName"": ""IronOre"", ""amount"": 2}], ""result"": [{""productName"": ""Steel"", ""amount"": 1}]}}
 		]";
@@ -123,7 +125,7 @@ namespace BelnoTor.Tests
 			RecordingMod.calls.Clear();
 
 			GameScene scene = GameSceneFixture.BuildScene(mods, printed.Add);
-			scene.StartNewGame(scene.CreateWorldParameters(7, 64, 2), GameScene.LoadDifficulty("Normal"));
+			scene.StartNewGame(scene.CreateWorldParameters(7, 64, 0), GameScene.LoadDifficulty("Normal"));
 
 			Assert.Equal(new[] { "loaded", "all loaded" }, RecordingMod.calls);
 			Assert.Contains(printed, line => line.StartsWith("Loading mod " + Name("Steel")));
@@ -138,6 +140,15 @@ namespace BelnoTor.Tests
 			Assert.Equal(new[] { mill }, recipe.requiredModules);
 			Assert.True(scene.RunUntilWorldReady());
 			Assert.Same(product, GameData.instance.GetAsset<ProductDefinition>("Steel"));
+
+			Building hq = BuildingTests.PlaceHeadquarters();
+			BuildingTests.RunCommand("Factories");
+			BuildingTests.Entry("Steel mill").Invoke();
+			int tile = BuildingTests.FreeTile(2, region => region == hq.region);
+			BuildingTests.ClickAt(tile);
+			Building placed = ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
+			Assert.Same(mill, placed.prefab);
+			Assert.Same(Player.localPlayer, placed.buildingOwner);
 		}
 
 		[Fact]
