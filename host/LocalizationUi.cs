@@ -23,7 +23,7 @@ namespace BelnoTor.Host
 
 		public static TMP_Dropdown Build(GameObject managers)
 		{
-			LoadLanguages(System.IO.Path.Combine(Application.dataPath, LanguagesFolder));
+			LoadLanguages();
 			// The tables as the scene holds them, the managers' one initialized.
 			AddTable<GameObjectLocalizationTable>(managers).InitializeTable();
 			AddTable<GameDataLocalizationTable>(new GameObject("GameDataLocalization"));
@@ -33,12 +33,21 @@ namespace BelnoTor.Host
 		}
 
 		/// <summary>
-		/// As a mod's assets and content: each translation file becomes an ImportedLanguage of the
-		/// game data, then the content files make the Language and LanguageData assets from it.
+		/// The base game's languages, as a mod's assets and content: each translation file becomes
+		/// an ImportedLanguage of the game data, then the content files make the Language and
+		/// LanguageData assets from it. Once, with the base module's data: where mods load, before
+		/// them, so that their translations may name these languages.
 		/// </summary>
-		private static void LoadLanguages(string folder)
+		public static void LoadLanguages()
 		{
-			foreach (string file in Directory.GetFiles(folder, "*.txt").OrderBy(file => file))
+			string folder = System.IO.Path.Combine(Application.dataPath, LanguagesFolder);
+			string[] translations = Directory.GetFiles(folder, "*.txt");
+			if (GameData.instance.GetAsset<ImportedLanguage>(System.IO.Path.GetFileNameWithoutExtension(translations[0])))
+			{
+				return;
+			}
+
+			foreach (string file in translations.OrderBy(file => file))
 			{
 				GameData.instance.AddAsset(ImportedLanguage.FromFile(file));
 			}

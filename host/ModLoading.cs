@@ -46,6 +46,7 @@ namespace BelnoTor.Host
 			GameData data = ScriptableObject.CreateInstance<GameData>();
 			Resources.Load<GameModule>(GameScene.BaseModulePath).assets.ForEach(data.AddAsset);
 			data.NotifyLoaded();
+			LocalizationUi.LoadLanguages();
 			loader.InitializeModdingApi();
 			loader.LoadAssets();
 			foreach (object step in loader.LoadMods((status, progress) => print(status + " (" + Mathf.RoundToInt(progress * 100) + "%)")))

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using BelnoTor.Host;
+using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
@@ -72,7 +73,7 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
-		public void TheTablesExportTheirKeysWithAllowedLengthsWhichImportReadsBack()
+		public void TheTablesExportTheirKeysWithAllowedLengthsAndATranslationOfTheExportIsApplied()
 		{
 			GameScene scene = SceneIn("en-US");
 			string folder = System.IO.Path.Combine(Application.persistentDataPath, "Localization");
@@ -80,16 +81,29 @@ namespace BelnoTor.Tests
 			RunContextMenu(scene.managers.GetComponent<GameObjectLocalizationTable>(), "Initialize Table and Export");
 			RunContextMenu(Object.FindObjectOfType<GameDataLocalizationTable>(), "Export");
 
-			string managers = System.IO.Path.Combine(folder, "Managers.txt");
-			string gameData = System.IO.Path.Combine(folder, "GameDataLocalization.txt");
-			Assert.Contains("managers.localizedtexttable.cannotbuildhereerror\tManagers\t64\tCannot build here.", File.ReadAllLines(managers));
-			Assert.Contains("wood.productname\tGameDataLocalization\t24\tWood", File.ReadAllLines(gameData));
+			string[] gameData = File.ReadAllLines(System.IO.Path.Combine(folder, "GameDataLocalization.txt"));
+			Assert.Contains("managers.localizedtexttable.cannotbuildhereerror\tManagers\t64\tCannot build here.", File.ReadAllLines(System.IO.Path.Combine(folder, "Managers.txt")));
+			Assert.Contains("wood.productname\tGameDataLocalization\t24\tWood", gameData);
 			// Language data are no texts to translate.
-			Assert.DoesNotContain(File.ReadAllLines(gameData), line => line.StartsWith("lang_"));
+			Assert.DoesNotContain(gameData, line => line.StartsWith("lang_"));
 
-			LanguageData.LanguageKey[] imported = ImportedLanguage.FromFile(gameData).keys;
-			Assert.Contains(new LanguageData.LanguageKey("wood.productname", "Wood"), imported);
+			// A translator's file of the export comes as a mod: its assets hold the file, its content
+			// binds it to German.
+			string mods = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "belnotor-translation-" + System.Guid.NewGuid().ToString("N"));
+			string mod = System.IO.Path.Combine(mods, "Translation");
+			Directory.CreateDirectory(System.IO.Path.Combine(mod, "assets"));
+			Directory.CreateDirectory(System.IO.Path.Combine(mod, "content"));
+			File.WriteAllText(System.IO.Path.Combine(mod, "desc.json"), JsonConvert.SerializeObject(new ModDesc { name = System.IO.Path.GetFileName(mods) }));
+			File.WriteAllLines(System.IO.Path.Combine(mod, "assets", "Translation.txt"), gameData.Where(line => line.StartsWith("wood.")).Select(line => line.Replace("\tWood", "\tBauholz")));
+			File.WriteAllText(System.IO.Path.Combine(mod, "content", "Translation.json"),
+				@"{""type"": ""BelnoTor.LanguageData"", ""object"": {""name"": ""Translation"", ""language"": ""lang_de-DE"", ""data"": ""Translation""}}");
+			PlayerPrefs.SetString(LocalizationUi.LanguagePrefKey, "de-DE");
+			GameSceneFixture.BuildScene(mods);
+
+			Assert.Equal("Bauholz", Product("Wood"));
+			Assert.Equal("Eisenerz", Product("IronOre"));
 			PlayerPrefs.DeleteKey(LocalizationUi.LanguagePrefKey);
+			Directory.Delete(mods, true);
 		}
 
 		[Fact]
