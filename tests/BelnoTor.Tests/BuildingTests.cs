@@ -33,9 +33,9 @@ namespace BelnoTor.Tests
 			return scene;
 		}
 
-		private static double Balance(IActor actor) => ManagerBehaviour<MoneyManager>.instance.GetBalance(actor.money);
+		internal static double Balance(IActor actor) => ManagerBehaviour<MoneyManager>.instance.GetBalance(actor.money);
 
-		private static ConstructionBarViewModel Bar => Object.FindObjectOfType<ConstructionBarViewModel>();
+		internal static ConstructionBarViewModel Bar => Object.FindObjectOfType<ConstructionBarViewModel>();
 
 		/// <summary>The entry of the open menu that builds the building of the given name.</summary>
 		internal static BuildingConstructionBarMenuEntryViewModel Entry(string buildingName)
@@ -74,7 +74,7 @@ namespace BelnoTor.Tests
 		}
 
 		/// <summary>Points at the tile, as the camera sees it, and runs a frame.</summary>
-		private static void PointAt(int tile)
+		internal static void PointAt(int tile)
 		{
 			Input.SetMousePosition(Camera.main.WorldToScreenPoint(Tile.GetPosition(tile)));
 			EngineLoop.RunFrame();
@@ -99,7 +99,7 @@ namespace BelnoTor.Tests
 			Bar.commands.First(c => c.command.commandName == commandName).Execute();
 		}
 
-		private static string Tooltip => SimpleTooltip.instance.text;
+		internal static string Tooltip => SimpleTooltip.instance.text;
 
 		/// <summary>Drags the pointer with the left button held from one tile to another.</summary>
 		private static void Drag(int from, int to)
