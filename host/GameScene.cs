@@ -93,6 +93,8 @@ namespace BelnoTor.Host
 			ProductionUi.Build();
 			EconomyUi.Build();
 			scene.languageChoice = LocalizationUi.Build(scene.managers);
+			SavegameUi.Build(scene.managers);
+			SceneLoading.Opened(scene);
 			return scene;
 		}
 
@@ -159,6 +161,19 @@ namespace BelnoTor.Host
 		public void StartNewGame(WorldParameters worldParameters, DifficultyParameters difficulty, WGComposition composition = null)
 		{
 			WorldStartupParameters.Stage(new WorldStartupParameters.WorldSourceGenerate(module, worldParameters, difficulty, new WGUserSpecification(composition)));
+			StartStaged();
+		}
+
+		/// <summary>Stages the savegame file as the game's load screen does, then starts the scene.</summary>
+		public void LoadGame(string path)
+		{
+			WorldStartupParameters.Stage(new WorldStartupParameters.WorldSourceLoad(path));
+			StartStaged();
+		}
+
+		/// <summary>Starts the scene's WorldInitializer, which picks up what was staged in Awake.</summary>
+		public void StartStaged()
+		{
 			ManagerBehaviour<EventDispatcher>.instance.AddReceiver<WorldReadyEvent>(this, e => worldReadyEventReceived = true);
 			managers.AddComponent<WorldInitializer>();
 		}

@@ -10,7 +10,7 @@ namespace BelnoTor.Host
 	/// </summary>
 	public static class Program
 	{
-		private const string Usage = "Usage: Host [--seed N] [--size N] [--days N] [--ai N] [--difficulty NAME] [--composition PATH]";
+		private const string Usage = "Usage: Host [--seed N] [--size N] [--days N] [--ai N] [--difficulty NAME] [--composition PATH] [--load PATH]";
 
 		public static int Main(string[] args)
 		{
@@ -44,12 +44,20 @@ namespace BelnoTor.Host
 				return 2;
 			}
 
-			WorldParameters world = scene.CreateWorldParameters(seed, size, aiCount);
-			scene.StartNewGame(world, GameScene.LoadDifficulty(options.TryGetValue("difficulty", out string difficulty) ? difficulty : "Normal"), composition);
+			if (options.TryGetValue("load", out string savegame))
+			{
+				scene.LoadGame(savegame);
+			}
+			else
+			{
+				WorldParameters world = scene.CreateWorldParameters(seed, size, aiCount);
+				scene.StartNewGame(world, GameScene.LoadDifficulty(options.TryGetValue("difficulty", out string difficulty) ? difficulty : "Normal"), composition);
+			}
+
 			if (!scene.RunUntilWorldReady())
 			{
 				WGResult result = ManagerBehaviour<World>.instance.generationResult;
-				Console.Error.WriteLine("The world could not be generated: " + (result != null ? result.message : "it never became ready"));
+				Console.Error.WriteLine("The world could not be generated or loaded: " + (result != null ? result.message : "it never became ready"));
 				return 1;
 			}
 

@@ -5,10 +5,13 @@ namespace BelnoTor
 {
 	/// <summary>
 	/// Registry of all placed buildings, and of which building stands on which tile; it hands the
-	/// demolish manager the buildings an actor may demolish.
+	/// demolish manager the buildings an actor may demolish. Saved after the actors that own
+	/// buildings and the networks they connect to.
 	/// </summary>
+	[SavegameManagerObject(queue = 100)]
 	public class BuildingManager : ManagerBehaviour<BuildingManager>, IDemolishableProvider
 	{
+		[SavegameEntityList]
 		public List<Building> buildingsList = new List<Building>();
 
 		private readonly Dictionary<int, Building> _buildingsByTile = new Dictionary<int, Building>();

@@ -14,6 +14,10 @@ namespace BelnoTor
 
         private void Update()
         {
+            if (Input.GetKeyDown(quicksaveKey))
+            {
+                SavegameStorage.SaveSavegameAt(GetPath(), ManagerBehaviour<SavegameManager>.instance.CreateSavegame(), GetSavegameHeader());
+            }
         }
 
         /// <summary>

@@ -7,17 +7,10 @@ namespace BelnoTor
 	/// <summary>
 	/// Saves an asset of the game data as its SavegamePrefabIdentifier and finds it again on load.
 	/// Any other engine object (an object of the scene) cannot be saved this way: it is written as
-	/// null, or refused with a JsonSerializationException when asked to.
+	/// null.
 	/// </summary>
 	public class GameDataReferenceConverter : JsonConverter
 	{
-		private readonly bool _refuseOtherObjects;
-
-		public GameDataReferenceConverter(bool refuseOtherObjects)
-		{
-			_refuseOtherObjects = refuseOtherObjects;
-		}
-
 		public override bool CanConvert(Type objectType)
 		{
 			return typeof(UnityEngine.Object).IsAssignableFrom(objectType);
@@ -29,10 +22,6 @@ namespace BelnoTor
 			if (GameData.instance && GameData.instance.assets.Contains(asset))
 			{
 				JToken.FromObject(SavegamePrefabIdentifier.Create(asset)).WriteTo(writer);
-			}
-			else if (_refuseOtherObjects)
-			{
-				throw new JsonSerializationException(asset.name + " is no asset of the game data.");
 			}
 			else
 			{

@@ -48,6 +48,20 @@ namespace BelnoTor
 			return guid;
 		}
 
+		/// <summary>
+		/// Gives the object the GUID a savegame stored for it, in place of any it had.
+		/// </summary>
+		public void Register(object obj, Guid guid)
+		{
+			Guid old;
+			if (this._guids.TryGetValue(obj, out old))
+			{
+				this._objects.Remove(old);
+			}
+			this._guids[obj] = guid;
+			this._objects[guid] = obj;
+		}
+
 		public bool TryGetObjectByGUID<T>(Guid guid, out T obj)
 		{
 			object found;

@@ -5,10 +5,15 @@ namespace BelnoTor
 {
 	/// <summary>
 	/// A part of the map that a permit is sold for: its tiles, centre, borders, resource sites, the
-	/// regional building and the settlement living there.
+	/// regional building and the settlement living there. A savegame makes it again from its name,
+	/// centre and tiles.
 	/// </summary>
+	[SavegameEntityObject]
 	public class Region : MonoBehaviour
 	{
+		[SavegameConstructorParams]
+		private object[] _constructorParams;
+
 		[SavegameSerialized]
 		public string regionName;
 
@@ -53,6 +58,13 @@ namespace BelnoTor
 			}
 
 			this.borders.AddRange(borders);
+			_constructorParams = new object[] { regionName, center, _tiles.ToArray() };
+		}
+
+		[SavegameEntityConstructor]
+		public static Region Create(string regionName, int center, int[] tiles)
+		{
+			return ManagerBehaviour<RegionManager>.instance.CreateRegion(regionName, center, tiles, new RegionBorder[0]);
 		}
 
 		public bool Contains(int tile)

@@ -17,6 +17,7 @@ namespace BelnoTor
 		[GameDataObjectProperty(typeof(ProductDefinition))]
 		public List<ProductDefinition> waterResources = new List<ProductDefinition>();
 
+		[SavegameEntityList]
 		private readonly List<Region> _regions = new List<Region>();
 		private Region[] _regionByTile;
 

@@ -29,11 +29,16 @@ namespace BelnoTor
 
 		public static void SaveSavegame(string name, Savegame savegame, SavegameHeader header)
 		{
-			var serializer = JsonSerializer.Create(new JsonSerializerSettings { Converters = { new GameDataReferenceConverter(false) } });
+			SaveSavegameAt(GetSavegamePath(name), savegame, header);
+		}
+
+		public static void SaveSavegameAt(string path, Savegame savegame, SavegameHeader header)
+		{
+			var serializer = JsonSerializer.Create(new JsonSerializerSettings { Converters = { new GameDataReferenceConverter() } });
 			JObject data = JObject.FromObject(savegame, serializer);
 			data["header"] = JObject.FromObject(header);
-			Directory.CreateDirectory(folder);
-			File.WriteAllText(GetSavegamePath(name), data.ToString(Formatting.None), new UTF8Encoding(false));
+			Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
+			File.WriteAllText(path, data.ToString(Formatting.None), new UTF8Encoding(false));
 		}
 	}
 }

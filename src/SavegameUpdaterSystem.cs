@@ -29,10 +29,17 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Runs, in version order, every updater newer than the savegame and sets its version.
+		/// Runs, in version order, every updater newer than the savegame and sets its version; a
+		/// savegame newer than every updater is of a version this game doesn't know, and refused.
 		/// </summary>
 		public void UpdateSavegame(Savegame savegame)
 		{
+			int newest = _updaters.Count > 0 ? _updaters[_updaters.Count - 1].version : 0;
+			if (savegame.version > newest)
+			{
+				throw new System.IO.InvalidDataException("The savegame has version " + savegame.version + ", unknown to this game (newest " + newest + ").");
+			}
+
 			_applied.Clear();
 			foreach (Updater updater in _updaters)
 			{

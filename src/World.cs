@@ -45,9 +45,9 @@ namespace BelnoTor
 		public bool isWorldReady { get; private set; }
 
 		/// <summary>
-		/// Result of the last generation: null before one ran, else the first failure or success.
+		/// Result of the last generation or load: null before one ran, else the first failure or success.
 		/// </summary>
-		public WGResult generationResult { get; private set; }
+		public WGResult generationResult { get; internal set; }
 
 		public static Vector3 Pos(int tile)
 		{

@@ -169,11 +169,21 @@ public class WorldInitializer : MonoBehaviour {
 	/// its data is read.
 	/// </summary>
 	private IEnumerator<WorldLoadState>[] InitializeLoading(WorldStartupParameters.WorldSourceLoad worldSourceLoad) {
-		Savegame sg = Savegame.Deserialize(File.ReadAllBytes(worldSourceLoad.fileName));
-		GameModule module = CachedManagerBehaviour<GameModuleRepository>.instance.GetModule(sg.module);
-		CachedManagerBehaviour<GameModuleRepository>.instance.SetModule(module);
+		Savegame sg;
 		var sgUpdater = new SavegameUpdaterSystem(new ReflectionBasedSavegameUpdaterLocator());
-		sgUpdater.UpdateSavegame(sg);
+		// A file that can't be read, is no savegame or of an unknown version fails the load with
+		// its reason, as a failed generation does.
+		try {
+			sg = Savegame.Deserialize(File.ReadAllBytes(worldSourceLoad.fileName));
+			GameModule module = CachedManagerBehaviour<GameModuleRepository>.instance.GetModule(sg.module);
+			CachedManagerBehaviour<GameModuleRepository>.instance.SetModule(module);
+			sgUpdater.UpdateSavegame(sg);
+		}
+		catch (Exception e) when (e is IOException || e is InvalidDataException || e is UnauthorizedAccessException) {
+			ManagerBehaviour<World>.instance.generationResult = WGResult.Fail(worldSourceLoad.fileName + ": " + e.Message);
+			Debug.LogError(ManagerBehaviour<World>.instance.generationResult.message);
+			return new IEnumerator<WorldLoadState>[0];
+		}
 
 		SavegameWorldData worldData = sg.worldData;
 		World world = ManagerBehaviour<World>.instance;

@@ -52,6 +52,20 @@ namespace UnityEngine
 			}
 			StepCoroutines(true);
 			DestroyPending();
+			SceneManagement.SceneManager.LoadPending();
+		}
+
+		/// <summary>Destroys the open scene's objects, all but those kept with DontDestroyOnLoad.</summary>
+		internal static void UnloadScene()
+		{
+			foreach (GameObject go in gameObjects.ToArray())
+			{
+				if (!go.isDestroyed && !go.isAsset && !go.dontDestroyOnLoad && go.transform.parent == null)
+					DestroyNow(go);
+			}
+			pendingDestroys.Clear();
+			gameObjects.RemoveAll(go => go.isDestroyed);
+			behaviours.RemoveAll(b => b.isDestroyed);
 		}
 
 		/// <summary>Destroys every object, drops coroutines and pending work, and sets the clocks back to zero.</summary>
