@@ -25,20 +25,17 @@ namespace BelnoTor.Host
 		public static GameScene gameScene { get; private set; }
 
 		/// <summary>
-		/// Called when the game scene is built: the menu that started it stays loaded beside it (the
-		/// game goes back through it, e.g. to load a savegame).
+		/// Called when the game scene is built: the main menu that started the game stays loaded
+		/// beside it, no longer shown (the game goes back through it, e.g. to load a savegame).
 		/// </summary>
 		public static void Opened(GameScene scene)
 		{
 			SceneManager.sceneBuilder = Load;
 			activeScene = "Game";
 			gameScene = scene;
-			if (!CachedManagerBehaviour<MainMenu>.instance)
-			{
-				var menu = new GameObject("MainMenu");
-				menu.AddComponent<MainMenu>();
-				UnityEngine.Object.DontDestroyOnLoad(menu);
-			}
+			MainMenu menu = CachedManagerBehaviour<MainMenu>.instance ?? new GameObject("MainMenu").AddComponent<MainMenu>();
+			UnityEngine.Object.DontDestroyOnLoad(menu);
+			menu.isActive = false;
 		}
 
 		private static void Load(string sceneName)

@@ -59,9 +59,10 @@ namespace BelnoTor
 		public string gameSceneName = "Game";
 
 		/// <summary>
-		/// True while the menu is shown rather than a game.
+		/// True while the menu is shown rather than a game; a game scene started without the menu's
+		/// StartGame (e.g. straight into a game) sets it false.
 		/// </summary>
-		public bool isActive { get; private set; } = true;
+		public bool isActive { get; set; } = true;
 
 		/// <summary>
 		/// Shows the screen with that id and hides the others.
