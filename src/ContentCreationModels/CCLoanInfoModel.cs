@@ -29,6 +29,7 @@ namespace BelnoTor.ContentCreationModels
         /// </summary>
         public override void LoadData()
         {
+            obj.type = type;
             obj.title = displayName;
             obj.icon = ContentCreationUtil.ResolveAsset<SVGImporter.SVGAsset>(svgIcon);
             obj.amount = amount;

@@ -56,7 +56,13 @@ namespace BelnoTor.Tests
 			{""type"": ""BelnoTor.CanBuildAtExRestriction"", ""object"": {""name"": ""OnDeepWater"", ""validationError"": ""Too shallow"",
 				""minimumWaterDepth"": 2, ""waterTag"": ""Sea"", ""validateConnectionTiles"": false}},
 			{""type"": ""BelnoTor.Building"", ""object"": {""name"": ""SteelMill"", ""buildingName"": ""Steel mill"", ""spawnDust"": ""Dust"", ""tags"": [""Heavy""],
-				""restrictions"": [""OnDeepWater""], ""nameFormat"": ""%n no. %i"", ""topoXMaxOffset"": 2, ""topoYMaxOffset"": 1, ""connections"": []}},
+				""restrictions"": [""OnDeepWater""], ""nameFormat"": ""%n no. %i"", ""topoXMaxOffset"": 2, ""topoYMaxOffset"": 1, ""connections"": []},
+				""components"": [{""type"": ""BelnoTor.BuildingEffectsChecker"", ""object"": {""offsetAnimations"": false, ""updateInterval"": 2}}]},
+			{""type"": ""BelnoTor.LoanInfo"", ""object"": {""name"": ""Starter"", ""type"": ""STARTER"", ""displayName"": ""Starter loan"", ""amount"": 1000, ""duration"": 12}},
+			{""type"": ""BelnoTor.SettlementNameList"", ""object"": {""name"": ""Hamlets"", ""displayName"": ""Hamlets"", ""names"": [""Ashby"", ""Brook""]}},
+			{""type"": ""BelnoTor.TechTreeCategory"", ""object"": {""name"": ""Metallurgy"", ""displayName"": ""Metallurgy"", ""parentCategory"": ""Materials"", ""uiOrder"": 3}},
+			{""type"": ""BelnoTor.ResourceNode"", ""object"": {""name"": ""SteelNode"", ""displayName"": ""Steel node"", ""product"": ""Steel""}},
+			{""type"": ""BelnoTor.Region"", ""object"": {""name"": ""Valley"", ""regionalBuilding"": ""SteelMill"", ""settlement"": ""Hamlet""}},
 			{""type"": ""BelnoTor.ContractGenerator"", ""object"": {""name"": ""Contracts"", ""penaltyPercentage"": 0.25}},
 			{""type"": ""BelnoTor.Settlement"", ""object"": {""name"": ""Hamlet"", ""contractGenerator"": ""Contracts""}}
 		]";
@@ -177,6 +183,18 @@ namespace BelnoTor.Tests
 			Assert.Equal(new[] { 0, 2, 0, 1 }, new[] { mill.topology.xMinOffset, mill.topology.xMaxOffset, mill.topology.yMinOffset, mill.topology.yMaxOffset });
 			var deepWater = Assert.IsType<CanBuildAtExRestriction>(Assert.Single(mill.GetComponent<BuildingPlacementValidator>().restrictions));
 			Assert.Equal(new object[] { "Too shallow", 2, "Sea", false }, new object[] { deepWater.validationError, deepWater.minimumWaterDepth, deepWater.waterTag, deepWater.validateConnectionTiles });
+
+			BuildingEffectsChecker effects = mill.GetComponent<BuildingEffectsChecker>();
+			Assert.Equal(new object[] { false, 2f }, new object[] { effects.offsetAnimations, effects.averageUpdateInterval });
+			LoanInfo loan = data.GetAsset<LoanInfo>("Starter");
+			Assert.Equal(new object[] { LoanType.STARTER, "Starter loan", 1000f, 12 }, new object[] { loan.type, loan.title, loan.amount, loan.duration });
+			Assert.Equal(new[] { "Ashby", "Brook" }, data.GetAsset<SettlementNameList>("Hamlets").names);
+			TechTreeCategory metallurgy = data.GetAsset<TechTreeCategory>("Metallurgy");
+			Assert.Equal(new object[] { "Metallurgy", materials, 3 }, new object[] { metallurgy.categoryName, metallurgy.parentCategory, metallurgy.uiOrder });
+			Assert.Same(steel, data.GetAsset<ResourceNode>("SteelNode").resourceProduct);
+			Region valley = data.GetAsset<Region>("Valley");
+			Assert.Same(mill, valley.regionalBuilding);
+			Assert.Same(data.GetAsset<Settlement>("Hamlet"), valley.settlement);
 
 			ContractGenerator contracts = data.GetAsset<ContractGenerator>("Contracts");
 			Assert.Equal(0.25f, contracts.penaltyPercentage);
