@@ -10,9 +10,9 @@ namespace BelnoTor.Host
 	/// <summary>
 	/// The languages of the game scene: the base game's languages, which come as content (the
 	/// translation files and content files of data/Languages); the localization tables of the
-	/// scene's managers and of the game data, each beside the allowed text lengths of
-	/// data/Scene; the language the player chose last, else the system's; and the options'
-	/// language choice.
+	/// scene's managers, of the game data and of the campaigns, each beside the allowed text
+	/// lengths, with their settings from data/Scene; the language the player chose last, else the
+	/// system's; and the options' language choice.
 	/// </summary>
 	public static class LocalizationUi
 	{
@@ -27,6 +27,7 @@ namespace BelnoTor.Host
 			// The tables as the scene holds them, the managers' one initialized.
 			AddTable<GameObjectLocalizationTable>(managers).InitializeTable();
 			AddTable<GameDataLocalizationTable>(new GameObject("GameDataLocalization"));
+			AddTable<CampaignLocalizationTable>(new GameObject("CampaignLocalization"));
 			List<Language> languages = I18n.GetLanguages().ToList();
 			I18n.LoadLanguage(StartLanguage(languages));
 			return CreateLanguageChoice(languages);
@@ -65,7 +66,7 @@ namespace BelnoTor.Host
 		private static T AddTable<T>(GameObject owner) where T : LocalizationTable
 		{
 			GameScene.AddWithSettings(owner, typeof(LocalizationLengthPatternTable));
-			return owner.AddComponent<T>();
+			return (T) GameScene.AddWithSettings(owner, typeof(T));
 		}
 
 		/// <summary>

@@ -80,10 +80,12 @@ namespace BelnoTor.Tests
 
 			RunContextMenu(scene.managers.GetComponent<GameObjectLocalizationTable>(), "Initialize Table and Export");
 			RunContextMenu(Object.FindObjectOfType<GameDataLocalizationTable>(), "Export");
+			RunContextMenu(Object.FindObjectOfType<CampaignLocalizationTable>(), "Export");
 
 			string[] gameData = File.ReadAllLines(System.IO.Path.Combine(folder, "GameDataLocalization.txt"));
 			Assert.Contains("managers.localizedtexttable.cannotbuildhereerror\tManagers\t64\tCannot build here.", File.ReadAllLines(System.IO.Path.Combine(folder, "Managers.txt")));
 			Assert.Contains("wood.productname\tGameDataLocalization\t24\tWood", gameData);
+			Assert.Contains("assistant.welcome\tCampaignLocalization\t100\tWelcome to your company.", File.ReadAllLines(System.IO.Path.Combine(folder, "CampaignLocalization.txt")));
 			// Language data are no texts to translate.
 			Assert.DoesNotContain(gameData, line => line.StartsWith("lang_"));
 
@@ -104,6 +106,19 @@ namespace BelnoTor.Tests
 			Assert.Equal("Eisenerz", Product("IronOre"));
 			PlayerPrefs.DeleteKey(LocalizationUi.LanguagePrefKey);
 			Directory.Delete(mods, true);
+		}
+
+		[Fact]
+		public void CampaignTextsWithTheSameDescriptionShareOneKeyOthersAreKeyedByTheirCampaign()
+		{
+			SceneIn("de-DE");
+			CampaignConfig campaign = Resources.Load<CampaignConfig>("Campaigns/Assistant");
+
+			Assert.Equal("Willkommen in Ihrer Firma.", campaign.steps[0].description);
+			// German lacks this step's text, so it stays as English has it.
+			Assert.Equal("Grow your company.", campaign.steps[1].description);
+			Assert.All(campaign.steps, step => Assert.Equal("Machen Sie Gewinn.", step.objectives[0].description));
+			PlayerPrefs.DeleteKey(LocalizationUi.LanguagePrefKey);
 		}
 
 		[Fact]
