@@ -18,6 +18,9 @@ namespace BelnoTor.Host
 		{
 			var canvas = new GameObject("EconomyUi");
 			BuildLoansPanel(canvas.transform);
+			BuildAuctionPanel(canvas.transform);
+			BuildRegionTab();
+			BuildPurchaseOfferWindow(canvas.transform);
 		}
 
 		private static T Instantiate<T>(string path, Transform parent) where T : Component
@@ -75,6 +78,46 @@ namespace BelnoTor.Host
 			AddButton(loans, "ShorterDuration", () => loans.selectedLoan.ChangeDuration(-12));
 			AddButton(loans, "Confirm", loans.ConfirmTakeLoan);
 			AddButton(loans, "Cancel", loans.CancelTakeLoan);
+		}
+
+		/// <summary>
+		/// The auction panel, hidden until an auction starts: the bid button, the button that hides it
+		/// and the one that opens it again.
+		/// </summary>
+		private static void BuildAuctionPanel(Transform canvas)
+		{
+			AuctionUIPanel auctions = Instantiate<AuctionUIPanel>("Auctions/AuctionPanel", canvas);
+			auctions.panel.SetActive(false);
+			AddButton(auctions.panel.transform, "Bid", auctions.MakeBid);
+			AddButton(auctions.panel.transform, "Hide", () => auctions.panel.SetActive(false));
+			AddButton(auctions, "Open", auctions.Open);
+		}
+
+		/// <summary>
+		/// The region tab of the building panel: the permit of the shown building's region is put up
+		/// for auction, or bought from the rival who holds it.
+		/// </summary>
+		private static void BuildRegionTab()
+		{
+			BuildingPanelViewModel buildingPanel = UnityEngine.Object.FindObjectOfType<BuildingPanelViewModel>(true);
+			if (!buildingPanel)
+			{
+				throw new InvalidOperationException("The region tab needs the scene's building panel.");
+			}
+
+			RegionTabViewModel region = Instantiate<RegionTabViewModel>("Economy/RegionTab", buildingPanel.transform);
+			AddButton(region, "AuctionPermit", region.AuctionPermit);
+			AddButton(region, "OpenAuction", region.OpenAuction);
+			AddButton(region, "PurchasePermit", region.MakePermitPurchaseOffer);
+		}
+
+		/// <summary>The window of a rival's offer for one of the player's regions.</summary>
+		private static void BuildPurchaseOfferWindow(Transform canvas)
+		{
+			PermitPurchaseOfferWindowViewModel window = Instantiate<PermitPurchaseOfferWindowViewModel>("Economy/PurchaseOfferWindow", canvas);
+			AddButton(window, "Accept", window.AcceptOffer);
+			AddButton(window, "Reject", window.RejectOffer);
+			AddButton(window, "Close", window.Close);
 		}
 	}
 }

@@ -141,14 +141,14 @@ namespace UnityEngine
 		}
 
 		/// <summary>Objects of the type in the scene (active ones only), in the order they were made; with <paramref name="firstOnly"/>, at most one.</summary>
-		internal static List<Object> FindObjects(Type type, bool firstOnly)
+		internal static List<Object> FindObjects(Type type, bool firstOnly, bool includeInactive = false)
 		{
 			List<Object> found = new List<Object>();
 			List<Component> components = new List<Component>();
 			for (int i = 0; i < gameObjects.Count; i++)
 			{
 				GameObject go = gameObjects[i];
-				if (!go.IsLive)
+				if (includeInactive ? go.isDestroyed || go.transform.root.gameObject.isAsset : !go.IsLive)
 					continue;
 				if (type == typeof(GameObject))
 					found.Add(go);

@@ -118,6 +118,13 @@ namespace UnityEngine
 			return found.Count > 0 ? found[0] : null;
 		}
 
+		/// <summary>The first object of the type, with includeInactive also on inactive objects of the scene.</summary>
+		public static T FindObjectOfType<T>(bool includeInactive) where T : Object
+		{
+			List<Object> found = EngineLoop.FindObjects(typeof(T), true, includeInactive);
+			return found.Count > 0 ? (T)found[0] : null;
+		}
+
 		public static T[] FindObjectsOfType<T>() where T : Object
 		{
 			Object[] found = FindObjectsOfType(typeof(T));

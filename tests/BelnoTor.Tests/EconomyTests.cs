@@ -128,5 +128,53 @@ namespace BelnoTor.Tests
 			Assert.Equal(3, Player.localPlayer.loans.loans.Count);
 			Assert.Equal(1000, balance);
 		}
+
+		/// <summary>The region tab of the building panel, opened on a building of the region as when the player selects it.</summary>
+		private static RegionTabViewModel RegionTab(Region region)
+		{
+			BuildingPanelViewModel panel = Object.FindObjectOfType<BuildingPanelViewModel>(true);
+			panel.building = Object.FindObjectsOfType<Building>().First(b => b.region == region);
+			panel.gameObject.SetActive(true);
+			return panel.GetComponentInChildren<RegionTabViewModel>(true);
+		}
+
+		[Fact]
+		public void ThePermitAuctionOfTheRegionTabGoesToTheBestBidderWhoPaysAndGetsThePermit()
+		{
+			GameScene scene = ReadyGame();
+			GameDate start = ManagerBehaviour<TimeManager>.instance.today;
+			Region region = RegionManager.instance.regions.First();
+			float cost = PermitManager.instance.GetPermitCost(region);
+			AuctionUIPanel panel = ManagerBehaviour<AuctionUIPanel>.instance;
+
+			Click(RegionTab(region), "AuctionPermit");
+
+			Auction auction = ManagerBehaviour<AuctionsManager>.instance.currentAuction;
+			Assert.True(panel.panel.activeSelf);
+			Assert.True(panel.isHighest);
+			Assert.Equal(cost, auction.highestBid.amount);
+			for (int frame = 0; frame < 10000 && panel.isHighest; frame++)
+			{
+				EngineLoop.RunFrame();
+			}
+
+			BidderViewModel rival = panel.currentAuction.bidders.Single(b => b.isHighesBid);
+			Assert.Equal(Currency.ToString(cost + 10000), rival.amountString);
+			Click(panel.panel.transform, "Bid");
+			Assert.True(panel.isHighest);
+			Assert.Equal(cost + 20000, auction.highestBid.amount);
+
+			while (ManagerBehaviour<AuctionsManager>.instance.currentAuction != null)
+			{
+				scene.RunDays(1);
+			}
+
+			Bid best = auction.bids.OrderByDescending(b => b.amount).First();
+			Assert.Same(best, auction.highestBid);
+			Assert.Equal(best.bidder, PermitManager.instance.GetPermitOwner(region));
+			GameDate today = ManagerBehaviour<TimeManager>.instance.today;
+			Assert.Equal(best.amount, best.bidder.money.GetExpenses(start, today, ((MoneyBidController)auction.bidController).billCategory));
+			Assert.False(panel.panel.activeSelf);
+		}
 	}
 }
