@@ -44,7 +44,7 @@ namespace BelnoTor.Tests
 		}
 
 		/// <summary>A tile whose square of the given size around it is free land of one region that passes the test.</summary>
-		internal static int FreeTile(int size, System.Func<Region, bool> regionTest = null)
+		internal static int FreeTile(int size, System.Func<Region, bool> regionTest = null, System.Func<int, bool> tileTest = null, BlockReason reason = BlockReason.CantBuild)
 		{
 			WorldBlock block = ManagerBehaviour<World>.instance.block;
 			for (int y = 4; y < World.Size - 4; y++)
@@ -59,11 +59,11 @@ namespace BelnoTor.Tests
 						for (int dx = -size; dx <= size && free; dx++)
 						{
 							int t = Tile.GetIndex(x + dx, y + dy);
-							free = !block.IsBlocked(t, BlockReason.CantBuild) && RegionManager.instance.GetRegionByTile(t) == region;
+							free = !block.IsBlocked(t, reason) && RegionManager.instance.GetRegionByTile(t) == region;
 						}
 					}
 
-					if (free && (regionTest == null || regionTest(region)))
+					if (free && (regionTest == null || regionTest(region)) && (tileTest == null || tileTest(tile)))
 					{
 						return tile;
 					}
@@ -73,12 +73,17 @@ namespace BelnoTor.Tests
 			return -1;
 		}
 
-		/// <summary>Points at the tile, as the camera sees it, and runs a frame.</summary>
-		internal static void PointAt(int tile)
+		/// <summary>Points at the place on the ground, as the camera sees it, and runs a frame.</summary>
+		private static void PointAt(Vector3 position)
 		{
-			Input.SetMousePosition(Camera.main.WorldToScreenPoint(Tile.GetPosition(tile)));
+			Input.SetMousePosition(Camera.main.WorldToScreenPoint(position));
 			EngineLoop.RunFrame();
 		}
+
+		internal static void PointAt(int tile) => PointAt(Tile.GetPosition(tile));
+
+		/// <summary>Near the tile's own corner, the edge of the same index.</summary>
+		private static Vector3 NearEdge(int x, int y) => new Vector3(x - 0.4f, 0, y - 0.4f);
 
 		/// <summary>Clicks the left button over the tile and runs frames until the click has done its work.</summary>
 		internal static void ClickAt(int tile, int frames = 120)
@@ -101,11 +106,14 @@ namespace BelnoTor.Tests
 
 		internal static string Tooltip => SimpleTooltip.instance.text;
 
-		/// <summary>Drags the pointer with the left button held from one tile to another.</summary>
-		private static void Drag(int from, int to)
+		private static void Drag(int from, int to) => Drag(Tile.GetPosition(from), Tile.GetPosition(to));
+
+		/// <summary>Drags the pointer with the left button held from one place to another.</summary>
+		private static void Drag(Vector3 from, Vector3 to)
 		{
 			PointAt(from);
 			Input.SetMouseButton(0, true);
+			EngineLoop.RunFrame();
 			EngineLoop.RunFrame();
 			PointAt(to);
 			Input.SetMouseButton(0, false);
@@ -222,6 +230,59 @@ namespace BelnoTor.Tests
 			Assert.False(second);
 			Assert.True(hq);
 			Assert.Equal(before + 7500, Balance(Player.localPlayer));
+		}
+	
+		[Fact]
+		public void FlatteningADraggedRectangleLevelsItToTheStartCornerAndChargesItsCost()
+		{
+			NewGame();
+			WorldHeight heights = World.Height;
+			var rect = new List<int>();
+			int tile = FreeTile(2, null, t =>
+			{
+				rect.Clear();
+				TileEdge.GetAllEdgesRect(t - 1 - World.Size, t + 1 + World.Size, rect);
+				return rect.Any(edge => heights.GetEdgeHeight(edge) != heights.GetEdgeHeight(rect[0]));
+			}, BlockReason.CantTerraform);
+			Assert.NotEqual(-1, tile);
+			Tile.GetCoordinates(tile, out int x, out int y);
+			Region region = RegionManager.instance.GetRegionByTile(tile);
+			Entry("Headquarters").Invoke();
+			ClickAt(FreeTile(2, r => r == region, t => Vector3.Distance(Tile.GetPosition(t), Tile.GetPosition(tile)) > 5));
+			Assert.Same(region, Player.localPlayer.hq.region);
+			byte start = heights.GetEdgeHeight(rect[0]);
+			double before = Balance(Player.localPlayer);
+
+			PressKey(KeyCode.F);
+			Assert.True(TerraformingEditMode.instance.enabled);
+			Drag(NearEdge(x - 1, y - 1), NearEdge(x + 1, y + 1));
+			ConfirmationPopup popup = TerraformingEditMode.instance.confirmationPopup;
+			Assert.True(popup.visible, SimpleTooltip.instance.text);
+			ClickButton(popup, "Confirm");
+
+			Assert.All(rect, edge => Assert.Equal(start, heights.GetEdgeHeight(edge)));
+			Assert.Equal(before - popup.refundAmount, Balance(Player.localPlayer));
+		}
+	
+		[Fact]
+		public void TheTerraformingMenuPlantsTreesOnTheFreeTilesUnderTheBrushForOnePayment()
+		{
+			NewGame();
+			Building hq = PlaceHeadquarters();
+			int tile = FreeTile(2, r => r == hq.region);
+			var brush = new List<int>();
+			Tile.GetAllTilesRect(tile - 1 - World.Size, tile + 1 + World.Size, brush);
+			double before = Balance(Player.localPlayer);
+
+			RunCommand("Terraforming");
+			Bar.menu.groups[0].entries.First(e => e.name == "Plant trees").Invoke();
+			Assert.True(BuildResourceNodeBuildMode.instance.enabled);
+			ClickAt(tile, 2);
+
+			int planted = brush.Count(t => World.ResourceNodes.resourceNodes[t]);
+			Assert.InRange(planted, 1, brush.Count);
+			Assert.True(World.ResourceNodes.resourceNodes[tile]);
+			Assert.Equal(before - planted * 100, Balance(Player.localPlayer));
 		}
 	}
 }
