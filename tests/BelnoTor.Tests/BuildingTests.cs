@@ -9,7 +9,7 @@ namespace BelnoTor.Tests
 	[Collection("Engine")]
 	public class BuildingTests
 	{
-		private static void PressKey(KeyCode key)
+		internal static void PressKey(KeyCode key)
 		{
 			Input.SetKey(key, true);
 			EngineLoop.RunFrame();

@@ -33,10 +33,14 @@ namespace BelnoTor.Tests
 			return BuildingTests.PlaceHeadquarters();
 		}
 
-		/// <summary>The entry of the open menu of the given name.</summary>
-		private static T NetworkEntry<T>(string command, string name) where T : ConnectivityNetworkConstructionBarMenuEntryViewModel
+		/// <summary>The entry of the given name of the networks menu, opened as its button opens it.</summary>
+		private static T NetworkEntry<T>(string name) where T : ConnectivityNetworkConstructionBarMenuEntryViewModel
 		{
-			BuildingTests.RunCommand(command);
+			if (!BuildingTests.Bar.menu.groups.SelectMany(g => g.entries).OfType<T>().Any())
+			{
+				BuildingTests.RunCommand("Networks");
+			}
+
 			return BuildingTests.Bar.menu.groups.SelectMany(g => g.entries).OfType<T>().First(e => e.name == name);
 		}
 
@@ -61,6 +65,23 @@ namespace BelnoTor.Tests
 
 		private static void Drag(int from, int to) => Drag(from, Tile.GetPosition(to));
 
+		/// <summary>The entry of the given name of the bridges and tunnels menu, opened by its hotkey.</summary>
+		private static ConnectivityNetworkConstructionBarMenuEntryViewModel BridgesAndTunnelsEntry(string name)
+		{
+			BuildingTests.PressKey(KeyCode.B);
+			return BuildingTests.Bar.menu.groups.SelectMany(g => g.entries).OfType<ConnectivityNetworkConstructionBarMenuEntryViewModel>().First(e => e.name == name);
+		}
+
+		/// <summary>The first tile from which the test finds a row of tiles that it accepts, going east.</summary>
+		private static int FindInRow(System.Func<int, bool> test)
+		{
+			return Enumerable.Range(0, World.SizeIndex).First(tile => Tile.GetCoordinates(tile).x < World.Size - 16 && test(tile));
+		}
+
+		private static bool Free(int tile) => !World.Block.IsBlocked(tile, BlockReason.CantBuild);
+
+		private static bool CanHoldRoad(int tile) => !World.Block.IsBlocked(tile, BlockReason.CantBuildNetwork);
+
 		/// <summary>The tiles of the row from one tile to another.</summary>
 		private static List<int> Row(int from, int length)
 		{
@@ -72,7 +93,7 @@ namespace BelnoTor.Tests
 		{
 			Building hq = GameWithHeadquarters();
 			double before = BuildingTests.Balance(Player.localPlayer);
-			NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Networks", "Dirt road").Invoke();
+			NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
 			Assert.True(BuildModeConnectivityNetwork.instance.enabled);
 			int start = BuildingTests.FreeTile(4, r => r == hq.region) - 4;
 			List<int> row = Row(start, 9);
@@ -101,7 +122,7 @@ namespace BelnoTor.Tests
 		{
 			Building hq = GameWithHeadquarters();
 			double before = BuildingTests.Balance(Player.localPlayer);
-			NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Networks", "Dirt road").Invoke();
+			NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
 			int start = BuildingTests.FreeTile(4, r => r == hq.region);
 
 			Drag(start, hq.tile);
@@ -109,6 +130,101 @@ namespace BelnoTor.Tests
 
 			Assert.DoesNotContain(Roads.GetAllTiles(), tile => Roads.GetOwner(tile) == Player.localPlayer);
 			Assert.Equal(before, BuildingTests.Balance(Player.localPlayer));
+		}
+
+		[Fact]
+		public void TheOneWayEntryBuildsOneWayTilesAndAHigherTierUpgradesForTheDifference()
+		{
+			Building hq = GameWithHeadquarters();
+			int start = BuildingTests.FreeTile(4, r => r == hq.region) - 4;
+			List<int> row = Row(start, 9);
+			NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
+			Drag(row[0], row[8]);
+			double before = BuildingTests.Balance(Player.localPlayer);
+
+			NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Paved road").Invoke();
+			Drag(row[0], row[8]);
+
+			TierModule tiers = Roads.GetModule<TierModule>();
+			Assert.All(row, tile => Assert.Equal(1, tiers.GetTier(tile)));
+			Assert.Equal(before - 9 * (80 - 40), BuildingTests.Balance(Player.localPlayer));
+			Assert.True(FindVehiclePath(row[8], row[0]).wasFound);
+
+			NetworkEntry<OneWayConstructionBarMenuEntryViewModel>("One-way road").Invoke();
+			Assert.True(BuildModeConnectivityNetwork.instance.oneWay);
+			Drag(row[0], row[8]);
+
+			OneWayTraversabilityModule oneWay = Roads.GetModule<OneWayTraversabilityModule>();
+			Assert.All(row, tile => Assert.True(oneWay.IsOneWayTile(tile)));
+			Assert.Equal(ConnectivityNetworkTierType.OneWay, new ConnectivityTileDataHelper().GetDataForTileIgnoringModules(row[4], false).Single().tierType);
+			Assert.True(FindVehiclePath(row[0], row[8]).wasFound);
+			Assert.False(FindVehiclePath(row[8], row[0]).wasFound);
+		}
+
+		[Fact]
+		public void AnOverpassCrossesARoadInAStraightLine()
+		{
+			Building hq = GameWithHeadquarters();
+			int center = BuildingTests.FreeTile(4, r => r == hq.region);
+			NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
+			Drag(center - 3 * World.Size, center + 3 * World.Size);
+			double before = BuildingTests.Balance(Player.localPlayer);
+
+			BridgesAndTunnelsEntry("Bridge").Invoke();
+			Assert.True(BuildModeOverPasses.instance.enabled);
+			// The end is snapped to the start's row.
+			Drag(center - 3, center + 3 + World.Size);
+
+			Assert.True(Roads.GetModule<TunnelBridgeModule>().TryGetBridgeExit(center - 3, out int exit));
+			Assert.Equal(center + 3, exit);
+			Assert.True(Roads.IsConnected(center, center + World.Size));
+			// Two ramps and six tiles of bridge.
+			Assert.Equal(before - 2 * 40 - 6 * 100, BuildingTests.Balance(Player.localPlayer));
+			Assert.Equal(new List<int> { center - 3, center + 3 }, FindVehiclePath(center - 3, center + 3).tiles);
+		}
+
+		[Fact]
+		public void TheTunnelModeLinksTheRoadThroughAHillAndPathsGoThroughIt()
+		{
+			GameWithHeadquarters();
+			WormholeType type = WormholeType.None;
+			int entrance = FindInRow(tile => ManagerBehaviour<WormholeManager>.instance.TryGetWormhole(tile, (int)Direction.East, out type, out int end)
+				&& type == WormholeType.TUNNEL && Free(tile - 1) && Free(end + 1));
+			ManagerBehaviour<WormholeManager>.instance.TryGetWormhole(entrance, (int)Direction.East, out type, out int exit);
+
+			BridgesAndTunnelsEntry("Tunnel").Invoke();
+			Assert.True(BuildModeConnectivityWormholes.instance.enabled);
+			BuildingTests.ClickAt(entrance);
+
+			TunnelBridgeModule links = Roads.GetModule<TunnelBridgeModule>();
+			Assert.True(links.TryGetBridgeOrTunnelExit(entrance, out int linked));
+			Assert.Equal(exit, linked);
+			Assert.False(links.TryGetBridgeExit(entrance, out _));
+			Assert.Equal(new List<int> { entrance - 1, entrance, exit, exit + 1 }, FindVehiclePath(entrance - 1, exit + 1).tiles);
+		}
+
+		[Fact]
+		public void ARoadDraggedAcrossWaterBuildsABridge()
+		{
+			GameWithHeadquarters();
+			int shore = FindInRow(tile => CanHoldRoad(tile) && World.Water.IsWater(tile + 1) && World.Water.IsWater(tile + 2));
+			int landing = shore + 1;
+			while (World.Water.IsWater(landing))
+			{
+				landing++;
+			}
+
+			Assert.True(CanHoldRoad(landing) && CanHoldRoad(landing + 1));
+			double before = BuildingTests.Balance(Player.localPlayer);
+			NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
+
+			Drag(shore, landing + 1);
+
+			Assert.True(Roads.GetModule<TunnelBridgeModule>().TryGetBridgeExit(shore, out int exit));
+			Assert.Equal(landing, exit);
+			Assert.True(Roads.IsConnected(landing, landing + 1));
+			// Three road tiles and a bridge as long as the water is wide, and one tile more.
+			Assert.Equal(before - 3 * 40 - (landing - shore) * 100, BuildingTests.Balance(Player.localPlayer));
 		}
 
 		[Fact]
