@@ -20,7 +20,8 @@ namespace BelnoTor.Host
 		/// </summary>
 		public static ModLoader Load(Action<string> print, string modsPath = null)
 		{
-			new GameObject("SteamManager").AddComponent<SteamManager>();
+			// The Steam client's manager stays for the whole run, across scene loads.
+			UnityEngine.Object.DontDestroyOnLoad(new GameObject("SteamManager").AddComponent<SteamManager>().gameObject);
 			var root = new GameObject("ModLoader");
 			root.SetActive(false);
 			ModLoader loader = root.AddComponent<ModLoader>();
