@@ -31,6 +31,49 @@ namespace BelnoTor
 
 		private readonly Dictionary<InputButton, List<IInputButtonBlockHandler>> _blockHandlers = new Dictionary<InputButton, List<IInputButtonBlockHandler>>();
 
+		private readonly Dictionary<InputButton, InputEntry> _inputMap = new Dictionary<InputButton, InputEntry>();
+
+		private readonly InputSerializer _serializer = new InputSerializer();
+
+		/// <summary>
+		/// Binds every button of the game data to its default keys, then applies the bindings the
+		/// player changed at an earlier start.
+		/// </summary>
+		protected override void InitializeSingletonInstance()
+		{
+			base.InitializeSingletonInstance();
+			var buttonsByName = new Dictionary<string, InputButton>();
+			if (GameData.instance)
+			{
+				foreach (InputButton button in GameData.instance.GetAssets<InputButton>())
+				{
+					buttonsByName[button.name] = button;
+					this._inputMap[button] = new InputEntry { keys = button.keys };
+				}
+			}
+			this._serializer.Initialize();
+			this._serializer.LoadFromDisk(buttonsByName, this._inputMap);
+		}
+
+		/// <summary>
+		/// The keys the button is bound to now: the player's binding, else its defaults.
+		/// </summary>
+		public static Key[] GetKeys(InputButton buttonData)
+		{
+			InputManager manager = ManagerBehaviour<InputManager>.instance;
+			InputEntry entry;
+			return manager != null && manager._inputMap.TryGetValue(buttonData, out entry) ? entry.keys : buttonData.keys;
+		}
+
+		/// <summary>
+		/// Binds the button to other keys and saves the bindings that differ from the defaults.
+		/// </summary>
+		public void SetKeys(InputButton button, Key[] keys)
+		{
+			this._inputMap[button] = new InputEntry { keys = keys };
+			this._serializer.SaveOverridesToDisk(this._inputMap);
+		}
+
 		public bool isInputLocked { get; private set; }
 
 		public static bool IsInputLocked
@@ -80,7 +123,7 @@ namespace BelnoTor
 			{
 				return false;
 			}
-			foreach (Key key in buttonData.keys)
+			foreach (Key key in GetKeys(buttonData))
 			{
 				if (Input.GetKey(key.keyCode))
 				{
@@ -96,7 +139,7 @@ namespace BelnoTor
 			{
 				return false;
 			}
-			foreach (Key key in buttonData.keys)
+			foreach (Key key in GetKeys(buttonData))
 			{
 				if (Input.GetKeyDown(key.keyCode))
 				{
@@ -120,7 +163,7 @@ namespace BelnoTor
 		/// </summary>
 		public static bool HasKey(InputButton buttonData)
 		{
-			return buttonData != null && buttonData.keys != null && buttonData.keys.Length > 0;
+			return buttonData != null && GetKeys(buttonData) != null && GetKeys(buttonData).Length > 0;
 		}
 
 		/// <summary>
@@ -132,7 +175,7 @@ namespace BelnoTor
 			{
 				return buttonData.displayName;
 			}
-			return string.Join(" / ", System.Array.ConvertAll(buttonData.keys, (Key key) => key.ToString()));
+			return string.Join(" / ", System.Array.ConvertAll(GetKeys(buttonData), (Key key) => key.ToString()));
 		}
 
 		public void SetBlockHandler(IInputButtonBlockHandler handler, params InputButton[] buttons)

@@ -64,7 +64,11 @@ namespace BelnoTor
 			}
 
 			if (InputManager.GetButtonDown(quickSaveButton)) {
-				StartCoroutine(Quicksave());
+				if (isLocked) {
+					Debug.LogWarning("Quicksave refused: quicksaving is locked right now.");
+				} else {
+					StartCoroutine(Quicksave());
+				}
 			}
 			if (InputManager.GetButtonDown(quickLoadButton)) {
 				Quickload();

@@ -27,6 +27,8 @@ namespace BelnoTor.Tests
 			}
 
 			Assert.True(File.Exists(path), string.Join("\n", SceneLoading.gameScene.log.Where(l => !l.StartsWith("Log"))));
+			// The save holds the input for a few frames after writing.
+			EngineLoop.RunFrames(10);
 		}
 
 		private static string Quicksave()
@@ -93,6 +95,134 @@ namespace BelnoTor.Tests
 			GameDate date = ManagerBehaviour<TimeManager>.instance.today;
 			loaded.RunDays(2);
 			Assert.Equal(date.AddDays(2), ManagerBehaviour<TimeManager>.instance.today);
+		}
+	
+		[Fact]
+		public void QuickloadStartsTheQuicksaveAgainThroughTheMainMenuAndALockedQuicksaveIsRefused()
+		{
+			GameScene scene = ReadyGame();
+			string path = SavegameStorage.GetSavegamePath("Quicksave");
+			File.Delete(path);
+			ManagerBehaviour<QuicksaveManager>.instance.Lock();
+			Press(KeyCode.F5);
+			EngineLoop.RunFrames(120);
+			Assert.False(File.Exists(path));
+			Assert.Contains(scene.log, line => line.StartsWith("Warning") && line.Contains("locked"));
+			ManagerBehaviour<QuicksaveManager>.instance.Unlock();
+
+			Quicksave();
+			string saved = Snapshot(scene);
+			scene.RunDays(2);
+			Press(KeyCode.F9);
+			GameScene loaded = SceneLoading.gameScene;
+			Assert.NotSame(scene, loaded);
+			Assert.True(loaded.RunUntilWorldReady());
+			Assert.Equal(saved, Snapshot(loaded));
+			Assert.Single(Object.FindObjectsOfType<World>());
+		}
+
+		[Fact]
+		public void AutosaveWritesAFileAtItsInterval()
+		{
+			ReadyGame();
+			float interval = GameOptions.autosaveInterval;
+			GameOptions.autosaveInterval = ManagerBehaviour<AutosaveManager>.instance.timePassedSinceLastAutosave + 2f;
+			try
+			{
+				foreach (string file in Directory.GetFiles(SavegameStorage.folder, "Autosave*"))
+				{
+					File.Delete(file);
+				}
+
+				EngineLoop.RunFrames(60);
+				Assert.Empty(Directory.GetFiles(SavegameStorage.folder, "Autosave*"));
+				RunUntilWritten(SavegameStorage.GetSavegamePath("Autosave 2"));
+			}
+			finally
+			{
+				GameOptions.autosaveInterval = interval;
+			}
+		}
+
+		[Fact]
+		public void EscapeOpensThePauseMenuWhichPausesAndItsExitGoesBackToTheMainMenu()
+		{
+			ReadyGame();
+			GameDate date = ManagerBehaviour<TimeManager>.instance.today;
+			// The construction bar's menu, open at a new game's start, takes Escape first.
+			Press(KeyCode.Escape);
+			Assert.False(PauseMenuHelper.instance.gameObject.activeSelf);
+			Press(KeyCode.Escape);
+			Assert.True(PauseMenuHelper.instance.gameObject.activeSelf);
+			Assert.Equal(0f, Time.timeScale);
+			EngineLoop.RunFrames(600);
+			Assert.Equal(date, ManagerBehaviour<TimeManager>.instance.today);
+
+			Press(KeyCode.Escape);
+			Assert.False(PauseMenuHelper.instance.gameObject.activeSelf);
+			Assert.NotEqual(0f, Time.timeScale);
+
+			Press(KeyCode.Escape);
+			PauseMenuHelper.instance.transform.Find("ExitToMainMenu").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			EngineLoop.RunFrame();
+			Assert.Equal("MainMenu", SceneLoading.activeScene);
+			Assert.False(ManagerBehaviour<World>.instance);
+			Assert.True(CachedManagerBehaviour<MainMenu>.instance);
+			Assert.NotEqual(0f, Time.timeScale);
+		}
+
+		[Fact]
+		public void AChangedKeyBindingIsSavedAloneAndAppliedAtTheNextStart()
+		{
+			string file = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "RiseOfIndustry", "Keybindings.json");
+			string earlier = File.Exists(file) ? File.ReadAllText(file) : null;
+			try
+			{
+				ReadyGame();
+				InputButton quicksave = ManagerBehaviour<QuicksaveManager>.instance.quickSaveButton;
+				ManagerBehaviour<InputManager>.instance.SetKeys(quicksave, new[] { new Key { keyCode = KeyCode.F6 } });
+				Newtonsoft.Json.Linq.JObject saved = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file));
+				Assert.Equal(new[] { "Quicksave" }, saved.Properties().Select(p => p.Name));
+
+				ReadyGame();
+				string path = SavegameStorage.GetSavegamePath("Quicksave");
+				File.Delete(path);
+				Press(KeyCode.F5);
+				EngineLoop.RunFrames(120);
+				Assert.False(File.Exists(path));
+				Press(KeyCode.F6);
+				RunUntilWritten(path);
+			}
+			finally
+			{
+				if (earlier != null)
+				{
+					File.WriteAllText(file, earlier);
+				}
+				else
+				{
+					File.Delete(file);
+				}
+			}
+		}
+
+		[Fact]
+		public void AFileThatIsNoSavegameOrOfAnUnknownVersionIsReported()
+		{
+			ReadyGame();
+			string path = Quicksave();
+			string unknownVersion = System.IO.Path.Combine(SavegameStorage.folder, "Unknown.sav");
+			File.WriteAllText(unknownVersion, File.ReadAllText(path).Replace("\"version\":0", "\"version\":99"));
+			string noSavegame = System.IO.Path.Combine(SavegameStorage.folder, "Notes.sav");
+			File.WriteAllText(noSavegame, "Shopping list: planks, fish");
+
+			foreach (string file in new[] { noSavegame, unknownVersion })
+			{
+				GameScene scene = GameSceneFixture.BuildScene();
+				scene.LoadGame(file);
+				Assert.False(scene.RunUntilWorldReady());
+				Assert.Contains(file.EndsWith("Notes.sav") ? "not a savegame" : "version 99", ManagerBehaviour<World>.instance.generationResult.message);
+			}
 		}
 	}
 }
