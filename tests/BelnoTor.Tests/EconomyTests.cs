@@ -176,5 +176,50 @@ namespace BelnoTor.Tests
 			Assert.Equal(best.amount, best.bidder.money.GetExpenses(start, today, ((MoneyBidController)auction.bidController).billCategory));
 			Assert.False(panel.panel.activeSelf);
 		}
+
+		[Fact]
+		public void APermitWonFromTheRegionTabIsBuiltOnAndARivalsPurchaseOfferForItIsAcceptedInItsWindow()
+		{
+			ReadyGame(1);
+			Region region = Object.FindObjectOfType<Building>().region;
+			BuildingTests.Entry("Headquarters").Invoke();
+			BuildingTests.ClickAt(BuildingTests.FreeTile(2, r => r != region));
+			AuctionUIPanel auctions = ManagerBehaviour<AuctionUIPanel>.instance;
+
+			Click(RegionTab(region), "AuctionPermit");
+			for (int frame = 0; frame < 200000 && ManagerBehaviour<AuctionsManager>.instance.currentAuction != null; frame++)
+			{
+				if (!auctions.isHighest && auctions.canBid)
+				{
+					Click(auctions.panel.transform, "Bid");
+				}
+
+				EngineLoop.RunFrame();
+			}
+
+			Assert.Same(Player.localPlayer, PermitManager.instance.GetPermitOwner(region));
+			BuildingTests.RunCommand("Gatherers");
+			BuildingTests.Entry("Harvester").Invoke();
+			int tile = BuildingTests.FreeTile(2, r => r == region);
+			BuildingTests.ClickAt(tile);
+			Building harvester = ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
+			Assert.Same(Player.localPlayer, harvester.buildingOwner);
+
+			AiPlayer rival = ManagerBehaviour<AiPlayerManager>.instance.aiPlayers[0];
+			PermitPurchaseOfferWindowViewModel window = Panel<PermitPurchaseOfferWindowViewModel>();
+			window.Close();
+			Player.localPlayer.Get<LocalPlayerPurchaseOfferAgent>().HandleOffer(region, rival);
+			Assert.True(window.isOpen);
+			int offered = window.offeredAmount;
+			Assert.Equal(Mathf.RoundToInt(PermitManager.instance.GetPermitCost(region) + 0.75f * (float)harvester.paidToBuildAmount), offered);
+			double before = balance;
+
+			Click(window, "Accept");
+
+			Assert.False(window.isOpen);
+			Assert.Equal(before + offered, balance);
+			Assert.Same(rival, PermitManager.instance.GetPermitOwner(region));
+			Assert.Same(rival, harvester.buildingOwner);
+		}
 	}
 }
