@@ -34,7 +34,7 @@ namespace BelnoTor.Host
 			AddMode<DemolishBuildMode>(modes).popup = popup;
 			AddMode<TerraformingEditMode>(modes).confirmationPopup = popup;
 			AddMode<BuildResourceNodeBuildMode>(modes);
-			AddMode<BuildEyedropperMode>(modes);
+			AddMode<BuildEyedropperMode>(modes).replaceMaterial = new Material((Shader)null);
 			GameScene.AddWithSettings(modes, typeof(BuildModeUndo));
 			modes.SetActive(true);
 

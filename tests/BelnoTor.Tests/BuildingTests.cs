@@ -284,5 +284,87 @@ namespace BelnoTor.Tests
 			Assert.True(World.ResourceNodes.resourceNodes[tile]);
 			Assert.Equal(before - planted * 100, Balance(Player.localPlayer));
 		}
+	
+		[Fact]
+		public void TheEyedropperCopiesABuildingsSettingsOntoAnotherAndBuildsItsPrefabAgain()
+		{
+			NewGame();
+			Building hq = PlaceHeadquarters();
+			Building first = PlaceHarvester(hq.region);
+			Building second = PlaceHarvester(hq.region);
+			first.SetStateFlag(BuildingStateFlags.UserEnabled, false);
+
+			PressKey(KeyCode.I);
+			Assert.True(BuildEyedropperMode.instance.enabled);
+			Input.SetKey(KeyCode.LeftControl, true);
+			ClickAt(first.tile, 1);
+			ClickAt(second.tile, 1);
+			Input.SetKey(KeyCode.LeftControl, false);
+			Assert.False(second.IsStateFlagSet(BuildingStateFlags.UserEnabled));
+			Assert.Equal("HARVESTER 2", second.buildingName);
+
+			ClickAt(first.tile, 1);
+			Assert.True(BuildBuildingMode.instance.enabled);
+			Assert.Same(first.prefab, BuildBuildingMode.instance.currentPrefab);
+			int tile = FreeTile(2, r => r == hq.region);
+			ClickAt(tile);
+			Building copy = ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
+			Assert.Same(first.prefab, copy.prefab);
+			Assert.False(copy.IsStateFlagSet(BuildingStateFlags.UserEnabled));
+		}
+	
+		[Fact]
+		public void TheConstructionBarSetsUpWhenTheWorldIsReadyAndItsHotkeysOpenAndCloseTheMenus()
+		{
+			GameScene scene = GameSceneFixture.NewGame(7, 64, aiCount: 0);
+			Assert.Empty(Bar.commands);
+			Assert.True(scene.RunUntilWorldReady());
+			Assert.Equal(new[] { "Headquarters", "Gatherers", "Factories", "Logistics", "Networks", "Terraforming", "Demolish", "Eyedropper" }, Bar.commands.Select(c => c.command.commandName));
+			Assert.Equal("Administrative", Bar.menu.groups.Single().name);
+			Assert.False(Bar.commands[1].isEnabled);
+
+			PlaceHeadquarters();
+			Assert.False(Bar.menu.isOpen);
+			Assert.DoesNotContain("Headquarters", Bar.commands.Select(c => c.command.commandName));
+			Assert.Contains("Undo", Bar.commands.Select(c => c.command.commandName));
+
+			PressKey(KeyCode.Alpha2);
+			Assert.Equal("Factories", Bar.menu.groups.Single().name);
+			Assert.Equal("Factory", Entry("Factory").name);
+			PressKey(KeyCode.Alpha2);
+			Assert.False(Bar.menu.isOpen);
+
+			PressKey(KeyCode.Alpha5);
+			Assert.Equal(new[] { "Flatten", "Raise or lower", "Plant trees" }, Bar.menu.groups.Single().entries.Select(e => e.name));
+			PressKey(KeyCode.Alpha4);
+			Assert.Equal("Networks", Bar.menu.groups.Single().name);
+			Input.SetMouseButton(1, true);
+			EngineLoop.RunFrame();
+			Input.SetMouseButton(1, false);
+			EngineLoop.RunFrame();
+			Assert.False(Bar.menu.isOpen);
+		}
+
+		[Fact]
+		public void TheMenuPagesThroughItsGroupsWithinBounds()
+		{
+			var menu = new ConstructionBarMenuViewModel(3, 2, 130f);
+			for (int i = 0; i < 5; i++)
+			{
+				menu.AddGroup("Group " + i);
+			}
+
+			Assert.Equal(new[] { "Group 0", "Group 1", "Group 2" }, menu.groups.Select(g => g.name));
+			Assert.False(menu.canScrollLeft);
+			menu.ScrollRight();
+			Assert.Equal(new[] { "Group 2", "Group 3", "Group 4" }, menu.groups.Select(g => g.name));
+			menu.ScrollRight();
+			Assert.Equal("Group 2", menu.groups[0].name);
+			Assert.False(menu.canScrollRight);
+			menu.ScrollLeft();
+			Assert.Equal("Group 0", menu.groups[0].name);
+			menu.Close();
+			Assert.Empty(menu.groups);
+		}
 	}
 }
