@@ -254,7 +254,7 @@ namespace BelnoTor.Tests
 		{
 			WriteMod("Tools", "Tools", null, "Steel");
 
-			ModLoader loader = Load();
+			Load();
 
 			ErrorPopupViewModel popup = UnityEngine.Object.FindObjectOfType<ErrorPopupViewModel>();
 			Assert.True(popup.visible);
@@ -274,9 +274,9 @@ namespace BelnoTor.Tests
 			ErrorPopupViewModel popup = UnityEngine.Object.FindObjectOfType<ErrorPopupViewModel>();
 			Assert.Equal(Name("Bad"), popup.modName);
 			Assert.Contains("BelnoTor.NoSuchThing", popup.error);
-			Assert.Null(GameData.instance.GetAsset<ProductDefinition>("Steel"));
 			ModLoader again = Load();
 			Assert.False(again.loadingModsFailed);
+			Assert.Equal(new[] { "Bad" }, Names(again.disabledMods));
 			Assert.Equal(new[] { "Steel" }, Names(again.loadedMods));
 		}
 
