@@ -228,6 +228,58 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void TheLayerChargesNewLinksOnlyRefusesBlockedTilesAndRemovingATileUnlinksIt()
+		{
+			Building hq = GameWithHeadquarters();
+			int center = BuildingTests.FreeTile(4, r => r == hq.region);
+			List<int> row = Row(center - 2, 5);
+			ConnectivityUtils.PlacePath(Roads, row, 1, false, Player.localPlayer);
+			Roads.MakePathOneWay(row, Player.localPlayer);
+
+			// A branch pays a whole tile for each new tile and one link for the road tile it joins.
+			Assert.Equal(2 * 40 + 10, Roads.GetPathCost(new List<int> { center, center + World.Size, center + 2 * World.Size }));
+			Assert.Equal(0, Roads.GetPathCost(row));
+			Assert.False(Roads.ValidatePathPlacement(new List<int> { center + 2 * World.Size, center + World.Size, center, hq.tile }, out string error));
+			Assert.Equal("Cannot connect here.", error);
+			Assert.False(Roads.ValidateVehiclePath(new List<int> { row[0], row[0] + World.Size }));
+
+			Roads.Remove(center);
+
+			Assert.False(Roads.IsConnected(center - 1, center));
+			Assert.Equal(1 << (int)Direction.West, Roads.GetConnectivity(center - 1));
+			Assert.Equal(0, Roads.GetModule<TierModule>().GetTier(center));
+			Assert.False(Roads.GetModule<OneWayTraversabilityModule>().IsOneWayTile(center));
+			Assert.False(FindVehiclePath(row[0], row[4]).wasFound);
+		}
+
+		[Fact]
+		public void TheSharedRoadPathfinderAvoidsTheBuildingsTilesFollowsPlannedRoadsAndReachesTheBorder()
+		{
+			Building hq = GameWithHeadquarters();
+			int center = BuildingTests.FreeTile(4, r => r == hq.region);
+			IAiSharedPathfinder pathfinder = Player.localPlayer.sharedPathfinder;
+			var affected = new List<int> { center };
+
+			Path around = pathfinder.FindPath(center - 2, center + 2, Player.localPlayer, affected, new List<Path>());
+			Assert.True(around.wasFound);
+			Assert.DoesNotContain(center, around.tiles);
+			Assert.Equal(7, around.tiles.Count);
+
+			// Of two ways round, the one along a planned road is taken.
+			int side = around.tiles.Contains(center - 2 + World.Size) ? -World.Size : World.Size;
+			var planned = new Path();
+			planned.tiles.AddRange(Row(center - 2 + side, 5));
+			Path along = pathfinder.FindPath(center - 2, center + 2, Player.localPlayer, affected, new List<Path> { planned });
+			Assert.All(Row(center - 1 + side, 3), tile => Assert.Contains(tile, along.tiles));
+
+			Path toBorder = ((AiSharedPathfinder)pathfinder).FindPathToBorder(center, Direction.South, Player.localPlayer);
+			Assert.True(toBorder.wasFound);
+			Assert.Equal(0, Tile.GetCoordinates(toBorder.tiles.Last()).y);
+			Assert.True(pathfinder.ValidatePathPlacement(toBorder.tiles));
+			Assert.False(pathfinder.ValidatePathPlacement(new List<int> { hq.tile }));
+		}
+
+		[Fact]
 		public void WorldGenerationJoinsTheRegionsWithRoadsThatBridgeTheWater()
 		{
 			GameScene scene = ReadyGame(8);
