@@ -40,9 +40,9 @@ namespace BelnoTor.Tests
 			return path;
 		}
 
-		private static GameScene ReadyGame()
+		private static GameScene ReadyGame(int aiCount = 2)
 		{
-			GameScene scene = GameSceneFixture.NewGame(7, 64);
+			GameScene scene = GameSceneFixture.NewGame(7, 64, aiCount: aiCount);
 			Assert.True(scene.RunUntilWorldReady());
 			scene.RunDays(3);
 			MoneyManager money = ManagerBehaviour<MoneyManager>.instance;
@@ -70,6 +70,12 @@ namespace BelnoTor.Tests
 				lines.Add($"Settlement {settlement.id} {settlement.settlementName} {settlement.population} {settlement.tier?.name} {settlement.region.regionName}");
 			}
 
+			foreach (Building building in ManagerBehaviour<BuildingManager>.instance.buildingsList)
+			{
+				var products = building.storage?.WriteAvailableProducts(new List<ProductDefinition>()).Select(p => p.name + " " + building.storage.GetSlots(p));
+				lines.Add($"Building {building.buildingName} {building.tile} {building.buildingOwner?.actorName} {building.region?.regionName} {building.recipeUser?.currentRecipe?.name} {string.Join(",", products ?? new string[0])}");
+			}
+
 			foreach (AiPlayer ai in ManagerBehaviour<AiPlayerManager>.instance.aiPlayers)
 			{
 				lines.Add($"Ai {ai.actorName} {ai.personality?.name} regions {string.Join(",", ai.ownedRegions.Select(r => r.regionName))}");
@@ -81,7 +87,12 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void ASavedGameLoadsBackAsItWasAndRunsOn()
 		{
-			GameScene scene = ReadyGame();
+			GameScene scene = ReadyGame(0);
+			Building hq = BuildingTests.PlaceHeadquarters();
+			BuildingTests.RunCommand("Gatherers");
+			BuildingTests.Entry("Harvester").Invoke();
+			BuildingTests.ClickAt(BuildingTests.FreeTile(2, r => r == hq.region));
+			scene.RunDays(10);
 			string path = Quicksave();
 			string before = Snapshot(scene);
 
