@@ -121,6 +121,16 @@ namespace BelnoTor.Tests
 			EngineLoop.RunFrame();
 		}
 
+		/// <summary>Starts the demolish mode by its hotkey and drags over the buildings.</summary>
+		private static ConfirmationPopup DragDemolishOver(params Building[] buildings)
+		{
+			Vector2Int[] tiles = buildings.Select(b => Tile.GetCoordinatesVector(b.tile)).ToArray();
+			PressKey(KeyCode.X);
+			Assert.True(DemolishBuildMode.instance.enabled);
+			Drag(Tile.GetIndex(tiles.Min(t => t.x) - 1, tiles.Min(t => t.y) - 1), Tile.GetIndex(tiles.Max(t => t.x) + 2, tiles.Max(t => t.y) + 2));
+			return DemolishBuildMode.instance.popup;
+		}
+
 		private static void ClickButton(Component parent, string name)
 		{
 			parent.transform.Find(name).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
@@ -215,12 +225,8 @@ namespace BelnoTor.Tests
 			Building first = PlaceHarvester(hq.region);
 			Building second = PlaceHarvester(hq.region);
 			double before = Balance(Player.localPlayer);
-			Vector2Int[] tiles = new[] { hq, first, second }.Select(b => Tile.GetCoordinatesVector(b.tile)).ToArray();
 
-			PressKey(KeyCode.X);
-			Assert.True(DemolishBuildMode.instance.enabled);
-			ConfirmationPopup popup = DemolishBuildMode.instance.popup;
-			Drag(Tile.GetIndex(tiles.Min(t => t.x) - 1, tiles.Min(t => t.y) - 1), Tile.GetIndex(tiles.Max(t => t.x) + 2, tiles.Max(t => t.y) + 2));
+			ConfirmationPopup popup = DragDemolishOver(hq, first, second);
 			Assert.True(popup.visible);
 			Assert.Equal(7500, popup.refundAmount);
 			Assert.True(first);
@@ -365,6 +371,30 @@ namespace BelnoTor.Tests
 			Assert.Equal("Group 0", menu.groups[0].name);
 			menu.Close();
 			Assert.Empty(menu.groups);
+		}
+	
+		[Fact]
+		public void ABuildingStillOnTheUndoStackRefundsInFullBesideTheOthersShareAndACancelKeepsAll()
+		{
+			GameScene scene = NewGame();
+			Building hq = PlaceHeadquarters();
+			Building older = PlaceHarvester(hq.region);
+			scene.speedControlsUi.SetLevel(-1);
+			EngineLoop.RunFrame();
+			Building newer = PlaceHarvester(hq.region);
+			double before = Balance(Player.localPlayer);
+
+			ConfirmationPopup popup = DragDemolishOver(older, newer);
+			Assert.Equal(5000 + 3750, popup.refundAmount);
+			ClickButton(popup, "Cancel");
+			Assert.True(older && newer);
+			Assert.Equal(before, Balance(Player.localPlayer));
+
+			DragDemolishOver(older, newer);
+			ClickButton(popup, "Confirm");
+			Assert.False(older || newer);
+			Assert.Equal(before + 8750, Balance(Player.localPlayer));
+			Assert.False(ManagerBehaviour<BuildModeUndo>.instance.canUndo);
 		}
 	}
 }
