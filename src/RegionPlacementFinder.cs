@@ -14,23 +14,11 @@ namespace BelnoTor
 	{
 		public int searchRadius = 16;
 
-		/// <summary>
-		/// One search at a time: the restriction assets the finders share keep their buffers in
-		/// fields.
-		/// </summary>
-		private static readonly object SearchLock = new object();
-
 		public override void FindPlacement(Building prefab, PlacementContext context, List<IPlacementFinderDecorator> decorators = null)
 		{
 			List<int> candidates = this.GetCandidates(prefab, context, decorators);
 			base.state = PlacementFinderState.SEARCHING;
-			Thread worker = new Thread(() =>
-			{
-				lock (SearchLock)
-				{
-					this.Search(prefab, context, candidates);
-				}
-			});
+			Thread worker = new Thread(() => this.Search(prefab, context, candidates));
 			worker.IsBackground = true;
 			worker.Start();
 		}
