@@ -43,10 +43,11 @@ namespace BelnoTor.Host
 			AddButton(popup, "Exit").onClick.AddListener(errorPopup.Exit);
 			popup.SetActive(true);
 
-			// The base module's data is there before the mods, so that their content may refer to it.
-			GameData data = ScriptableObject.CreateInstance<GameData>();
-			Resources.Load<GameModule>(GameScene.BaseModulePath).assets.ForEach(data.AddAsset);
-			data.NotifyLoaded();
+			// The base module and its data are there before the mods, so that their content may refer
+			// to them; the loading scene's module repository goes with it, the game scene has its own.
+			GameModuleRepository modules = new GameObject("GameModuleRepository").AddComponent<GameModuleRepository>();
+			modules.defaultModule = Resources.Load<GameModule>(GameScene.BaseModulePath);
+			modules.SetModule(modules.defaultModule);
 			LocalizationUi.LoadLanguages();
 			loader.InitializeModdingApi();
 			loader.LoadAssets();
@@ -55,6 +56,7 @@ namespace BelnoTor.Host
 				EngineLoop.RunFrame();
 			}
 
+			UnityEngine.Object.DestroyImmediate(modules.gameObject);
 			if (errorPopup.visible)
 			{
 				print("Mod error" + (errorPopup.faultyModKnown ? " in " + errorPopup.modName : "") + " at " + errorPopup.modPath + ": " + errorPopup.error);

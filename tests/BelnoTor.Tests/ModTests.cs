@@ -63,6 +63,8 @@ namespace BelnoTor.Tests
 			{""type"": ""BelnoTor.TechTreeCategory"", ""object"": {""name"": ""Metallurgy"", ""displayName"": ""Metallurgy"", ""parentCategory"": ""Materials"", ""uiOrder"": 3}},
 			{""type"": ""BelnoTor.ResourceNode"", ""object"": {""name"": ""SteelNode"", ""displayName"": ""Steel node"", ""product"": ""Steel""}},
 			{""type"": ""BelnoTor.Region"", ""object"": {""name"": ""Valley"", ""regionalBuilding"": ""SteelMill"", ""settlement"": ""Hamlet""}},
+			{""type"": ""BelnoTor.ScenarioDefinition"", ""object"": {""id"": ""SteelAge"", ""gameModule"": ""92a10bbb-99f4-4aef-96e1-fdac26417c81"",
+				""scenarioParameters"": {""scenarioName"": ""Steel age"", ""objectives"": [], ""globalConstraints"": [], ""permanentEvents"": [], ""restrictedBuildings"": [""SteelMill""], ""restrictedTags"": []}}},
 			{""type"": ""BelnoTor.ContractGenerator"", ""object"": {""name"": ""Contracts"", ""penaltyPercentage"": 0.25}},
 			{""type"": ""BelnoTor.Settlement"", ""object"": {""name"": ""Hamlet"", ""contractGenerator"": ""Contracts""}}
 		]";
@@ -195,6 +197,11 @@ namespace BelnoTor.Tests
 			Region valley = data.GetAsset<Region>("Valley");
 			Assert.Same(mill, valley.regionalBuilding);
 			Assert.Same(data.GetAsset<Settlement>("Hamlet"), valley.settlement);
+
+			ScenarioDefinition scenario = data.GetAsset<ScenarioDefinition>("SteelAge");
+			Assert.Equal("Steel age", scenario.scenarioParameters.scenarioName);
+			Assert.Equal(new[] { mill }, scenario.scenarioParameters.restrictedBuildings);
+			Assert.Equal(Resources.Load<GameModule>(GameScene.BaseModulePath), scenario.gameModule);
 
 			ContractGenerator contracts = data.GetAsset<ContractGenerator>("Contracts");
 			Assert.Equal(0.25f, contracts.penaltyPercentage);
