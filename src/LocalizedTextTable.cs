@@ -8,7 +8,7 @@ namespace BelnoTor
 	{
 		public string mapCleanUp = "Cleaning up the map";
 		public string placingResources = "Placing resources";
-		public string placingPath = "Placing path";
+		public string placingPath = "Placing {0} tiles of {2} for {1}";
 		public string terraformingBlocked = "Terraforming is blocked here";
 		public string missingPermit = "You need a permit for this region";
 		public string cannotConnectError = "Cannot connect {0} and {1}";

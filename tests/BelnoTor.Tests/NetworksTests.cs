@@ -45,7 +45,7 @@ namespace BelnoTor.Tests
 		}
 
 		/// <summary>Presses the left button over one tile, drags to a point of the ground and releases it there.</summary>
-		private static void Drag(int from, Vector3 to)
+		private static void Drag(int from, Vector3 to, System.Action whileHeld = null)
 		{
 			BuildingTests.PointAt(from);
 			Input.SetMouseButton(0, true);
@@ -56,6 +56,7 @@ namespace BelnoTor.Tests
 				EngineLoop.RunFrame();
 			}
 
+			whileHeld?.Invoke();
 			Input.SetMouseButton(0, false);
 			for (int frame = 0; frame < 60; frame++)
 			{
@@ -63,7 +64,7 @@ namespace BelnoTor.Tests
 			}
 		}
 
-		private static void Drag(int from, int to) => Drag(from, Tile.GetPosition(to));
+		private static void Drag(int from, int to, System.Action whileHeld = null) => Drag(from, Tile.GetPosition(to), whileHeld);
 
 		/// <summary>The entry of the given name of the bridges and tunnels menu, opened by its hotkey.</summary>
 		private static ConnectivityNetworkConstructionBarMenuEntryViewModel BridgesAndTunnelsEntry(string name)
@@ -98,8 +99,14 @@ namespace BelnoTor.Tests
 			int start = BuildingTests.FreeTile(4, r => r == hq.region) - 4;
 			List<int> row = Row(start, 9);
 
-			Drag(row[0], row[8]);
+			Drag(row[0], row[8], () =>
+			{
+				Assert.All(row, tile => Assert.True(ConnectivityNetworks.Road.previewLayer.At(tile)));
+				Assert.False(Roads.At(row[4]));
+				Assert.StartsWith("PLACING 9 TILES OF DIRT ROAD FOR ", BuildingTests.Tooltip);
+			});
 
+			Assert.False(ConnectivityNetworks.Road.previewLayer.At(row[4]));
 			Assert.All(row, tile => Assert.Same(Player.localPlayer, Roads.GetOwner(tile)));
 			Assert.True(Roads.IsConnected(row[3], row[4]));
 			Assert.Equal(before - 9 * 40, BuildingTests.Balance(Player.localPlayer));
