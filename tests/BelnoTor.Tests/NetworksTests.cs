@@ -96,32 +96,32 @@ namespace BelnoTor.Tests
 			double before = BuildingTests.Balance(Player.localPlayer);
 			NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
 			Assert.True(BuildModeConnectivityNetwork.instance.enabled);
-			int start = BuildingTests.FreeTile(4, r => r == hq.region) - 4;
-			List<int> row = Row(start, 9);
+			int start = BuildingTests.FreeTile(3, r => r == hq.region) - 3;
+			List<int> row = Row(start, 7);
 
-			Drag(row[0], row[8], () =>
+			Drag(row[0], row[6], () =>
 			{
 				Assert.All(row, tile => Assert.True(ConnectivityNetworks.Road.previewLayer.At(tile)));
-				Assert.False(Roads.At(row[4]));
-				Assert.StartsWith("PLACING 9 TILES OF DIRT ROAD FOR ", BuildingTests.Tooltip);
+				Assert.False(Roads.At(row[3]));
+				Assert.StartsWith("PLACING 7 TILES OF DIRT ROAD FOR ", BuildingTests.Tooltip);
 			});
 
-			Assert.False(ConnectivityNetworks.Road.previewLayer.At(row[4]));
+			Assert.False(ConnectivityNetworks.Road.previewLayer.At(row[3]));
 			Assert.All(row, tile => Assert.Same(Player.localPlayer, Roads.GetOwner(tile)));
-			Assert.True(Roads.IsConnected(row[3], row[4]));
-			Assert.Equal(before - 9 * 40, BuildingTests.Balance(Player.localPlayer));
-			ConnectivityTileData data = new ConnectivityTileDataHelper().GetDataForTileIgnoringModules(row[4], false).Single();
+			Assert.True(Roads.IsConnected(row[2], row[3]));
+			Assert.Equal(before - 7 * 40, BuildingTests.Balance(Player.localPlayer));
+			ConnectivityTileData data = new ConnectivityTileDataHelper().GetDataForTileIgnoringModules(row[3], false).Single();
 			Assert.Equal("Road", data.networkName);
-			Assert.Equal(Roads.GetConnectivity(row[4]), data.connectivity);
+			Assert.Equal(Roads.GetConnectivity(row[3]), data.connectivity);
 			Assert.Equal(40, data.CalculateCost());
 
 			// A warehouse must stand with its entrance on the road.
 			BuildingTests.RunCommand("Logistics");
 			BuildingTests.Entry("Warehouse").Invoke();
-			BuildingTests.ClickAt(row[4] + 3 * World.Size);
+			BuildingTests.ClickAt(row[3] + 3 * World.Size);
 			Assert.Contains("THE ENTRANCE MUST BE ON A ROAD", BuildingTests.Tooltip);
-			BuildingTests.ClickAt(row[4] + 2 * World.Size);
-			Assert.NotNull(ManagerBehaviour<BuildingManager>.instance.GetBuilding(row[4] + 2 * World.Size));
+			BuildingTests.ClickAt(row[3] + 2 * World.Size);
+			Assert.NotNull(ManagerBehaviour<BuildingManager>.instance.GetBuilding(row[3] + 2 * World.Size));
 		}
 
 		[Fact]
@@ -130,7 +130,7 @@ namespace BelnoTor.Tests
 			Building hq = GameWithHeadquarters();
 			double before = BuildingTests.Balance(Player.localPlayer);
 			NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
-			int start = BuildingTests.FreeTile(4, r => r == hq.region);
+			int start = BuildingTests.FreeTile(3, r => r == hq.region);
 
 			Drag(start, hq.tile);
 			Drag(start, new Vector3(-20, 0, 10));
@@ -143,36 +143,36 @@ namespace BelnoTor.Tests
 		public void TheOneWayEntryBuildsOneWayTilesAndAHigherTierUpgradesForTheDifference()
 		{
 			Building hq = GameWithHeadquarters();
-			int start = BuildingTests.FreeTile(4, r => r == hq.region) - 4;
-			List<int> row = Row(start, 9);
+			int start = BuildingTests.FreeTile(3, r => r == hq.region) - 3;
+			List<int> row = Row(start, 7);
 			NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
-			Drag(row[0], row[8]);
+			Drag(row[0], row[6]);
 			double before = BuildingTests.Balance(Player.localPlayer);
 
 			NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Paved road").Invoke();
-			Drag(row[0], row[8]);
+			Drag(row[0], row[6]);
 
 			TierModule tiers = Roads.GetModule<TierModule>();
 			Assert.All(row, tile => Assert.Equal(1, tiers.GetTier(tile)));
-			Assert.Equal(before - 9 * (80 - 40), BuildingTests.Balance(Player.localPlayer));
-			Assert.True(FindVehiclePath(row[8], row[0]).wasFound);
+			Assert.Equal(before - 7 * (80 - 40), BuildingTests.Balance(Player.localPlayer));
+			Assert.True(FindVehiclePath(row[6], row[0]).wasFound);
 
 			NetworkEntry<OneWayConstructionBarMenuEntryViewModel>("One-way road").Invoke();
 			Assert.True(BuildModeConnectivityNetwork.instance.oneWay);
-			Drag(row[0], row[8]);
+			Drag(row[0], row[6]);
 
 			OneWayTraversabilityModule oneWay = Roads.GetModule<OneWayTraversabilityModule>();
 			Assert.All(row, tile => Assert.True(oneWay.IsOneWayTile(tile)));
-			Assert.Equal(ConnectivityNetworkTierType.OneWay, new ConnectivityTileDataHelper().GetDataForTileIgnoringModules(row[4], false).Single().tierType);
-			Assert.True(FindVehiclePath(row[0], row[8]).wasFound);
-			Assert.False(FindVehiclePath(row[8], row[0]).wasFound);
+			Assert.Equal(ConnectivityNetworkTierType.OneWay, new ConnectivityTileDataHelper().GetDataForTileIgnoringModules(row[3], false).Single().tierType);
+			Assert.True(FindVehiclePath(row[0], row[6]).wasFound);
+			Assert.False(FindVehiclePath(row[6], row[0]).wasFound);
 		}
 
 		[Fact]
 		public void AnOverpassCrossesARoadInAStraightLine()
 		{
 			Building hq = GameWithHeadquarters();
-			int center = BuildingTests.FreeTile(4, r => r == hq.region);
+			int center = BuildingTests.FreeTile(3, r => r == hq.region);
 			NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
 			Drag(center - 3 * World.Size, center + 3 * World.Size);
 			double before = BuildingTests.Balance(Player.localPlayer);
@@ -238,7 +238,7 @@ namespace BelnoTor.Tests
 		public void TheLayerChargesNewLinksOnlyRefusesBlockedTilesAndRemovingATileUnlinksIt()
 		{
 			Building hq = GameWithHeadquarters();
-			int center = BuildingTests.FreeTile(4, r => r == hq.region);
+			int center = BuildingTests.FreeTile(3, r => r == hq.region);
 			List<int> row = Row(center - 2, 5);
 			ConnectivityUtils.PlacePath(Roads, row, 1, false, Player.localPlayer);
 			Roads.MakePathOneWay(row, Player.localPlayer);
@@ -256,14 +256,14 @@ namespace BelnoTor.Tests
 			Assert.Equal(1 << (int)Direction.West, Roads.GetConnectivity(center - 1));
 			Assert.Equal(0, Roads.GetModule<TierModule>().GetTier(center));
 			Assert.False(Roads.GetModule<OneWayTraversabilityModule>().IsOneWayTile(center));
-			Assert.False(FindVehiclePath(row[0], row[4]).wasFound);
+			Assert.False(FindVehiclePath(row[0], row[3]).wasFound);
 		}
 
 		[Fact]
 		public void TheSharedRoadPathfinderAvoidsTheBuildingsTilesFollowsPlannedRoadsAndReachesTheBorder()
 		{
 			Building hq = GameWithHeadquarters();
-			int center = BuildingTests.FreeTile(4, r => r == hq.region);
+			int center = BuildingTests.FreeTile(3, r => r == hq.region);
 			IAiSharedPathfinder pathfinder = Player.localPlayer.sharedPathfinder;
 			var affected = new List<int> { center };
 
