@@ -21,6 +21,7 @@ namespace BelnoTor.Host
 			BuildAuctionPanel(canvas.transform);
 			BuildRegionTab();
 			BuildPurchaseOfferWindow(canvas.transform);
+			BuildPlayersPanel(canvas.transform);
 		}
 
 		private static T Instantiate<T>(string path, Transform parent) where T : Component
@@ -46,9 +47,9 @@ namespace BelnoTor.Host
 		}
 
 		/// <summary>Buttons name0..nameN-1 that run the action on the list's item of their row, when there is one.</summary>
-		private static void AddRowButtons<T>(Component parent, string name, Func<IList<T>> items, Action<T> onClick)
+		private static void AddRowButtons<T>(Component parent, string name, Func<IList<T>> items, Action<T> onClick, int rows = Rows)
 		{
-			for (int row = 0; row < Rows; row++)
+			for (int row = 0; row < rows; row++)
 			{
 				int index = row;
 				AddButton(parent, name + row, () =>
@@ -118,6 +119,29 @@ namespace BelnoTor.Host
 			AddButton(window, "Accept", window.AcceptOffer);
 			AddButton(window, "Reject", window.RejectOffer);
 			AddButton(window, "Close", window.Close);
+		}
+
+		/// <summary>
+		/// The players panel: a row of each company with its share bundles to buy or sell, and the
+		/// confirmation that sells the buildings of a company taken over.
+		/// </summary>
+		private static void BuildPlayersPanel(Transform canvas)
+		{
+			PlayersInfoUIPanel players = Instantiate<PlayersInfoUIPanel>("Economy/PlayersPanel", canvas);
+			SellCompanyBuildingsConfirmation sell = players.sellCompanyBuildingPopup;
+			sell.gameObject.SetActive(false);
+			AddButton(sell, "No", () => sell.gameObject.SetActive(false));
+			AddButton(players, "Toggle", players.TogglePanel);
+			int bundles = Resources.Load<CompanySharesAgent>("Players/AiPlayer").bundleCount;
+			for (int row = 0; row < Rows; row++)
+			{
+				int index = row;
+				var company = new GameObject("Company" + row);
+				company.transform.SetParent(players.transform, false);
+				Func<IList<SharesBundleViewModel>> shares = () => index < players.players.Count ? players.players[index].companySharesViewModel.bundles : new List<SharesBundleViewModel>();
+				AddRowButtons(company.transform, "Buy", shares, bundle => bundle.Purchase(), bundles);
+				AddRowButtons(company.transform, "Sell", shares, bundle => bundle.Sell(), bundles);
+			}
 		}
 	}
 }

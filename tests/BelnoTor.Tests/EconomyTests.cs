@@ -221,5 +221,66 @@ namespace BelnoTor.Tests
 			Assert.Same(rival, PermitManager.instance.GetPermitOwner(region));
 			Assert.Same(rival, harvester.buildingOwner);
 		}
+
+		/// <summary>The rival's headquarters and a harvester beside it, as its building queue places them.</summary>
+		private static Building[] RivalCompany(GameScene scene, AiPlayer rival)
+		{
+			Building Place(string prefab, int tile)
+			{
+				Int2 at = Tile.GetCoordinates(tile);
+				Building building = Building.Create(Resources.Load<Building>("Buildings/" + prefab), at.x, at.y, Direction.South, rival);
+				building.Invoke<Building, IBuildingBuiltCallbackReceiver>((receiver, built) => receiver.OnBuilt(built));
+				return building;
+			}
+
+			Building hq = Place("Headquarters", BuildingTests.FreeTile(2));
+			Building harvester = Place("Harvester", BuildingTests.FreeTile(2, r => r == hq.region));
+			scene.RunDays(2);
+			return new[] { hq, harvester };
+		}
+
+		[Fact]
+		public void TheSharesPanelBuysARivalsBundlesUntilATakeoverWhoseBuildingsAreSoldThroughTheConfirmation()
+		{
+			GameScene scene = ReadyGame(1);
+			AiPlayer rival = ManagerBehaviour<AiPlayerManager>.instance.aiPlayers[0];
+			Building[] buildings = RivalCompany(scene, rival);
+			Assert.Same(buildings[0], rival.hq);
+			PlayersInfoUIPanel panel = Panel<PlayersInfoUIPanel>();
+			int row = panel.players.FindIndex(p => p.actorName == rival.actorName);
+			Component company = panel.transform.Find("Company" + row);
+			CompanySharesAgent shares = rival.Get<CompanySharesAgent>();
+			int regionsValue = rival.Get<CompanyStats>().ComputeRegionsValue();
+
+			for (int bundle = 0; bundle < shares.bundleCount - 1; bundle++)
+			{
+				int price = shares.GetBundlePurchasePrice(shares.bundles[bundle]);
+				Assert.Equal(Mathf.RoundToInt(0.1f * Mathf.RoundToInt(regionsValue * (1 + 0.1f * bundle))), price);
+				double before = balance;
+				Click(company, "Buy" + bundle);
+				Assert.Equal(before - price, balance);
+				Assert.Same(Player.localPlayer, shares.bundles[bundle].owner);
+			}
+
+			double beforeSale = balance;
+			Click(company, "Sell0");
+			Assert.Same(rival, shares.bundles[0].owner);
+			Assert.Equal(beforeSale + Mathf.RoundToInt(0.1f * regionsValue), balance);
+
+			Click(company, "Buy0");
+			Click(company, "Buy" + (shares.bundleCount - 1));
+			EngineLoop.RunFrame();
+
+			Assert.DoesNotContain(rival, ManagerBehaviour<ActorManager>.instance.actors);
+			Assert.DoesNotContain(panel.players, p => p.actorName == rival.actorName);
+			Assert.Same(Player.localPlayer, buildings[1].buildingOwner);
+			Assert.Same(Player.localPlayer, PermitManager.instance.GetPermitOwner(buildings[1].region));
+			SellCompanyBuildingsConfirmation sell = panel.sellCompanyBuildingPopup;
+			Assert.True(sell.gameObject.activeSelf);
+			Click(sell, "Yes");
+			EngineLoop.RunFrame();
+			Assert.False(buildings[1]);
+			Assert.False(sell.gameObject.activeSelf);
+		}
 	}
 }
