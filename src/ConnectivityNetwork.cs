@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -45,6 +46,27 @@ namespace BelnoTor
 
 		[SavegameConstructorParams]
 		public object[] constructorParams;
+
+		/// <summary>What each layer wrote of itself at the last save, handed back to it on load.</summary>
+		[SavegameSerialized]
+		private byte[][] _savegameLayers;
+
+		public void OnSavegameSerialize()
+		{
+			_savegameLayers = layers.Select(layer => layer.Serialize()).ToArray();
+		}
+
+		public void AfterSavegameLoad()
+		{
+			ConnectivityNetworkLayer[] all = layers.ToArray();
+			for (int i = 0; _savegameLayers != null && i < all.Length && i < _savegameLayers.Length; i++)
+			{
+				all[i].Deserialize(_savegameLayers[i]);
+				all[i].AfterSavegameLoad();
+			}
+
+			_savegameLayers = null;
+		}
 
 		public IEnumerable<ConnectivityNetworkLayer> layers
 		{

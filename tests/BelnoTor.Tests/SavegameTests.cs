@@ -53,7 +53,7 @@ namespace BelnoTor.Tests
 		/// <summary>What a player sees of the game: the summary, then each actor, region and settlement.</summary>
 		private static string Snapshot(GameScene scene)
 		{
-			var lines = new List<string> { scene.Summary() };
+			var lines = new List<string> { scene.Summary(), "Road tiles " + ConnectivityNetworks.Road.realityLayer.GetAllTiles().Count() };
 			PermitManager permits = ManagerBehaviour<PermitManager>.instance;
 			foreach (IActor actor in ManagerBehaviour<ActorManager>.instance.actors)
 			{
