@@ -98,7 +98,7 @@ namespace BelnoTor.Tests
 
 			GameScene loaded = GameSceneFixture.BuildScene();
 			loaded.LoadGame(path);
-			Assert.True(loaded.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
+			Assert.True(loaded.RunUntilWorldReady(), string.Join("\n", loaded.log.Where(line => !line.StartsWith("Log"))));
 			Assert.Equal(before, Snapshot(loaded));
 			Assert.True(ManagerBehaviour<World>.instance.isLoadedFromSavegame);
 			Assert.DoesNotContain(loaded.log, line => line.StartsWith("Error") || line.StartsWith("Exception") || line.StartsWith("Warning"));
