@@ -47,6 +47,7 @@ namespace BelnoTor.Host
 			// to them; the loading scene's module repository goes with it, the game scene has its own.
 			GameModuleRepository modules = new GameObject("GameModuleRepository").AddComponent<GameModuleRepository>();
 			modules.defaultModule = Resources.Load<GameModule>(GameScene.BaseModulePath);
+			modules.modules.AddRange(Resources.LoadAll<GameModule>("Modules"));
 			modules.SetModule(modules.defaultModule);
 			LocalizationUi.LoadLanguages();
 			loader.InitializeModdingApi();

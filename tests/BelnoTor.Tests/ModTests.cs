@@ -353,10 +353,16 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void AModuleWhoseDlcIsNotOwnedDoesNotLoadAndTheBaseModuleAlwaysDoes()
 		{
+			WriteMod("Scenario", "Scenario", @"{""type"": ""BelnoTor.ScenarioDefinition"", ""object"": {""id"": ""Expanded"", ""gameModule"": ""50d8d32f-4e87-4b6d-86a2-903d8149eb35"",
+				""scenarioParameters"": {""objectives"": [], ""globalConstraints"": [], ""permanentEvents"": [], ""restrictedBuildings"": [], ""restrictedTags"": []}}}");
 			ModLoader loader = Load();
 
 			Assert.NotNull(loader.assets.GetAsset<GameObject>("Dust"));
 			Assert.Null(loader.assets.GetAsset<GameObject>("ExpansionVisualization"));
+			GameModule expansion = GameData.instance.GetAsset<ScenarioDefinition>("Expanded").gameModule;
+			Assert.Equal("Expansion", expansion.displayName);
+			Assert.False(DlcManager.CanLoadGameModule(expansion));
+			Assert.True(DlcManager.CanLoadGameModule(Resources.Load<GameModule>(GameScene.BaseModulePath)));
 
 			LocalSteam.SetDlcOwned(new AppId_t(0), true);
 			Assert.NotNull(Load().assets.GetAsset<GameObject>("ExpansionVisualization"));
