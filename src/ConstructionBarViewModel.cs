@@ -152,14 +152,15 @@ namespace BelnoTor
 		{
 			commands.Clear();
 			int executableCount = 0;
-			foreach (ConstructionBarCommandViewModel commandModel in _allCommandModels)
+			for (int i = _commandIndex; i < _allCommandModels.Count; i++)
 			{
-				// Non-executable commands are always listed and do not count toward the limit.
+				ConstructionBarCommandViewModel commandModel = _allCommandModels[i];
+				// Non-executable commands are listed and do not count toward the limit.
 				if (!commandModel.executable || commandModel.command.IsVisible())
 				{
 					commands.Add(commandModel);
-					// The list stops at the maxCommandCount-th executable command, and
-					// _commandIndex is not used here.
+					// The page starts at _commandIndex and stops at the maxCommandCount-th
+					// executable command.
 					if (commandModel.executable && ++executableCount == maxCommandCount)
 					{
 						break;

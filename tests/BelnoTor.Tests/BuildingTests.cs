@@ -328,6 +328,12 @@ namespace BelnoTor.Tests
 			Assert.Equal(new[] { "Headquarters", "Gatherers", "Factories", "Logistics", "Networks", "Terraforming", "Demolish", "Eyedropper" }, Bar.commands.Select(c => c.command.commandName));
 			Assert.Equal("Administrative", Bar.menu.groups.Single().name);
 			Assert.False(Bar.commands[1].isEnabled);
+			Bar.ScrollRight();
+			Assert.NotEqual("Headquarters", Bar.commands[0].command.commandName);
+			Assert.Equal(GameData.instance.GetAssets<ConstructionBarCommand>().Max(c => c.uiOrder), Bar.commands.Last().command.uiOrder);
+			Assert.False(Bar.canScrollRight);
+			Bar.ScrollLeft();
+			Assert.Equal("Headquarters", Bar.commands[0].command.commandName);
 
 			PlaceHeadquarters();
 			Assert.False(Bar.menu.isOpen);
