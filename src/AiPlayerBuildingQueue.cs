@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 
 namespace BelnoTor
@@ -15,7 +16,8 @@ namespace BelnoTor
 		public Building warehousePrefab;
 
 		/// <summary>
-		/// Queues the headquarters somewhere in the region.
+		/// Queues the headquarters somewhere in the region; once it stands, the region is the
+		/// player's.
 		/// </summary>
 		public void BuildHq(Region region, BuildingQueueRequestHandledDelegate callback = null)
 		{
@@ -24,7 +26,15 @@ namespace BelnoTor
 				owner = actor,
 				region = region
 			};
-			RequestBuilding(hqPrefab, context, callback);
+			RequestBuilding(hqPrefab, context, args =>
+			{
+				var player = (AiPlayer) actor;
+				if (args.building != null && !player.ownedRegions.Contains(region))
+				{
+					player.AddRegion(region);
+				}
+				callback?.Invoke(args);
+			});
 		}
 
 		/// <summary>

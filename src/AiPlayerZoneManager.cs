@@ -4,7 +4,7 @@ namespace BelnoTor
 {
 	/// <summary>
 	/// The regions an AI player lays out its production zones in: an industrial zone around the
-	/// region's centre and a rural zone at the far side of the region. The zones are ready to be
+	/// region's road nearest its centre and a rural zone at the far side of the region. The zones are ready to be
 	/// built in once the player has its headquarters.
 	/// </summary>
 	public class AiPlayerZoneManager : AiPlayerComponent
@@ -43,7 +43,8 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// The ready zone of the region that already makes the product, the industrial zone first.
+		/// The ready zone of the region that already makes the product, the industrial zone first;
+		/// a product that no zone makes yet is made in the industrial zone.
 		/// </summary>
 		public bool TryGetProductionZone(Region region, ProductDefinition product, out RegionZone zone)
 		{
@@ -61,7 +62,11 @@ namespace BelnoTor
 			{
 				zone = zones.ruralZone;
 			}
-			return zone != null;
+			else
+			{
+				zone = zones.industrialZone;
+			}
+			return true;
 		}
 
 		/// <summary>
@@ -77,8 +82,27 @@ namespace BelnoTor
 			return production;
 		}
 
+		/// <summary>
+		/// The road tile of the region nearest its centre, where buildings can be connected; the
+		/// centre when the region has no road.
+		/// </summary>
+		private int GetConnectedCenter(Region region)
+		{
+			ConnectivityNetwork road = ManagerBehaviour<ConnectivityNetworkManager>.instance.GetNetwork(player.buildingQueue.network.networkName);
+			int center = -1;
+			foreach (int tile in region.tiles)
+			{
+				if (road.At(tile) && (center < 0 || Tile.DistanceSq(tile, region.center) < Tile.DistanceSq(center, region.center)))
+				{
+					center = tile;
+				}
+			}
+			return center < 0 ? region.center : center;
+		}
+
 		private RegionZones LayOutZones(Region region)
 		{
+			int center = GetConnectedCenter(region);
 			int farthest = region.center;
 			foreach (int tile in region.tiles)
 			{
@@ -89,7 +113,7 @@ namespace BelnoTor
 			}
 			int radius = UnityEngine.Mathf.Max(1, UnityEngine.Mathf.CeilToInt(Tile.Distance(farthest, region.center) / 2f));
 			return new RegionZones(
-				new RegionZone(player, region, region.center, radius),
+				new RegionZone(player, region, center, radius),
 				new RegionZone(player, region, farthest, radius));
 		}
 	}

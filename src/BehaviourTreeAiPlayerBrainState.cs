@@ -30,6 +30,20 @@ namespace BelnoTor
 		}
 
 		/// <summary>
+		/// Pursues a new goal, unless the product already goes to the destination or that goal is on
+		/// hold.
+		/// </summary>
+		public bool TryAddProductGoal(ProductDefinition product, BuildingLogistics destination, bool canBePutOnHold)
+		{
+			if (IsPursuingProductGoal(product, destination) || _productGoalsOnHold.Exists(g => g.product == product && g.destination == destination))
+			{
+				return false;
+			}
+			_productGoals.Add(new AiProductGoal(product, destination, canBePutOnHold));
+			return true;
+		}
+
+		/// <summary>
 		/// Stops pursuing the goal and keeps it among the goals on hold.
 		/// </summary>
 		public void PutProductGoalOnHold(AiProductGoal goal)

@@ -6,9 +6,12 @@ using UnityEngine;
 namespace BelnoTor
 {
 	/// <summary>
-	/// Tries every tile and rotation near the placement's target on a worker thread, nearest
-	/// first: the tiles the decorators suggest, then the context's region, else the tiles within
-	/// searchRadius of the hub or of the connection target.
+	/// Tries every tile and rotation near the placement's target, nearest first, until one is
+	/// found: the tiles the decorators suggest, then the context's region, else the tiles within
+	/// searchRadius of the hub or of the connection target. The search runs on the calling thread,
+	/// as the restrictions and pools it uses are not thread-safe; a found placement keeps the
+	/// finder searching until it is taken or stopped, which a watcher thread then reports as
+	/// finished.
 	/// </summary>
 	public class RegionPlacementFinder : PlacementFinder
 	{
@@ -18,9 +21,22 @@ namespace BelnoTor
 		{
 			List<int> candidates = this.GetCandidates(prefab, context, decorators);
 			base.state = PlacementFinderState.SEARCHING;
-			Thread worker = new Thread(() => this.Search(prefab, context, candidates));
-			worker.IsBackground = true;
-			worker.Start();
+			this.Search(prefab, context, candidates);
+			if (!base.HasResult())
+			{
+				base.state = PlacementFinderState.STOPPED_FINISHED;
+				return;
+			}
+			Thread watcher = new Thread(() =>
+			{
+				while (base.state == PlacementFinderState.SEARCHING && base.HasResult())
+				{
+					Thread.Sleep(1);
+				}
+				base.state = PlacementFinderState.STOPPED_FINISHED;
+			});
+			watcher.IsBackground = true;
+			watcher.Start();
 		}
 
 		public override void Dispose(Placement placement)
@@ -38,7 +54,7 @@ namespace BelnoTor
 				{
 					for (int d = 0; d < 4; d++)
 					{
-						if (base.state != PlacementFinderState.SEARCHING)
+						if (base.HasResult())
 						{
 							return;
 						}
@@ -56,10 +72,6 @@ namespace BelnoTor
 			catch (Exception e)
 			{
 				Debug.LogException(e);
-			}
-			finally
-			{
-				base.state = PlacementFinderState.STOPPED_FINISHED;
 			}
 		}
 

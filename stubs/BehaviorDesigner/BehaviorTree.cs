@@ -12,6 +12,9 @@ namespace BehaviorDesigner.Runtime
 
 		private Task rootTask;
 
+		/// <summary>The tree asset this behaviour runs a copy of.</summary>
+		public ExternalBehavior externalBehavior;
+
 		/// <summary>Status the root answered on the last tick; Inactive before the first.</summary>
 		public TaskStatus ExecutionStatus { get; private set; }
 
@@ -35,6 +38,11 @@ namespace BehaviorDesigner.Runtime
 		/// <summary>Runs the root once, resuming a task that answered Running on the last tick.</summary>
 		public TaskStatus Tick()
 		{
+			if (rootTask == null && externalBehavior != null && externalBehavior.root != null)
+			{
+				rootTask = externalBehavior.root.Copy();
+				rootTask.Attach(this);
+			}
 			ExecutionStatus = rootTask == null ? TaskStatus.Inactive : rootTask.Run();
 			return ExecutionStatus;
 		}
@@ -63,6 +71,17 @@ namespace BehaviorDesigner.Runtime
 	}
 
 	public class BehaviorTree : Behavior
+	{
+	}
+
+	/// <summary>A behaviour tree kept as an asset, which behaviours run copies of.</summary>
+	public abstract class ExternalBehavior : ScriptableObject
+	{
+		[SerializeReference]
+		public Task root;
+	}
+
+	public class ExternalBehaviorTree : ExternalBehavior
 	{
 	}
 }

@@ -5,6 +5,7 @@ namespace BehaviorDesigner.Runtime.Tasks
 {
 	public abstract class ParentTask : Task
 	{
+		[UnityEngine.SerializeReference]
 		public List<Task> Children = new List<Task>();
 
 		protected int currentChild;
@@ -12,6 +13,13 @@ namespace BehaviorDesigner.Runtime.Tasks
 		public override void OnStart()
 		{
 			currentChild = 0;
+		}
+
+		internal override Task Copy()
+		{
+			ParentTask copy = (ParentTask)base.Copy();
+			copy.Children = Children.ConvertAll(child => child.Copy());
+			return copy;
 		}
 
 		internal override void Attach(Behavior owner)

@@ -6,11 +6,23 @@ namespace BehaviorDesigner.Runtime
 	[Serializable]
 	public abstract class SharedVariable
 	{
+		[UnityEngine.SerializeField]
+		private string mName;
+
+		[UnityEngine.SerializeField]
+		private bool mIsShared;
+
 		/// <summary>The name the tree knows the value by.</summary>
-		public string Name { get; set; }
+		public string Name { get { return mName; } set { mName = value; } }
 
 		/// <summary>When set, a task's variable is replaced by the tree's variable of the same name.</summary>
-		public bool IsShared { get; set; }
+		public bool IsShared { get { return mIsShared; } set { mIsShared = value; } }
+
+		/// <summary>A variable of its own for another tree, with this one's name and value.</summary>
+		internal SharedVariable Copy()
+		{
+			return (SharedVariable)MemberwiseClone();
+		}
 
 		public abstract object GetValue();
 

@@ -30,6 +30,22 @@ namespace BehaviorDesigner.Runtime.Tasks
 		{
 		}
 
+		/// <summary>The task as a tree of its own for another behaviour: the same settings, its own variables and state.</summary>
+		internal virtual Task Copy()
+		{
+			Task copy = (Task)MemberwiseClone();
+			copy.running = false;
+			for (System.Type type = GetType(); type != typeof(Task); type = type.BaseType)
+			{
+				foreach (System.Reflection.FieldInfo field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+				{
+					if (field.GetValue(this) is SharedVariable variable)
+						field.SetValue(copy, variable.Copy());
+				}
+			}
+			return copy;
+		}
+
 		internal virtual void Attach(Behavior owner)
 		{
 			Owner = owner;

@@ -8,6 +8,12 @@ namespace UnityEngine
 	{
 	}
 
+	/// <summary>Serializes the field by reference with its object's own type, so it may hold a subclass of an abstract type.</summary>
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class SerializeReference : Attribute
+	{
+	}
+
 	public sealed class HideInInspector : Attribute
 	{
 	}

@@ -13,7 +13,8 @@ namespace UnityEngine
 	/// serialized fields by name. A prefab's type is UnityEngine.GameObject, or the component of its root that stands for
 	/// it (as a prefab in game data does), with "components" (objects as above) and "children" (prefabs). A field that
 	/// refers to an asset holds "@PATH", or holds the asset inline as an object; in a prefab, "#" refers to its root and
-	/// "#CHILD/PATH" to an object below it. An asset with a field of its own named "type" gives its type as "$type".
+	/// "#CHILD/PATH" to an object below it. An asset with a field of its own named "type" gives its type as "$type", as does an
+	/// object held by a [SerializeReference] field.
 	/// </summary>
 	internal static class JsonAssets
 	{
@@ -152,7 +153,8 @@ namespace UnityEngine
 			}
 			if (token is JObject obj && !type.IsPrimitive && type != typeof(string))
 			{
-				object value = Activator.CreateInstance(type, true);
+				// A field serialized by reference names the type of its object.
+				object value = Activator.CreateInstance(obj["$type"] != null ? FindType((string)obj["$type"]) : type, true);
 				Fill(value, obj);
 				return value;
 			}

@@ -36,9 +36,10 @@ namespace UnityEngine
 							fields.Add(f);
 						continue;
 					}
-					if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+					bool byReference = f.IsDefined(typeof(SerializeReference), true);
+					if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || byReference || f.IsDefined(typeof(SerializeField), true)))
 						continue;
-					if (IsSerializable(f.FieldType))
+					if (byReference || IsSerializable(f.FieldType))
 						fields.Add(f);
 				}
 			}
@@ -131,7 +132,7 @@ namespace UnityEngine
 				return Array.CreateInstance(type.GetElementType(), 0);
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 				return Activator.CreateInstance(type);
-			if (typeof(Object).IsAssignableFrom(type) || depth >= MaxDepth || type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+			if (typeof(Object).IsAssignableFrom(type) || type.IsAbstract || depth >= MaxDepth || type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
 				return null;
 			object value = Activator.CreateInstance(type, true);
 			FillNulls(value, depth + 1);

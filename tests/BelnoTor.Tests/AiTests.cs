@@ -1,0 +1,60 @@
+using System.Linq;
+using BelnoTor.Host;
+using UnityEngine;
+using Xunit;
+
+namespace BelnoTor.Tests
+{
+	/// <summary>The rivals' jobs from the host's scene, then the rules they rest on.</summary>
+	[Collection("Engine")]
+	public class AiTests
+	{
+		private static AiPlayerManager manager => ManagerBehaviour<AiPlayerManager>.instance;
+
+		private static GameScene ReadyGame(int aiCount = 2)
+		{
+			GameScene scene = GameSceneFixture.NewGame(7, 64, null, aiCount);
+			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
+			return scene;
+		}
+
+		[Fact]
+		public void RivalsAreSpawnedAndGetTheirStartRegionsOnceTheLocalHeadquartersStands()
+		{
+			GameScene scene = ReadyGame();
+			Assert.Equal(2, manager.aiPlayers.count);
+			Color playerColor = GameData.instance.GetAssets<PlayerColors>().First().colors[GameOptions.playerColorIndex];
+			foreach (AiPlayer ai in manager.aiPlayers)
+			{
+				Assert.False(string.IsNullOrEmpty(ai.actorName));
+				Assert.NotNull(ai.personality);
+				Assert.NotEqual(playerColor, ai.color);
+			}
+
+			scene.RunDays(3);
+			Assert.All(manager.aiPlayers, ai => Assert.False(ai.hqBuilt));
+
+			Building hq = BuildingTests.PlaceHeadquarters();
+			scene.RunDays(3);
+			foreach (AiPlayer ai in manager.aiPlayers)
+			{
+				Assert.True(ai.hqBuilt, ai.actorName + " has no headquarters");
+				Assert.Equal(ai.hq.region, Assert.Single(ai.ownedRegions));
+				Assert.NotEqual(hq.region, ai.hq.region);
+			}
+			Assert.NotEqual(manager.aiPlayers[0].hq.region, manager.aiPlayers[1].hq.region);
+		}
+
+		[Fact]
+		public void EachDayTheNextRivalTakesItsTurnInOrder()
+		{
+			ReadyGame(2);
+			AiSchedulingStrategy strategy = manager.schedulingStrategy;
+			AiSchedulingStrategyState state = strategy.CreateEmptyState();
+			state.Initialize(manager.aiPlayers, strategy);
+			var order = Enumerable.Range(0, 4).Select(day => strategy.TryGetActingPlayer(manager.aiPlayers, state, out AiPlayer ai) ? ai : null).ToList();
+			Assert.Equal(new[] { manager.aiPlayers[0], manager.aiPlayers[1], manager.aiPlayers[0], manager.aiPlayers[1] }, order);
+			Assert.False(strategy.TryGetActingPlayer(new ReadOnlyList<AiPlayer>(new System.Collections.Generic.List<AiPlayer>()), state, out _));
+		}
+	}
+}
