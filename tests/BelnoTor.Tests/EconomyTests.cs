@@ -180,7 +180,8 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void APermitWonFromTheRegionTabIsBuiltOnAndARivalsPurchaseOfferForItIsAcceptedInItsWindow()
 		{
-			ReadyGame(1);
+			// A world large enough that the rival starts in another region than the one the player wins.
+			Assert.True(GameSceneFixture.NewGame(7, 96, null, 1).RunUntilWorldReady());
 			Region region = Object.FindObjectOfType<Building>().region;
 			BuildingTests.Entry("Headquarters").Invoke();
 			BuildingTests.ClickAt(BuildingTests.FreeTile(2, r => r != region));
