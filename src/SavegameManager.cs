@@ -130,7 +130,14 @@ namespace BelnoTor
 			{
 				foreach (object loaded in _loaded)
 				{
-					Call(loaded, hook);
+					try
+					{
+						Call(loaded, hook);
+					}
+					catch (TargetInvocationException e)
+					{
+						Debug.LogException(e.InnerException ?? e);
+					}
 				}
 			}
 
