@@ -153,7 +153,13 @@ namespace BelnoTor.Tests
 
 			// A new game opens the administrative menu for the headquarters.
 			Assert.True(Bar.menu.isOpen);
-			Building hq = PlaceHeadquarters();
+			int tile = FreeTile(2);
+			Entry("Headquarters").Invoke();
+			PointAt(tile);
+			Vector3 preview = BuildBuildingMode.instance.currentVisual.transform.position;
+			Assert.Equal(Tile.GetCoordinatesVector(tile), new Vector2Int(Mathf.RoundToInt(preview.x), Mathf.RoundToInt(preview.z)));
+			ClickAt(tile);
+			Building hq = Player.localPlayer.hq;
 
 			Assert.NotNull(hq);
 			Assert.Same(Player.localPlayer, hq.buildingOwner);
