@@ -90,6 +90,7 @@ namespace BelnoTor.Host
 			scene.speedControlsUi = CreateSpeedControlsUi(scene.managers.GetComponent<SpeedControls>());
 			BuildingUi.Create(scene.managers);
 			NetworksUi.Create();
+			BlueprintsUi.Create();
 			ProductionUi.Build();
 			EconomyUi.Build();
 			scene.languageChoice = LocalizationUi.Build(scene.managers);

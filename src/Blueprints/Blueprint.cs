@@ -149,7 +149,11 @@ namespace Blueprints
         public List<BlueprintModuleData> modulesDatas;
 
         public BlueprintBuildingType buildingType;
-        
+
+        private BlueprintBuildingData()
+        {
+        }
+
         public BlueprintBuildingData(Building buildingInstance, Vector3 position)
         {
             // Checks run in this order, and a building with several of these components gets the

@@ -17,7 +17,7 @@ namespace BelnoTor.Tests
 			EngineLoop.RunFrame();
 		}
 
-		private static Building PlaceHarvester(Region region)
+		internal static Building PlaceHarvester(Region region)
 		{
 			RunCommand("Gatherers");
 			Entry("Harvester").Invoke();
@@ -131,7 +131,7 @@ namespace BelnoTor.Tests
 			return DemolishBuildMode.instance.popup;
 		}
 
-		private static void ClickButton(Component parent, string name)
+		internal static void ClickButton(Component parent, string name)
 		{
 			parent.transform.Find(name).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 			EngineLoop.RunFrame();

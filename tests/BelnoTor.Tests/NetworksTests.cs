@@ -23,10 +23,10 @@ namespace BelnoTor.Tests
 			return path;
 		}
 
-		private static ConnectivityNetworkLayer Roads => ConnectivityNetworks.Road.realityLayer;
+		internal static ConnectivityNetworkLayer Roads => ConnectivityNetworks.Road.realityLayer;
 
 		/// <summary>A new game whose player has built the headquarters.</summary>
-		private static Building GameWithHeadquarters()
+		internal static Building GameWithHeadquarters()
 		{
 			GameScene scene = GameSceneFixture.NewGame(7, 64, aiCount: 0);
 			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
@@ -34,7 +34,7 @@ namespace BelnoTor.Tests
 		}
 
 		/// <summary>The entry of the given name of the networks menu, opened as its button opens it.</summary>
-		private static T NetworkEntry<T>(string name) where T : ConnectivityNetworkConstructionBarMenuEntryViewModel
+		internal static T NetworkEntry<T>(string name) where T : ConnectivityNetworkConstructionBarMenuEntryViewModel
 		{
 			if (!BuildingTests.Bar.menu.groups.SelectMany(g => g.entries).OfType<T>().Any())
 			{
@@ -64,7 +64,7 @@ namespace BelnoTor.Tests
 			}
 		}
 
-		private static void Drag(int from, int to, System.Action whileHeld = null) => Drag(from, Tile.GetPosition(to), whileHeld);
+		internal static void Drag(int from, int to, System.Action whileHeld = null) => Drag(from, Tile.GetPosition(to), whileHeld);
 
 		/// <summary>The entry of the given name of the bridges and tunnels menu, opened by its hotkey.</summary>
 		private static ConnectivityNetworkConstructionBarMenuEntryViewModel BridgesAndTunnelsEntry(string name)
@@ -74,14 +74,14 @@ namespace BelnoTor.Tests
 		}
 
 		/// <summary>The first tile from which the test finds a row of tiles that it accepts, going east.</summary>
-		private static int FindInRow(System.Func<int, bool> test)
+		internal static int FindInRow(System.Func<int, bool> test)
 		{
 			return Enumerable.Range(0, World.SizeIndex).First(tile => Tile.GetCoordinates(tile).x < World.Size - 16 && test(tile));
 		}
 
 		private static bool Free(int tile) => !World.Block.IsBlocked(tile, BlockReason.CantBuild);
 
-		private static bool CanHoldRoad(int tile) => !World.Block.IsBlocked(tile, BlockReason.CantBuildNetwork);
+		internal static bool CanHoldRoad(int tile) => !World.Block.IsBlocked(tile, BlockReason.CantBuildNetwork);
 
 		/// <summary>The tiles of the row from one tile to another.</summary>
 		private static List<int> Row(int from, int length)
