@@ -95,6 +95,7 @@ namespace BelnoTor.Host
 			EconomyUi.Build();
 			scene.languageChoice = LocalizationUi.Build(scene.managers);
 			SavegameUi.Build(scene.managers);
+			ScenarioUi.Build();
 			SceneLoading.Opened(scene);
 			return scene;
 		}
