@@ -177,16 +177,10 @@ namespace BelnoTor.Tests
 			Assert.False(panel.panel.activeSelf);
 		}
 
-		[Fact]
-		public void APermitWonFromTheRegionTabIsBuiltOnAndARivalsPurchaseOfferForItIsAcceptedInItsWindow()
+		/// <summary>Puts the region's permit up for auction from the region tab and bids whenever outbid until it ends.</summary>
+		private static void WinPermitAuction(Region region)
 		{
-			// A world large enough that the rival starts in another region than the one the player wins.
-			Assert.True(GameSceneFixture.NewGame(7, 96, null, 1).RunUntilWorldReady());
-			Region region = Object.FindObjectOfType<Building>().region;
-			BuildingTests.Entry("Headquarters").Invoke();
-			BuildingTests.ClickAt(BuildingTests.FreeTile(2, r => r != region));
 			AuctionUIPanel auctions = ManagerBehaviour<AuctionUIPanel>.instance;
-
 			Click(RegionTab(region), "AuctionPermit");
 			for (int frame = 0; frame < 200000 && ManagerBehaviour<AuctionsManager>.instance.currentAuction != null; frame++)
 			{
@@ -197,7 +191,18 @@ namespace BelnoTor.Tests
 
 				EngineLoop.RunFrame();
 			}
+		}
 
+		[Fact]
+		public void APermitWonFromTheRegionTabIsBuiltOnAndARivalsPurchaseOfferForItIsAcceptedInItsWindow()
+		{
+			// A world large enough that the rival starts in another region than the one the player wins.
+			Assert.True(GameSceneFixture.NewGame(7, 96, null, 1).RunUntilWorldReady());
+			Region region = Object.FindObjectOfType<Building>().region;
+			BuildingTests.Entry("Headquarters").Invoke();
+			BuildingTests.ClickAt(BuildingTests.FreeTile(2, r => r != region));
+
+			WinPermitAuction(region);
 			Assert.Same(Player.localPlayer, PermitManager.instance.GetPermitOwner(region));
 			BuildingTests.RunCommand("Gatherers");
 			BuildingTests.Entry("Harvester").Invoke();
@@ -282,6 +287,119 @@ namespace BelnoTor.Tests
 			EngineLoop.RunFrame();
 			Assert.False(buildings[1]);
 			Assert.False(sell.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void ALoansFreeMonthsChargeNothingThenEachMonthPaysItsShareWithInterestUntilTheLastEndsIt()
+		{
+			GameScene scene = ReadyGame(0);
+			LoansAgent loans = Player.localPlayer.Get<LoansAgent>();
+			double before = balance;
+
+			loans.AddLoan(State.instance, loans.starterLoan, 1200, 0.2f, 2);
+			Loan loan = loans.loans.Single();
+			Assert.Equal(before + 1200, balance);
+			Assert.Equal(1200, loan.amountToPay);
+
+			RunToNextMonth(scene);
+			Assert.Equal(before + 1200, balance);
+			Assert.Equal(2, loan.remainingPayments);
+
+			RunToNextMonth(scene);
+			Assert.Equal(before + 1200 - 720, balance, 0);
+			Assert.Equal(600, loan.amountToPay);
+
+			RunToNextMonth(scene);
+			Assert.Equal(before + 1200 - 1440, balance, 0);
+			Assert.Empty(loans.loans);
+		}
+
+		[Fact]
+		public void BidsStepUpToTheThresholdAndTheBestUnderTheControllersOrderLeads()
+		{
+			BidController bids = Object.Instantiate(Resources.Load<AuctionDefinition>("Auctions/Permit").bidController);
+			var low = new Bid(null, 100);
+			var high = new Bid(null, 200);
+
+			Assert.Equal(105000, bids.NextBid(95000));
+			Assert.True(bids.Compare(high, low) < 0);
+			bids.useThreshold = true;
+			bids.threshold = 100000;
+			Assert.Equal(100000, bids.NextBid(95000));
+			bids.bidType = BidController.BidType.DESCENDING;
+			Assert.Equal(100000, bids.NextBid(105000));
+			Assert.Equal(100000, bids.NextBid(101000));
+			Assert.True(bids.Compare(low, high) < 0);
+		}
+
+		[Fact]
+		public void APermitAuctionTheOpenerCannotPayIsNotHeldAndTheLeaderCannotOutbidItself()
+		{
+			ReadyGame(0);
+			Region region = Object.FindObjectOfType<Building>().region;
+			RegionTabViewModel tab = RegionTab(region);
+			AuctionUIPanel panel = ManagerBehaviour<AuctionUIPanel>.instance;
+			double before = balance;
+			money.EasyMoneySend(Player.localPlayer.money, State.instance.money, before - 1000, money.cheatCategory);
+
+			Assert.True(tab.cannotAffordStartingBidUiVisible);
+			Click(tab, "AuctionPermit");
+			Assert.Null(ManagerBehaviour<AuctionsManager>.instance.currentAuction);
+			Assert.False(panel.panel.activeSelf);
+
+			money.EasyMoneySend(State.instance.money, Player.localPlayer.money, before - 1000, money.cheatCategory);
+			Click(tab, "AuctionPermit");
+			Click(panel.panel.transform, "Bid");
+			Auction auction = ManagerBehaviour<AuctionsManager>.instance.currentAuction;
+			Assert.Equal(PermitManager.instance.GetPermitCost(region), auction.highestBid.amount);
+			Assert.Equal(1, auction.bids.count);
+		}
+
+		[Fact]
+		public void ARivalsOfferRejectedInItsWindowOrLeftToExpireLeavesTheRegion()
+		{
+			GameScene scene = ReadyGame(1);
+			Region region = Object.FindObjectOfType<Building>().region;
+			WinPermitAuction(region);
+			AiPlayer rival = ManagerBehaviour<AiPlayerManager>.instance.aiPlayers[0];
+			LocalPlayerPurchaseOfferAgent offers = Player.localPlayer.Get<LocalPlayerPurchaseOfferAgent>();
+			PermitPurchaseOfferWindowViewModel window = Panel<PermitPurchaseOfferWindowViewModel>();
+			double before = balance;
+
+			offers.HandleOffer(region, rival);
+			Click(window, "Reject");
+			Assert.False(window.isOpen);
+			Assert.False(offers.HasOffer());
+
+			offers.HandleOffer(region, rival);
+			Assert.True(window.isOpen);
+			scene.RunDays(offers.autoRejectAfterDays - 1);
+			Assert.True(window.isOpen);
+			scene.RunDays(1);
+
+			Assert.False(offers.HasOffer());
+			Assert.False(window.isOpen);
+			Assert.Same(Player.localPlayer, PermitManager.instance.GetPermitOwner(region));
+			Assert.Equal(before, balance);
+		}
+
+		[Fact]
+		public void ABundleOfACompanyWithoutHeadquartersOrBeyondTheBuyersMoneyIsRefused()
+		{
+			GameScene scene = ReadyGame(1);
+			AiPlayer rival = ManagerBehaviour<AiPlayerManager>.instance.aiPlayers[0];
+			Component company = Panel<PlayersInfoUIPanel>().transform.Find("Company1");
+			CompanyShareBundle bundle = rival.Get<CompanySharesAgent>().bundles[0];
+			double before = balance;
+
+			Click(company, "Buy0");
+			Assert.Same(rival, bundle.owner);
+
+			RivalCompany(scene, rival);
+			money.EasyMoneySend(Player.localPlayer.money, State.instance.money, before - bundle.GetPrice() + 1, money.cheatCategory);
+			Click(company, "Buy0");
+			Assert.Same(rival, bundle.owner);
+			Assert.Equal(bundle.GetPrice() - 1, balance);
 		}
 	}
 }
