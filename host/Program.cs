@@ -10,7 +10,7 @@ namespace BelnoTor.Host
 	/// </summary>
 	public static class Program
 	{
-		private const string Usage = "Usage: Host [--seed N] [--size N] [--days N] [--ai N] [--difficulty NAME] [--composition PATH] [--load PATH]";
+		private const string Usage = "Usage: Host [--seed N] [--size N] [--days N] [--ai N] [--difficulty NAME] [--composition PATH] [--load PATH] [--tutorial NAME]";
 
 		public static int Main(string[] args)
 		{
@@ -51,6 +51,12 @@ namespace BelnoTor.Host
 			else
 			{
 				WorldParameters world = scene.CreateWorldParameters(seed, size, aiCount);
+				if (options.TryGetValue("tutorial", out string tutorial) && !(world.tutorial = Resources.Load<Tutorial>("Tutorial/" + tutorial)))
+				{
+					Console.Error.WriteLine("No tutorial at 'Tutorial/" + tutorial + "'.");
+					return 2;
+				}
+
 				scene.StartNewGame(world, GameScene.LoadDifficulty(options.TryGetValue("difficulty", out string difficulty) ? difficulty : "Normal"), composition);
 			}
 

@@ -36,6 +36,7 @@ namespace BelnoTor
         public void SetLevel(int level)
         {
             ManagerBehaviour<SpeedControls>.instance.SetLevel(level);
+            ManagerBehaviour<EventDispatcher>.instance.DispatchEvent(new SpeedChangeEvent(true));
         }
 
         public void OnWorldBecameReady(bool isLoadedFromSavegame)

@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using System.IO;
+using BelnoTor.Host;
+using UnityEngine;
+using Xunit;
+
+namespace BelnoTor.Tests
+{
+	[Collection("Engine")]
+	public class TutorialTests
+	{
+		/// <summary>A new game with the tutorial of data/Tutorial/NAME, staged as the host's --tutorial stages it.</summary>
+		private static GameScene TutorialGame(string name)
+		{
+			GameScene scene = GameSceneFixture.BuildScene();
+			WorldParameters world = scene.CreateWorldParameters(7, 64, 1);
+			world.tutorial = Resources.Load<Tutorial>("Tutorial/" + name);
+			scene.StartNewGame(world, GameScene.LoadDifficulty("Normal"));
+			Assert.True(scene.RunUntilWorldReady());
+			return scene;
+		}
+
+		private static GameScene ReadyGame()
+		{
+			GameScene scene = GameSceneFixture.NewGame(7, 64, aiCount: 1);
+			Assert.True(scene.RunUntilWorldReady());
+			return scene;
+		}
+
+		/// <summary>The names of the steps that run, in order, until the running one is of type T.</summary>
+		private static List<string> RunUntilStep<T>()
+		{
+			TutorialManager manager = ManagerBehaviour<TutorialManager>.instance;
+			var seen = new List<string>();
+			for (int frame = 0; frame < 2000 && !(manager.activeObjective is T); frame++)
+			{
+				string name = manager.activeObjective ? manager.activeObjective.name : null;
+				if (name != null && (seen.Count == 0 || seen[seen.Count - 1] != name))
+				{
+					seen.Add(name);
+				}
+
+				EngineLoop.RunFrame();
+			}
+
+			Assert.IsType<T>(manager.activeObjective);
+			return seen;
+		}
+
+		[Fact]
+		public void ATutorialRunsItsStepsInOrderAndCompletesAfterTheLast()
+		{
+			TutorialGame("Basics");
+			TutorialManager manager = ManagerBehaviour<TutorialManager>.instance;
+			Assert.Equal(new[] { "Wait", "GrantPlanks", "ForceAiBid" }, RunUntilStep<PressButtonTutorialObjective>());
+			Assert.True(Player.localPlayer.techTree.IsUnlocked(Resources.Load<TechTreeUnlock>("TechTree/Planks")));
+
+			EngineLoop.RunFrames(30);
+			Assert.IsType<PressButtonTutorialObjective>(manager.activeObjective);
+			Input.SetKey(KeyCode.Space, true);
+			EngineLoop.RunFrame();
+			Input.SetKey(KeyCode.Space, false);
+			EngineLoop.RunFrame();
+			Assert.Null(manager.activeObjective);
+			Assert.Equal(1f, manager.tutorial._tutorialStat.value);
+		}
+
+		[Fact]
+		public void AHelpCardShowsOnceAndStaysDismissedForTheGameAndForGood()
+		{
+			GameScene scene = ReadyGame();
+			HelpManager help = ManagerBehaviour<HelpManager>.instance;
+			HelpInfo speed = Resources.Load<HelpInfo>("Help/GameSpeed");
+			PlayerPrefs.DeleteKey(help.GetInfoKey(speed));
+			var shown = new List<HelpInfo>();
+			help.onInfoShownEvent += (info, arguments) => shown.Add(info);
+
+			scene.speedControlsUi.SetLevel(1);
+			Assert.Same(speed, help.activeInfo);
+			help.CloseInfo();
+			EngineLoop.RunFrame();
+			scene.speedControlsUi.SetLevel(2);
+			Assert.Equal(new[] { speed }, shown);
+
+			string path = SavegameStorage.GetSavegamePath("Quicksave");
+			File.Delete(path);
+			Input.SetKey(KeyCode.F5, true);
+			EngineLoop.RunFrame();
+			Input.SetKey(KeyCode.F5, false);
+			for (int frame = 0; frame < 600 && !File.Exists(path); frame++)
+			{
+				EngineLoop.RunFrame();
+			}
+
+			EngineLoop.RunFrames(10);
+			GameScene loaded = GameSceneFixture.BuildScene();
+			loaded.LoadGame(path);
+			Assert.True(loaded.RunUntilWorldReady());
+			Assert.False(ManagerBehaviour<HelpManager>.instance.CanShow(Resources.Load<HelpInfo>("Help/GameSpeed")));
+
+			GameScene next = ReadyGame();
+			Assert.True(ManagerBehaviour<HelpManager>.instance.CanShow(Resources.Load<HelpInfo>("Help/GameSpeed")));
+			ManagerBehaviour<HelpManager>.instance.DismissGlobal(Resources.Load<HelpInfo>("Help/GameSpeed"));
+			next = ReadyGame();
+			next.speedControlsUi.SetLevel(1);
+			Assert.Null(ManagerBehaviour<HelpManager>.instance.activeInfo);
+			PlayerPrefs.DeleteKey(help.GetInfoKey(speed));
+		}
+	}
+}
