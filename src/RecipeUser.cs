@@ -5,7 +5,8 @@ namespace BelnoTor
 	/// <summary>
 	/// A building that makes products by a recipe. At the end of each day it works on the
 	/// current recipe; after the recipe's days it takes the ingredients from the building's
-	/// storage and puts the results there, and remembers what it made on which day. A recipe the
+	/// storage and puts the results there, and remembers what it made on which day. It waits while
+	/// the storage has no room for the results. A recipe the
 	/// owner has not unlocked does not run; a harvester's recipe needs a node of its first result in
 	/// range and mines the results from it.
 	/// </summary>
@@ -69,7 +70,7 @@ namespace BelnoTor
 			IProductStorage productStorage = base.storage;
 			IActor owner = base.building.buildingOwner;
 			Harvester harvester = base.building.harvester;
-			bool canWork = recipe != null && productStorage != null && base.building.IsStateFlagSet(BuildingStateFlags.UserEnabled) && this.HasIngredients(productStorage, recipe)
+			bool canWork = recipe != null && productStorage != null && base.building.IsStateFlagSet(BuildingStateFlags.UserEnabled) && this.HasIngredients(productStorage, recipe) && this.HasRoomForResults(productStorage, recipe)
 				&& (owner?.techTree == null || owner.techTree.IsRecipeUnlocked(recipe)) && (!harvester || harvester.HasResource(recipe.firstResult));
 			base.building.SetStateFlag(BuildingStateFlags.CanWork, canWork);
 			base.building.SetStateFlag(BuildingStateFlags.IsWorking, canWork);
@@ -106,6 +107,18 @@ namespace BelnoTor
 			foreach (Product ingredient in recipe.ingredients)
 			{
 				if (productStorage.Count(ingredient.definition) < ingredient.amount)
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		private bool HasRoomForResults(IProductStorage productStorage, Recipe recipe)
+		{
+			foreach (Product result in recipe.result)
+			{
+				if (productStorage.FreeSpace(result.definition) < result.amount)
 				{
 					return false;
 				}

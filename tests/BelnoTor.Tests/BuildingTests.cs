@@ -26,7 +26,7 @@ namespace BelnoTor.Tests
 			return ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
 		}
 
-		private static GameScene NewGame()
+		internal static GameScene NewGame()
 		{
 			GameScene scene = GameSceneFixture.NewGame(7, 64, aiCount: 0);
 			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
