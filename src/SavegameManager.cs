@@ -404,12 +404,13 @@ namespace BelnoTor
 				return array;
 			}
 
-			if (!type.IsGenericType)
+			Type generic = GenericCollection(type);
+			if (generic == null)
 			{
 				return items;
 			}
 
-			Type[] arguments = type.GetGenericArguments();
+			Type[] arguments = generic.GetGenericArguments();
 			Type concrete = type.IsInterface ? typeof(Dictionary<,>).MakeGenericType(arguments) : type;
 			object collection = Activator.CreateInstance(concrete);
 			if (collection is IDictionary dictionary)
@@ -505,7 +506,24 @@ namespace BelnoTor
 
 		private static bool IsCollection(Type type)
 		{
-			return type.IsArray || type.IsGenericType && Collections.Contains(type.GetGenericTypeDefinition());
+			return type.IsArray || GenericCollection(type) != null;
+		}
+
+		/// <summary>
+		/// The collection type of Collections that the type is or derives from (as a storage's
+		/// dictionary of products does), or null.
+		/// </summary>
+		private static Type GenericCollection(Type type)
+		{
+			for (; type != null; type = type.BaseType)
+			{
+				if (type.IsGenericType && Collections.Contains(type.GetGenericTypeDefinition()))
+				{
+					return type;
+				}
+			}
+
+			return null;
 		}
 
 		private static string TypeName(Type type)

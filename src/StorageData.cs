@@ -4,10 +4,13 @@ namespace BelnoTor
 	/// Stock of one product in a storage and the amounts reserved to be put and pulled; data holds
 	/// the reserved amounts by StorageReservationType.
 	/// </summary>
+	[SavegameSpecialSerialized]
 	public class StorageData
 	{
+		[SavegameSerialized]
 		public int storage;
 
+		[SavegameSerialized]
 		public readonly int[] data = new int[2];
 
 		public int puts

@@ -21,7 +21,7 @@ namespace BelnoTor.Tests
 		{
 			RunCommand("Gatherers");
 			Entry("Harvester").Invoke();
-			int tile = FreeTile(2, r => r == region);
+			int tile = FreeTile(2, r => r == region, ProductionTests.ByTrees);
 			ClickAt(tile);
 			return ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
 		}
@@ -318,7 +318,7 @@ namespace BelnoTor.Tests
 			ClickAt(first.tile, 1);
 			Assert.True(BuildBuildingMode.instance.enabled);
 			Assert.Same(first.prefab, BuildBuildingMode.instance.currentPrefab);
-			int tile = FreeTile(2, r => r == hq.region);
+			int tile = FreeTile(2, r => r == hq.region, ProductionTests.ByTrees);
 			ClickAt(tile);
 			Building copy = ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
 			Assert.Same(first.prefab, copy.prefab);

@@ -14,6 +14,9 @@ namespace BelnoTor.Tests
 
 		private static bool TreesWithin(int tile, int radius) => ResourceNode.All.Any(tile, radius, node => node.prefab == Tree && !node.reserved);
 
+		/// <summary>A harvester's site: free trees within its radius.</summary>
+		internal static bool ByTrees(int tile) => TreesWithin(tile, 4);
+
 		private static Building At(int tile) => ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
 
 		private static ProductDefinition Product(string name) => Resources.Load<ProductDefinition>("Products/" + name);
@@ -58,7 +61,7 @@ namespace BelnoTor.Tests
 		{
 			var chain = new Chain { scene = NewGame() };
 			Region region = PlaceHeadquarters().region;
-			chain.harvester = At(Place("Gatherers", "Harvester", region, t => TreesWithin(t, 4)));
+			chain.harvester = At(Place("Gatherers", "Harvester", region, t => ByTrees(t)));
 			int near = chain.harvester.tile;
 			chain.depot = At(Place("Logistics", "Depot", region, t => Tile.DistanceSq(t, near) <= 25));
 			chain.factory = At(Place("Factories", "Factory", region, t => Tile.DistanceSq(t, chain.depot.tile) <= 100));
@@ -76,12 +79,15 @@ namespace BelnoTor.Tests
 			Assert.Null(At(bare));
 			Assert.Contains("NO TREES WITHIN RANGE", Tooltip);
 
-			int site = FreeTile(2, r => r == region, t => TreesWithin(t, 4));
+			int site = FreeTile(2, r => r == region, t => ByTrees(t));
 			ClickAt(site);
 			Building harvester = At(site);
 			Assert.NotNull(harvester);
+			scene.RunDays(2);
+			Assert.Null(harvester.harvester.node);
 
-			scene.RunDays(1);
+			Research("Wood");
+			scene.RunDays(2);
 			ResourceNode node = harvester.harvester.node;
 			Assert.Same(harvester.harvester, node.reserver);
 			int amount = node.resourceAmount;
@@ -111,7 +117,8 @@ namespace BelnoTor.Tests
 			Recipe recipe = chain.factory.recipeUser.currentRecipe;
 			TechTreeUnlock unlock = Resources.Load<TechTreeUnlock>("TechTree/Planks");
 
-			chain.scene.RunDays(4);
+			Research("Wood");
+			chain.scene.RunDays(5);
 			Assert.Equal(2, chain.factory.storage.Count(wood));
 			Assert.Equal(0, chain.factory.storage.Count(planks));
 			Assert.False(Player.localPlayer.techTree.IsRecipeUnlocked(recipe));
