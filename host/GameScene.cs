@@ -97,6 +97,7 @@ namespace BelnoTor.Host
 			scene.languageChoice = LocalizationUi.Build(scene.managers);
 			SavegameUi.Build(scene.managers);
 			ScenarioUi.Build();
+			AiUi.Build();
 			SceneLoading.Opened(scene);
 			return scene;
 		}
@@ -238,7 +239,8 @@ namespace BelnoTor.Host
 			foreach (IActor actor in players)
 			{
 				string name = actor is State ? "the state" : actor.actorName;
-				lines.Add("Player: " + name + ", money " + ManagerBehaviour<MoneyManager>.instance.GetBalance(actor.money));
+				lines.Add("Player: " + name + ", money " + ManagerBehaviour<MoneyManager>.instance.GetBalance(actor.money)
+					+ (actor is State ? "" : ", buildings: " + string.Join(", ", actor.buildings.Select(b => b.buildingName))));
 			}
 
 			return string.Join(Environment.NewLine, lines);

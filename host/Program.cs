@@ -10,7 +10,7 @@ namespace BelnoTor.Host
 	/// </summary>
 	public static class Program
 	{
-		private const string Usage = "Usage: Host [--seed N] [--size N] [--days N] [--ai N] [--difficulty NAME] [--composition PATH] [--load PATH] [--tutorial NAME]";
+		private const string Usage = "Usage: Host [--seed N] [--size N] [--days N] [--ai N] [--difficulty NAME] [--composition PATH] [--load PATH] [--tutorial NAME] [--hq yes]";
 
 		public static int Main(string[] args)
 		{
@@ -64,6 +64,12 @@ namespace BelnoTor.Host
 			{
 				WGResult result = ManagerBehaviour<World>.instance.generationResult;
 				Console.Error.WriteLine("The world could not be generated or loaded: " + (result != null ? result.message : "it never became ready"));
+				return 1;
+			}
+
+			if (options.TryGetValue("hq", out string hq) && hq == "yes" && !AiUi.PlaceLocalHeadquarters())
+			{
+				Console.Error.WriteLine("The headquarters found no place.");
 				return 1;
 			}
 
