@@ -46,6 +46,31 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void TheDebugPanelShowsTheFirstRivalsRegionsWhileTheRivalsAreDebugged()
+		{
+			GameScene scene = ReadyGame(1);
+			Assert.True(AiUi.PlaceLocalHeadquarters());
+			AiDebugPanel panel = Object.FindObjectOfType<AiDebugPanel>();
+			scene.RunDays(3);
+			Assert.Empty(panel.regions);
+
+			AiPlayerRunner.debugAI = true;
+			try
+			{
+				EngineLoop.RunFrame();
+			}
+			finally
+			{
+				AiPlayerRunner.debugAI = false;
+			}
+
+			AiPlayer rival = manager.aiPlayers[0];
+			Assert.Same(rival, panel.player);
+			AiDebugPanelRegionViewModel row = Assert.Single(panel.regions);
+			Assert.Equal(rival.hq.region.settlement.settlementName, row.regionName);
+		}
+
+		[Fact]
 		public void EachDayTheNextRivalTakesItsTurnInOrder()
 		{
 			ReadyGame(2);
