@@ -17,7 +17,7 @@ namespace BelnoTor.Host
 			queryTool.SetActive(false);
 			queryTool.transform.SetParent(root, false);
 			QueryToolUI ui = queryTool.AddComponent<QueryToolUI>();
-			queryTool.AddComponent<QueryTool>();
+			queryTool.AddComponent<QueryTool>().toggleButton = Resources.Load<InputButton>("Production/QueryKey");
 			ui.window = new GameObject("Window");
 			ui.window.transform.SetParent(queryTool.transform, false);
 			ui.window.SetActive(false);

@@ -41,7 +41,7 @@ namespace BelnoTor
 
 		public void CollectParameters(List<IQueryParameter> parameters)
 		{
-			parameters.Add(new QueryParameter { name = "Efficiency", valueGetter = context => efficiency.ToString("P0") });
+			parameters.Add(new QueryParameter { name = "Efficiency", valueGetter = context => Mathf.FloorToInt(efficiency * 100f) + "%" });
 		}
 	}
 }

@@ -28,7 +28,7 @@ namespace BelnoTor
 		public void CollectParameters(List<IQueryParameter> parameters)
 		{
 			int tile = building.tile;
-			parameters.Add(new QueryParameter { name = "Pollution", valueGetter = context => ManagerBehaviour<PollutionManager>.instance.GetPollution(tile).ToString("P0") });
+			parameters.Add(new QueryParameter { name = "Pollution", valueGetter = context => ManagerBehaviour<PollutionManager>.instance.GetPollution(tile).ToString("0.00") });
 		}
 	}
 }

@@ -41,7 +41,7 @@ namespace BelnoTor.Tests
 		public void ASelectionSavedAsABlueprintIsPlacedElsewhereValidatedPaidAndBuilt()
 		{
 			Building hq = NetworksTests.GameWithHeadquarters();
-			int middle = BuildingTests.FreeTile(4, r => r == hq.region);
+			int middle = BuildingTests.FreeTile(4, r => r == hq.region, t => ProductionTests.ByTrees(t + 2 * World.Size));
 			NetworksTests.NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
 			NetworksTests.Drag(middle - 3, middle + 3);
 			double beforeHarvester = BuildingTests.Balance(Player.localPlayer);
@@ -69,7 +69,7 @@ namespace BelnoTor.Tests
 			Assert.Equal(before, BuildingTests.Balance(Player.localPlayer));
 			Assert.True(BlueprintPlaceMode.instance.enabled);
 
-			int target = BuildingTests.FreeTile(3, r => r == hq.region, t => Mathf.Abs(Tile.GetCoordinates(t).x - Tile.GetCoordinates(middle).x) > 7 || Mathf.Abs(Tile.GetCoordinates(t).y - Tile.GetCoordinates(middle).y) > 7);
+			int target = BuildingTests.FreeTile(3, r => r == hq.region, t => (Mathf.Abs(Tile.GetCoordinates(t).x - Tile.GetCoordinates(middle).x) > 7 || Mathf.Abs(Tile.GetCoordinates(t).y - Tile.GetCoordinates(middle).y) > 7) && ProductionTests.ByTrees(Moved(t, blueprint.buildingsData[0].position)));
 			BuildingTests.ClickAt(target);
 
 			Building copy = ManagerBehaviour<BuildingManager>.instance.GetBuilding(Moved(target, blueprint.buildingsData[0].position));

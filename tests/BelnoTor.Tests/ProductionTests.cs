@@ -134,5 +134,84 @@ namespace BelnoTor.Tests
 			Assert.True(chain.factory.storage.Count(planks) > 0);
 			Assert.True(chain.factory.recipeUser.GetProducedInRange(planks, ManagerBehaviour<TimeManager>.instance.today.AddDays(-5), ManagerBehaviour<TimeManager>.instance.today) > 0);
 		}
+
+		[Fact]
+		public void TheQueryToolListsTheWorkingFactorysInformationAndItsPollutionRefusesAFactoryBesideIt()
+		{
+			Chain chain = PlaceChain();
+			Research("Planks");
+			chain.scene.RunDays(12);
+
+			PressKey(KeyCode.Q);
+			QueryToolUI queryTool = ManagerBehaviour<QueryToolUI>.instance;
+			Assert.True(queryTool.active);
+			PointAt(chain.factory.tile);
+			Assert.Same(chain.factory, queryTool.currentContext);
+			Assert.Equal(new[] { "Storage", "Recipe", "Efficiency", "Pollution" }, queryTool.parameters.Select(p => p.name));
+			Assert.StartsWith("Planks (", queryTool.parameters[1].value);
+			Assert.Equal("100%", queryTool.parameters[2].value);
+			Assert.Equal(4, queryTool.listLeaf.GetComponentsInChildren<UI.DataBindings.DataBindingListElement>().Length);
+
+			PollutionManager pollution = ManagerBehaviour<PollutionManager>.instance;
+			Assert.True(pollution.GetPollution(chain.factory.tile) > 0.5f);
+			Assert.Equal(0f, pollution.GetPollution(0));
+			int polluted = Place("Factories", "Factory", chain.factory.region, t => pollution.GetPollution(t) > 0.5f);
+			Assert.Null(At(polluted));
+			Assert.Contains("TOO POLLUTED", Tooltip);
+		}
+
+		[Fact]
+		public void AStorageKeepsToItsSlotsAndReservations()
+		{
+			Chain chain = PlaceChain();
+			var storage = (ProductSpecificProductStorage) chain.factory.storage;
+			ProductDefinition wood = Product("Wood");
+
+			Assert.Equal(10, storage.Put(wood, 15));
+			Assert.Equal(0, storage.FreeSpace(wood));
+			Assert.False(storage.Reserve(wood, 1, StorageReservationType.PUT, Player.localPlayer, out _));
+
+			Assert.True(storage.Reserve(wood, 4, StorageReservationType.PULL, Player.localPlayer, out StorageReservationHandle pull));
+			Assert.Equal(6, storage.Count(wood));
+			Assert.False(storage.CanReserve(wood, 7, StorageReservationType.PULL));
+			Assert.Equal(4, storage.Pull(pull));
+			Assert.Equal(6, storage.Count(wood));
+			Assert.Equal(0, storage.Pull(pull));
+
+			Assert.True(storage.Reserve(wood, 3, StorageReservationType.PUT, Player.localPlayer, out StorageReservationHandle put));
+			Assert.Equal(1, storage.FreeSpace(wood));
+			Assert.False(storage.CanReserve(wood, 2, StorageReservationType.PUT));
+			storage.ReleaseReservation(put);
+			Assert.Equal(4, storage.FreeSpace(wood));
+		}
+
+		[Fact]
+		public void ResearchNeedsTheMoneyUnlocksWhatItRequiresAndRunsTheQueueInOrder()
+		{
+			GameScene scene = NewGame();
+			ITechTreeAgent techTree = Player.localPlayer.techTree;
+			TechTreeUnlock wood = Resources.Load<TechTreeUnlock>("TechTree/Wood"), planks = Resources.Load<TechTreeUnlock>("TechTree/Planks");
+			MoneyManager money = ManagerBehaviour<MoneyManager>.instance;
+			double balance = Balance(Player.localPlayer);
+
+			money.SetBalance(Player.localPlayer.money, planks.researchCost - 1);
+			Research("Planks");
+			Assert.Empty(techTree.research.queue);
+			Assert.Equal(planks.researchCost - 1, Balance(Player.localPlayer));
+
+			money.SetBalance(Player.localPlayer.money, balance);
+			Research("Planks");
+			Research("Wood");
+			Research("Planks");
+			Assert.Equal(new[] { planks, wood }, techTree.research.queue);
+			Assert.Equal(balance - planks.researchCost, Balance(Player.localPlayer));
+
+			scene.RunDays(planks.researchDays - 1);
+			Assert.False(techTree.IsUnlocked(planks));
+			scene.RunDays(1);
+			Assert.True(techTree.IsUnlocked(planks));
+			Assert.True(techTree.IsUnlocked(wood));
+			Assert.Empty(techTree.research.queue.Where(u => !techTree.IsUnlocked(u)));
+		}
 	}
 }
