@@ -11,6 +11,98 @@ namespace BelnoTor
 	/// </summary>
 	public class WorldEventManager : ManagerBehaviour<WorldEventManager>
 	{
+		/// <summary>Tells the local player that an event started: {0} its name, {1} its description.</summary>
+		public NotificationSpecification eventStartedNotification;
+
+		/// <summary>Tells the local player that a dynamic event ended: {0} its name, {1} completed or failed.</summary>
+		public NotificationSpecification dynamicEventEndedNotification;
+
+		/// <summary>The bill category of money that events pay or take.</summary>
+		public MoneyBillCategory moneyBillCategory;
+
+		private StaticWorldEventsTrigger _staticEvents;
+		private DynamicWorldEventsTrigger _dynamicEvents;
+
+		/// <summary>The static events of the loaded game data, read on first use.</summary>
+		public StaticWorldEventsTrigger staticEvents => _staticEvents ?? (_staticEvents = new StaticWorldEventsTrigger());
+
+		/// <summary>The dynamic events of the loaded game data, read on first use.</summary>
+		public DynamicWorldEventsTrigger dynamicEvents => _dynamicEvents ?? (_dynamicEvents = new DynamicWorldEventsTrigger());
+
+		private void Start()
+		{
+			ManagerBehaviour<TimeManager>.instance.onMonthStart += OnMonthStart;
+			ManagerBehaviour<EventDispatcher>.instance.AddReceiver<WorldEventActivatedEvent>(this, OnEventActivated);
+			ManagerBehaviour<EventDispatcher>.instance.AddReceiver<DynamicEventEndedEvent>(this, OnDynamicEventEnded);
+		}
+
+		/// <summary>Each month may start one static and one dynamic event of the month's pools for the local player.</summary>
+		private void OnMonthStart(GameDate date)
+		{
+			staticEvents.TriggerRandomEvent(date);
+			if (!CampaignRestricts(c => c.dynamicEventsRestricted))
+			{
+				dynamicEvents.TriggerRandomEvent(date);
+			}
+		}
+
+		private void OnEventActivated(WorldEventActivatedEvent e)
+		{
+			if (e.agent.actor == (IActor)Player.localPlayer)
+			{
+				ManagerBehaviour<NotificationManager>.instance.AddNotification(eventStartedNotification, e.agent as Component, e.activatedEvent.data.eventName, e.activatedEvent.data.description);
+			}
+		}
+
+		private void OnDynamicEventEnded(DynamicEventEndedEvent e)
+		{
+			if (e.agent.actor == (IActor)Player.localPlayer)
+			{
+				ManagerBehaviour<NotificationManager>.instance.AddNotification(dynamicEventEndedNotification, e.agent as Component, e.dynamicWorldEvent.data.eventName, e.dynamicWorldEvent.completed ? "completed" : "failed");
+			}
+		}
+
+		/// <summary>
+		/// A new running event of the data: the difficulty and duration of the parameters, else the
+		/// game's event difficulty and a duration rolled from its range.
+		/// </summary>
+		public StaticWorldEvent CreateStaticEvent(StaticWorldEventData data, WorldEventCreationParams parameters)
+		{
+			int difficulty = parameters.difficulty ?? ManagerBehaviour<GameParametersManager>.instance.difficulty.eventDifficulty;
+			WorldEventDataDifficulty difficultyData = data.GetDifficulty(difficulty);
+			// The duration range is inclusive of its maximum.
+			int duration = parameters.duration ?? UnityEngine.Random.Range(difficultyData.durationMin, difficultyData.durationMax + 1);
+			return new StaticWorldEvent(data, parameters.region, ManagerBehaviour<TimeManager>.instance.today, duration, parameters.permanent, difficulty, parameters.settings);
+		}
+
+		/// <summary>A new running dynamic event for the actor, in the given region or a random one with a settlement.</summary>
+		public DynamicWorldEvent CreateDynamicEvent(DynamicWorldEventData data, IActor actor, Region region = null)
+		{
+			return new DynamicWorldEvent(data, region ?? PickSettlementRegion(), ManagerBehaviour<TimeManager>.instance.today, actor);
+		}
+
+		/// <summary>
+		/// Whether a periodic event may start for the agent: it may start beside those active, the
+		/// actor owns one of its catalyst buildings, if it lists any, and has researched its catalyst
+		/// technologies (all of them, or one when not all are required), if it lists any.
+		/// </summary>
+		public bool IsEligible(WorldEventDataBase data, IWorldEventAgent agent)
+		{
+			if (data is StaticWorldEventData staticData ? !CanTrigger(staticData, agent) : agent.activeEvents.Any(e => e.data == data))
+			{
+				return false;
+			}
+			if (data.catalystBuildings != null && data.catalystBuildings.Count > 0 && !data.catalystBuildings.Any(b => agent.actor.buildings.Count(b) > 0))
+			{
+				return false;
+			}
+			if (data is DynamicWorldEventData dynamicData && dynamicData.catalystTechnologies != null && dynamicData.catalystTechnologies.Count > 0)
+			{
+				Func<TechTreeUnlock, bool> researched = agent.actor.techTree.IsUnlocked;
+				return dynamicData.allCatalystTechnologiesRequired ? dynamicData.catalystTechnologies.All(researched) : dynamicData.catalystTechnologies.Any(researched);
+			}
+			return true;
+		}
 		/// <summary>
 		/// Returns false when the event may not start: it is already active and does not allow
 		/// multiples, or an opposite event is active. Forced events skip both checks. The
@@ -28,11 +120,7 @@ namespace BelnoTor
 				{
 					return false;
 				}
-				int difficulty = parameters.difficulty ?? ManagerBehaviour<GameParametersManager>.instance.difficulty.eventDifficulty;
-				WorldEventDataDifficulty difficultyData = data.GetDifficulty(difficulty);
-				// The duration range is inclusive of its maximum.
-				int duration = parameters.duration ?? UnityEngine.Random.Range(difficultyData.durationMin, difficultyData.durationMax + 1);
-				StaticWorldEvent worldEvent = new StaticWorldEvent(data, parameters.region, ManagerBehaviour<TimeManager>.instance.today, duration, parameters.permanent, difficulty, parameters.settings);
+				StaticWorldEvent worldEvent = CreateStaticEvent(data, parameters);
 				agent.ActivateEvent(worldEvent);
 				onTriggered?.Invoke(worldEvent);
 				return true;
@@ -49,15 +137,7 @@ namespace BelnoTor
 		/// </summary>
 		public bool TriggerStaticEvent(string eventName, IWorldEventAgent agent)
 		{
-			foreach (StaticWorldEventData data in GameData.instance.GetAssetsRO(typeof(StaticWorldEventData)))
-			{
-				if (string.Equals(data.eventName, eventName, StringComparison.OrdinalIgnoreCase))
-				{
-					return TriggerStaticEvent(data, agent);
-				}
-			}
-			Debug.LogError($"Can't trigger event '{eventName}' - no data found");
-			return false;
+			return staticEvents.TriggerEvent(eventName, agent);
 		}
 
 		/// <summary>
@@ -71,16 +151,7 @@ namespace BelnoTor
 			{
 				return false;
 			}
-			foreach (DynamicWorldEventData data in GameData.instance.GetAssetsRO(typeof(DynamicWorldEventData)))
-			{
-				if (string.Equals(data.eventName, eventName, StringComparison.OrdinalIgnoreCase))
-				{
-					agent.ActivateEvent(new DynamicWorldEvent(data, PickSettlementRegion(), ManagerBehaviour<TimeManager>.instance.today, agent.actor));
-					return true;
-				}
-			}
-			Debug.LogError($"Can't trigger dynamic event '{eventName}' - no data found");
-			return false;
+			return dynamicEvents.TriggerEvent(eventName, agent);
 		}
 
 		/// <summary>

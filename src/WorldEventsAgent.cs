@@ -20,13 +20,20 @@ namespace BelnoTor
 		public void ActivateEvent(WorldEventBase worldEvent)
 		{
 			_activeEvents.Add(worldEvent);
+			(worldEvent as StaticWorldEvent)?.Begin(actor);
 			Debug.Log($"World event '{worldEvent.data.eventName}' started for '{actor?.actorName}'.");
 			ManagerBehaviour<EventDispatcher>.instance.DispatchEvent(new WorldEventActivatedEvent(worldEvent, this));
 		}
 
+		/// <summary>Ends the events that meet the condition; a static event takes its effects back.</summary>
 		public void EndAllWithCondition(Predicate<WorldEventBase> condition)
 		{
+			List<WorldEventBase> ended = _activeEvents.FindAll(condition);
 			_activeEvents.RemoveAll(condition);
+			foreach (WorldEventBase worldEvent in ended)
+			{
+				(worldEvent as StaticWorldEvent)?.End(actor);
+			}
 		}
 
 		public void OnActorAwake(IActor actor)
@@ -61,7 +68,7 @@ namespace BelnoTor
 					endedDynamicEvents.Add(dynamicEvent);
 				}
 			}
-			_activeEvents.RemoveAll(e => e is DynamicWorldEvent dynamicEvent ? endedDynamicEvents.Contains(dynamicEvent) : e.HasExpired(today));
+			EndAllWithCondition(e => e is DynamicWorldEvent dynamicEvent ? endedDynamicEvents.Contains(dynamicEvent) : e.HasExpired(today));
 			foreach (DynamicWorldEvent dynamicEvent in endedDynamicEvents)
 			{
 				ManagerBehaviour<WorldEventManager>.instance.EndDynamicEvent(dynamicEvent, this);
