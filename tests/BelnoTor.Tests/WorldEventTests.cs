@@ -30,11 +30,9 @@ namespace BelnoTor.Tests
 			return ManagerBehaviour<NotificationManager>.instance.notifications.Select(n => n.message).ToArray();
 		}
 
-		private static double WorldEventMoney(bool income)
+		private static double WorldEventIncome()
 		{
-			GameDate start = new GameDate(1, 1, 1), today = ManagerBehaviour<TimeManager>.instance.today;
-			MoneyAgent money = (MoneyAgent)Player.localPlayer.money;
-			return income ? money.GetIncome(start, today, manager.moneyBillCategory) : money.GetExpenses(start, today, manager.moneyBillCategory);
+			return ((MoneyAgent)Player.localPlayer.money).GetIncome(new GameDate(1, 1, 1), ManagerBehaviour<TimeManager>.instance.today, manager.moneyBillCategory);
 		}
 
 		[Fact]
@@ -65,7 +63,7 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
-		public void ADynamicEventPickedForAMonthSetsAnObjectiveThatPaysWhenMetAndCostsWhenMissed()
+		public void ADynamicEventPickedForAMonthSetsAnObjectiveThatPaysWhenMetAndFailsWhenMissed()
 		{
 			GameScene scene = ReadyGame();
 			int month = ManagerBehaviour<TimeManager>.instance.today.Month;
@@ -82,13 +80,13 @@ namespace BelnoTor.Tests
 			Player.localPlayer.techTree.UnlockChain(Resources.Load<TechTreeUnlock>("TechTree/Planks"));
 			scene.RunDays(1);
 			Assert.Contains("Invest in the Sciences: completed", Notices());
-			Assert.Equal(20000, WorldEventMoney(true));
+			Assert.Equal(20000, WorldEventIncome());
 
 			// Missed: no planks are made in the month of the plank event.
 			Assert.True(manager.TriggerDynamicEvent("Plank Demand", agent));
 			scene.RunDays(31);
 			Assert.Contains("Plank Demand: failed", Notices());
-			Assert.True(WorldEventMoney(false) >= 10000);
+			Assert.Equal(20000, WorldEventIncome());
 		}
 	}
 }
