@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using BelnoTor.Host;
 using UnityEngine;
@@ -87,6 +88,97 @@ namespace BelnoTor.Tests
 			scene.RunDays(31);
 			Assert.Contains("Plank Demand: failed", Notices());
 			Assert.Equal(20000, WorldEventIncome());
+		}
+
+		private static StaticWorldEventData EventWith(params WorldEventEffectData[] effects)
+		{
+			StaticWorldEventData data = ScriptableObject.CreateInstance<StaticWorldEventData>();
+			data.eventName = "Test";
+			data.easy = new WorldEventDataDifficulty { effects = effects.ToList() };
+			return data;
+		}
+
+		[Fact]
+		public void FiltersSelectByListTagCategoryProducerOrResultAndExceptionsWin()
+		{
+			GameSceneFixture.BuildScene();
+			ProductDefinition wood = Resources.Load<ProductDefinition>("Products/Wood"), planks = Resources.Load<ProductDefinition>("Products/Planks");
+			var products = new WorldEventProductFilter { fromProducts = new ProductDefinition[0], fromTags = new[] { Resources.Load<ProductTag>("Products/Tags/Raw") }, categoryRestrictions = new DataCategory[0] };
+			Assert.True(products.FilterProduct(wood));
+			Assert.False(products.FilterProduct(planks));
+			Assert.False(products.FilterProduct(null));
+			products.categoryRestrictions = new DataCategory[] { Resources.Load<ProductCategory>("Products/Categories/Goods") };
+			Assert.True(products.FilterProduct(planks));
+
+			Building harvester = Resources.Load<Building>("Buildings/Harvester");
+			var buildings = new WorldEventBuildingFilter { fromAll = true, exceptBuildings = new[] { harvester } };
+			var recipes = new WorldEventRecipeFilter { resultProducts = new[] { planks } };
+			var cache = new WorldEventFilterCache();
+			cache.Initialize(new[] { EventWith(new WorldEventEffectData { type = WorldEventEffectType.BuildingCost, buildingFilter = buildings }, new WorldEventEffectData { type = WorldEventEffectType.RecipeDuration, recipeFilter = recipes }) }, new DynamicWorldEventData[0], 0);
+			Assert.Contains(Resources.Load<Building>("Buildings/Factory"), cache[buildings]);
+			Assert.DoesNotContain(harvester, cache[buildings]);
+			Assert.Equal(new object[] { Resources.Load<Recipe>("Recipes/Planks") }, cache[recipes]);
+		}
+
+		[Fact]
+		public void EffectsScaleWithDifficultyTakeAScenariosChoiceOrOneAtRandomAndEventsNeedTheirCatalysts()
+		{
+			ReadyGame();
+			ActorModifiers modifiers = Player.localPlayer.modifiers;
+			ProductDefinition wood = Resources.Load<ProductDefinition>("Products/Wood"), planks = Resources.Load<ProductDefinition>("Products/Planks");
+			WorldEventCreationParams hard = WorldEventCreationParams.GetFromPool();
+			hard.difficulty = 2;
+			hard.settings = new[] { new WorldEventEffectBuildSettings { products = new List<ProductDefinition> { planks } } };
+			Assert.True(manager.TriggerStaticEvent(Data<StaticWorldEventData>("LumberBoom"), agent, hard));
+			Assert.Equal(1.3f, modifiers.GetProductPriceModifier(planks, null), 3);
+			Assert.Equal(1f, modifiers.GetProductPriceModifier(wood, null), 3);
+			agent.EndAllWithCondition(e => true);
+			Assert.Equal(1f, modifiers.GetProductPriceModifier(planks, null), 3);
+
+			var oneOfAll = new WorldEventProductFilter { fromAll = true, amount = WorldEventEffectFilterAmount.OneRandomElement };
+			Assert.True(manager.TriggerStaticEvent(EventWith(new WorldEventEffectData { type = WorldEventEffectType.ProductPrice, modifier = 50, productFilter = oneOfAll }), agent));
+			Assert.Single(GameData.instance.GetAssets<ProductDefinition>(), p => modifiers.GetProductPriceModifier(p, null) > 1f);
+
+			DynamicWorldEventData research = Data<DynamicWorldEventData>("Research");
+			Assert.True(manager.IsEligible(research, agent));
+			research.catalystBuildings = new List<Building> { Resources.Load<Building>("Buildings/Harvester") };
+			Assert.False(manager.IsEligible(research, agent));
+			research.catalystBuildings = null;
+			research.catalystTechnologies = new List<TechTreeUnlock> { Resources.Load<TechTreeUnlock>("TechTree/Planks") };
+			Assert.False(manager.IsEligible(research, agent));
+			Player.localPlayer.techTree.UnlockChain(research.catalystTechnologies[0]);
+			Assert.True(manager.IsEligible(research, agent));
+			research.catalystTechnologies = null;
+			Assert.True(manager.TriggerDynamicEvent("Invest in the Sciences", agent));
+			Assert.False(manager.IsEligible(research, agent), "already running");
+		}
+
+		[Fact]
+		public void ObjectivesMatchTheirEfficiencyProductsAndResearch()
+		{
+			GameSceneFixture.BuildScene();
+			var objective = ScriptableObject.CreateInstance<BuildingEfficiencyDynamicEventObjective>();
+			objective.efficiencyTarget = new BuildingEfficiencyDynamicEventObjective.ObjectiveEfficiencyTarget { target = 0.2f, targetType = BuildingEfficiencyDynamicEventObjective.ObjectiveEfficiencyTarget.EfficiencyTargetType.RELATIVE };
+			BuildingEfficiency efficiency = new GameObject("Works", typeof(Building)).AddComponent<BuildingEfficiency>();
+			efficiency.baseEfficiency = 0.5f;
+			Assert.True(objective.TargetFullfilled(efficiency, 0.2f));
+			Assert.False(objective.TargetFullfilled(efficiency, 0.4f), "too small a rise");
+			objective.efficiencyTarget.target = -0.2f;
+			Assert.False(objective.TargetFullfilled(efficiency, 0.2f), "a rise for a drop");
+			objective.efficiencyTarget.targetType = BuildingEfficiencyDynamicEventObjective.ObjectiveEfficiencyTarget.EfficiencyTargetType.ABSOLUTE;
+			objective.efficiencyTarget.target = 0.5f;
+			Assert.True(objective.TargetFullfilled(efficiency, 0f));
+
+			Assert.True(Data<SettlementDeliveryDynamicEventObjective>("Objectives/Delivery").FilterProduct(Resources.Load<ProductDefinition>("Products/Wood"), out ObjectiveProductTarget target));
+			Assert.Equal("Wood", target.targetName);
+			Assert.False(Data<ProductGenerationDynamicEventObjective>("Objectives/Generation").FilterProduct(Resources.Load<ProductDefinition>("Products/Wood"), out target));
+
+			ResearchDynamicEventObjective.ObjectiveResearchTarget research = Data<ResearchDynamicEventObjective>("Objectives/Research").target;
+			Assert.True(research.FilterUnlock(Resources.Load<TechTreeUnlock>("TechTree/Planks")));
+			Assert.False(research.FilterUnlock(Resources.Load<TechTreeUnlock>("TechTree/Wood")));
+			research.fromTechTrees = new[] { Resources.Load<TechTree>("TechTree/Tree") };
+			Assert.True(research.FilterUnlock(Resources.Load<TechTreeUnlock>("TechTree/Wood")));
+			research.fromTechTrees = null;
 		}
 	}
 }
