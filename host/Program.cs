@@ -10,7 +10,7 @@ namespace BelnoTor.Host
 	/// </summary>
 	public static class Program
 	{
-		private const string Usage = "Usage: Host [--seed N] [--size N] [--days N] [--ai N] [--difficulty NAME] [--composition PATH] [--load PATH] [--tutorial NAME] [--hq yes]";
+		private const string Usage = "Usage: Host [--seed N] [--size N] [--days N] [--ai N] [--difficulty NAME] [--composition PATH] [--load PATH] [--tutorial NAME] [--hq yes] [--scenario NAME]";
 
 		public static int Main(string[] args)
 		{
@@ -44,7 +44,15 @@ namespace BelnoTor.Host
 				return 2;
 			}
 
-			if (options.TryGetValue("load", out string savegame))
+			if (options.TryGetValue("scenario", out string scenario))
+			{
+				if (!ScenarioUi.StartScenario(scene, scenario))
+				{
+					Console.Error.WriteLine("No scenario named '" + scenario + "'.");
+					return 2;
+				}
+			}
+			else if (options.TryGetValue("load", out string savegame))
 			{
 				scene.LoadGame(savegame);
 			}

@@ -1,3 +1,5 @@
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -10,8 +12,11 @@ namespace BelnoTor.Host
 	/// </summary>
 	public static class ScenarioUi
 	{
+		public const string ScenariosFolder = "Scenarios/Content";
+
 		public static void Build()
 		{
+			LoadScenarios();
 			var canvas = new GameObject("ScenarioUi");
 			FullscreenPanelManager panels = ManagerBehaviour<FullscreenPanelManager>.instance;
 
@@ -33,6 +38,48 @@ namespace BelnoTor.Host
 			panels.panels.Add(panel);
 			scenarioEnd.scenarioPanel = new GameObject("ScenarioObjectives");
 			scenarioEnd.scenarioPanel.transform.SetParent(canvas.transform, false);
+		}
+
+		/// <summary>
+		/// The base module's scenarios: content files of data/Scenarios/Content for the
+		/// ScenarioDefinition content model, once with the base module's data.
+		/// </summary>
+		public static void LoadScenarios()
+		{
+			string[] files = Directory.GetFiles(System.IO.Path.Combine(Application.dataPath, ScenariosFolder), "*.json").OrderBy(file => file).ToArray();
+			if (GameData.instance.GetAsset<ScenarioDefinition>(System.IO.Path.GetFileNameWithoutExtension(files[0])))
+			{
+				return;
+			}
+
+			ContentLoader content = new GameObject("ScenarioContent").AddComponent<ContentLoader>();
+			content.StartLoadingMod();
+			foreach (string file in files)
+			{
+				content.LoadContent(file);
+			}
+
+			content.FinishLoadingMod();
+		}
+
+		/// <summary>
+		/// Stages the scenario of that id as the scenario load screen does (its module, world and
+		/// difficulty, the world generation it names) and starts the scene; false when there is none.
+		/// </summary>
+		public static bool StartScenario(GameScene scene, string id)
+		{
+			ScenarioDefinition scenario = GameData.instance.GetAsset<ScenarioDefinition>(id);
+			if (!scenario)
+			{
+				return false;
+			}
+
+			GameModuleRepository modules = CachedManagerBehaviour<GameModuleRepository>.instance;
+			GameModule module = scenario.gameModule ? scenario.gameModule : modules.defaultModule;
+			WGComposition composition = scenario.composition && string.IsNullOrEmpty(scenario.heightmapName) ? scenario.composition : modules.currentModule.standardComposition;
+			WorldStartupParameters.Stage(new WorldStartupParameters.WorldSourceGenerate(module, scenario.worldParameters, scenario.difficultyParameters, new WGUserSpecification(composition), scenario.optionSelections, scenario));
+			scene.StartStaged();
+			return true;
 		}
 
 		private static void AddButton(Component parent, string name, UnityEngine.Events.UnityAction onClick)

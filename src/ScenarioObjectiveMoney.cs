@@ -1,0 +1,27 @@
+using UnityEngine;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// Met when the local player's balance reaches amount at a day's end.
+	/// </summary>
+	[CreateAssetMenu(menuName = "Rise of Industry/Scenarios/Objectives/Money")]
+	public class ScenarioObjectiveMoney : ScenarioObjective
+	{
+		public int amount = 10000000;
+
+		public int score = 1000;
+
+		public override bool pollingEnabled => true;
+
+		private double balance => ManagerBehaviour<MoneyManager>.instance.GetBalance(Player.localPlayer.money);
+
+		public override bool PollCompletedOnDayEnd(GameDate today) => balance >= amount;
+
+		public override float GetProgress() => Mathf.Clamp01((float)(balance / amount));
+
+		public override int CalculateScore() => score;
+
+		public override string GetStatus() => string.Format(base.GetStatus(), balance, amount);
+	}
+}

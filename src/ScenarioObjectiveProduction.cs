@@ -1,0 +1,31 @@
+using UnityEngine;
+
+namespace BelnoTor
+{
+	/// <summary>
+	/// Met when the local player's buildings have produced amount of product since the game began,
+	/// as the scenario manager's recipe user tracker counts it at each day's end.
+	/// </summary>
+	[CreateAssetMenu(menuName = "Rise of Industry/Scenarios/Objectives/Production")]
+	public class ScenarioObjectiveProduction : ScenarioObjective
+	{
+		[GameDataObjectProperty(typeof(ProductDefinition))]
+		public ProductDefinition product;
+
+		public int amount = 100;
+
+		public int score = 1000;
+
+		public override bool pollingEnabled => true;
+
+		private int produced => ManagerBehaviour<ScenarioManager>.instance.recipeUserTracker.GetProductionInRange(product, Player.localPlayer, GameDate.MIN_DATE, ManagerBehaviour<TimeManager>.instance.today);
+
+		public override bool PollCompletedOnDayEnd(GameDate today) => produced >= amount;
+
+		public override float GetProgress() => Mathf.Clamp01((float)produced / amount);
+
+		public override int CalculateScore() => score;
+
+		public override string GetStatus() => string.Format(base.GetStatus(), produced, amount, product.productName);
+	}
+}
