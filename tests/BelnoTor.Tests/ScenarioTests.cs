@@ -23,6 +23,56 @@ namespace BelnoTor.Tests
 			EngineLoop.RunFrame();
 		}
 
+		private static ScenarioManager scenarios => ManagerBehaviour<ScenarioManager>.instance;
+
+		/// <summary>The scenario started as the host's --scenario option starts it, run until the world is ready.</summary>
+		private static GameScene StartScenario(string id = "Lumberjack")
+		{
+			GameScene scene = GameSceneFixture.BuildScene();
+			Assert.True(ScenarioUi.StartScenario(scene, id));
+			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
+			return scene;
+		}
+
+		[Fact]
+		public void AScenarioRefusesWhatItForbidsTracksItsObjectivesDailyAndEndsInSuccessWithItsScore()
+		{
+			GameScene scene = StartScenario();
+			Assert.True(scenarios.isScenarioActive);
+			Assert.Equal(2, scenarios.ObjectivesCount);
+			Building hq = BuildingTests.PlaceHeadquarters();
+			BuildingTests.RunCommand("Logistics");
+			Assert.DoesNotContain(BuildingTests.Bar.menu.groups.SelectMany(g => g.entries).OfType<BuildingConstructionBarMenuEntryViewModel>(), e => e.building.name == "Warehouse");
+			Assert.False(BuildingTests.Bar.commands.First(c => c.command.commandName == "Demolish").isEnabled);
+
+			scene.RunDays(1);
+			Assert.True(scenarios.IsCompleted(1), scenarios.GetObjectiveStatus(1));
+			Assert.False(scenarios.IsCompleted(0));
+			BuildingTests.PlaceHarvester(hq.region);
+			for (int day = 0; day < 60 && !scenarios.hasScenarioCompleted; day++)
+			{
+				Assert.True(scenarios.GetProgress(0) < 1);
+				scene.RunDays(1);
+			}
+
+			Assert.True(scenarios.hasScenarioCompleted, "wood " + scenarios.GetObjectiveStatus(0));
+			ScenarioEndPanel.ScenarioEndUIViewModel end = Object.FindObjectOfType<ScenarioEndPanel.ScenarioEndUIViewModel>();
+			Assert.True(end.completedScenario);
+			Assert.Equal(2, end.objectiveCategories.Count);
+			int daysLeft = 360 - ManagerBehaviour<TimeManager>.instance.today.CountDays();
+			Assert.Equal(1500 + daysLeft + 359, end.score);
+		}
+
+		[Fact]
+		public void AScenarioFailsWhenItsTimeRunsOut()
+		{
+			GameScene scene = StartScenario();
+			scene.RunDays(361);
+			Assert.True(scenarios.hasScenarioFailed);
+			Assert.False(scenarios.hasScenarioCompleted);
+			Assert.True(Object.FindObjectOfType<ScenarioEndPanel.ScenarioEndUIViewModel>().failedScenario);
+		}
+
 		[Fact]
 		public void ARivalBuyingEveryBundleEndsTheGameInFailureAndTheEndPanelShowsItsValues()
 		{
