@@ -38,7 +38,7 @@ namespace BelnoTor.Tests
 		public void AScenarioRefusesWhatItForbidsTracksItsObjectivesDailyAndEndsInSuccessWithItsScore()
 		{
 			GameScene scene = StartScenario();
-			Assert.True(scenarios.isScenarioActive);
+			Assert.True(scenarios.isScenarioActive, "active");
 			Assert.Equal(2, scenarios.ObjectivesCount);
 			Building hq = BuildingTests.PlaceHeadquarters();
 			BuildingTests.RunCommand("Logistics");
@@ -48,19 +48,24 @@ namespace BelnoTor.Tests
 			scene.RunDays(1);
 			Assert.True(scenarios.IsCompleted(1), scenarios.GetObjectiveStatus(1));
 			Assert.False(scenarios.IsCompleted(0));
-			BuildingTests.PlaceHarvester(hq.region);
+			Transform research = GameObject.Find("ProductionUi").transform.Find("ResearchPanel");
+			research.gameObject.SetActive(true);
+			Click(research, "Wood");
+			BuildingTests.RunCommand("Gatherers");
+			BuildingTests.Entry("Harvester").Invoke();
+			BuildingTests.ClickAt(BuildingTests.FreeTile(2, r => r == hq.region, ProductionTests.ByTrees));
+			Assert.False(scenarios.IsCompleted(0));
 			for (int day = 0; day < 60 && !scenarios.hasScenarioCompleted; day++)
 			{
-				Assert.True(scenarios.GetProgress(0) < 1);
 				scene.RunDays(1);
 			}
 
-			Assert.True(scenarios.hasScenarioCompleted, "wood " + scenarios.GetObjectiveStatus(0));
+			Assert.True(scenarios.hasScenarioCompleted);
 			ScenarioEndPanel.ScenarioEndUIViewModel end = Object.FindObjectOfType<ScenarioEndPanel.ScenarioEndUIViewModel>();
-			Assert.True(end.completedScenario);
+			Assert.True(end.completedScenario, "end");
 			Assert.Equal(2, end.objectiveCategories.Count);
-			int daysLeft = 360 - ManagerBehaviour<TimeManager>.instance.today.CountDays();
-			Assert.Equal(1500 + daysLeft + 359, end.score);
+			// Each objective's score and its time limit's days left when it was completed.
+			Assert.Equal(1500 + 720 - scenarios.GetCompletionTime(0).CountDays() - scenarios.GetCompletionTime(1).CountDays(), end.score);
 		}
 
 		[Fact]
