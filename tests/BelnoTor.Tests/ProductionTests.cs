@@ -213,5 +213,34 @@ namespace BelnoTor.Tests
 			Assert.True(techTree.IsUnlocked(wood));
 			Assert.Empty(techTree.research.queue.Where(u => !techTree.IsUnlocked(u)));
 		}
+
+		[Fact]
+		public void TheHarvestersPanelSendsItsWoodToTheWarehouseWhoseRadiusItStandsIn()
+		{
+			GameScene scene = NewGame();
+			Region region = PlaceHeadquarters().region;
+
+			// The warehouse's entrance stands on a road.
+			int middle = FreeTile(3, r => r == region, t => TreesWithin(t, 8));
+			NetworksTests.NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
+			NetworksTests.Drag(middle - 3, middle + 3);
+			RunCommand("Logistics");
+			Entry("Warehouse").Invoke();
+			ClickAt(middle + 2 * World.Size);
+			Building warehouse = At(middle + 2 * World.Size);
+			Assert.NotNull(warehouse);
+
+			Building harvester = At(Place("Gatherers", "Harvester", region, t => ByTrees(t) && warehouse.GetComponent<Warehouse>().IsWithinRange(t)));
+			Research("Wood");
+			scene.RunDays(3);
+			ProductStorageUIView storage = Panel<ProductStorageUIView>(harvester);
+			ProductDefinition wood = Product("Wood");
+			int amount = harvester.storage.Count(wood);
+			Assert.True(amount > 0);
+			Assert.True(storage.products.Single().canSendToWarehouse);
+			storage.SendToWarehouse(wood);
+			Assert.Equal(0, harvester.storage.Count(wood));
+			Assert.Equal(amount, warehouse.storage.Count(wood));
+		}
 	}
 }
