@@ -38,9 +38,9 @@ namespace BelnoTor
 		/// <summary>
 		/// Picks what each effect of the difficulty acts on (the scenario's choice, else what its
 		/// filter selects, one of them at random when the filter asks for one), then applies the
-		/// continuous and start effects for the actor.
+		/// continuous effects for the actor, and the start effects unless a loaded game resumes it.
 		/// </summary>
-		public void Begin(IActor actor)
+		public void Begin(IActor actor, bool resumed = false)
 		{
 			List<WorldEventEffectData> effects = difficultyData.effects;
 			var cache = new WorldEventFilterCache();
@@ -57,7 +57,10 @@ namespace BelnoTor
 				}
 				_targets[i] = targets;
 				Apply(actor, i, WorldEventEffectApplyOption.Continuous, 1f);
-				Apply(actor, i, WorldEventEffectApplyOption.OnStart, 1f);
+				if (!resumed)
+				{
+					Apply(actor, i, WorldEventEffectApplyOption.OnStart, 1f);
+				}
 			}
 		}
 

@@ -44,6 +44,14 @@ namespace BelnoTor
 		public void OnWorldBecameReady(bool isLoadedFromSavegame)
 		{
 			ManagerBehaviour<TimeManager>.instance.onDayEnd += OnDayEnd;
+			// The actor's modifiers are not saved: a loaded game applies its running events' effects again.
+			if (isLoadedFromSavegame)
+			{
+				foreach (WorldEventBase worldEvent in _activeEvents)
+				{
+					(worldEvent as StaticWorldEvent)?.Begin(actor, true);
+				}
+			}
 		}
 
 		private void OnDestroy()

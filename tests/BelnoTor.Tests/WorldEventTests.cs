@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using BelnoTor.Host;
 using UnityEngine;
@@ -88,6 +89,30 @@ namespace BelnoTor.Tests
 			scene.RunDays(31);
 			Assert.Contains("Plank Demand: failed", Notices());
 			Assert.Equal(20000, WorldEventIncome());
+		}
+
+		[Fact]
+		public void ALoadedGameAppliesItsRunningEventsEffectsAgainAndEndsThem()
+		{
+			ReadyGame();
+			Assert.True(manager.TriggerStaticEvent("Lumber Boom", agent));
+			string path = SavegameStorage.GetSavegamePath("Quicksave");
+			File.Delete(path);
+			Input.SetKey(KeyCode.F5, true);
+			for (int frame = 0; frame < 600 && !File.Exists(path); frame++)
+			{
+				EngineLoop.RunFrame();
+				Input.SetKey(KeyCode.F5, false);
+			}
+			EngineLoop.RunFrames(10);
+
+			GameScene loaded = GameSceneFixture.BuildScene();
+			loaded.LoadGame(path);
+			Assert.True(loaded.RunUntilWorldReady());
+			ProductDefinition wood = Resources.Load<ProductDefinition>("Products/Wood");
+			Assert.Equal(1.1f, Player.localPlayer.modifiers.GetProductPriceModifier(wood, null), 3);
+			loaded.RunDays(6);
+			Assert.Equal(1f, Player.localPlayer.modifiers.GetProductPriceModifier(wood, null), 3);
 		}
 
 		private static StaticWorldEventData EventWith(params WorldEventEffectData[] effects)
