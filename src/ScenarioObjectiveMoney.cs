@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace BelnoTor
@@ -6,22 +7,22 @@ namespace BelnoTor
 	/// Met when the local player's balance reaches amount at a day's end.
 	/// </summary>
 	[CreateAssetMenu(menuName = "Rise of Industry/Scenarios/Objectives/Money")]
-	public class ScenarioObjectiveMoney : ScenarioObjective
+	public class ScenarioObjectiveMoney : ScenarioObjective<ScenarioObjectiveAmountData>
 	{
-		public int amount = 10000000;
-
 		public int score = 1000;
 
 		public override bool pollingEnabled => true;
 
 		private double balance => ManagerBehaviour<MoneyManager>.instance.GetBalance(Player.localPlayer.money);
 
-		public override bool PollCompletedOnDayEnd(GameDate today) => balance >= amount;
+		public override bool PollCompletedOnDayEnd(GameDate today) => balance >= data.amount;
 
-		public override float GetProgress() => Mathf.Clamp01((float)(balance / amount));
+		public override float GetProgress() => Mathf.Clamp01((float)(balance / data.amount));
 
 		public override int CalculateScore() => score;
 
-		public override string GetStatus() => string.Format(base.GetStatus(), balance, amount);
+		public override bool Validate(ScenarioObjectiveAmountData data, ScenarioLocalizations localizations, IList<string> messages) => ScenarioObjectiveAmountData.Validate(data, messages);
+
+		public override string GetStatus() => string.Format(base.GetStatus(), balance, data.amount);
 	}
 }

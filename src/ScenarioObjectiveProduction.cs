@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace BelnoTor
@@ -7,12 +8,10 @@ namespace BelnoTor
 	/// as the scenario manager's recipe user tracker counts it at each day's end.
 	/// </summary>
 	[CreateAssetMenu(menuName = "Rise of Industry/Scenarios/Objectives/Production")]
-	public class ScenarioObjectiveProduction : ScenarioObjective
+	public class ScenarioObjectiveProduction : ScenarioObjective<ScenarioObjectiveAmountData>
 	{
 		[GameDataObjectProperty(typeof(ProductDefinition))]
 		public ProductDefinition product;
-
-		public int amount = 100;
 
 		public int score = 1000;
 
@@ -20,12 +19,14 @@ namespace BelnoTor
 
 		private int produced => ManagerBehaviour<ScenarioManager>.instance.recipeUserTracker.GetProductionInRange(product, Player.localPlayer, GameDate.MIN_DATE, ManagerBehaviour<TimeManager>.instance.today);
 
-		public override bool PollCompletedOnDayEnd(GameDate today) => produced >= amount;
+		public override bool PollCompletedOnDayEnd(GameDate today) => produced >= data.amount;
 
-		public override float GetProgress() => Mathf.Clamp01((float)produced / amount);
+		public override float GetProgress() => Mathf.Clamp01((float)produced / data.amount);
 
 		public override int CalculateScore() => score;
 
-		public override string GetStatus() => string.Format(base.GetStatus(), produced, amount, product.productName);
+		public override bool Validate(ScenarioObjectiveAmountData data, ScenarioLocalizations localizations, IList<string> messages) => ScenarioObjectiveAmountData.Validate(data, messages);
+
+		public override string GetStatus() => string.Format(base.GetStatus(), produced, data.amount, product.productName);
 	}
 }
