@@ -98,6 +98,7 @@ namespace BelnoTor.Host
 			SavegameUi.Build(scene.managers);
 			ScenarioUi.Build();
 			AiUi.Build();
+			TutorialUi.Build(scene.managers, scene.speedControlsUi);
 			SceneLoading.Opened(scene);
 			return scene;
 		}

@@ -50,10 +50,21 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void ATutorialRunsItsStepsInOrderAndCompletesAfterTheLast()
 		{
-			TutorialGame("Basics");
+			GameScene scene = TutorialGame("Basics");
 			TutorialManager manager = ManagerBehaviour<TutorialManager>.instance;
-			Assert.Equal(new[] { "Wait", "GrantPlanks", "ForceAiBid" }, RunUntilStep<PressButtonTutorialObjective>());
+			Assert.Equal(new[] { "Wait", "GrantPlanks", "ForceAiBid" }, RunUntilStep<ClickGameObjectTutorialObjective>());
 			Assert.True(Player.localPlayer.techTree.IsUnlocked(Resources.Load<TechTreeUnlock>("TechTree/Planks")));
+			var targets = new List<TutorialObjectiveTarget>();
+			GameObject fast = scene.speedControlsUi.transform.Find("Speed2").gameObject;
+			fast.SetActive(false);
+			manager.GetTargets((ClickGameObjectTutorialObjective)manager.activeObjective, targets);
+			Assert.Empty(targets);
+			fast.SetActive(true);
+			manager.GetTargets((ClickGameObjectTutorialObjective)manager.activeObjective, targets);
+			Assert.Equal(fast, Assert.Single(targets).gameObject);
+			BuildingTests.ClickButton(scene.speedControlsUi, "Speed2");
+			Assert.Equal(2, ManagerBehaviour<SpeedControls>.instance.level);
+			Assert.Null(ManagerBehaviour<HelpManager>.instance.activeInfo);
 
 			EngineLoop.RunFrames(30);
 			Assert.IsType<PressButtonTutorialObjective>(manager.activeObjective);
@@ -77,7 +88,10 @@ namespace BelnoTor.Tests
 
 			scene.speedControlsUi.SetLevel(1);
 			Assert.Same(speed, help.activeInfo);
-			help.CloseInfo();
+			GameObject card = GameObject.Find("HelpCard");
+			Assert.Equal(speed.info, card.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+			BuildingTests.ClickButton(card.transform, "Close");
+			Assert.False(card.activeSelf);
 			EngineLoop.RunFrame();
 			scene.speedControlsUi.SetLevel(2);
 			Assert.Equal(new[] { speed }, shown);
@@ -100,7 +114,8 @@ namespace BelnoTor.Tests
 
 			GameScene next = ReadyGame();
 			Assert.True(ManagerBehaviour<HelpManager>.instance.CanShow(Resources.Load<HelpInfo>("Help/GameSpeed")));
-			ManagerBehaviour<HelpManager>.instance.DismissGlobal(Resources.Load<HelpInfo>("Help/GameSpeed"));
+			BuildingTests.ClickButton(next.speedControlsUi, "Help");
+			BuildingTests.ClickButton(GameObject.Find("HelpCard").transform, "DismissForGood");
 			next = ReadyGame();
 			next.speedControlsUi.SetLevel(1);
 			Assert.Null(ManagerBehaviour<HelpManager>.instance.activeInfo);
