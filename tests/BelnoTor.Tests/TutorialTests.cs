@@ -121,5 +121,25 @@ namespace BelnoTor.Tests
 			Assert.Null(ManagerBehaviour<HelpManager>.instance.activeInfo);
 			PlayerPrefs.DeleteKey(help.GetInfoKey(speed));
 		}
+
+		[Fact]
+		public void HelpConditionsShowTheirCardOnlyForTheEventTheirFiltersPass()
+		{
+			ReadyGame();
+			HelpManager help = ManagerBehaviour<HelpManager>.instance;
+			NotificationManager notifications = ManagerBehaviour<NotificationManager>.instance;
+			notifications.AddNotification(Resources.Load<NotificationSpecification>("Auctions/Lost"), null, "a permit");
+			Assert.Null(help.activeInfo);
+			notifications.AddNotification(Resources.Load<NotificationSpecification>("Auctions/Won"), null, "a permit");
+			Assert.Same(Resources.Load<HelpInfo>("Help/AuctionWon"), help.activeInfo);
+			help.CloseInfo();
+
+			EventDispatcher events = ManagerBehaviour<EventDispatcher>.instance;
+			TechTreeUnlock planks = Resources.Load<TechTreeUnlock>("TechTree/Planks");
+			events.DispatchEvent(new UnlockSelectEvent(Resources.Load<TechTreeUnlock>("TechTree/Wood")));
+			Assert.Null(help.activeInfo);
+			events.DispatchEvent(new UnlockSelectEvent(planks));
+			Assert.Same(Resources.Load<HelpInfo>("Help/Research"), help.activeInfo);
+		}
 	}
 }
