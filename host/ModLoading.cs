@@ -99,17 +99,18 @@ namespace BelnoTor.Host
 			dialog.option2Button = AddButton(dialogRoot, "Option2");
 			dialog.option2Text = dialog.option2Button.gameObject.AddComponent<TextMeshProUGUI>();
 			menu.dialog = dialog;
+			NewGameUi.Build(root, menu, gameModes);
 			root.SetActive(true);
 		}
 
-		private static GameObject AddChild(GameObject parent, string name)
+		internal static GameObject AddChild(GameObject parent, string name)
 		{
 			var child = new GameObject(name);
 			child.transform.SetParent(parent.transform, false);
 			return child;
 		}
 
-		private static Button AddButton(GameObject parent, string name)
+		internal static Button AddButton(GameObject parent, string name)
 		{
 			return AddChild(parent, name).AddComponent<Button>();
 		}

@@ -36,7 +36,6 @@ namespace BelnoTor.Host
 				return 1;
 			}
 
-			GameScene scene = GameScene.Build();
 			WGComposition composition = options.TryGetValue("composition", out string path) ? Resources.Load<WGComposition>(path) : null;
 			if (options.ContainsKey("composition") && !composition)
 			{
@@ -44,8 +43,10 @@ namespace BelnoTor.Host
 				return 2;
 			}
 
+			GameScene scene;
 			if (options.TryGetValue("scenario", out string scenario))
 			{
+				scene = GameScene.Build();
 				if (!ScenarioUi.StartScenario(scene, scenario))
 				{
 					Console.Error.WriteLine("No scenario named '" + scenario + "'.");
@@ -54,10 +55,22 @@ namespace BelnoTor.Host
 			}
 			else if (options.TryGetValue("load", out string savegame))
 			{
+				scene = GameScene.Build();
 				scene.LoadGame(savegame);
+			}
+			else if (!composition && !options.ContainsKey("tutorial"))
+			{
+				// A new game starts as a player starts it: through the main menu's new game screen.
+				scene = NewGameUi.StartNewGame(seed, size, aiCount, options.TryGetValue("difficulty", out string preset) ? preset : "Normal", out string error);
+				if (scene == null)
+				{
+					Console.Error.WriteLine(error);
+					return 2;
+				}
 			}
 			else
 			{
+				scene = GameScene.Build();
 				WorldParameters world = scene.CreateWorldParameters(seed, size, aiCount);
 				if (options.TryGetValue("tutorial", out string tutorial) && !(world.tutorial = Resources.Load<Tutorial>("Tutorial/" + tutorial)))
 				{

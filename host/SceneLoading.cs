@@ -38,7 +38,7 @@ namespace BelnoTor.Host
 			menu.isActive = false;
 		}
 
-		private static void Load(string sceneName)
+		internal static void Load(string sceneName)
 		{
 			activeScene = sceneName;
 			gameScene = null;

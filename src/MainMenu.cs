@@ -17,7 +17,8 @@ namespace BelnoTor
 		public enum ViewId
 		{
 			GAME_MODES,
-			MOD_MANAGER
+			MOD_MANAGER,
+			NEW_GAME
 		}
 
 		[Serializable]
@@ -100,6 +101,7 @@ namespace BelnoTor
 		public void StartGame()
 		{
 			isActive = false;
+			Hide();
 			SceneManager.LoadScene(gameSceneName);
 		}
 
