@@ -63,9 +63,7 @@ namespace BelnoTor.Host
 				return null;
 			}
 
-			TMP_InputField seedField = screen.transform.Find("Options").GetComponentsInChildren<StringOptionUI>(true).First(ui => ui.label.text == "Seed").field;
-			seedField.text = seed.ToString();
-			seedField.onEndEdit.Invoke(seedField.text);
+			Enter(screen, "Seed", seed.ToString());
 			Press(screen, "Next");
 			if (!Choose(screen, "Preset", difficulty, ref error))
 			{
@@ -73,10 +71,12 @@ namespace BelnoTor.Host
 			}
 
 			EngineLoop.RunFrames(2);
+			GameScene before = SceneLoading.gameScene;
 			Press(screen, "Play");
 			EngineLoop.RunFrame();
-			error = SceneLoading.gameScene == null ? menu.dialog.bodyText.text : null;
-			return SceneLoading.gameScene;
+			bool started = SceneLoading.gameScene != before;
+			error = started ? null : menu.dialog.bodyText.text;
+			return started ? SceneLoading.gameScene : null;
 		}
 
 		/// <summary>Selects the named value in the dropdown of the option with that label.</summary>
@@ -92,6 +92,14 @@ namespace BelnoTor.Host
 
 			dropdown.value = index;
 			return true;
+		}
+
+		/// <summary>Types the text into the field of the option with that label.</summary>
+		public static void Enter(GameObject screen, string label, string text)
+		{
+			TMP_InputField field = screen.transform.Find("Options").GetComponentsInChildren<StringOptionUI>(true).First(ui => ui.label.text == label).field;
+			field.text = text;
+			field.onEndEdit.Invoke(text);
 		}
 
 		public static void Press(GameObject screen, string button)

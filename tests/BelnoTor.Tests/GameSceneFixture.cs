@@ -34,6 +34,13 @@ namespace BelnoTor.Tests
 		/// <summary>The game scene; with a mods folder, after the host's mod loading from it.</summary>
 		public static GameScene BuildScene(string modsPath = null, Action<string> print = null)
 		{
+			StartEngine(modsPath, print);
+			return GameScene.Build();
+		}
+
+		/// <summary>A fresh engine; with a mods folder, the host's start up to the main menu, after its mod loading from it.</summary>
+		public static void StartEngine(string modsPath = null, Action<string> print = null)
+		{
 			EngineLoop.Reset();
 			// A new start of the engine reloads the scripts, which clears I18n's flag that the last run quit.
 			typeof(I18n).GetField("_quittingApp", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
@@ -46,8 +53,6 @@ namespace BelnoTor.Tests
 			{
 				ModLoading.Load(print ?? (status => { }), modsPath);
 			}
-
-			return GameScene.Build();
 		}
 	}
 }
