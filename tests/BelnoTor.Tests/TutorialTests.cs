@@ -109,7 +109,7 @@ namespace BelnoTor.Tests
 			EngineLoop.RunFrames(10);
 			GameScene loaded = GameSceneFixture.BuildScene();
 			loaded.LoadGame(path);
-			Assert.True(loaded.RunUntilWorldReady());
+			Assert.True(loaded.RunUntilWorldReady(), string.Join("\n", loaded.log.FindAll(line => !line.StartsWith("Log"))));
 			Assert.False(ManagerBehaviour<HelpManager>.instance.CanShow(Resources.Load<HelpInfo>("Help/GameSpeed")));
 
 			GameScene next = ReadyGame();
@@ -140,6 +140,23 @@ namespace BelnoTor.Tests
 			Assert.Null(help.activeInfo);
 			events.DispatchEvent(new UnlockSelectEvent(planks));
 			Assert.Same(Resources.Load<HelpInfo>("Help/Research"), help.activeInfo);
+		}
+	
+		[Fact]
+		public void APlacePathStepLimitsTheLocalPlayersBuildingToItsPathAndNoOneElses()
+		{
+			TutorialGame("Roads");
+			Assert.IsType<PlacePathTutorialObjective>(ManagerBehaviour<TutorialManager>.instance.activeObjective);
+			var restriction = Resources.Load<TutorialPlacementRestriction>("Tutorial/TutorialPlacement");
+			Building hq = Resources.Load<Building>("Buildings/Headquarters");
+			int offPath = BuildingTests.FreeTile(2, r => true, t => System.Math.Abs(t - 533) > 3 * World.Size);
+			Assert.True(restriction.ValidatePlacement(hq, State.instance, null, offPath, default(Direction), null));
+			Assert.False(restriction.ValidatePlacement(hq, Player.localPlayer, null, offPath, default(Direction), null));
+			Assert.True(restriction.ValidatePlacement(hq, Player.localPlayer, null, 533, default(Direction), null));
+
+			BuildingTests.Entry("Headquarters").Invoke();
+			BuildingTests.ClickAt(offPath);
+			Assert.Null(Player.localPlayer.hq);
 		}
 	}
 }
