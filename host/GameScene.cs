@@ -99,6 +99,7 @@ namespace BelnoTor.Host
 			ScenarioUi.Build();
 			AiUi.Build();
 			TutorialUi.Build(scene.managers, scene.speedControlsUi);
+			CampaignUi.Build(scene.managers);
 			SceneLoading.Opened(scene);
 			return scene;
 		}

@@ -10,7 +10,7 @@ namespace BelnoTor.Host
 	/// </summary>
 	public static class Program
 	{
-		private const string Usage = "Usage: Host [--seed N] [--size N] [--days N] [--ai N] [--difficulty NAME] [--composition PATH] [--load PATH] [--tutorial NAME] [--hq yes] [--scenario NAME]";
+		private const string Usage = "Usage: Host [--seed N] [--size N] [--days N] [--ai N] [--difficulty NAME] [--composition PATH] [--load PATH] [--tutorial NAME] [--hq yes] [--scenario NAME] [--campaign NAME]";
 
 		public static int Main(string[] args)
 		{
@@ -75,6 +75,12 @@ namespace BelnoTor.Host
 				if (options.TryGetValue("tutorial", out string tutorial) && !(world.tutorial = Resources.Load<Tutorial>("Tutorial/" + tutorial)))
 				{
 					Console.Error.WriteLine("No tutorial at 'Tutorial/" + tutorial + "'.");
+					return 2;
+				}
+
+				if (options.TryGetValue("campaign", out string campaign) && !CampaignUi.StageCampaign(world, campaign))
+				{
+					Console.Error.WriteLine("No campaign at 'Campaigns/" + campaign + "'.");
 					return 2;
 				}
 

@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using Achievements;
+using UnityEngine;
+
+namespace BelnoTor.Host
+{
+	/// <summary>
+	/// The game scene's achievements (data/Achievements, held by the AchievementManager and their
+	/// progress logger) and the staging of a campaign of data/Campaigns.
+	/// </summary>
+	public static class CampaignUi
+	{
+		public static void Build(GameObject managers)
+		{
+			Achievement[] achievements = Resources.LoadAll<Achievement>("Achievements");
+			managers.GetComponent<AchievementManager>().achievements.AddRange(achievements);
+			new GameObject("AchievementsProgressLogger").AddComponent<AchievementsProgressLogger>().achievements = new List<Achievement>(achievements);
+		}
+
+		/// <summary>
+		/// Turns the assistant on with the campaign data/Campaigns/NAME.json, as the new game screen
+		/// does with the module's campaign; false when there is none.
+		/// </summary>
+		public static bool StageCampaign(WorldParameters world, string name)
+		{
+			world.campaign = Resources.Load<CampaignConfig>("Campaigns/" + name);
+			world.assistant = world.campaign != null;
+			return world.assistant;
+		}
+	}
+}
