@@ -38,6 +38,31 @@ namespace BelnoTor.Host
 			panels.panels.Add(panel);
 			scenarioEnd.scenarioPanel = new GameObject("ScenarioObjectives");
 			scenarioEnd.scenarioPanel.transform.SetParent(canvas.transform, false);
+
+			// The scenario editor's export of the scenario being played or edited into the exported scenarios' mod.
+			ScenarioExporter exporter = new GameObject("ScenarioExporter").AddComponent<ScenarioExporter>();
+			exporter.transform.SetParent(canvas.transform, false);
+			AddButton(exporter, "Export", () => exporter.Export(ManagerBehaviour<ScenarioManager>.instance.scenario));
+		}
+
+		/// <summary>
+		/// The main menu's scenario load screen (data/Scenarios/LoadScreen), closed until the player
+		/// opens it; it lists the scenarios of the game data when it opens.
+		/// </summary>
+		public static ScenarioLoadUIViewModel BuildLoadScreen(GameObject menu, EasyDialog dialog)
+		{
+			GameObject screen = new GameObject("ScenarioLoad");
+			screen.SetActive(false);
+			screen.transform.SetParent(menu.transform, false);
+			ScenarioLoadUIViewModel load = Object.Instantiate(Resources.Load<ScenarioLoadUIViewModel>("Scenarios/LoadScreen"), screen.transform);
+			load.name = "ScenarioLoadScreen";
+			load.dialog = dialog;
+			load.scenarioTitle = new GameObject("Title").AddComponent<TMPro.TextMeshProUGUI>();
+			load.scenarioInfo = new GameObject("Info").AddComponent<TMPro.TextMeshProUGUI>();
+			load.scenarioTitle.transform.SetParent(load.transform, false);
+			load.scenarioInfo.transform.SetParent(load.transform, false);
+			AddButton(load, "Load", load.LoadSelectedScenario);
+			return load;
 		}
 
 		/// <summary>

@@ -79,6 +79,40 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void AnExportedScenarioIsListedAgainAndStartedAndAnInvalidOneCannotBeStarted()
+		{
+			string mods = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "belnotor-scenarios-" + System.Guid.NewGuid().ToString("N"));
+			GameScene scene = GameSceneFixture.BuildScene(mods);
+			Assert.True(ScenarioUi.StartScenario(scene, "Lumberjack"));
+			Assert.True(scene.RunUntilWorldReady());
+			ScenarioDefinition scenario = scenarios.scenario;
+			Transform exporter = Object.FindObjectOfType<ScenarioExporter>().transform;
+			scenario.id = "Exported";
+			Click(exporter, "Export");
+			scenario.id = "Broken";
+			((ScenarioObjectiveAmountData)scenario.scenarioData.objectivesData[0]).amount = 0;
+			Click(exporter, "Export");
+			string mod = System.IO.Path.Combine(mods, "ExportedScenarios");
+			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(mod, "assets", "Lumberjack-Exported.world")));
+			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(mod, "content", "Lumberjack-Broken.json")));
+
+			GameSceneFixture.BuildScene(mods);
+			GameObject screen = Object.FindObjectOfType<MainMenu>().transform.Find("ScenarioLoad").gameObject;
+			screen.SetActive(true);
+			ScenarioLoadUIViewModel load = screen.GetComponentInChildren<ScenarioLoadUIViewModel>();
+			ScenarioLoadUIViewModel.ScenarionUIEntry[] entries = load.categories.SelectMany(c => c.scenarios).ToArray();
+			ScenarioLoadUIViewModel.ScenarionUIEntry broken = entries.Single(e => e.scenarioDefinition.id == "Broken");
+			load.SetSelectedScenario(broken);
+			Assert.False(load.canLoadSelectedScenario);
+			load.SetSelectedScenario(entries.Single(e => e.scenarioDefinition.id == "Exported"));
+			Assert.True(load.canLoadSelectedScenario);
+			Click(load, "Load");
+			Assert.True(SceneLoading.gameScene.RunUntilWorldReady());
+			Assert.Equal("Exported", scenarios.scenario.id);
+			Assert.True(scenarios.isScenarioActive);
+		}
+
+		[Fact]
 		public void ARivalBuyingEveryBundleEndsTheGameInFailureAndTheEndPanelShowsItsValues()
 		{
 			GameScene scene = ReadyGame();
