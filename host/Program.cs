@@ -58,7 +58,7 @@ namespace BelnoTor.Host
 				scene = GameScene.Build();
 				scene.LoadGame(savegame);
 			}
-			else if (!composition && !options.ContainsKey("tutorial"))
+			else if (!composition && !options.ContainsKey("tutorial") && !options.ContainsKey("campaign"))
 			{
 				// A new game starts as a player starts it: through the main menu's new game screen.
 				scene = NewGameUi.StartNewGame(seed, size, aiCount, options.TryGetValue("difficulty", out string preset) ? preset : "Normal", out string error);

@@ -45,5 +45,23 @@ namespace BelnoTor.Tests
 			Click(panel, "Confirm");
 			Assert.Equal(enabled, borrower.achieved);
 		}
+
+		[Fact]
+		public void TheAssistantCampaignRunsItsProfitStepsInOrderAndEnds()
+		{
+			GameScene scene = ReadyGame(campaign: "Assistant");
+			scene.RunDays(1);
+			Assert.Contains("Log: Campaign step 1/2: Welcome to your company.", scene.log);
+			Assert.DoesNotContain("Log: Campaign step 2/2: Grow your company.", scene.log);
+
+			LoansPanelUIViewModel panel = Object.FindObjectOfType<LoansPanelUIViewModel>();
+			Click(panel, "Offer0");
+			Click(panel, "Confirm");
+			scene.RunDays(1);
+
+			Assert.Contains("Log: Campaign step 2/2: Grow your company.", scene.log);
+			Assert.Contains("Log: Campaign 'Assistant' finished.", scene.log);
+			Assert.Null(ManagerBehaviour<Campaign.CampaignController>.instance.currentStep);
+		}
 	}
 }
