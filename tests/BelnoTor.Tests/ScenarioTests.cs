@@ -79,6 +79,16 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void InWinOneModeTheFirstNormalObjectiveMetCompletesTheScenario()
+		{
+			GameScene scene = StartScenario();
+			scenarios.scenarioParameters.winOneMode = true;
+			scene.RunDays(1);
+			Assert.True(scenarios.hasScenarioCompleted);
+			Assert.False(scenarios.IsCompleted(0));
+		}
+
+		[Fact]
 		public void AnExportedScenarioIsListedAgainAndStartedAndAnInvalidOneCannotBeStarted()
 		{
 			string mods = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "belnotor-scenarios-" + System.Guid.NewGuid().ToString("N"));
