@@ -51,6 +51,24 @@ namespace BelnoTor
 			RequestBuilding(warehousePrefab, context, callback);
 		}
 
+		/// <summary>
+		/// The rival pays for each building its queue puts down, as the build mode makes the local
+		/// player pay; the price is the one the building records, which a demolition refunds.
+		/// </summary>
+		public override void OnActorAwake(IActor actor)
+		{
+			base.OnActorAwake(actor);
+			requestHandled += args =>
+			{
+				if (args.building != null)
+				{
+					MoneyManager moneyManager = ManagerBehaviour<MoneyManager>.instance;
+					moneyManager.EasyMoneySend(actor.money, State.instance.money, args.building.paidToBuildAmount,
+						moneyManager.buildingConstructionCategory, args.building.transform.position);
+				}
+			};
+		}
+
 		public void GetSuggestedTiles(Building prefab, PlacementContext context, IActor owner, List<int> suggestedTiles)
 		{
 			context.zone?.GetSuggestedTiles(prefab, context, owner, suggestedTiles);

@@ -71,6 +71,38 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void TheRivalsQueueBuildsWhereTheEvaluatorScoresAboveTheThresholdElseTheBestAndTheRivalPays()
+		{
+			GameScene scene = ReadyGame(1);
+			Assert.True(AiUi.PlaceLocalHeadquarters());
+			scene.RunDays(3);
+			AiPlayer rival = manager.aiPlayers[0];
+			Region region = rival.hq.region;
+			var queue = rival.Get<ActorBuildingQueue>();
+			Building factory = Resources.Load<Building>("Buildings/Factory");
+
+			// Sites are tried nearest the region's centre first; those far from the target score
+			// under the threshold and wait, so a site near the target is taken.
+			int inside = region.tiles.OrderByDescending(t => Tile.DistanceSq(t, region.center)).First();
+			var context = new PlacementContext { owner = rival, region = region, connectionsTarget = inside };
+			double balance = BuildingTests.Balance(rival);
+			Building built = null;
+			queue.RequestBuilding(factory, context, args => built = args.building);
+			queue.ForceRequests(System.TimeSpan.FromSeconds(30));
+			Assert.NotNull(built);
+			// Score 1 - distance / 64 reaches the threshold 0.9 within 6.4 tiles.
+			Assert.True(Tile.Distance(built.tile, inside) <= 6.4f, "built " + Tile.Distance(built.tile, inside) + " tiles from the target");
+			Assert.Equal(balance - built.paidToBuildAmount, BuildingTests.Balance(rival));
+
+			// A target no site of the region comes near: the best-scoring site, nearest the target.
+			int outside = Enumerable.Range(0, World.Size * World.Size).Where(t => !region.tiles.Contains(t))
+				.OrderBy(t => Tile.DistanceSq(t, region.center)).First(t => region.tiles.Min(r => Tile.Distance(r, t)) > 8);
+			Assert.True(queue.TryFindPlacement(factory, new PlacementContext { owner = rival, region = region, connectionsTarget = outside }, out Placement best));
+			Assert.True(best.score < 0.9f);
+			Assert.True(Tile.DistanceSq(best.tile, outside) < Tile.DistanceSq(region.center, outside));
+		}
+
+		[Fact]
 		public void EachDayTheNextRivalTakesItsTurnInOrder()
 		{
 			ReadyGame(2);
