@@ -9,21 +9,42 @@ namespace BelnoTor
 	/// </summary>
 	public class ActorModifiers
 	{
-		private readonly Dictionary<ProductDefinition, float> _productPrice = new Dictionary<ProductDefinition, float>();
-		private readonly Dictionary<Building, float> _buildingCost = new Dictionary<Building, float>();
+		private readonly Dictionary<object, float> _productPrice = new Dictionary<object, float>();
+		private readonly Dictionary<object, float> _buildingCost = new Dictionary<object, float>();
+		private readonly Dictionary<object, float> _buildingEfficiency = new Dictionary<object, float>();
+		private readonly Dictionary<object, float> _productDemand = new Dictionary<object, float>();
+		private readonly Dictionary<object, float> _recipeDuration = new Dictionary<object, float>();
 		private readonly Dictionary<Region, float> _terraformingCost = new Dictionary<Region, float>();
 		private readonly Dictionary<SettlementBase, float> _loanPayment = new Dictionary<SettlementBase, float>();
 		private readonly Dictionary<string, float> _networkCost = new Dictionary<string, float>();
 		private float _wormholeCost;
 
-		public void AddProductPriceModifier(float value, ProductDefinition product)
+		/// <summary>
+		/// A modifier given a region counts only where the getter is asked for that region.
+		/// </summary>
+		public void AddProductPriceModifier(float value, ProductDefinition product, Region region = null)
 		{
-			Add(_productPrice, product, value);
+			Add(_productPrice, Key(product, region), value);
 		}
 
-		public void AddBuildingCostModifier(float value, Building prefab)
+		public void AddBuildingCostModifier(float value, Building prefab, Region region = null)
 		{
-			Add(_buildingCost, prefab, value);
+			Add(_buildingCost, Key(prefab, region), value);
+		}
+
+		public void AddBuildingEfficiencyModifier(float value, Building prefab, Region region = null)
+		{
+			Add(_buildingEfficiency, Key(prefab, region), value);
+		}
+
+		public void AddProductDemandModifier(float value, ProductDefinition product, Region region = null)
+		{
+			Add(_productDemand, Key(product, region), value);
+		}
+
+		public void AddRecipeDurationModifier(float value, Recipe recipe, Region region = null)
+		{
+			Add(_recipeDuration, Key(recipe, region), value);
 		}
 
 		public void AddTerraformingCostModifier(float value, Region region)
@@ -61,7 +82,17 @@ namespace BelnoTor
 
 		public float GetProductPriceModifier(ProductDefinition product, Region region)
 		{
-			return 1f + _productPrice.GetSafe(product, 0f);
+			return Get(_productPrice, product, region);
+		}
+
+		public float GetProductDemandModifier(ProductDefinition product, Region region)
+		{
+			return Get(_productDemand, product, region);
+		}
+
+		public float GetRecipeDurationModifier(Recipe recipe, Region region)
+		{
+			return Get(_recipeDuration, recipe, region);
 		}
 
 		/// <summary>
@@ -69,8 +100,15 @@ namespace BelnoTor
 		/// </summary>
 		public float GetBuildingCostModifier(Building building, Region region)
 		{
-			Building prefab = building.prefab ? building.prefab : building;
-			return 1f + _buildingCost.GetSafe(prefab, 0f);
+			return Get(_buildingCost, building.prefab ? building.prefab : building, region);
+		}
+
+		/// <summary>
+		/// The building's efficiency multiplier, looked up by its prefab.
+		/// </summary>
+		public float GetBuildingEfficiencyModifier(Building building, Region region)
+		{
+			return Get(_buildingEfficiency, building.prefab ? building.prefab : building, region);
 		}
 
 		public float GetTerraformingCostModifier(Region region)
@@ -81,6 +119,17 @@ namespace BelnoTor
 		public float GetLoanPaymentModifier(SettlementBase lender)
 		{
 			return 1f + _loanPayment.GetSafe(lender, 0f);
+		}
+
+		private static object Key(object target, Region region)
+		{
+			return region ? (object)new KeyValuePair<object, Region>(target, region) : target;
+		}
+
+		/// <summary>1, plus the modifiers everywhere, plus those of the region.</summary>
+		private static float Get(Dictionary<object, float> modifiers, object target, Region region)
+		{
+			return 1f + modifiers.GetSafe(target, 0f) + (region ? modifiers.GetSafe(Key(target, region), 0f) : 0f);
 		}
 
 		private static void Add<TKey>(Dictionary<TKey, float> modifiers, TKey key, float value)

@@ -37,7 +37,8 @@ namespace BelnoTor
 			}
 		}
 
-		public float efficiency => Mathf.Max(0f, baseEfficiency * efficiencyMultiplier);
+		/// <summary>Times the owner's efficiency modifier of the building (world events).</summary>
+		public float efficiency => Mathf.Max(0f, baseEfficiency * efficiencyMultiplier * (building.buildingOwner?.modifiers.GetBuildingEfficiencyModifier(building, building.region) ?? 1f));
 
 		public void CollectParameters(List<IQueryParameter> parameters)
 		{

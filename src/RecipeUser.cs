@@ -79,7 +79,7 @@ namespace BelnoTor
 				return;
 			}
 			this._progressDays += 1f;
-			if (this._progressDays < recipe.gameDays)
+			if (this._progressDays < recipe.gameDays * (owner?.modifiers.GetRecipeDurationModifier(recipe, base.building.region) ?? 1f))
 			{
 				return;
 			}

@@ -49,7 +49,7 @@ namespace BelnoTor
 
 		/// <summary>
 		/// How many of the product the shop still takes: its free storage space for a product it
-		/// sells, else zero. The same for every seller.
+		/// sells, times the seller's demand modifier of the product in the shop's region, else zero.
 		/// </summary>
 		public int GetDemand(ProductDefinition product, IActor actor)
 		{
@@ -57,13 +57,13 @@ namespace BelnoTor
 			{
 				return 0;
 			}
-			return storage.FreeSpace(product);
+			return Mathf.RoundToInt(storage.FreeSpace(product) * (actor?.modifiers.GetProductDemandModifier(product, building.region) ?? 1f));
 		}
 
 		/// <summary>
 		/// Added to the price factor (see SellingCondition and OnStoragePut): the share of the
 		/// product's slots that is still in demand, less one, so an empty storage adds nothing and a
-		/// full one takes the whole price. The same for every seller.
+		/// full one takes the whole price.
 		/// </summary>
 		public float GetShopModifier(ProductDefinition product, IActor actor)
 		{

@@ -105,13 +105,24 @@ namespace BelnoTor
 				return;
 			}
 			float value = effect.modifier * 0.01f * sign;
+			// A region effect counts in the event's region only (everywhere when the event has none).
+			Region where = effect.whereFilter == WorldEventEffectWhereFilter.Region ? region : null;
 			switch (effect.type)
 			{
 				case WorldEventEffectType.ProductPrice:
-					_targets[index].ForEach(p => actor.modifiers.AddProductPriceModifier(value, (ProductDefinition)p));
+					_targets[index].ForEach(p => actor.modifiers.AddProductPriceModifier(value, (ProductDefinition)p, where));
+					break;
+				case WorldEventEffectType.ProductDemand:
+					_targets[index].ForEach(p => actor.modifiers.AddProductDemandModifier(value, (ProductDefinition)p, where));
 					break;
 				case WorldEventEffectType.BuildingCost:
-					_targets[index].ForEach(b => actor.modifiers.AddBuildingCostModifier(value, (Building)b));
+					_targets[index].ForEach(b => actor.modifiers.AddBuildingCostModifier(value, (Building)b, where));
+					break;
+				case WorldEventEffectType.BuildingEfficiency:
+					_targets[index].ForEach(b => actor.modifiers.AddBuildingEfficiencyModifier(value, (Building)b, where));
+					break;
+				case WorldEventEffectType.RecipeDuration:
+					_targets[index].ForEach(r => actor.modifiers.AddRecipeDurationModifier(value, (Recipe)r, where));
 					break;
 				case WorldEventEffectType.NetworkCost:
 					actor.modifiers.AddNetworkCostModifier(value, ManagerBehaviour<ConnectivityNetworkManager>.instance.GetNetwork(effect.networkFilter.network));

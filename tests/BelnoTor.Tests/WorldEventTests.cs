@@ -115,6 +115,47 @@ namespace BelnoTor.Tests
 			Assert.Equal(1f, Player.localPlayer.modifiers.GetProductPriceModifier(wood, null), 3);
 		}
 
+		private static void TriggerIn(Region region, params WorldEventEffectData[] effects)
+		{
+			WorldEventCreationParams parameters = WorldEventCreationParams.GetFromPool();
+			parameters.region = region;
+			Assert.True(manager.TriggerStaticEvent(EventWith(effects), agent, parameters));
+		}
+
+		[Fact]
+		public void EfficiencyAndRecipeDurationEffectsChangeTheSelectedBuildingsAndRecipesInTheEventsRegionOnly()
+		{
+			GameScene scene = BuildingTests.NewGame();
+			Region region = BuildingTests.PlaceHeadquarters().region;
+			BuildingTests.RunCommand("Factories");
+			BuildingTests.Entry("Factory").Invoke();
+			int tile = BuildingTests.FreeTile(2, r => r == region);
+			BuildingTests.ClickAt(tile);
+			Building factory = ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
+			BuildingEfficiency efficiency = factory.GetComponent<BuildingEfficiency>();
+			Player.localPlayer.techTree.UnlockChain(Resources.Load<TechTreeUnlock>("TechTree/Planks"));
+			var factories = new WorldEventBuildingFilter { fromBuildings = new[] { Resources.Load<Building>("Buildings/Factory") } };
+			var planksRecipe = new WorldEventRecipeFilter { fromRecipes = new[] { Resources.Load<Recipe>("Recipes/Planks") } };
+
+			TriggerIn(ManagerBehaviour<RegionManager>.instance.regions.First(r => r != region), new WorldEventEffectData { type = WorldEventEffectType.BuildingEfficiency, modifier = 50, whereFilter = WorldEventEffectWhereFilter.Region, buildingFilter = factories });
+			Assert.Equal(1f, efficiency.efficiency, 3);
+			TriggerIn(region,
+				new WorldEventEffectData { type = WorldEventEffectType.BuildingEfficiency, modifier = 50, whereFilter = WorldEventEffectWhereFilter.Region, buildingFilter = factories },
+				new WorldEventEffectData { type = WorldEventEffectType.RecipeDuration, modifier = 100, whereFilter = WorldEventEffectWhereFilter.Region, recipeFilter = planksRecipe });
+			Assert.Equal(1.5f, efficiency.efficiency, 3);
+
+			// Planks take four days instead of two.
+			ProductDefinition planks = Resources.Load<ProductDefinition>("Products/Planks");
+			factory.storage.Put(Resources.Load<ProductDefinition>("Products/Wood"), 2, Player.localPlayer);
+			scene.RunDays(3);
+			Assert.Equal(0, factory.storage.Count(planks));
+			scene.RunDays(1);
+			Assert.Equal(1, factory.storage.Count(planks));
+
+			agent.EndAllWithCondition(e => true);
+			Assert.Equal(1f, efficiency.efficiency, 3);
+		}
+
 		private static StaticWorldEventData EventWith(params WorldEventEffectData[] effects)
 		{
 			StaticWorldEventData data = ScriptableObject.CreateInstance<StaticWorldEventData>();
