@@ -63,5 +63,20 @@ namespace BelnoTor.Tests
 			Assert.Contains("Log: Campaign 'Assistant' finished.", scene.log);
 			Assert.Null(ManagerBehaviour<Campaign.CampaignController>.instance.currentStep);
 		}
+
+		[Fact]
+		public void ACameraObjectiveCompletesOnlyForTheInputItAsksFor()
+		{
+			var statistics = new Campaign.CampaignStatistics();
+			var keyboard = ScriptableObject.CreateInstance<Campaign.Objectives.CampaignObjectiveCameraManipulation>();
+			keyboard.withKeyboard = true;
+			statistics.cameraManipulationsDoneWithMouse.Add(keyboard.manipulationType);
+			keyboard.CheckCompleted(statistics);
+			Assert.False(keyboard.isCompleted);
+
+			statistics.cameraManipulationsDoneWithKeyboard.Add(keyboard.manipulationType);
+			keyboard.CheckCompleted(statistics);
+			Assert.True(keyboard.isCompleted);
+		}
 	}
 }
