@@ -141,12 +141,11 @@ namespace BelnoTor
 
 		private void CheckConditions()
 		{
-			// By && precedence, a non-success condition passes the gate even after the game ended,
-			// while success needs an unended game with endGame enabled in the world.
+			// Only an unended game ends; success also needs endGame enabled in the world.
 			foreach (EndGameCondition condition in _conditionInstances)
 			{
 				//idk what "game" games could be where the game never ends and don't have a cancel condition, but these would need special functions that aren't a gigantic mess
-				if (!_gameEnded && ManagerBehaviour<GameParametersManager>.instance.world.endGame || condition.type != EndgameType.SUCCESS) //Before, CancelGame didn;t end games. 
+				if (!_gameEnded && (ManagerBehaviour<GameParametersManager>.instance.world.endGame || condition.type != EndgameType.SUCCESS)) //Before, CancelGame didn;t end games. 
 				{
 					if (condition.Check())
 					{
@@ -162,7 +161,7 @@ namespace BelnoTor
 			foreach (EndGameEventCondition condition in _eventConditionInstances)
 			{
 				//idk what "game" games could be where the game never ends and don't have a cancel condition, but these would need special functions that aren't a gigantic mess
-				if (!_gameEnded && ManagerBehaviour<GameParametersManager>.instance.world.endGame || condition.type != EndgameType.SUCCESS) //Before, CancelGame didn;t end games. 
+				if (!_gameEnded && (ManagerBehaviour<GameParametersManager>.instance.world.endGame || condition.type != EndgameType.SUCCESS)) //Before, CancelGame didn;t end games. 
 				{
 					if (condition.isMet)
 					{

@@ -140,6 +140,11 @@ namespace BelnoTor.Tests
 			Assert.True(panel.isFailure);
 			Assert.Equal("Taken over", panel.title);
 			Assert.Equal(0, panel.years);
+
+			// Keep playing closes the panel for good: the met takeover does not reopen it.
+			Click(panel, "KeepPlaying");
+			EngineLoop.RunFrame();
+			Assert.False(panel.gameObject.activeSelf);
 		}
 	}
 }
