@@ -5,7 +5,8 @@ namespace BelnoTor
 {
 	/// <summary>
 	/// How well a building works: its base efficiency times a multiplier that grows by
-	/// bonusPerUnlock for each of its efficiency unlocks its owner has researched.
+	/// bonusPerUnlock for each of its efficiency unlocks its owner has researched, and falls by the
+	/// pollution on a building affected by it (BuildingPollutionEffect).
 	/// </summary>
 	public class BuildingEfficiency : BuildingBehaviour, IQueryInfoProvider
 	{
@@ -16,14 +17,18 @@ namespace BelnoTor
 
 		public float bonusPerUnlock = 0.1f;
 
+		private LazyComponentRef<BuildingPollutionEffect> _pollutionEffect;
+
 		public float efficiencyMultiplier
 		{
 			get
 			{
+				BuildingPollutionEffect pollutionEffect = _pollutionEffect.Get(building);
+				float pollution = pollutionEffect ? pollutionEffect.multiplier : 1f;
 				IActor owner = building.buildingOwner;
 				if (owner == null || owner.techTree == null)
 				{
-					return 1f;
+					return pollution;
 				}
 				int unlocked = 0;
 				foreach (TechTreeUnlock unlock in unlocks)
@@ -33,7 +38,7 @@ namespace BelnoTor
 						unlocked++;
 					}
 				}
-				return 1f + bonusPerUnlock * unlocked;
+				return (1f + bonusPerUnlock * unlocked) * pollution;
 			}
 		}
 

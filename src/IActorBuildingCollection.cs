@@ -12,6 +12,8 @@ namespace BelnoTor
 
 		List<RecipeUser> recipeUsers { get; }
 
+		List<BuildingPollutionEffect> affectedByPollution { get; }
+
 		event Action<Building> onBuildingAdded;
 
 		event Action<Building> onBuildingRemoved;

@@ -4,9 +4,11 @@ using UnityEngine;
 namespace BelnoTor
 {
 	/// <summary>
-	/// Pollution of each tile of the world, from 0 to 1. At the end of each day every working
-	/// pollution source adds its amount to the tiles within its range, less with distance as the
-	/// difficulty's falloff sets, and scaled by the difficulty's intensity.
+	/// Pollution of each tile of the world, from 0 to 1. At the end of each day every tile's
+	/// pollution fades by the parameters' globalCleanRemovalRate, then every working pollution
+	/// source adds its amount to the tiles within its range, less with distance as the difficulty's
+	/// falloff sets, and scaled by the difficulty's intensity. An actor one of whose buildings has
+	/// fallen to its critical efficiency by pollution hears of it (PollutionEfficiencyCriticalEvent).
 	/// </summary>
 	public class PollutionManager : ManagerBehaviour<PollutionManager>
 	{
@@ -19,6 +21,8 @@ namespace BelnoTor
 			GROUND,
 			WATER
 		}
+
+		public ComputePollutionStrategyParameters parameters;
 
 		private float[] _pollution = new float[0];
 
@@ -70,6 +74,11 @@ namespace BelnoTor
 		private void OnDayEnd(GameDate today)
 		{
 			DifficultyParameters difficulty = ManagerBehaviour<GameParametersManager>.instance.difficulty;
+			GetPollution(0);
+			for (int tile = 0; tile < _pollution.Length; tile++)
+			{
+				Clean(tile, parameters.globalCleanRemovalRate);
+			}
 			foreach (PollutionSource source in _sources)
 			{
 				int origin = source.building.tile;
@@ -82,6 +91,13 @@ namespace BelnoTor
 				{
 					float distance = Mathf.Sqrt(Tile.DistanceSq(origin, tile));
 					_pollution[tile] = Mathf.Min(1f, GetPollution(tile) + source.amount * difficulty.pollutionIntensity / (1f + difficulty.pollutionFalloff * distance));
+				}
+			}
+			foreach (IActor actor in ManagerBehaviour<ActorManager>.instance.actors)
+			{
+				if (actor.buildings.affectedByPollution.Exists(effect => effect.critical))
+				{
+					ManagerBehaviour<EventDispatcher>.instance.DispatchEvent(new PollutionEfficiencyCriticalEvent(actor));
 				}
 			}
 		}

@@ -56,15 +56,15 @@ namespace BelnoTor.Tests
 			public Building harvester, depot, factory;
 		}
 
-		/// <summary>Headquarters, a harvester by the trees, a depot beside it and a factory in the depot's reach.</summary>
-		private static Chain PlaceChain()
+		/// <summary>Headquarters, a harvester by the trees, a depot beside it and a factory in the depot's reach (and in its pollution's reach of the harvester, if asked).</summary>
+		private static Chain PlaceChain(bool factoryByHarvester = false)
 		{
 			var chain = new Chain { scene = NewGame() };
 			Region region = PlaceHeadquarters().region;
 			chain.harvester = At(Place("Gatherers", "Harvester", region, t => ByTrees(t)));
 			int near = chain.harvester.tile;
 			chain.depot = At(Place("Logistics", "Depot", region, t => Tile.DistanceSq(t, near) <= 25));
-			chain.factory = At(Place("Factories", "Factory", region, t => Tile.DistanceSq(t, chain.depot.tile) <= 100));
+			chain.factory = At(Place("Factories", "Factory", region, t => Tile.DistanceSq(t, chain.depot.tile) <= 100 && (!factoryByHarvester || Tile.DistanceSq(t, near) <= 25)));
 			Assert.All(new[] { chain.harvester, chain.depot, chain.factory }, Assert.NotNull);
 			return chain;
 		}
@@ -158,6 +158,36 @@ namespace BelnoTor.Tests
 			int polluted = Place("Factories", "Factory", chain.factory.region, t => pollution.GetPollution(t) > 0.5f);
 			Assert.Null(At(polluted));
 			Assert.Contains("TOO POLLUTED", Tooltip);
+		}
+
+		[Fact]
+		public void TheFactorysPollutionLowersTheHarvesterBesideItsEfficiencyAndFadesOnceTheFactoryStops()
+		{
+			Chain chain = PlaceChain(factoryByHarvester: true);
+			PollutionManager pollution = ManagerBehaviour<PollutionManager>.instance;
+			PressKey(KeyCode.Q);
+			QueryToolUI queryTool = ManagerBehaviour<QueryToolUI>.instance;
+			PointAt(chain.harvester.tile);
+			string Efficiency() => queryTool.parameters.Single(p => p.name == "Efficiency").value;
+			Assert.Equal("100%", Efficiency());
+
+			Research("Planks");
+			chain.scene.RunDays(12);
+			Assert.True(chain.factory.IsStateFlagSet(BuildingStateFlags.IsWorking));
+			float polluted = pollution.GetPollution(chain.harvester.tile);
+			Assert.True(polluted > 0.1f);
+			Assert.Equal(Mathf.FloorToInt((1f - polluted) * 100f) + "%", Efficiency());
+
+			// Nothing takes the planks away: once its storage is full the factory stops.
+			for (int days = 0; chain.factory.IsStateFlagSet(BuildingStateFlags.IsWorking) && days < 60; days++)
+			{
+				chain.scene.RunDays(1);
+			}
+			Assert.False(chain.factory.IsStateFlagSet(BuildingStateFlags.IsWorking));
+			polluted = pollution.GetPollution(chain.harvester.tile);
+			chain.scene.RunDays(4);
+			Assert.Equal(polluted - 4 * 0.05f, pollution.GetPollution(chain.harvester.tile), 3);
+			Assert.Equal(Mathf.FloorToInt((1f - polluted + 0.2f) * 100f) + "%", Efficiency());
 		}
 
 		[Fact]
