@@ -15,6 +15,7 @@ namespace BelnoTor.Host
 		public static void Create(GameObject managers)
 		{
 			CreateMainCamera(managers.GetComponent<CameraManager>());
+			CreateTerrainCollider();
 			var grid = new GameObject("Grid");
 			grid.SetActive(false);
 			grid.AddComponent<WorldGrid>().id = "grid";
@@ -49,16 +50,31 @@ namespace BelnoTor.Host
 			bar.SetActive(true);
 		}
 
-		/// <summary>Looks straight down on the map, so a screen point falls on the tile below it.</summary>
+		/// <summary>
+		/// Looks down on the map, tilted a little from straight down: a screen point falls on the tile
+		/// below it, and a point higher up the screen is higher in the world, which terraforming's
+		/// raise/lower reads as height.
+		/// </summary>
 		private static void CreateMainCamera(CameraManager cameraManager)
 		{
+			const float pitch = 88f;
 			var gameObject = new GameObject("Main Camera") { tag = "MainCamera" };
 			Camera camera = gameObject.AddComponent<Camera>();
 			camera.orthographic = true;
-			camera.orthographicSize = Screen.height / 2f;
-			gameObject.transform.position = new Vector3(Screen.width / 2f, 200f, Screen.height / 2f);
-			gameObject.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+			// A screen pixel stays one tile long on the ground.
+			camera.orthographicSize = Screen.height / 2f * Mathf.Sin(pitch * Mathf.Deg2Rad);
+			gameObject.transform.rotation = Quaternion.Euler(pitch, 0f, 0f);
+			gameObject.transform.position = new Vector3(Screen.width / 2f, 0f, Screen.height / 2f) - gameObject.transform.forward * 200f;
 			cameraManager.targetCamera = camera;
+		}
+
+		/// <summary>The ground in the camera's view, on the layer that terraforming casts the pointer's ray on.</summary>
+		private static void CreateTerrainCollider()
+		{
+			var terrain = new GameObject("Terrain") { layer = LayerMask.NameToLayer("WorldPerfect") };
+			BoxCollider collider = terrain.AddComponent<BoxCollider>();
+			collider.center = new Vector3(Screen.width / 2f, 0f, Screen.height / 2f);
+			collider.size = new Vector3(Screen.width, 0f, Screen.height);
 		}
 
 		/// <summary>The popup with its two buttons, hidden until a mode shows it.</summary>

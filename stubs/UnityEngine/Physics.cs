@@ -15,6 +15,8 @@ namespace UnityEngine
 			names[2] = "Ignore Raycast";
 			names[4] = "Water";
 			names[5] = "UI";
+			// The user layer of the project's settings that the game's code names.
+			names[8] = "WorldPerfect";
 		}
 
 		private int m_Mask;

@@ -277,6 +277,43 @@ namespace BelnoTor.Tests
 		}
 	
 		[Fact]
+		public void RaisingOrLoweringMovesADraggedRectangleByThePointersHeightAndChargesIt()
+		{
+			NewGame();
+			WorldHeight heights = World.Height;
+			int tile = FreeTile(3, null, null, BlockReason.CantTerraform);
+			Tile.GetCoordinates(tile, out int x, out int y);
+			Region region = RegionManager.instance.GetRegionByTile(tile);
+			Entry("Headquarters").Invoke();
+			ClickAt(FreeTile(2, r => r == region, t => Vector3.Distance(Tile.GetPosition(t), Tile.GetPosition(tile)) > 7));
+			var rect = new List<int>();
+			TileEdge.GetAllEdgesRect(tile - 1 - World.Size, tile + 1 + World.Size, rect);
+			Dictionary<int, byte> start = rect.ToDictionary(edge => edge, edge => heights.GetEdgeHeight(edge));
+
+			foreach (float pixels in new[] { 40f, -40f })
+			{
+				double before = Balance(Player.localPlayer);
+				PressKey(KeyCode.Alpha5);
+				Bar.menu.groups.Single().entries.First(e => e.name == "Raise or lower").Invoke();
+				Drag(NearEdge(x - 1, y - 1), NearEdge(x + 1, y + 1));
+				// Up (or down) the screen from where the drag ended, then a click to apply.
+				Input.SetMousePosition(Input.mousePosition + new Vector3(0f, pixels, 0f));
+				EngineLoop.RunFrame();
+				Input.SetMouseButton(0, true);
+				EngineLoop.RunFrame();
+				Input.SetMouseButton(0, false);
+				ConfirmationPopup popup = TerraformingEditMode.instance.confirmationPopup;
+				Assert.True(popup.visible, SimpleTooltip.instance.text);
+				ClickButton(popup, "Confirm");
+
+				// 40 pixels are 2.8 levels of height through the camera, which the mode truncates to 2.
+				Assert.All(rect, edge => Assert.Equal(pixels > 0 ? start[edge] + 2 : start[edge], heights.GetEdgeHeight(edge)));
+				Assert.True(popup.refundAmount > 0);
+				Assert.Equal(before - popup.refundAmount, Balance(Player.localPlayer));
+			}
+		}
+
+		[Fact]
 		public void TheTerraformingMenuPlantsTreesOnTheFreeTilesUnderTheBrushForOnePayment()
 		{
 			NewGame();
