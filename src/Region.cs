@@ -6,7 +6,7 @@ namespace BelnoTor
 	/// <summary>
 	/// A part of the map that a permit is sold for: its tiles, centre, borders, resource sites, the
 	/// regional building and the settlement living there. A savegame makes it again from its name,
-	/// centre and tiles.
+	/// centre and tiles, its borders worked out from the tiles as an imported world's are.
 	/// </summary>
 	[SavegameEntityObject]
 	public class Region : MonoBehaviour
@@ -39,6 +39,8 @@ namespace BelnoTor
 
 		public ReadOnlyList<int> tiles => new ReadOnlyList<int>(_tiles);
 		public List<RegionBorder> borders { get; } = new List<RegionBorder>();
+
+		[field: SavegameSerialized]
 		public List<ResourceSite> resourceSites { get; } = new List<ResourceSite>();
 
 		/// <summary>
@@ -64,7 +66,27 @@ namespace BelnoTor
 		[SavegameEntityConstructor]
 		public static Region Create(string regionName, int center, int[] tiles)
 		{
-			return ManagerBehaviour<RegionManager>.instance.CreateRegion(regionName, center, tiles, new RegionBorder[0]);
+			var region = new WGRegionData(Tile.GetCoordinates(center));
+			foreach (int tile in tiles)
+			{
+				region.AddTile(tile);
+			}
+
+			region.GenerateBorders(0.5f);
+			return ManagerBehaviour<RegionManager>.instance.CreateRegion(regionName, center, tiles, region.borders);
+		}
+
+		/// <summary>
+		/// The loaded resource sites have found their nodes again; they join the region.
+		/// </summary>
+		private void InitializeAfterSavegameLoad()
+		{
+			foreach (ResourceSite site in resourceSites)
+			{
+				site.Initialize(this, true);
+			}
+
+			FindAvailableResources();
 		}
 
 		public bool Contains(int tile)

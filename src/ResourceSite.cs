@@ -1,10 +1,13 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BelnoTor
 {
 	/// <summary>
 	/// A group of resource nodes of one kind around a centre tile, sharing one amount of resource.
+	/// A savegame keeps its nodes by their tiles, as the world's resource nodes are saved.
 	/// </summary>
+	[SavegameSpecialSerialized]
 	public class ResourceSite : IMineable
 	{
 		public ResourceSite(ResourceNode resource)
@@ -12,15 +15,25 @@ namespace BelnoTor
 			this.resource = resource;
 		}
 
+		private ResourceSite()
+		{
+		}
+
+		[field: SavegameSerialized]
 		public ResourceNode resource { get; }
 		public ProductDefinition product => resource.resourceProduct;
 		public RangedInt radius => resource.generation.spawnRadius;
 
 		public List<ResourceNode> nodes { get; } = new List<ResourceNode>();
+		[SavegameSerialized]
 		public int center = -1;
 		public Region region { get; private set; }
 
+		[field: SavegameSerialized]
 		public int resourceAmount { get; private set; }
+
+		[SavegameSerialized]
+		private int[] _nodeTiles;
 
 		public event ResourceAmountChangedEventHandler resourceAmountChanged;
 
@@ -50,6 +63,16 @@ namespace BelnoTor
 			}
 
 			resourceAmountChanged?.Invoke(this, resourceAmount);
+		}
+
+		private void OnSavegameSerialize()
+		{
+			_nodeTiles = nodes.Select(node => Tile.GetIndex(node.transform.position)).ToArray();
+		}
+
+		private void OnSavegameDeserialize()
+		{
+			nodes.AddRange(_nodeTiles.Select(World.ResourceNodes.GetResource).Where(node => node));
 		}
 
 		public void SetAmount(int amount)

@@ -62,7 +62,10 @@ namespace BelnoTor.Tests
 
 			foreach (Region region in RegionManager.instance.regions)
 			{
-				lines.Add($"Region {region.regionName} {region.center} {region.tiles.Count()} {region.settlement?.settlementName} {permits.GetPermitOwner(region)?.actorName}");
+				lines.Add($"Region {region.regionName} {region.center} {region.tiles.Count()} {region.settlement?.settlementName} {permits.GetPermitOwner(region)?.actorName}"
+					+ $" borders {string.Join(",", region.borders.Select(b => string.Join("-", b)))}"
+					+ $" sites {string.Join(",", region.resourceSites.Select(s => $"{s.product.name} {s.center} {s.resourceAmount} {s.nodes.Count} {s.region == region} {s.nodes.All(n => n.resourceSite == s)}"))}"
+					+ $" resources {string.Join(",", region.availableResources.Select(r => r.Key.name + " " + r.Value))}");
 			}
 
 			foreach (SettlementBase settlement in ManagerBehaviour<SettlementManager>.instance.settlements)
