@@ -20,7 +20,14 @@ namespace BelnoTor
 		public bool active
 		{
 			get { return window.activeSelf; }
-			set { window.SetActive(value); }
+			set
+			{
+				window.SetActive(value);
+				if (value)
+				{
+					ManagerBehaviour<EventDispatcher>.instance.DispatchEvent(new UIOpenedEvent(this));
+				}
+			}
 		}
 
 		public Object currentContext { get; private set; }

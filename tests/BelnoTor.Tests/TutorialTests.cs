@@ -77,6 +77,21 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void StepsThatActOnTheWorldDoWhatTheyNameAndComplete()
+		{
+			TutorialGame("Events");
+			TutorialManager manager = ManagerBehaviour<TutorialManager>.instance;
+			for (int frame = 0; frame < 200 && manager.activeObjective; frame++)
+			{
+				EngineLoop.RunFrame();
+			}
+
+			Assert.Null(manager.activeObjective);
+			Assert.Contains(Player.localPlayer.worldEvents.activeEvents, e => e.data == Resources.Load<StaticWorldEventData>("WorldEvents/LumberBoom"));
+			Assert.Equal(1f, manager.tutorial._tutorialStat.value);
+		}
+
+		[Fact]
 		public void AHelpCardShowsOnceAndStaysDismissedForTheGameAndForGood()
 		{
 			GameScene scene = ReadyGame();
@@ -140,6 +155,11 @@ namespace BelnoTor.Tests
 			Assert.Null(help.activeInfo);
 			events.DispatchEvent(new UnlockSelectEvent(planks));
 			Assert.Same(Resources.Load<HelpInfo>("Help/Research"), help.activeInfo);
+			help.CloseInfo();
+
+			// The query tool's hotkey opens its window.
+			BuildingTests.PressKey(KeyCode.Q);
+			Assert.Same(Resources.Load<HelpInfo>("Help/QueryTool"), help.activeInfo);
 		}
 	
 		[Fact]
