@@ -1,18 +1,22 @@
 using UI.DataBindings;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace BelnoTor.Host
 {
 	/// <summary>
-	/// The production objects of the game scene: the query tool's window, a building panel with the
-	/// storage and pollution cleaning modules, and the research tab, each closed until the player
-	/// opens it. They stand under one object, "ProductionUi".
+	/// The production objects of the game scene: the query tool's window, a building panel (that the
+	/// economy's region tab is built into) and the research tab, each closed until the player opens
+	/// it. They stand under one object, "ProductionUi". A click on a production building opens its
+	/// own panel, data/Production/BuildingPanel, with the storage and pollution cleaning modules.
 	/// </summary>
 	public static class ProductionUi
 	{
 		public static void Build()
 		{
 			Transform root = new GameObject("ProductionUi").transform;
+			// The main camera lets a click on a building reach its OpenContextBasedUIOnClick.
+			Camera.main.gameObject.AddComponent<PhysicsRaycaster>();
 			var queryTool = new GameObject("QueryToolUI");
 			queryTool.SetActive(false);
 			queryTool.transform.SetParent(root, false);
@@ -33,8 +37,6 @@ namespace BelnoTor.Host
 			var panel = new GameObject("BuildingPanel", typeof(BuildingPanelViewModel));
 			panel.SetActive(false);
 			panel.transform.SetParent(root, false);
-			new GameObject("Storage", typeof(ProductStorageUIView)).transform.SetParent(panel.transform, false);
-			new GameObject("Pollution", typeof(PollutionUIView)).transform.SetParent(panel.transform, false);
 
 			var research = new GameObject("ResearchPanel");
 			research.SetActive(false);

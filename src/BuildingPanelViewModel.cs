@@ -13,6 +13,24 @@ namespace BelnoTor
 		private readonly Dictionary<BuildingPanelModule, BuildingPanelModule> _modules = new Dictionary<BuildingPanelModule, BuildingPanelModule>();
 
 		/// <summary>
+		/// A panel opened for a building shows it, with the module its opener asked for.
+		/// </summary>
+		private void Start()
+		{
+			GameObject context = GetComponent<ContextBasedUI>()?.context;
+			if (!context)
+			{
+				return;
+			}
+			building = context.GetComponent<Building>();
+			OpenContextBasedUIOnClick opener = context.GetComponent<OpenContextBasedUIOnClick>();
+			if (opener && opener.selectedModule)
+			{
+				SelectModule(opener.selectedModule);
+			}
+		}
+
+		/// <summary>
 		/// Shows the module's content in the panel, made on first use, and hides the other modules.
 		/// </summary>
 		public BuildingPanelModule SelectModule(BuildingPanelModule module)

@@ -33,13 +33,11 @@ namespace BelnoTor.Tests
 
 		private static GameObject Part(string name) => GameObject.Find("ProductionUi").transform.Find(name).gameObject;
 
-		/// <summary>Opens the building's panel, as clicking the building does.</summary>
+		/// <summary>Clicks the building, which opens its panel.</summary>
 		private static T Panel<T>(Building building) where T : BuildingPanelModuleViewModel
 		{
-			GameObject panel = Part("BuildingPanel");
-			panel.GetComponent<BuildingPanelViewModel>().building = building;
-			panel.SetActive(true);
-			return panel.GetComponentInChildren<T>();
+			ClickAt(building.tile);
+			return Object.FindObjectsOfType<BuildingPanelViewModel>().Single(panel => panel.building == building).GetComponentInChildren<T>();
 		}
 
 		/// <summary>Clicks the technology's button in the research tab.</summary>
@@ -106,6 +104,8 @@ namespace BelnoTor.Tests
 
 			Assert.False(node);
 			Assert.Null(World.ResourceNodes.GetResource(nodeTile));
+			storage.DumpAll();
+			scene.RunDays(1);
 			Assert.NotSame(node, harvester.harvester.node);
 		}
 
