@@ -463,12 +463,7 @@ namespace BelnoTor {
 				// Their graph nodes have to be rebuilt here, after Deserialize has filled the
 				// maps.
 				if (wasLoadedFromSavegame) {
-					// Update tiles with connectivity
-					for (int i = 0; i < World.SizeIndex; i++) {
-						if (At(i)) {
-							pathfinderGraph.UpdateTile(i);
-						}
-					}
+					UpdatePathfinderGraphOfTiles();
 				}
 			}
 
@@ -1007,6 +1002,12 @@ namespace BelnoTor {
 		}
 
 		public void AfterSavegameLoad() {
+			// The game's load hands the data to Deserialize after the layer has set up its
+			// pathfinding, so the loaded tiles get their graph nodes here.
+			if (pathfinderGraph != null) {
+				UpdatePathfinderGraphOfTiles();
+			}
+
 			for (int i = 0; i < modules.Count; i++) {
 				modules[i].AfterSavegameLoad();
 			}
@@ -1069,6 +1070,15 @@ namespace BelnoTor {
 			}
 
 			InitPathfinding(savegameData != null);
+		}
+
+		/// <summary>Updates the vehicle graph of the tiles with connectivity.</summary>
+		private void UpdatePathfinderGraphOfTiles() {
+			for (int i = 0; i < World.SizeIndex; i++) {
+				if (At(i)) {
+					pathfinderGraph.UpdateTile(i);
+				}
+			}
 		}
 
 		public void UpdateAllTiles() {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 
 namespace BelnoTor
 {
@@ -11,8 +12,8 @@ namespace BelnoTor
 		public double bridgeTileCost = 100.0;
 		public double tunnelTileCost = 150.0;
 
-		private readonly Dictionary<int, int> _exitByEntrance = new Dictionary<int, int>();
-		private readonly Dictionary<int, WormholeType> _typeByEntrance = new Dictionary<int, WormholeType>();
+		private Dictionary<int, int> _exitByEntrance = new Dictionary<int, int>();
+		private Dictionary<int, WormholeType> _typeByEntrance = new Dictionary<int, WormholeType>();
 
 		public override void Initialize(bool isLoadedFromSavegame)
 		{
@@ -61,6 +62,18 @@ namespace BelnoTor
 		public override void OnBuildPathfinderGetAdditionalConnections(int tile, List<int> lst)
 		{
 			OnVehiclePathfinderGetAdditionalConnections(tile, lst);
+		}
+
+		public override void Serialize(BinaryWriter writer)
+		{
+			Serializer.Serialize(writer, _exitByEntrance);
+			Serializer.Serialize(writer, _typeByEntrance);
+		}
+
+		public override void Deserialize(BinaryReader reader)
+		{
+			_exitByEntrance = (Dictionary<int, int>)Serializer.Deserialize(reader);
+			_typeByEntrance = (Dictionary<int, WormholeType>)Serializer.Deserialize(reader);
 		}
 
 		public override void Clear()

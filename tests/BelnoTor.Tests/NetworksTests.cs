@@ -211,7 +211,7 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
-		public void ARoadDraggedAcrossWaterBuildsABridge()
+		public void ARoadDraggedAcrossWaterBuildsABridgeThatASavegameKeeps()
 		{
 			GameWithHeadquarters();
 			int shore = FindInRow(tile => CanHoldRoad(tile) && World.Water.IsWater(tile + 1) && World.Water.IsWater(tile + 2));
@@ -232,6 +232,22 @@ namespace BelnoTor.Tests
 			Assert.True(Roads.IsConnected(landing, landing + 1));
 			// Three road tiles and a bridge as long as the water is wide, and one tile more.
 			Assert.Equal(before - 3 * 40 - (landing - shore) * 100, BuildingTests.Balance(Player.localPlayer));
+
+			string path = SavegameStorage.GetSavegamePath("Quicksave");
+			System.IO.File.Delete(path);
+			BuildingTests.PressKey(KeyCode.F5);
+			for (int frame = 0; frame < 600 && !System.IO.File.Exists(path); frame++)
+			{
+				EngineLoop.RunFrame();
+			}
+
+			EngineLoop.RunFrames(10);
+			GameScene loaded = GameSceneFixture.BuildScene();
+			loaded.LoadGame(path);
+			Assert.True(loaded.RunUntilWorldReady(), string.Join("\n", loaded.log));
+			Assert.True(Roads.GetModule<TunnelBridgeModule>().TryGetBridgeExit(shore, out exit));
+			Assert.Equal(landing, exit);
+			Assert.Equal(new List<int> { shore, landing, landing + 1 }, FindVehiclePath(shore, landing + 1).tiles);
 		}
 
 		[Fact]
