@@ -190,22 +190,18 @@ namespace BelnoTor.Tests
 		{
 			string file = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "RiseOfIndustry", "Keybindings.json");
 			string earlier = File.Exists(file) ? File.ReadAllText(file) : null;
+			ReadyGame();
+			Quicksave();
+			InputButton quickload = ManagerBehaviour<QuicksaveManager>.instance.quickLoadButton;
+			GameScene scene;
+			// Every test run of the machine reads this file at its starts: the binding changed is one
+			// that no other test presses, and the file is put back once the next start has read it.
 			try
 			{
-				ReadyGame();
-				InputButton quicksave = ManagerBehaviour<QuicksaveManager>.instance.quickSaveButton;
-				ManagerBehaviour<InputManager>.instance.SetKeys(quicksave, new[] { new Key { keyCode = KeyCode.F6 } });
+				ManagerBehaviour<InputManager>.instance.SetKeys(quickload, new[] { new Key { keyCode = KeyCode.F10 } });
 				Newtonsoft.Json.Linq.JObject saved = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file));
-				Assert.Equal(new[] { "Quicksave" }, saved.Properties().Select(p => p.Name));
-
-				ReadyGame();
-				string path = SavegameStorage.GetSavegamePath("Quicksave");
-				File.Delete(path);
-				Press(KeyCode.F5);
-				EngineLoop.RunFrames(120);
-				Assert.False(File.Exists(path));
-				Press(KeyCode.F6);
-				RunUntilWritten(path);
+				Assert.Equal(new[] { "Quickload" }, saved.Properties().Select(p => p.Name));
+				scene = GameSceneFixture.NewGame(7, 64);
 			}
 			finally
 			{
@@ -218,6 +214,12 @@ namespace BelnoTor.Tests
 					File.Delete(file);
 				}
 			}
+
+			Assert.True(scene.RunUntilWorldReady());
+			Press(KeyCode.F9);
+			Assert.Same(scene, SceneLoading.gameScene);
+			Press(KeyCode.F10);
+			Assert.NotSame(scene, SceneLoading.gameScene);
 		}
 
 		[Fact]
