@@ -41,6 +41,14 @@ namespace BelnoTor
 		private float _moveDuration;
 
 		/// <summary>
+		/// World units a second that the movement keys move the camera, and per scroll step that the
+		/// wheel zooms it.
+		/// </summary>
+		public float moveSpeed = 20f;
+
+		public float zoomSpeed = 2f;
+
+		/// <summary>
 		/// Moves the camera so it faces the target from where it stands now; animated moves take
 		/// duration seconds, other kinds are instant.
 		/// </summary>
@@ -84,6 +92,7 @@ namespace BelnoTor
 
 		private void Update()
 		{
+			this.UpdatePlayerControls();
 			if (this._moveDuration <= 0f)
 			{
 				return;
@@ -95,6 +104,31 @@ namespace BelnoTor
 			{
 				this._moveDuration = 0f;
 			}
+		}
+
+		/// <summary>
+		/// The player's controls: the horizontal and vertical axes (keyboard) move the camera over
+		/// the ground, the scroll wheel (mouse) zooms it along its view; each is a game action of
+		/// the local player.
+		/// </summary>
+		private void UpdatePlayerControls()
+		{
+			Vector3 move = new Vector3(Input.GetAxisRaw("Horizontal"), 0f, Input.GetAxisRaw("Vertical"));
+			if (move != Vector3.zero)
+			{
+				base.transform.position += move * (this.moveSpeed * Time.unscaledDeltaTime);
+				this.OnManipulated(CameraManipulationType.Move, true);
+			}
+			if (Input.mouseScrollDelta.y != 0f)
+			{
+				base.transform.position += base.transform.forward * (Input.mouseScrollDelta.y * this.zoomSpeed);
+				this.OnManipulated(CameraManipulationType.Zoom, false);
+			}
+		}
+
+		private void OnManipulated(CameraManipulationType manipulation, bool keyboard)
+		{
+			ManagerBehaviour<EventDispatcher>.instance.DispatchEvent(new GameActionPerformedEvent(new CameraManipulatedGameAction(manipulation, keyboard), Player.localPlayer));
 		}
 	}
 }

@@ -57,6 +57,8 @@ namespace Campaign
         [SavegameSerialized]
         private CampaignStatistics _statistics = new CampaignStatistics();
 
+        public CampaignStatistics statistics => _statistics;
+
         private CampaignConfig _campaign;
         private float _nextCheckTime;
 

@@ -46,22 +46,126 @@ namespace BelnoTor.Tests
 			Assert.Equal(enabled, borrower.achieved);
 		}
 
-		[Fact]
-		public void TheAssistantCampaignRunsItsProfitStepsInOrderAndEnds()
+		/// <summary>Holds the axis or the scroll wheel for a frame, as a player moves or zooms the camera.</summary>
+		private static void MoveCamera(bool zoom)
 		{
-			GameScene scene = ReadyGame(campaign: "Assistant");
+			if (zoom)
+			{
+				Input.SetMouseScrollDelta(Vector2.up);
+			}
+			else
+			{
+				Input.SetAxis("Vertical", 1f);
+			}
+
+			EngineLoop.RunFrame();
+			Input.SetMouseScrollDelta(Vector2.zero);
+			Input.SetAxis("Vertical", 0f);
+		}
+
+		private static string Step(int number, string description) => $"Log: Campaign step {number}/4: {description}";
+
+		[Fact]
+		public void TheFounderCampaignRunsItsStepsInOrderAsThePlayerPlaysAndEnds()
+		{
+			GameScene scene = ReadyGame(campaign: "Founder");
+			Vector3 camera = ManagerBehaviour<CameraManager>.instance.transform.position;
+			MoveCamera(false);
+			Assert.NotEqual(camera, ManagerBehaviour<CameraManager>.instance.transform.position);
 			scene.RunDays(1);
-			Assert.Contains("Log: Campaign step 1/2: Welcome to your company.", scene.log);
-			Assert.DoesNotContain("Log: Campaign step 2/2: Grow your company.", scene.log);
+			Assert.Contains(Step(1, "Welcome to your company."), scene.log);
+			Assert.DoesNotContain(Step(2, "Found your headquarters."), scene.log);
+			MoveCamera(true);
+			scene.RunDays(1);
+			Assert.Contains(Step(2, "Found your headquarters."), scene.log);
+
+			BuildingTests.PlaceHeadquarters();
+			scene.RunDays(1);
+			Assert.Contains(Step(3, "Research wood and look at the gatherers."), scene.log);
+			Transform research = GameObject.Find("ProductionUi").transform.Find("ResearchPanel");
+			research.gameObject.SetActive(true);
+			Click(research, "Wood");
+			scene.RunDays(1);
+			Assert.DoesNotContain(Step(4, "Grow your company."), scene.log);
+			BuildingTests.RunCommand("Gatherers");
+			scene.RunDays(1);
+			Assert.Contains(Step(4, "Grow your company."), scene.log);
 
 			LoansPanelUIViewModel panel = Object.FindObjectOfType<LoansPanelUIViewModel>();
 			Click(panel, "Offer0");
 			Click(panel, "Confirm");
 			scene.RunDays(1);
-
-			Assert.Contains("Log: Campaign step 2/2: Grow your company.", scene.log);
-			Assert.Contains("Log: Campaign 'Assistant' finished.", scene.log);
+			Assert.Contains("Log: Campaign 'Founder' finished.", scene.log);
 			Assert.Null(ManagerBehaviour<Campaign.CampaignController>.instance.currentStep);
+		}
+
+		[Fact]
+		public void TheCampaignsStatisticsAreSavedWithTheGame()
+		{
+			ReadyGame(campaign: "Founder");
+			MoveCamera(false);
+			string path = SavegameStorage.GetSavegamePath("Quicksave");
+			System.IO.File.Delete(path);
+			BuildingTests.PressKey(KeyCode.F5);
+			for (int frame = 0; frame < 600 && !System.IO.File.Exists(path); frame++)
+			{
+				EngineLoop.RunFrame();
+			}
+
+			EngineLoop.RunFrames(10);
+			GameScene loaded = GameSceneFixture.BuildScene();
+			loaded.LoadGame(path);
+			Assert.True(loaded.RunUntilWorldReady(), string.Join("\n", loaded.log.FindAll(line => !line.StartsWith("Log"))));
+			// The keyboard move made before saving still counts: a zoom completes the first step.
+			MoveCamera(true);
+			loaded.RunDays(1);
+			Assert.Contains(Step(2, "Found your headquarters."), loaded.log);
+		}
+
+		[Fact]
+		public void BuildingResearchAndTransportObjectivesCountOnlyWhatTheyAskFor()
+		{
+			ReadyGame();
+			Building hq = BuildingTests.PlaceHeadquarters();
+			Building harvester = BuildingTests.PlaceHarvester(hq.region);
+			var statistics = new Campaign.CampaignStatistics();
+			var twoHarvesters = ScriptableObject.CreateInstance<Campaign.Objectives.CampaignObjectiveBuildBuilding>();
+			twoHarvesters.building = GameData.instance.GetAsset<Building>("Harvester");
+			twoHarvesters.amount = 2;
+			twoHarvesters.CheckCompleted(statistics);
+			Assert.False(twoHarvesters.isCompleted);
+			Assert.Equal("1/2", twoHarvesters.progressString);
+
+			var list = ScriptableObject.CreateInstance<Campaign.Objectives.CampaignObjectiveBuildBuildingsList>();
+			list.buildings = new System.Collections.Generic.List<Building> { GameData.instance.GetAsset<Building>("Warehouse"), twoHarvesters.building };
+			list.CheckCompleted(statistics);
+			Assert.True(list.isCompleted);
+			list.buildAll = true;
+			list.CheckCompleted(statistics);
+			Assert.False(list.isCompleted);
+
+			var research = ScriptableObject.CreateInstance<Campaign.Objectives.CampaignObjectiveBeginResearchTechnologies>();
+			research.unlocks.Add(Resources.Load<TechTreeUnlock>("TechTree/Wood"));
+			research.unlocks.Add(Resources.Load<TechTreeUnlock>("TechTree/Planks"));
+			Transform panel = GameObject.Find("ProductionUi").transform.Find("ResearchPanel");
+			panel.gameObject.SetActive(true);
+			Click(panel, "Wood");
+			research.CheckCompleted(statistics);
+			Assert.False(research.isCompleted);
+
+			// Products moved by road count for a road objective only.
+			var byRail = ScriptableObject.CreateInstance<Campaign.Objectives.CampaignObjectiveMoveProducts>();
+			byRail.byRoads = false;
+			byRail.amount = 5;
+			var byRoad = Object.Instantiate(byRail);
+			byRoad.byRoads = true;
+			byRoad.byRail = false;
+			statistics.OnTransportRequestCompleted(new TransportRequest(harvester, hq, ConnectivityNetworks.Road, null, 5));
+			byRoad.CheckCompleted(statistics);
+			byRail.CheckCompleted(statistics);
+			Assert.False(byRail.isCompleted);
+			Assert.True(byRoad.isCompleted);
+			Assert.Equal("5/5", byRoad.progressString);
 		}
 
 		[Fact]
