@@ -43,6 +43,14 @@ namespace BelnoTor.Host
 			ScenarioExporter exporter = new GameObject("ScenarioExporter").AddComponent<ScenarioExporter>();
 			exporter.transform.SetParent(canvas.transform, false);
 			AddButton(exporter, "Export", () => exporter.Export(ManagerBehaviour<ScenarioManager>.instance.scenario));
+
+			// The scenario editor's options screen (data/Scenarios/Editor/OptionsScreen), closed until the
+			// player opens it; its export writes the scenario that the chosen options describe.
+			ScenarioOptionsUI options = Object.Instantiate(Resources.Load<ScenarioOptionsUI>("Scenarios/Editor/OptionsScreen"), canvas.transform);
+			options.name = "ScenarioOptions";
+			options.gameObject.SetActive(false);
+			AddButton(options, "Export", () => exporter.Export(options.CreateScenario()));
+			AddButton(canvas.transform, "EditScenario", () => options.gameObject.SetActive(true));
 		}
 
 		/// <summary>

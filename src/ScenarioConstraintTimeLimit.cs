@@ -3,7 +3,8 @@ using UnityEngine;
 namespace BelnoTor
 {
 	/// <summary>
-	/// Fails once the game has run for limit; scores the days that were left.
+	/// Fails once the game has run for the scenario's limit (its data, which starts as limit);
+	/// scores the days that were left.
 	/// </summary>
 	[CreateAssetMenu(menuName = "Rise of Industry/Scenarios/Constraints/Time Limit")]
 	public class ScenarioConstraintTimeLimit : ScenarioConstraint
@@ -14,12 +15,16 @@ namespace BelnoTor
 
 		private int daysPlayed => ManagerBehaviour<TimeManager>.instance.today.CountDays();
 
-		public override bool PollFailed() => daysPlayed >= limit.CountDays();
+		private int limitDays => ((ScenarioConstraintTimeData)data).limit.CountDays();
 
-		public override float GetProgress() => Mathf.Clamp01((float)daysPlayed / limit.CountDays());
+		public override IScenarioConstraintData CreateData() => new ScenarioConstraintTimeData { limit = limit };
 
-		public override int CalculateScore() => Mathf.Max(0, limit.CountDays() - daysPlayed);
+		public override bool PollFailed() => daysPlayed >= limitDays;
 
-		public override string GetStatus() => string.Format(base.GetStatus(), limit.CountDays() - daysPlayed);
+		public override float GetProgress() => Mathf.Clamp01((float)daysPlayed / limitDays);
+
+		public override int CalculateScore() => Mathf.Max(0, limitDays - daysPlayed);
+
+		public override string GetStatus() => string.Format(base.GetStatus(), limitDays - daysPlayed);
 	}
 }

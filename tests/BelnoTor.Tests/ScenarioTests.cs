@@ -122,6 +122,55 @@ namespace BelnoTor.Tests
 			Assert.True(scenarios.isScenarioActive);
 		}
 
+		/// <summary>Opens the expandable list of the screen's option with that label, as its button does.</summary>
+		private static T OpenList<T>(ScenarioOptionsUI screen, string label) where T : Component
+		{
+			screen.GetComponentsInChildren<ActionOptionUI>(true).First(ui => ui.label.text == label).toggle.isOn = true;
+			return screen.GetComponentInChildren<T>();
+		}
+
+		[Fact]
+		public void TheOptionsChosenOnTheEditorsScreenAreExportedAsAScenarioThatIsPlayedAgain()
+		{
+			string mods = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "belnotor-scenarios-" + System.Guid.NewGuid().ToString("N"));
+			GameScene scene = GameSceneFixture.BuildScene(mods);
+			scene.StartNewGame(scene.CreateWorldParameters(7, 64, 1), GameScene.LoadDifficulty("Normal"));
+			Assert.True(scene.RunUntilWorldReady());
+			Click(GameObject.Find("ScenarioUi").transform, "EditScenario");
+			ScenarioOptionsUI screen = Object.FindObjectOfType<ScenarioOptionsUI>();
+			NewGameUi.Enter(screen.gameObject, "Id", "Edited");
+			NewGameUi.Enter(screen.gameObject, "Seed", "12345");
+			ScenarioObjectivesListViewUI objectives = OpenList<ScenarioObjectivesListViewUI>(screen, "Objectives");
+			ScenarioObjectivesListViewUI.ObjectiveEntry[] entries = objectives.categories.SelectMany(c => c.objectiveEntries).ToArray();
+			ScenarioObjectivesListViewUI.ObjectiveEntry money = entries.Single(e => e.userData == null), wood = entries.Single(e => e.name == "Wood");
+			money.ToggleSelected();
+			money.ToggleOptional();
+			wood.ToggleSelected();
+			wood.SetAmountParsed("1,500 t");
+			wood.IncreaseTime(1);
+			OpenList<ValueMaskListViewUIBuildings>(screen, "Restricted buildings").categories.SelectMany(c => c.elements).Single(e => e.name == "Warehouse").ToggleSelected();
+			OpenList<ScenarioEventsListViewUI>(screen, "Permanent events").events.Single(e => e.name == "Lumber Boom").ToggleSelected();
+			Click(screen, "Export");
+
+			GameSceneFixture.BuildScene(mods);
+			GameObject loadScreen = Object.FindObjectOfType<MainMenu>().transform.Find("ScenarioLoad").gameObject;
+			loadScreen.SetActive(true);
+			ScenarioLoadUIViewModel load = loadScreen.GetComponentInChildren<ScenarioLoadUIViewModel>();
+			load.SetSelectedScenario(load.categories.SelectMany(c => c.scenarios).Single(e => e.scenarioDefinition.id == "Edited"));
+			Assert.True(load.canLoadSelectedScenario);
+			Click(load, "Load");
+			Assert.True(SceneLoading.gameScene.RunUntilWorldReady());
+			ScenarioDefinition played = scenarios.scenario;
+			Assert.Equal(12345, ManagerBehaviour<GameParametersManager>.instance.world.seed);
+			Assert.Equal(2, scenarios.ObjectivesCount);
+			Assert.True(scenarios.IsObjectiveOptional(0));
+			Assert.False(scenarios.IsObjectiveOptional(1));
+			Assert.Equal(1500, ((ScenarioObjectiveAmountData)played.scenarioData.objectivesData[1]).amount);
+			Assert.Equal(2, ((ScenarioConstraintTimeData)played.scenarioData.constraintsData[1]).limit.years);
+			Assert.Equal("Warehouse", played.scenarioParameters.restrictedBuildings.Single().name);
+			Assert.Equal("Lumber Boom", played.scenarioParameters.permanentEvents.Single().data.eventName);
+		}
+
 		[Fact]
 		public void ARivalBuyingEveryBundleEndsTheGameInFailureAndTheEndPanelShowsItsValues()
 		{
