@@ -157,6 +157,12 @@ namespace BelnoTor.Tests
 			Assert.Same(Resources.Load<HelpInfo>("Help/Research"), help.activeInfo);
 			help.CloseInfo();
 
+			events.DispatchEvent(new PollutionEfficiencyCriticalEvent(State.instance));
+			Assert.Null(help.activeInfo);
+			events.DispatchEvent(new PollutionEfficiencyCriticalEvent(Player.localPlayer));
+			Assert.Same(Resources.Load<HelpInfo>("Help/Pollution"), help.activeInfo);
+			help.CloseInfo();
+
 			// The query tool's hotkey opens its window.
 			BuildingTests.PressKey(KeyCode.Q);
 			Assert.Same(Resources.Load<HelpInfo>("Help/QueryTool"), help.activeInfo);
