@@ -7,7 +7,8 @@ namespace BelnoTor.Host
 	/// The game scene's objects for tutorials and help: the tutorial targets on the scene's UI
 	/// elements (a click on a target is the player's action that a click step waits for), the help
 	/// button beside the speed controls, and the help card panel that shows the card HelpManager
-	/// shows, with its close and dismiss-for-good buttons.
+	/// shows, with its close and dismiss-for-good buttons; the event system that hands the pointer's
+	/// clicks to the UI, and the game's raycaster on these UI roots, which filters them in a tutorial.
 	/// </summary>
 	public static class TutorialUi
 	{
@@ -17,6 +18,8 @@ namespace BelnoTor.Host
 		public static void Build(GameObject managers, SpeedControlsViewModel speedControls)
 		{
 			Transform fast = speedControls.transform.Find("Speed2");
+			new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+			speedControls.gameObject.AddComponent<RoiGraphicRaycaster>();
 			Button button = fast.gameObject.AddComponent<Button>();
 			button.onClick.AddListener(() => speedControls.SetLevel(2));
 			AddTarget<TutorialObjectiveTarget>(button, FastSpeedTarget);
@@ -40,7 +43,7 @@ namespace BelnoTor.Host
 		/// <summary>Hidden until HelpManager shows a card; closing dismisses it for this game, the other button for good.</summary>
 		private static void CreateHelpCard(HelpManager help)
 		{
-			var card = new GameObject("HelpCard");
+			var card = new GameObject("HelpCard", typeof(RoiGraphicRaycaster), typeof(TutorialIgnoreInputFiltering));
 			TMPro.TextMeshProUGUI text = new GameObject("Text").AddComponent<TMPro.TextMeshProUGUI>();
 			text.transform.SetParent(card.transform, false);
 			AddButton(card, "Close", help.CloseInfo);

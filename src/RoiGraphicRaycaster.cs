@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace BelnoTor
@@ -11,6 +13,15 @@ namespace BelnoTor
 		public override bool IsActive()
 		{
 			return base.IsActive() && !disableInput;
+		}
+
+		/// <summary>
+		/// While a tutorial runs, what its step doesn't let the player use is not hit.
+		/// </summary>
+		public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+		{
+			base.Raycast(eventData, resultAppendList);
+			resultAppendList.RemoveAll(result => !ManagerBehaviour<TutorialManager>.instance.CanInteractWith(result.gameObject));
 		}
 	}
 }

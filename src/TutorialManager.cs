@@ -83,6 +83,30 @@ namespace BelnoTor
 		}
 
 		/// <summary>
+		/// Whether the player may use the UI object: always outside a tutorial's steps; in one, when
+		/// it ignores input filtering (TutorialIgnoreInputFiltering on it, or on a parent that
+		/// applies it to its children) or the running step lets the player interact with it.
+		/// </summary>
+		public bool CanInteractWith(GameObject target)
+		{
+			if (!isTutorialActive || !activeObjective)
+			{
+				return true;
+			}
+
+			for (Transform parent = target.transform; parent != null; parent = parent.parent)
+			{
+				TutorialIgnoreInputFiltering ignore = parent.GetComponent<TutorialIgnoreInputFiltering>();
+				if (ignore && (parent == target.transform || ignore.applyToChildren))
+				{
+					return true;
+				}
+			}
+
+			return activeObjective.CanInteractWith(target);
+		}
+
+		/// <summary>
 		/// A tile is open to building unless the running step leaves it out of the tiles it allows.
 		/// </summary>
 		public bool CanBuildAt(int tile, Direction rotation)

@@ -76,6 +76,39 @@ namespace BelnoTor.Tests
 			Assert.Equal(1f, manager.tutorial._tutorialStat.value);
 		}
 
+		/// <summary>Presses and releases the left button with the pointer over the UI object.</summary>
+		private static void Click(GameObject ui)
+		{
+			UnityEngine.EventSystems.EventSystem.current.pointerOverGameObject = ui;
+			Input.SetMouseButton(0, true);
+			EngineLoop.RunFrame();
+			Input.SetMouseButton(0, false);
+			EngineLoop.RunFrame();
+			UnityEngine.EventSystems.EventSystem.current.pointerOverGameObject = null;
+		}
+
+		[Fact]
+		public void InputOutsideTheStepIsFilteredButWhatIgnoresFilteringGetsThrough()
+		{
+			GameScene scene = TutorialGame("Basics");
+			SpeedControls speed = ManagerBehaviour<SpeedControls>.instance;
+			GameObject fast = scene.speedControlsUi.transform.Find("Speed2").gameObject;
+			Assert.IsType<WaitTutorialObjective>(ManagerBehaviour<TutorialManager>.instance.activeObjective);
+			Click(fast);
+			Assert.NotEqual(2, speed.level);
+			Click(scene.speedControlsUi.transform.Find("Help").gameObject);
+			GameObject card = GameObject.Find("HelpCard");
+			Assert.True(card.activeSelf);
+			Click(card.transform.Find("Close").gameObject);
+			Assert.False(card.activeSelf);
+
+			RunUntilStep<ClickGameObjectTutorialObjective>();
+			Click(fast);
+			Assert.Equal(2, speed.level);
+			EngineLoop.RunFrames(30);
+			Assert.IsType<PressButtonTutorialObjective>(ManagerBehaviour<TutorialManager>.instance.activeObjective);
+		}
+
 		[Fact]
 		public void StepsThatActOnTheWorldDoWhatTheyNameAndComplete()
 		{
