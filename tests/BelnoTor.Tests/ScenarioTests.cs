@@ -89,6 +89,26 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void AnOptionalObjectiveLeftOpenDoesNotHoldTheScenarioBack()
+		{
+			GameScene scene = GameSceneFixture.BuildScene();
+			IScenarioObjectiveData wood = GameData.instance.GetAsset<ScenarioDefinition>("Lumberjack").scenarioData.objectivesData[0];
+			wood.boolLogicType = ScenarioObjectiveBoolLogicType.Optional;
+			try
+			{
+				Assert.True(ScenarioUi.StartScenario(scene, "Lumberjack"));
+				Assert.True(scene.RunUntilWorldReady());
+				scene.RunDays(1);
+				Assert.False(scenarios.IsCompleted(0));
+				Assert.True(scenarios.hasScenarioCompleted);
+			}
+			finally
+			{
+				wood.boolLogicType = ScenarioObjectiveBoolLogicType.Normal;
+			}
+		}
+
+		[Fact]
 		public void AnExportedScenarioIsListedAgainAndStartedAndAnInvalidOneCannotBeStarted()
 		{
 			string mods = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "belnotor-scenarios-" + System.Guid.NewGuid().ToString("N"));
