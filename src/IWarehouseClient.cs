@@ -8,7 +8,7 @@ namespace BelnoTor
 		Warehouse warehouse { get; set; }
 
 		/// <summary>
-		/// How many delivery cycles the building stays linked to its warehouse.
+		/// How many deliveries a day the building makes with its warehouse.
 		/// </summary>
 		int cycles { get; set; }
 		bool canUseProductDistributor { get; }
