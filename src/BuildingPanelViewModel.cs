@@ -8,7 +8,17 @@ namespace BelnoTor
 	/// </summary>
 	public class BuildingPanelViewModel : MonoBehaviour
 	{
-		public Building building { get; set; }
+		private Building _building;
+
+		/// <summary>
+		/// The building set, else that of the context the panel was opened for (so it is known as
+		/// the panel opens, before Start).
+		/// </summary>
+		public Building building
+		{
+			get { return _building ? _building : GetComponent<ContextBasedUI>()?.context?.GetComponent<Building>(); }
+			set { _building = value; }
+		}
 
 		private readonly Dictionary<BuildingPanelModule, BuildingPanelModule> _modules = new Dictionary<BuildingPanelModule, BuildingPanelModule>();
 

@@ -23,6 +23,7 @@ namespace BelnoTor
 			if (this.alreadyExistingUI != null)
 			{
 				this.alreadyExistingUI.SetActive(true);
+				ManagerBehaviour<EventDispatcher>.instance.DispatchEvent(new ContextUIOpenEvent(this.alreadyExistingUI.GetComponent<ContextBasedUI>()));
 				return;
 			}
 			if (this.ui != null)
@@ -30,6 +31,7 @@ namespace BelnoTor
 				ContextBasedUI instance = Object.Instantiate<ContextBasedUI>(this.ui);
 				instance.context = base.gameObject;
 				this.alreadyExistingUI = instance.gameObject;
+				ManagerBehaviour<EventDispatcher>.instance.DispatchEvent(new ContextUIOpenEvent(instance));
 			}
 		}
 

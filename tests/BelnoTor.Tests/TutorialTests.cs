@@ -195,12 +195,24 @@ namespace BelnoTor.Tests
 			events.DispatchEvent(new PollutionEfficiencyCriticalEvent(Player.localPlayer));
 			Assert.Same(Resources.Load<HelpInfo>("Help/Pollution"), help.activeInfo);
 			help.CloseInfo();
-
-			// The query tool's hotkey opens its window.
-			BuildingTests.PressKey(KeyCode.Q);
-			Assert.Same(Resources.Load<HelpInfo>("Help/QueryTool"), help.activeInfo);
 		}
 	
+		[Fact]
+		public void OpeningAWindowOrABuildingsPanelShowsTheirCards()
+		{
+			BuildingTests.NewGame();
+			HelpManager help = ManagerBehaviour<HelpManager>.instance;
+			BuildingTests.PressKey(KeyCode.Q);
+			Assert.Same(Resources.Load<HelpInfo>("Help/QueryTool"), help.activeInfo);
+			BuildingTests.PressKey(KeyCode.Q);
+			help.CloseInfo();
+
+			Building harvester = BuildingTests.PlaceHarvester(BuildingTests.PlaceHeadquarters().region);
+			Assert.Null(help.activeInfo);
+			BuildingTests.ClickAt(harvester.tile);
+			Assert.Same(Resources.Load<HelpInfo>("Help/Harvester"), help.activeInfo);
+		}
+
 		[Fact]
 		public void APlacePathStepLimitsTheLocalPlayersBuildingToItsPathAndNoOneElses()
 		{
