@@ -35,6 +35,7 @@ namespace BelnoTor
 		private PathfinderInstance _pathfinder;
 		private List<int> _blockedTiles;
 		private readonly HashSet<int> _plannedTiles = new HashSet<int>();
+		private int _target;
 
 		public void Initialize()
 		{
@@ -73,9 +74,23 @@ namespace BelnoTor
 				}
 			}
 
+			_target = to;
 			Path result = _pathfinder.FindPath(from, to);
 			_blockedTiles = null;
 			_plannedTiles.Clear();
+
+			// A start or target that cannot hold a road (a region centre on a diagonal slope or
+			// a tree, a building) is left out: the road ends on the buildable tile next to it.
+			if (result.wasFound && !IsRoadOrBuildable(to))
+			{
+				result.tiles.RemoveAt(result.tiles.Count - 1);
+			}
+
+			if (result.wasFound && result.tiles.Count > 0 && !IsRoadOrBuildable(from))
+			{
+				result.tiles.RemoveAt(0);
+			}
+
 			return result;
 		}
 
@@ -176,7 +191,7 @@ namespace BelnoTor
 			}
 
 			BlockReason blocked = World.Block.blocked[to];
-			if ((blocked & BlockReason.CantBuildNetwork) != 0)
+			if ((blocked & BlockReason.CantBuildNetwork) != 0 && to != _target)
 			{
 				return int.MaxValue;
 			}

@@ -317,5 +317,19 @@ namespace BelnoTor.Tests
 				Assert.True(FindVehiclePath(first, region.center).wasFound, region.regionName);
 			}
 		}
+
+		[Fact]
+		public void RegionCentresThatCannotHoldARoadAreJoinedByRoadsEndingBesideThem()
+		{
+			// Seed 12: one region centre has a tree on it, another lies on a diagonal slope.
+			GameScene scene = ReadyGame(12);
+
+			Assert.DoesNotContain(scene.log, line => line.Contains("find path") || line.Contains("place path"));
+			Assert.Contains(RegionManager.instance.regions, region => World.Block.IsBlocked(region.center, BlockReason.DiagonalSlope));
+			foreach (Region region in RegionManager.instance.regions)
+			{
+				Assert.Contains(Tile.dir4, offset => Roads.At(region.center + offset));
+			}
+		}
 	}
 }
