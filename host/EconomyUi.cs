@@ -69,7 +69,7 @@ namespace BelnoTor.Host
 		/// </summary>
 		private static void BuildLoansPanel(Transform canvas)
 		{
-			LoansPanelUIViewModel loans = Instantiate<LoansPanelUIViewModel>("Economy/LoansPanel", canvas);
+			LoansPanelUIViewModel loans = Instantiate<LoansPanelUIViewModel>("Economy/LoansModule", canvas);
 			AddRowButtons(loans, "Repay", () => loans.loans, loan => loan.Repay());
 			AddButton(loans, "SettlementLoans", loans.ToggleSettlementLoansPanel);
 			AddRowButtons(loans, "Offer", () => loans.availableSettlementLoans, loans.BeginTakeLoan);

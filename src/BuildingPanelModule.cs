@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using SVGImporter;
 using UnityEngine;
 
@@ -45,5 +46,29 @@ namespace BelnoTor
 		public List<ModulePrefabRule> prefabRules = new List<ModulePrefabRule>();
 		public SVGAsset icon;
 		public int uiOrder;
+
+		/// <summary>
+		/// Whether a rule picks the building: a type rule by a component of the type (or derived from
+		/// it, with typeInheritance), a prefab rule by the prefab it was made from; a rule for
+		/// player-owned buildings picks only the local player's.
+		/// </summary>
+		public bool Picks(Building building)
+		{
+			bool owned = building.GetOwner() == Player.localPlayer;
+			return typeRules.Exists(rule => (owned || !rule.onlyPlayerOwned) && building.GetComponents<Component>().Any(component => IsOfType(component.GetType(), rule)))
+				|| prefabRules.Exists(rule => (owned || !rule.onlyPlayerOwned) && building.prefab == rule.prefab);
+		}
+
+		private static bool IsOfType(Type type, ModuleTypeRule rule)
+		{
+			for (; type != null; type = rule.typeInheritance ? type.BaseType : null)
+			{
+				if (type.Name == rule.typeName || type.FullName == rule.typeName)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
 	}
 }

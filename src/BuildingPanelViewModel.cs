@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace BelnoTor
@@ -57,6 +58,25 @@ namespace BelnoTor
 			}
 
 			return content;
+		}
+
+		/// <summary>
+		/// The tabs of the building: the game's modules whose rules pick it and which its validators
+		/// accept, in their UI order.
+		/// </summary>
+		public List<BuildingPanelModule> modules
+		{
+			get
+			{
+				if (!building)
+				{
+					return new List<BuildingPanelModule>();
+				}
+				IBuildingPanelModuleValidator[] validators = building.GetComponents<IBuildingPanelModuleValidator>();
+				return GameData.instance.GetAssets<BuildingPanelModule>()
+					.Where(module => module.Picks(building) && validators.All(validator => !validator.IsValidatorForModule(module) || validator.ValidateModule(module)))
+					.OrderBy(module => module.uiOrder).ToList();
+			}
 		}
 	}
 }

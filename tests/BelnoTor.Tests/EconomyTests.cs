@@ -108,6 +108,37 @@ namespace BelnoTor.Tests
 			Assert.Equal(beforeRepaying - amount * 35 / 36, balance, 0);
 		}
 
+		/// <summary>The panel a click on the building opens, with the tabs it shows.</summary>
+		private static BuildingPanelViewModel ClickedPanel(Building building)
+		{
+			building.FakeClick();
+			EngineLoop.RunFrame();
+			return building.GetComponent<OpenContextBasedUIOnClick>().alreadyExistingUI.GetComponent<BuildingPanelViewModel>();
+		}
+
+		[Fact]
+		public void AClickOnTheHeadquartersShowsItsLoansTabWhichTakesALoanButARivalsHeadquartersShowsNone()
+		{
+			GameScene scene = ReadyGame(1);
+			BuildingTests.Entry("Headquarters").Invoke();
+			BuildingTests.ClickAt(BuildingTests.FreeTile(2));
+			Building hq = Player.localPlayer.hq;
+
+			BuildingPanelViewModel panel = ClickedPanel(hq);
+			BuildingPanelModule tab = Assert.Single(panel.modules);
+			Assert.Same(hq.GetComponent<Headquarters>().loansBuildingPanelModule, tab);
+			LoansPanelUIViewModel loans = panel.SelectModule(tab).GetComponent<LoansPanelUIViewModel>();
+			double before = balance;
+			loans.BeginTakeLoan(loans.availableSettlementLoans[0]);
+			float amount = loans.selectedLoan.selectedAmount;
+			loans.ConfirmTakeLoan();
+
+			Assert.Equal(before + amount, balance);
+			Assert.Single(loans.loans);
+			Building rivalHq = RivalCompany(scene, ManagerBehaviour<AiPlayerManager>.instance.aiPlayers[0])[0];
+			Assert.Empty(ClickedPanel(rivalHq).modules);
+		}
+
 		[Fact]
 		public void ALoanPastTheLimitAndARepaymentWithoutTheMoneyAreRefused()
 		{
