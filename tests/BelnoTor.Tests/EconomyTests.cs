@@ -172,7 +172,7 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void ThePermitAuctionOfTheRegionTabGoesToTheBestBidderWhoPaysAndGetsThePermit()
 		{
-			GameScene scene = ReadyGame();
+			GameScene scene = ReadyGame(1);
 			GameDate start = ManagerBehaviour<TimeManager>.instance.today;
 			Region region = RegionManager.instance.regions.First();
 			float cost = PermitManager.instance.GetPermitCost(region);
