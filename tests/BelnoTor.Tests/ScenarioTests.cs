@@ -192,6 +192,30 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void TheGameEndsInFailureOnlyOnceEverySettlementHasDied()
+		{
+			GameScene scene = GameSceneFixture.BuildScene();
+			WorldParameters world = scene.CreateWorldParameters(7, 64, 0);
+			world.endGame = true;
+			scene.StartNewGame(world, GameScene.LoadDifficulty("Normal"));
+			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
+			SettlementBase[] settlements = ManagerBehaviour<SettlementManager>.instance.settlements.ToArray();
+			foreach (SettlementBase settlement in settlements.Skip(1))
+			{
+				settlement.isDead = true;
+			}
+
+			scene.RunDays(1);
+			Assert.False(ManagerBehaviour<EndGameManager>.instance.gameEnded, string.Join("\n", scene.log.Where(l => !l.StartsWith("Log"))));
+			settlements[0].isDead = true;
+			scene.RunDays(1);
+			Assert.True(ManagerBehaviour<EndGameManager>.instance.gameEnded);
+			EndGameUI panel = Object.FindObjectOfType<EndGameUI>();
+			Assert.True(panel.isFailure);
+			Assert.Equal("Ghost towns", panel.title);
+		}
+
+		[Fact]
 		public void ARivalBuyingEveryBundleEndsTheGameInFailureAndTheEndPanelShowsItsValues()
 		{
 			GameScene scene = ReadyGame();
