@@ -33,7 +33,7 @@ namespace BelnoTor.Host
 			typeof(WormholeManager), typeof(EndGameManager), typeof(HelpManager),
 			typeof(Campaign.CampaignController), typeof(AutosaveManager), typeof(QuicksaveManager), typeof(EscapeControl),
 			typeof(CullManager), typeof(CustomUpdateManager), typeof(StaticBatching), typeof(AnalyticsManager),
-			typeof(AdvancedPooledEntityManager<StorageReservationHandle, StorageReservation>),
+			typeof(AdvancedPooledEntityManager<StorageReservationHandle, StorageReservation>), typeof(TooltipManager),
 		};
 
 		/// <summary>Prefabs of data/ that the game scene holds a copy of (the players the game finds in the scene).</summary>

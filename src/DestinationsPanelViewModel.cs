@@ -1,3 +1,5 @@
+using UnityEngine;
+
 namespace BelnoTor
 {
 	/// <summary>
@@ -13,6 +15,25 @@ namespace BelnoTor
 		public void BeginDestinationSelection(ManualDestinationSlot slot)
 		{
 			selectingSlot = slot;
+		}
+
+		/// <summary>
+		/// While a slot is being given a destination, the building the player clicks next, other
+		/// than the sending one, becomes it.
+		/// </summary>
+		private void Update()
+		{
+			if (selectingSlot == null || !Input.GetMouseButtonDown(0) || Utils.IsPointerOverUI())
+			{
+				return;
+			}
+			Building target;
+			ManagerBehaviour<BuildingManager>.instance.TryGetBuilding(MousePos.tileIndex, out target);
+			if (target && target != building && target.logistics)
+			{
+				selectingSlot.destination = target.logistics;
+				selectingSlot = null;
+			}
 		}
 	}
 }

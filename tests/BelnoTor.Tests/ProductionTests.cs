@@ -191,6 +191,24 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void TheFactorysPanelSendsItsPlanksDailyToTheBuildingClickedNext()
+		{
+			Chain chain = PlaceChain();
+			Research("Planks");
+			chain.scene.RunDays(12);
+			ProductDefinition planks = Product("Planks");
+			Assert.True(chain.factory.storage.Count(planks) > 0);
+
+			// The storage's send picks a destination: the building clicked next.
+			Panel<ProductStorageUIView>(chain.factory).BeginSelectingDestinationForProduct(planks);
+			ClickAt(chain.depot.tile);
+			Assert.Same(chain.depot.logistics, chain.factory.manualDestinations.slots.Single().destination);
+			chain.scene.RunDays(1);
+			Assert.Equal(0, chain.factory.storage.Count(planks));
+			Assert.True(chain.depot.storage.Count(planks) > 0);
+		}
+
+		[Fact]
 		public void AStorageKeepsToItsSlotsAndReservations()
 		{
 			Chain chain = PlaceChain();
