@@ -53,6 +53,7 @@ namespace BelnoTor.Host
 		public static GameScene Build()
 		{
 			var scene = new GameScene();
+			SettlementsUi.Register();
 			Application.logMessageReceived += (condition, stackTrace, type) => scene.log.Add(type + ": " + condition);
 			scene.module = Resources.Load<GameModule>(BaseModulePath);
 			if (!scene.module)

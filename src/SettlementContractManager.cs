@@ -6,7 +6,8 @@ namespace BelnoTor
 	/// <summary>
 	/// Offers the settlement's delivery contract, one at a time: an amount of a product the town's
 	/// shops still take, paid above the market price and due within the generator's duration. An
-	/// offer nobody accepts lapses at its due date; accepting hands the contract over.
+	/// offer nobody accepts lapses at its due date; accepting hands the contract over; at a day's end
+	/// without an offer the next one is made.
 	/// </summary>
 	[SavegameEntityComponent]
 	public class SettlementContractManager : SettlementBehaviour, ISettlementContractsManager
@@ -112,13 +113,18 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Drops an offer that lapsed, was deprecated elsewhere or reached its due date.
+		/// Drops an offer that lapsed, was deprecated elsewhere or reached its due date, and offers a
+		/// new one when none stands, unless the campaign holds contracts back.
 		/// </summary>
 		private void DayEnd(GameDate date)
 		{
 			if (_currentContract != null && (!_currentContract.active || _currentContract.remainingDays == 0))
 			{
 				RejectContract();
+			}
+			if (!hasContract && !settlement.isDead && !ManagerBehaviour<Campaign.CampaignController>.instance.contractsRestricted)
+			{
+				OfferNewContract(OfferContractOptions.None);
 			}
 		}
 
