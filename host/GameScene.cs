@@ -53,7 +53,6 @@ namespace BelnoTor.Host
 		public static GameScene Build()
 		{
 			var scene = new GameScene();
-			SettlementsUi.Register();
 			Application.logMessageReceived += (condition, stackTrace, type) => scene.log.Add(type + ": " + condition);
 			scene.module = Resources.Load<GameModule>(BaseModulePath);
 			if (!scene.module)

@@ -96,13 +96,19 @@ namespace BelnoTor.Tests
 		{
 			Fixture game = NewGame();
 			Settlement town = game.towns[0];
-			int houses = LivingHouses(town);
 			SettlementNeeds needs = town.GetComponent<SettlementNeeds>();
+			int houses = LivingHouses(town);
+			while (LivingHouses(town) == houses)
+			{
+				game.scene.RunDays(1);
+			}
 
-			game.scene.RunDays(needs.daysUnsuppliedBeforeDecline - 2);
+			houses = LivingHouses(town);
+			game.scene.RunDays(needs.daysUnsuppliedBeforeDecline - 1);
 			Assert.Equal(houses, LivingHouses(town));
-			game.scene.RunDays(2);
+			game.scene.RunDays(1);
 			Assert.Equal(houses - 1, LivingHouses(town));
+			Assert.False(town.isDead);
 
 			game.scene.RunDays(needs.daysUnsuppliedBeforeDecline * (houses + 1));
 			Assert.Equal(0, town.population);
