@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace BelnoTor
 {
 	/// <summary>
-	/// A town living in a region: its parts are components on its game object, found when it is
-	/// initialized; it lends money on the loan terms set on its prefab.
+	/// A town living in a region: its parts are components on its game object, found when it
+	/// wakes; it lends money on the loan terms set on its prefab.
 	/// </summary>
 	public class Settlement : SettlementBase
 	{
@@ -13,6 +13,21 @@ namespace BelnoTor
 		public int loanDuration;
 
 		private readonly HashSet<int> _importantTiles = new HashSet<int>();
+
+		/// <summary>
+		/// Finds its parts, for a new settlement and for one a savegame makes again.
+		/// </summary>
+		protected override void Awake()
+		{
+			base.Awake();
+			advancement = GetComponentInChildren<SettlementAdvancement>();
+			buildingQueue = GetComponentInChildren<ActorBuildingQueue>();
+			urbanPlanner = GetComponentInChildren<ISettlementUrbanPlanner>();
+			growth = GetComponentInChildren<ISettlementGrowth>();
+			needsFulfiller = GetComponentInChildren<ISettlementNeedsFulfiller>();
+			productStatistics = GetComponentInChildren<SettlementProductStatistics>();
+			contracts = GetComponentInChildren<ISettlementContractsManager>();
+		}
 
 		public override void Initialize(string settlementName, SettlementType type, int population, Region region, SettlementConfig config)
 		{
@@ -24,14 +39,6 @@ namespace BelnoTor
 			actorName = settlementName;
 			name = settlementName;
 			region.settlement = this;
-
-			advancement = GetComponentInChildren<SettlementAdvancement>();
-			buildingQueue = GetComponentInChildren<ActorBuildingQueue>();
-			urbanPlanner = GetComponentInChildren<ISettlementUrbanPlanner>();
-			growth = GetComponentInChildren<ISettlementGrowth>();
-			needsFulfiller = GetComponentInChildren<ISettlementNeedsFulfiller>();
-			productStatistics = GetComponentInChildren<SettlementProductStatistics>();
-			contracts = GetComponentInChildren<ISettlementContractsManager>();
 
 			// A new settlement starts at the lowest tier.
 			if (!_tier)

@@ -75,7 +75,7 @@ namespace BelnoTor
 					}
 				}
 			}
-			return products.Count > 0 && OfferNewContract(products.RandomItem());
+			return products.Count > 0 && OfferNewContract(products.RandomItem(true));
 		}
 
 		/// <summary>
@@ -90,10 +90,10 @@ namespace BelnoTor
 				return false;
 			}
 			int demand = settlement.productStatistics ? settlement.productStatistics.GetDemand(product, null) : 0;
-			int amount = Mathf.Max(1, Mathf.RoundToInt(demand * generator.contractDifficulty.RandomInRange()));
-			float priceChange = generator.priceChangeRange.RandomInRange();
+			int amount = Mathf.Max(1, Mathf.RoundToInt(demand * generator.contractDifficulty.RandomInRange(true)));
+			float priceChange = generator.priceChangeRange.RandomInRange(true);
 			float price = ManagerBehaviour<GlobalMarket>.instance.GetFinalPrice(product, settlement) * (1f + priceChange);
-			GameDate dueDate = ManagerBehaviour<TimeManager>.instance.today.AddDays(generator.durationRange.RandomInRange());
+			GameDate dueDate = ManagerBehaviour<TimeManager>.instance.today.AddDays(generator.durationRange.RandomInRange(true));
 			_currentContract = new DeliveryContract(settlement, amount, target, product, price, priceChange, dueDate, price * amount * generator.penaltyPercentage);
 			return true;
 		}
