@@ -7,7 +7,9 @@ namespace BelnoTor
 	/// Supplies the settlement's needs from its shops: at each day's end the residents take from the
 	/// shops' stock of every product they sell, and the products taken let the settlement grow and
 	/// build the houses its desired population needs. A settlement that doesn't grow for
-	/// daysUnsuppliedBeforeDecline days in a row loses a house.
+	/// daysUnsuppliedBeforeDecline days in a row loses a house. A settlement whose town was never
+	/// laid out (a played scenario's world skips the initial build) has no shops and no houses, and
+	/// is left as it is.
 	/// </summary>
 	[SavegameEntityComponent]
 	public class SettlementNeeds : SettlementBehaviour, ISettlementNeedsFulfiller
@@ -17,7 +19,7 @@ namespace BelnoTor
 		/// </summary>
 		public float consumptionPerResident = 0.05f;
 
-		public int daysUnsuppliedBeforeDecline = 10;
+		public int daysUnsuppliedBeforeDecline = 180;
 
 		[SavegameSerialized]
 		private int _daysUnsupplied;
@@ -38,7 +40,7 @@ namespace BelnoTor
 
 		private void OnDayEnd(GameDate date)
 		{
-			if (settlement.isDead)
+			if (settlement.isDead || !settlement.region.regionalBuilding)
 			{
 				return;
 			}
