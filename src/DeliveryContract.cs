@@ -2,7 +2,7 @@ namespace BelnoTor
 {
 	/// <summary>
 	/// A contract to deliver products by a due date for a price per unit; priceChange is the price's
-	/// difference to the market as a fraction, penalty the money owed when it is not delivered.
+	/// share of the market price (1.5 pays 150% of it), penalty the money owed when it is not delivered.
 	/// </summary>
 	[SavegameSpecialSerialized]
 	public class DeliveryContract : Contract

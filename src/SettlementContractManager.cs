@@ -92,7 +92,7 @@ namespace BelnoTor
 			int demand = settlement.productStatistics ? settlement.productStatistics.GetDemand(product, null) : 0;
 			int amount = Mathf.Max(1, Mathf.RoundToInt(demand * generator.contractDifficulty.RandomInRange(true)));
 			float priceChange = generator.priceChangeRange.RandomInRange(true);
-			float price = ManagerBehaviour<GlobalMarket>.instance.GetFinalPrice(product, settlement) * (1f + priceChange);
+			float price = ManagerBehaviour<GlobalMarket>.instance.GetFinalPrice(product, settlement) * priceChange;
 			GameDate dueDate = ManagerBehaviour<TimeManager>.instance.today.AddDays(generator.durationRange.RandomInRange(true));
 			_currentContract = new DeliveryContract(settlement, amount, target, product, price, priceChange, dueDate, price * amount * generator.penaltyPercentage);
 			return true;
