@@ -259,7 +259,7 @@ namespace BelnoTor.Tests
 			Assert.Same(rival, harvester.buildingOwner);
 		}
 
-		/// <summary>The rival's headquarters and a harvester beside it, as its building queue places them.</summary>
+		/// <summary>The rival's headquarters and a warehouse beside it, as its building queue places them (a recipe user that serves none of its goals the rival demolishes).</summary>
 		private static Building[] RivalCompany(GameScene scene, AiPlayer rival)
 		{
 			Building Place(string prefab, int tile)
@@ -271,9 +271,9 @@ namespace BelnoTor.Tests
 			}
 
 			Building hq = Place("Headquarters", BuildingTests.FreeTile(2));
-			Building harvester = Place("Harvester", BuildingTests.FreeTile(2, r => r == hq.region));
+			Building warehouse = Place("Warehouse", BuildingTests.FreeTile(2, r => r == hq.region));
 			scene.RunDays(2);
-			return new[] { hq, harvester };
+			return new[] { hq, warehouse };
 		}
 
 		[Fact]
