@@ -34,7 +34,10 @@ namespace BelnoTor
 			int amount = Mathf.Min(storage.Count(product), warehouse.storage.FreeSpace(product));
 			if (amount > 0)
 			{
-				warehouse.storage.Put(product, storage.Pull(product, amount, owner), owner);
+				int moved = storage.Pull(product, amount, owner);
+				warehouse.storage.Put(product, moved, owner);
+				// Sent products go by road: the warehouse's entrance stands on one.
+				ManagerBehaviour<Campaign.CampaignController>.instance.statistics.OnTransportRequestCompleted(new TransportRequest(building, warehouse.building, ConnectivityNetworks.Road, product, moved));
 			}
 		}
 
