@@ -79,6 +79,17 @@ namespace BelnoTor.Tests
 				lines.Add($"Building {building.buildingName} {building.tile} {building.buildingOwner?.actorName} {building.region?.regionName} {building.recipeUser?.currentRecipe?.name} {string.Join(",", products ?? new string[0])}");
 			}
 
+			foreach (Loan loan in Player.localPlayer.loans.loans)
+			{
+				lines.Add($"Loan {loan.grantingActor?.actorName} {loan.title} {loan.amount} {loan.apr} {loan.remainingPayments} {loan.GetMonthlyPaymentAmount(Player.localPlayer)}");
+			}
+
+			Auction auction = ManagerBehaviour<AuctionsManager>.instance.currentAuction;
+			if (auction != null)
+			{
+				lines.Add($"Auction {auction} {auction.remainingDays} {auction.startBid} {auction.bidController?.name} {string.Join(",", auction.bids.Select(b => b.bidder.actorName + " " + b.amount))}");
+			}
+
 			foreach (AiPlayer ai in ManagerBehaviour<AiPlayerManager>.instance.aiPlayers)
 			{
 				lines.Add($"Ai {ai.actorName} {ai.personality?.name} regions {string.Join(",", ai.ownedRegions.Select(r => r.regionName))}");
@@ -96,6 +107,11 @@ namespace BelnoTor.Tests
 			BuildingTests.Entry("Harvester").Invoke();
 			BuildingTests.ClickAt(BuildingTests.FreeTile(2, r => r == hq.region));
 			scene.RunDays(10);
+			LoansAgent loans = Player.localPlayer.Get<LoansAgent>();
+			loans.AddLoan(State.instance, loans.starterLoan, 240000, 0.15f, 36);
+			PermitManager permits = ManagerBehaviour<PermitManager>.instance;
+			Region auctioned = RegionManager.instance.regions.First(r => permits.GetPermitOwner(r) == null);
+			permits.AuctionPermit(Player.localPlayer, auctioned, permits.fullPermit);
 			string path = Quicksave();
 			string before = Snapshot(scene);
 
@@ -109,6 +125,14 @@ namespace BelnoTor.Tests
 			GameDate date = ManagerBehaviour<TimeManager>.instance.today;
 			loaded.RunDays(2);
 			Assert.Equal(date.AddDays(2), ManagerBehaviour<TimeManager>.instance.today);
+			Auction auction = ManagerBehaviour<AuctionsManager>.instance.currentAuction;
+			while (ManagerBehaviour<AuctionsManager>.instance.currentAuction != null)
+			{
+				loaded.RunDays(1);
+			}
+
+			Region region = ((AssetsAuctionReward) auction.reward).regions.Single();
+			Assert.Same(auction.highestBid.bidder, ManagerBehaviour<PermitManager>.instance.GetPermitOwner(region));
 		}
 	
 		[Fact]
