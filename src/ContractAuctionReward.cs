@@ -11,8 +11,16 @@ namespace BelnoTor
 		[SavegameSerialized]
 		public Contract contract;
 
+		/// <summary>
+		/// The settlement hands its offer over, as when a player accepts it in its panel.
+		/// </summary>
 		public void ClaimReward(IActor actor)
 		{
+			ISettlementContractsManager offers = (contract.issuer as SettlementBase)?.contracts;
+			if (offers != null && offers.currentContract == contract)
+			{
+				offers.AcceptContract();
+			}
 			actor.contracts.AcceptContract(contract);
 		}
 

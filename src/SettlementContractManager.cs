@@ -15,6 +15,12 @@ namespace BelnoTor
 		public ContractGenerator contractGenerator;
 
 		/// <summary>
+		/// The auction each offer is put up in; its winner takes the contract on.
+		/// </summary>
+		[GameDataObjectProperty(typeof(AuctionDefinition))]
+		public AuctionDefinition contractAuction;
+
+		/// <summary>
 		/// Players a contract offer needs in the game, unless the offer's options let it skip this.
 		/// </summary>
 		public int minPlayerCount = 2;
@@ -95,6 +101,7 @@ namespace BelnoTor
 			float price = ManagerBehaviour<GlobalMarket>.instance.GetFinalPrice(product, settlement) * priceChange;
 			GameDate dueDate = ManagerBehaviour<TimeManager>.instance.today.AddDays(generator.durationRange.RandomInRange(true));
 			_currentContract = new DeliveryContract(settlement, amount, target, product, price, priceChange, dueDate, price * amount * generator.penaltyPercentage);
+			ManagerBehaviour<AuctionsManager>.instance.EnqueueAuction(contractAuction.GenerateAuction(settlement, new ContractAuctionReward { contract = _currentContract }));
 			return true;
 		}
 

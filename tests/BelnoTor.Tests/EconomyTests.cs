@@ -225,6 +225,35 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void ASettlementsContractOfferIsAuctionedAndItsWinnerPaysTheSettlementAndTakesTheContractOn()
+		{
+			GameScene scene = ReadyGame(1);
+			GameDate start = ManagerBehaviour<TimeManager>.instance.today;
+			SettlementBase town = ManagerBehaviour<SettlementManager>.instance.settlements.First();
+			Int2 at = Tile.GetCoordinates(BuildingTests.FreeTile(1, r => r == town.region));
+			Building depot = Building.Create(Resources.Load<Building>("Settlements/ContractsTarget"), at.x, at.y, Direction.South, town);
+			AuctionUIPanel panel = ManagerBehaviour<AuctionUIPanel>.instance;
+
+			Assert.True(town.contracts.OfferNewContract(Resources.Load<ProductDefinition>("Products/Wood")));
+
+			Contract contract = town.contracts.currentContract;
+			Auction auction = ManagerBehaviour<AuctionsManager>.instance.currentAuction;
+			Assert.Same(contract, ((ContractAuctionReward)auction.reward).contract);
+			Assert.Equal(contract.ToString(), panel.customAuctionInfo.GetComponentInChildren<ContractsAuctionInfoUI>().descriptionString);
+			Click(panel.panel.transform, "Bid");
+			while (ManagerBehaviour<AuctionsManager>.instance.currentAuction != null)
+			{
+				scene.RunDays(1);
+			}
+
+			IActor winner = auction.highestBid.bidder;
+			Assert.Contains(contract, winner.contracts.activeContracts);
+			Assert.False(town.contracts.hasContract);
+			Assert.Equal(auction.highestBid.amount, winner.money.GetExpenses(start, ManagerBehaviour<TimeManager>.instance.today, ((MoneyBidController)auction.bidController).billCategory));
+			Assert.Same(depot.GetComponent<ContractsTarget>(), contract.target);
+		}
+
+		[Fact]
 		public void APermitWonFromTheRegionTabIsBuiltOnAndARivalsPurchaseOfferForItIsAcceptedInItsWindow()
 		{
 			// A world large enough that the rival starts in another region than the one the player wins.
