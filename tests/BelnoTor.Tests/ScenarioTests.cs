@@ -234,6 +234,18 @@ namespace BelnoTor.Tests
 			Assert.Equal("Taken over", panel.title);
 			Assert.Equal(0, panel.years);
 
+			// The end popup shows after its wait and pauses the game until the player continues.
+			EndPopup popup = panel.GetComponentInChildren<EndPopup>();
+			float speed = Time.timeScale;
+			EngineLoop.RunFrames(Mathf.CeilToInt((popup.timeToWait + 1) / Time.unscaledDeltaTime));
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Equal(1f, panel.GetComponent<CanvasGroup>().alpha);
+			Click(popup, "ContinuePlaying");
+			Assert.Equal(speed, Time.timeScale);
+			GameDate today = ManagerBehaviour<TimeManager>.instance.today;
+			scene.RunDays(1);
+			Assert.Equal(today.AddDays(1), ManagerBehaviour<TimeManager>.instance.today);
+
 			// Keep playing closes the panel for good: the met takeover does not reopen it.
 			Click(panel, "KeepPlaying");
 			EngineLoop.RunFrame();
