@@ -46,6 +46,35 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void ARivalOutbidsThePlayerForAPermitAndSellsThatRegionButNotItsHeadquartersOnOffer()
+		{
+			GameScene scene = ReadyGame(1);
+			Assert.True(AiUi.PlaceLocalHeadquarters());
+			scene.RunDays(3);
+			AiPlayer rival = manager.aiPlayers[0];
+			PermitManager permits = PermitManager.instance;
+
+			// The player opens a permit auction in the region tab; the rival's auctions agent outbids it.
+			Region region = RegionManager.instance.regions.First(r => permits.GetPermitOwner(r) == null && Object.FindObjectsOfType<Building>().Any(b => b.region == r));
+			EconomyTests.Click(EconomyTests.RegionTab(region), "AuctionPermit");
+			while (ManagerBehaviour<AuctionsManager>.instance.currentAuction != null)
+			{
+				scene.RunDays(1);
+			}
+			Assert.Same(rival, permits.GetPermitOwner(region));
+
+			// The player's purchase offers go to the rival's region purchase agent.
+			Region home = rival.hq.region;
+			EconomyTests.Click(EconomyTests.RegionTab(home), "PurchasePermit");
+			Assert.Same(rival, permits.GetPermitOwner(home));
+			Assert.True(home.permitPurchaseCooldown > 0);
+			double balance = BuildingTests.Balance(Player.localPlayer);
+			EconomyTests.Click(EconomyTests.RegionTab(region), "PurchasePermit");
+			Assert.Same(Player.localPlayer, permits.GetPermitOwner(region));
+			Assert.Equal(balance - permits.GetPermitCost(region), BuildingTests.Balance(Player.localPlayer));
+		}
+
+		[Fact]
 		public void TheDebugPanelShowsTheFirstRivalsRegionsWhileTheRivalsAreDebugged()
 		{
 			GameScene scene = ReadyGame(1);

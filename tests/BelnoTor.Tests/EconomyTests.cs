@@ -22,7 +22,7 @@ namespace BelnoTor.Tests
 			return scene;
 		}
 
-		private static void Click(Component panel, string button)
+		internal static void Click(Component panel, string button)
 		{
 			Transform found = panel.transform.Find(button);
 			Assert.True(found != null, "No button " + button + " on " + panel.name);
@@ -161,7 +161,7 @@ namespace BelnoTor.Tests
 		}
 
 		/// <summary>The region tab of the building panel, opened on a building of the region as when the player selects it.</summary>
-		private static RegionTabViewModel RegionTab(Region region)
+		internal static RegionTabViewModel RegionTab(Region region)
 		{
 			BuildingPanelViewModel panel = Object.FindObjectOfType<BuildingPanelViewModel>(true);
 			panel.building = Object.FindObjectsOfType<Building>().First(b => b.region == region);
