@@ -46,6 +46,36 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void EachRivalBuildsTheChainForWhatItsTownsMarketSellsAndEarnsFromItsSales()
+		{
+			GameScene scene = ReadyGame();
+			Assert.True(AiUi.PlaceLocalHeadquarters());
+			scene.RunDays(3);
+			GameDate start = ManagerBehaviour<TimeManager>.instance.today;
+			// Each rival's town gets its market, as a settlement lays out its centre.
+			foreach (AiPlayer ai in manager.aiPlayers)
+			{
+				Int2 at = Tile.GetCoordinates(BuildingTests.FreeTile(2, r => r == ai.hq.region));
+				Building.Create(Resources.Load<Building>("Settlements/Market"), at.x, at.y, Direction.South, ai.hq.region.settlement);
+			}
+			scene.RunDays(25);
+
+			ProductDefinition planks = Resources.Load<ProductDefinition>("Products/Planks");
+			ProductDefinition wood = Resources.Load<ProductDefinition>("Products/Wood");
+			GameDate today = ManagerBehaviour<TimeManager>.instance.today;
+			foreach (AiPlayer ai in manager.aiPlayers)
+			{
+				Assert.Equal(planks, ai.GetBehaviourTreeState().productGoals[0].product);
+				Assert.Equal(new[] { "Factory", "Harvester", "Warehouse" }, ai.buildings.Where(b => b != ai.hq).Select(b => b.buildingName).OrderBy(n => n));
+				RecipeUser harvester = ai.buildings.recipeUsers.Single(r => r.currentRecipe.result.entries[0].definition == wood);
+				RecipeUser factory = ai.buildings.recipeUsers.Single(r => r.currentRecipe.result.entries[0].definition == planks);
+				Assert.True(harvester.GetProducedInRange(wood, start, today) > 0, ai.actorName + "'s harvester made no wood");
+				Assert.True(factory.GetProducedInRange(planks, start, today) > 0, ai.actorName + "'s factory made no planks");
+				Assert.True(ai.money.GetIncome(start, today, ManagerBehaviour<MoneyManager>.instance.productTradeCategory) > 0, ai.actorName + " sold nothing");
+			}
+		}
+
+		[Fact]
 		public void ARivalOutbidsThePlayerForAPermitAndSellsThatRegionButNotItsHeadquartersOnOffer()
 		{
 			GameScene scene = ReadyGame(1);
