@@ -78,7 +78,9 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void ARivalOutbidsThePlayerForAPermitAndSellsThatRegionButNotItsHeadquartersOnOffer()
 		{
-			GameScene scene = ReadyGame(1);
+			// A world where a free region holds a building whose panel opens the region tab.
+			GameScene scene = GameSceneFixture.NewGame(7, 96, null, 1);
+			Assert.True(scene.RunUntilWorldReady());
 			Assert.True(AiUi.PlaceLocalHeadquarters());
 			scene.RunDays(3);
 			AiPlayer rival = manager.aiPlayers[0];
@@ -98,8 +100,17 @@ namespace BelnoTor.Tests
 			EconomyTests.Click(EconomyTests.RegionTab(home), "PurchasePermit");
 			Assert.Same(rival, permits.GetPermitOwner(home));
 			Assert.True(home.permitPurchaseCooldown > 0);
-			double balance = BuildingTests.Balance(Player.localPlayer);
-			EconomyTests.Click(EconomyTests.RegionTab(region), "PurchasePermit");
+			// Another region is sold at the agent's chance; a refusal waits out its cooldown.
+			double balance = 0;
+			for (int offer = 0; offer < 5 && permits.GetPermitOwner(region) == rival; offer++)
+			{
+				while (region.permitPurchaseCooldown > 0)
+				{
+					scene.RunDays(1);
+				}
+				balance = BuildingTests.Balance(Player.localPlayer);
+				EconomyTests.Click(EconomyTests.RegionTab(region), "PurchasePermit");
+			}
 			Assert.Same(Player.localPlayer, permits.GetPermitOwner(region));
 			Assert.Equal(balance - permits.GetPermitCost(region), BuildingTests.Balance(Player.localPlayer));
 		}
