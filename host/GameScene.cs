@@ -100,6 +100,7 @@ namespace BelnoTor.Host
 			AiUi.Build();
 			TutorialUi.Build(scene.managers, scene.speedControlsUi);
 			CampaignUi.Build(scene.managers);
+			SettlementsUi.Build();
 			SceneLoading.Opened(scene);
 			return scene;
 		}
