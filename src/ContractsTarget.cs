@@ -5,6 +5,7 @@ namespace BelnoTor
 	/// puts into its storage fills that actor's contracts for it, and the products they take are
 	/// handed over.
 	/// </summary>
+	[SavegameEntityComponent]
 	public class ContractsTarget : BuildingBehaviour
 	{
 		private void Awake()

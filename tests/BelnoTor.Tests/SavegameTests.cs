@@ -101,7 +101,7 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void ASavedGameLoadsBackAsItWasAndRunsOn()
 		{
-			GameScene scene = ReadyGame(0);
+			GameScene scene = ReadyGame(1);
 			Building hq = BuildingTests.PlaceHeadquarters();
 			BuildingTests.RunCommand("Gatherers");
 			BuildingTests.Entry("Harvester").Invoke();
@@ -112,6 +112,13 @@ namespace BelnoTor.Tests
 			PermitManager permits = ManagerBehaviour<PermitManager>.instance;
 			Region auctioned = RegionManager.instance.regions.First(r => permits.GetPermitOwner(r) == null);
 			permits.AuctionPermit(Player.localPlayer, auctioned, permits.fullPermit);
+			Auction auction = ManagerBehaviour<AuctionsManager>.instance.currentAuction;
+			for (int frame = 0; frame < 10000 && auction.bids.count < 2; frame++)
+			{
+				EngineLoop.RunFrame();
+			}
+
+			Assert.Equal(2, auction.bids.count);
 			string path = Quicksave();
 			string before = Snapshot(scene);
 
@@ -125,7 +132,7 @@ namespace BelnoTor.Tests
 			GameDate date = ManagerBehaviour<TimeManager>.instance.today;
 			loaded.RunDays(2);
 			Assert.Equal(date.AddDays(2), ManagerBehaviour<TimeManager>.instance.today);
-			Auction auction = ManagerBehaviour<AuctionsManager>.instance.currentAuction;
+			auction = ManagerBehaviour<AuctionsManager>.instance.currentAuction;
 			while (ManagerBehaviour<AuctionsManager>.instance.currentAuction != null)
 			{
 				loaded.RunDays(1);
