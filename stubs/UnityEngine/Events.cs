@@ -1,6 +1,8 @@
-// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvents whose runtime listeners really are called.
+// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvents whose persistent calls (target and method name,
+// kept in prefabs and copied by Instantiate) and runtime listeners really are called.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -10,10 +12,39 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
-	/// <summary>Listeners in the order added; an Invoke calls those present when it starts.</summary>
+	/// <summary>A call set on the event in a prefab: the named method of the target, taking no argument or the event's first.</summary>
+	[Serializable]
+	public class PersistentCall
+	{
+		/// <summary>A component, or a GameObject whose behaviours that have the method are called.</summary>
+		public Object target;
+
+		public string methodName;
+
+		internal void Invoke(object argument)
+		{
+			if (!target)
+				return;
+			if (target is GameObject gameObject)
+			{
+				gameObject.SendMessage(methodName, argument, SendMessageOptions.RequireReceiver);
+				return;
+			}
+			MethodInfo method = Messages.Find(target.GetType(), methodName, argument);
+			if (method == null)
+				Debug.LogError("No method " + methodName + " on " + target.name + " for a persistent call.");
+			else
+				Messages.Invoke(target, method, method.GetParameters().Length == 0 ? new object[0] : new[] { argument });
+		}
+	}
+
+	/// <summary>Persistent calls, then runtime listeners in the order added; an Invoke calls those present when it starts.</summary>
 	[Serializable]
 	public abstract class UnityEventBase
 	{
+		[SerializeField]
+		private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
 		private readonly List<Delegate> listeners = new List<Delegate>();
 
 		protected void AddDelegate(Delegate call)
@@ -29,7 +60,14 @@ namespace UnityEngine.Events
 				listeners.RemoveAt(index);
 		}
 
-		protected Delegate[] Snapshot() => listeners.ToArray();
+		/// <summary>Calls the persistent calls and returns the runtime listeners present now, which the caller then calls.</summary>
+		protected Delegate[] Snapshot(object argument = null)
+		{
+			Delegate[] present = listeners.ToArray();
+			foreach (PersistentCall call in m_PersistentCalls.ToArray())
+				call.Invoke(argument);
+			return present;
+		}
 
 		public void RemoveAllListeners() => listeners.Clear();
 	}
@@ -53,7 +91,7 @@ namespace UnityEngine.Events
 
 		public void Invoke(T0 arg0)
 		{
-			foreach (Delegate d in Snapshot())
+			foreach (Delegate d in Snapshot(arg0))
 				((UnityAction<T0>)d)(arg0);
 		}
 	}

@@ -129,12 +129,14 @@ namespace BelnoTor.Tests
 			Assert.Same(hq.GetComponent<Headquarters>().loansBuildingPanelModule, tab);
 			LoansPanelUIViewModel loans = panel.SelectModule(tab).GetComponent<LoansPanelUIViewModel>();
 			double before = balance;
+			Click(loans, "SettlementLoans");
 			loans.BeginTakeLoan(loans.availableSettlementLoans[0]);
 			float amount = loans.selectedLoan.selectedAmount;
-			loans.ConfirmTakeLoan();
+			Click(loans, "Confirm");
 
 			Assert.Equal(before + amount, balance);
 			Assert.Single(loans.loans);
+			Assert.False(loans.settlementLoansPanelVisible);
 			Building rivalHq = RivalCompany(scene, ManagerBehaviour<AiPlayerManager>.instance.aiPlayers[0])[0];
 			Assert.Empty(ClickedPanel(rivalHq).modules);
 		}
