@@ -6,7 +6,7 @@ namespace BelnoTor.Host
 	/// <summary>
 	/// The settlements' part of the game scene: the construction bar's headquarters entry
 	/// (data/Settlements/HQConstructionBar), whose button starts placing the local player's
-	/// headquarters as the scene's button event does.
+	/// headquarters as the scene's button event does, and the button that relocates it.
 	/// </summary>
 	public static class SettlementsUi
 	{
@@ -23,6 +23,9 @@ namespace BelnoTor.Host
 			var button = new GameObject("BuildHeadquarters").AddComponent<Button>();
 			button.transform.SetParent(bar.transform, false);
 			button.onClick.AddListener(bar.StartBuildMode);
+			var relocate = new GameObject("RelocateHeadquarters").AddComponent<Button>();
+			relocate.transform.SetParent(bar.transform, false);
+			relocate.onClick.AddListener(() => Player.localPlayer.hqRelocation.RelocateHq());
 		}
 	}
 }
