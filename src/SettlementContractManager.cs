@@ -121,7 +121,9 @@ namespace BelnoTor
 
 		/// <summary>
 		/// Drops an offer that lapsed, was deprecated elsewhere or reached its due date, and offers a
-		/// new one when none stands, unless the campaign holds contracts back.
+		/// new one when none stands, unless the campaign holds contracts back or an auction runs or
+		/// waits (the towns' offers would otherwise keep the queue full ahead of the players' permit
+		/// auctions).
 		/// </summary>
 		private void DayEnd(GameDate date)
 		{
@@ -129,7 +131,8 @@ namespace BelnoTor
 			{
 				RejectContract();
 			}
-			if (!hasContract && !settlement.isDead && !ManagerBehaviour<Campaign.CampaignController>.instance.contractsRestricted)
+			AuctionsManager auctions = ManagerBehaviour<AuctionsManager>.instance;
+			if (!hasContract && !settlement.isDead && !ManagerBehaviour<Campaign.CampaignController>.instance.contractsRestricted && auctions.currentAuction == null && auctions.auctionQueue.Count == 0)
 			{
 				OfferNewContract(OfferContractOptions.None);
 			}

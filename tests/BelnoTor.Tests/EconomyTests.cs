@@ -211,10 +211,23 @@ namespace BelnoTor.Tests
 		}
 
 		/// <summary>Puts the region's permit up for auction from the region tab and bids whenever outbid until it ends.</summary>
+		/// <summary>Runs frames until the region's permit auction is the current one: a town's contract auction may be running before it.</summary>
+		internal static Auction RunUntilPermitAuction(Region region)
+		{
+			AuctionsManager auctions = ManagerBehaviour<AuctionsManager>.instance;
+			for (int frame = 0; frame < 200000 && !(auctions.currentAuction?.reward is AssetsAuctionReward reward && reward.regions.Contains(region)); frame++)
+			{
+				EngineLoop.RunFrame();
+			}
+
+			return auctions.currentAuction;
+		}
+
 		private static void WinPermitAuction(Region region)
 		{
 			AuctionUIPanel auctions = ManagerBehaviour<AuctionUIPanel>.instance;
 			Click(RegionTab(region), "AuctionPermit");
+			RunUntilPermitAuction(region);
 			for (int frame = 0; frame < 200000 && ManagerBehaviour<AuctionsManager>.instance.currentAuction != null; frame++)
 			{
 				if (!auctions.isHighest && auctions.canBid)

@@ -112,7 +112,7 @@ namespace BelnoTor.Tests
 			PermitManager permits = ManagerBehaviour<PermitManager>.instance;
 			Region auctioned = RegionManager.instance.regions.First(r => permits.GetPermitOwner(r) == null);
 			permits.AuctionPermit(Player.localPlayer, auctioned, permits.fullPermit);
-			Auction auction = ManagerBehaviour<AuctionsManager>.instance.currentAuction;
+			Auction auction = EconomyTests.RunUntilPermitAuction(auctioned);
 			for (int frame = 0; frame < 10000 && auction.bids.count < 2; frame++)
 			{
 				EngineLoop.RunFrame();
