@@ -11,9 +11,9 @@ namespace BelnoTor.Tests
 	{
 		private static AiPlayerManager manager => ManagerBehaviour<AiPlayerManager>.instance;
 
-		private static GameScene ReadyGame(int aiCount = 2)
+		private static GameScene ReadyGame(int aiCount = 2, int seed = 7)
 		{
-			GameScene scene = GameSceneFixture.NewGame(7, 64, null, aiCount);
+			GameScene scene = GameSceneFixture.NewGame(seed, 64, null, aiCount);
 			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
 			return scene;
 		}
@@ -48,7 +48,8 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void EachRivalBuildsTheChainForWhatItsTownsMarketSellsAndEarnsFromItsSales()
 		{
-			GameScene scene = ReadyGame();
+			// In seed 1 each rival's town leaves room for its chain.
+			GameScene scene = ReadyGame(2, 1);
 			Assert.True(AiUi.PlaceLocalHeadquarters());
 			scene.RunDays(3);
 			GameDate start = ManagerBehaviour<TimeManager>.instance.today;
@@ -87,8 +88,11 @@ namespace BelnoTor.Tests
 			PermitManager permits = PermitManager.instance;
 
 			// The player opens a permit auction in the region tab; the rival's auctions agent outbids it.
-			Region region = RegionManager.instance.regions.First(r => permits.GetPermitOwner(r) == null && Object.FindObjectsOfType<Building>().Any(b => b.region == r));
+			// A rival refuses to sell a region while it handles a contract there: a town offering none comes first.
+			Region region = RegionManager.instance.regions.Where(r => permits.GetPermitOwner(r) == null && Object.FindObjectsOfType<Building>().Any(b => b.region == r))
+				.OrderBy(r => r.settlement?.buildings.contractTarget != null).First();
 			EconomyTests.Click(EconomyTests.RegionTab(region), "AuctionPermit");
+			EconomyTests.RunUntilPermitAuction(region);
 			while (ManagerBehaviour<AuctionsManager>.instance.currentAuction != null)
 			{
 				scene.RunDays(1);
@@ -104,7 +108,7 @@ namespace BelnoTor.Tests
 			double balance = 0;
 			for (int offer = 0; offer < 5 && permits.GetPermitOwner(region) == rival; offer++)
 			{
-				while (region.permitPurchaseCooldown > 0)
+				while (region.permitPurchaseCooldown > 0 || rival.contracts.activeContracts.Any(c => c.target.building.region == region))
 				{
 					scene.RunDays(1);
 				}

@@ -47,11 +47,32 @@ namespace BelnoTor.Tests
 
 		private static int Moved(int target, Vector3 relative) => Tile.GetIndex(Tile.GetPosition(target) + relative);
 
+		/// <summary>Whether the tiles from <paramref name="across"/> left to right of the tile, <paramref name="below"/> under it and <paramref name="above"/> over it can be built on and lie in its region.</summary>
+		private static bool FreeAround(int tile, int across, int below, int above)
+		{
+			Int2 at = Tile.GetCoordinates(tile);
+			Region region = RegionManager.instance.GetRegionByTile(tile);
+			for (int dy = -below; dy <= above; dy++)
+			{
+				for (int dx = -across; dx <= across; dx++)
+				{
+					int t = Tile.GetIndex(at.x + dx, at.y + dy);
+					if (ManagerBehaviour<World>.instance.block.IsBlocked(t, BlockReason.CantBuild) || RegionManager.instance.GetRegionByTile(t) != region)
+					{
+						return false;
+					}
+				}
+			}
+
+			return true;
+		}
+
 		[Fact]
 		public void ASelectionSavedAsABlueprintIsPlacedElsewhereValidatedPaidAndBuilt()
 		{
 			Building hq = NetworksTests.GameWithHeadquarters();
-			int middle = BuildingTests.FreeTile(4, r => r == hq.region, t => ProductionTests.ByTrees(t + 2 * World.Size));
+			// A site clear of the town's buildings for the selection below: the road's row and the harvester's rows over it.
+			int middle = BuildingTests.FreeTile(2, r => r == hq.region, t => FreeAround(t, 4, 1, 3) && ProductionTests.ByTrees(t + 2 * World.Size));
 			NetworksTests.NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
 			NetworksTests.Drag(middle - 3, middle + 3);
 			double beforeHarvester = BuildingTests.Balance(Player.localPlayer);

@@ -73,13 +73,14 @@ namespace BelnoTor.Tests
 			GameScene scene = NewGame();
 			Region region = PlaceHeadquarters().region;
 
-			int bare = Place("Gatherers", "Harvester", region, t => !TreesWithin(t, 6));
+			int bare = Place("Gatherers", "Harvester", region, t => !TreesWithin(t, 5));
 			Assert.Null(At(bare));
 			Assert.Contains("NO TREES WITHIN RANGE", Tooltip);
 
 			int site = FreeTile(2, r => r == region, t => ByTrees(t));
 			ClickAt(site);
 			Building harvester = At(site);
+			Assert.NotNull(harvester);
 			Assert.NotNull(harvester);
 			scene.RunDays(2);
 			Assert.Null(harvester.harvester.node);
@@ -278,7 +279,26 @@ namespace BelnoTor.Tests
 			Building warehouse = At(middle + 2 * World.Size);
 			Assert.NotNull(warehouse);
 
-			Building harvester = At(Place("Gatherers", "Harvester", region, t => ByTrees(t) && warehouse.GetComponent<Warehouse>().IsWithinRange(t)));
+			// The trees on a harvester site by trees within the warehouse's radius are cleared (a town takes the clear land).
+			RunCommand("Gatherers");
+			Entry("Harvester").Invoke();
+			// Trees off the site (beyond 2.9 tiles) stay within the harvester's radius of 4.
+			System.Func<int, bool> treesBesideSite = t => Enumerable.Range(-4, 9).Any(dy => Enumerable.Range(-4, 9).Any(dx =>
+				Tile.Distance(t + dx + dy * World.Size, t) is float d && d > 2.9f && d <= 4 && ResourceNode.All.Get(t + dx + dy * World.Size) is ResourceNode n && n.prefab == Tree && !n.reserved));
+			int site = FreeTile(2, r => r == region, t => treesBesideSite(t) && warehouse.GetComponent<Warehouse>().IsWithinRange(t), BlockReason.CantBuild & ~BlockReason.ResourceNode);
+			for (int dy = -2; dy <= 2; dy++)
+			{
+				for (int dx = -2; dx <= 2; dx++)
+				{
+					if (ResourceNode.All.Get(site + dx + dy * World.Size) is ResourceNode node)
+					{
+						ResourceNode.Remove(node);
+					}
+				}
+			}
+			ClickAt(site);
+			Building harvester = At(site);
+			Assert.NotNull(harvester);
 			Research("Wood");
 			scene.RunDays(3);
 			ProductStorageUIView storage = Panel<ProductStorageUIView>(harvester);

@@ -1,3 +1,4 @@
+using System.Linq;
 using BelnoTor.Host;
 using UnityEngine;
 using Xunit;
@@ -7,6 +8,116 @@ namespace BelnoTor.Tests
 	[Collection("Engine")]
 	public class SettlementTests
 	{
+		private static Fixture NewGame()
+		{
+			GameScene scene = GameSceneFixture.NewGame(7, 64);
+			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
+			// The towns' initial buildings are placed one at a time, over frames.
+			while (ManagerBehaviour<SettlementManager>.instance.settlements.Any(s => s.buildingQueue.pendingRequestCount > 0))
+			{
+				EngineLoop.RunFrame();
+			}
+			scene.RunDays(1);
+			return new Fixture(scene);
+		}
+
+		private class Fixture
+		{
+			public readonly GameScene scene;
+			public readonly Settlement[] towns;
+
+			public Fixture(GameScene scene)
+			{
+				this.scene = scene;
+				// The settlements whose town was laid out (a region centred on the map's edge has no room).
+				towns = ManagerBehaviour<SettlementManager>.instance.settlements.Cast<Settlement>().Where(s => s.buildings.houses.Count > 0).ToArray();
+				Assert.True(towns.Length >= 2);
+			}
+
+			/// <summary>Sells fish to the town's market each day, as the player's trucks would.</summary>
+			public void RunDaysSupplying(Settlement town, int days, int fishPerDay)
+			{
+				ProductDefinition fish = Resources.Load<ProductDefinition>("Products/Fish");
+				for (int day = 0; day < days; day++)
+				{
+					foreach (Shop shop in town.buildings.shops)
+					{
+						shop.storage.Put(fish, fishPerDay, Player.localPlayer);
+					}
+					scene.RunDays(1);
+				}
+			}
+		}
+
+		private static int LivingHouses(Settlement town)
+		{
+			return town.buildings.houses.Count(house => !house.isDead);
+		}
+
+		[Fact]
+		public void AtWorldGenerationEachSettlementLaysOutItsTownCentreStreetsAndHouses()
+		{
+			Fixture game = NewGame();
+
+			foreach (Settlement town in game.towns)
+			{
+				Assert.NotNull(town.region.regionalBuilding.GetComponent<TownCenter>());
+				Assert.True(town.buildings.contractTarget);
+				Assert.NotEmpty(town.buildings.shops);
+				foreach (ResidentialBuilding house in town.buildings.houses)
+				{
+					Assert.True(town.IsWithinUrbanArea(house.building.tile));
+					var ring = new System.Collections.Generic.List<int>();
+					house.building.topology.GetPathAroundBuilding(house.building.tile, house.building.rotation, ring, PathHelper.MakePathOptions.INCLUDE_CORNERS);
+					Assert.Contains(ring, tile => ConnectivityNetworks.Road.At(tile));
+				}
+			}
+		}
+
+		[Fact]
+		public void ASuppliedSettlementGrowsAndBuildsHousesAndAnUnsuppliedOneDoesNot()
+		{
+			Fixture game = NewGame();
+			Settlement supplied = game.towns[0], unsupplied = game.towns[1];
+			int suppliedPopulation = supplied.population, suppliedHouses = supplied.buildings.houses.Count;
+			int unsuppliedPopulation = unsupplied.population;
+
+			game.RunDaysSupplying(supplied, 8, 30);
+
+			Assert.True(supplied.population > suppliedPopulation);
+			Assert.True(supplied.buildings.houses.Count > suppliedHouses);
+			Assert.True(supplied.growth.IsGrowing());
+			Assert.True(unsupplied.population <= unsuppliedPopulation);
+			Assert.False(unsupplied.growth.IsGrowing());
+		}
+
+		[Fact]
+		public void AnUnsuppliedSettlementLosesHousesAndAtLastDies()
+		{
+			Fixture game = NewGame();
+			Settlement town = game.towns[0];
+			SettlementNeeds needs = town.GetComponent<SettlementNeeds>();
+			// A new game's towns decline slowly (a house each 180 unsupplied days); this town declines sooner, timed by its own setting.
+			needs.daysUnsuppliedBeforeDecline = 10;
+			int houses = LivingHouses(town);
+			while (LivingHouses(town) == houses)
+			{
+				game.scene.RunDays(1);
+			}
+
+			houses = LivingHouses(town);
+			game.scene.RunDays(needs.daysUnsuppliedBeforeDecline - 1);
+			Assert.Equal(houses, LivingHouses(town));
+			game.scene.RunDays(1);
+			Assert.Equal(houses - 1, LivingHouses(town));
+			Assert.False(town.isDead);
+
+			game.scene.RunDays(needs.daysUnsuppliedBeforeDecline * (houses + 1));
+			Assert.Equal(0, town.population);
+			Assert.True(town.isDead);
+			Assert.Equal("Ruins", town.region.regionalBuilding.prefab.buildingName);
+		}
+
 		[Fact]
 		public void TheHeadquartersEntryOfTheConstructionBarPlacesTheLocalPlayersHeadquarters()
 		{
