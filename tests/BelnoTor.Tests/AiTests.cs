@@ -88,14 +88,18 @@ namespace BelnoTor.Tests
 			PermitManager permits = PermitManager.instance;
 
 			// The player opens a permit auction in the region tab; the rival's auctions agent outbids it.
-			// A rival refuses to sell a region while it handles a contract there: a town offering none comes first.
+			// A rival refuses to sell a region while it handles a contract there: a town whose contract the
+			// rival neither holds nor can win before the permit's auction ends comes first (no town offers
+			// while an auction waits).
+			AuctionsManager auctions = ManagerBehaviour<AuctionsManager>.instance;
 			Region region = RegionManager.instance.regions.Where(r => permits.GetPermitOwner(r) == null && Object.FindObjectsOfType<Building>().Any(b => b.region == r))
-				.OrderBy(r => r.settlement?.buildings.contractTarget != null).First();
+				.OrderBy(r => rival.contracts.activeContracts.Any(c => c.target.building.region == r)
+					|| auctions.auctionQueue.Append(auctions.currentAuction).Any(a => (a?.reward as ContractAuctionReward)?.contract.target.building.region == r)).First();
 			EconomyTests.Click(EconomyTests.RegionTab(region), "AuctionPermit");
-			EconomyTests.RunUntilPermitAuction(region);
-			while (ManagerBehaviour<AuctionsManager>.instance.currentAuction != null)
+			Auction auction = EconomyTests.RunUntilPermitAuction(region);
+			while (auctions.currentAuction == auction)
 			{
-				scene.RunDays(1);
+				EngineLoop.RunFrame();
 			}
 			Assert.Same(rival, permits.GetPermitOwner(region));
 
