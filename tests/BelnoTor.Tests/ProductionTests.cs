@@ -192,21 +192,31 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
-		public void TheFactorysPanelSendsItsPlanksDailyToTheBuildingClickedNext()
+		public void TheFactorysPanelSendsItsPlanksToATownsMarketWhichBuysThemAndPaysThePlayer()
 		{
 			Chain chain = PlaceChain();
 			Research("Planks");
 			chain.scene.RunDays(12);
 			ProductDefinition planks = Product("Planks");
-			Assert.True(chain.factory.storage.Count(planks) > 0);
+			int made = chain.factory.storage.Count(planks);
+			Assert.True(made > 0);
+			Shop market = ManagerBehaviour<SettlementManager>.instance.settlements.SelectMany(town => town.buildings.shops).First(shop => shop.sold.Contains(planks));
+
+			TimeManager time = ManagerBehaviour<TimeManager>.instance;
+			GameDate from = time.today;
 
 			// The storage's send picks a destination: the building clicked next.
 			Panel<ProductStorageUIView>(chain.factory).BeginSelectingDestinationForProduct(planks);
-			ClickAt(chain.depot.tile);
-			Assert.Same(chain.depot.logistics, chain.factory.manualDestinations.slots.Single().destination);
+			ClickAt(market.building.tile);
+			Assert.Same(market.building.logistics, chain.factory.manualDestinations.slots.Single().destination);
+
 			chain.scene.RunDays(1);
-			Assert.Equal(0, chain.factory.storage.Count(planks));
-			Assert.True(chain.depot.storage.Count(planks) > 0);
+			int sold = market.GetSoldCount(Player.localPlayer, planks, from, time.today);
+			Assert.True(sold >= made);
+			MoneyBillCategory trade = ManagerBehaviour<MoneyManager>.instance.productTradeCategory;
+			double income = Player.localPlayer.money.GetIncome(from, time.today, trade);
+			Assert.True(income > 0);
+			Assert.Equal(market.GetSalesFigures(Player.localPlayer, planks, from, time.today), income);
 		}
 
 		[Fact]
