@@ -191,25 +191,82 @@ namespace BelnoTor.Tests
 			Assert.Equal("Lumber Boom", played.scenarioParameters.permanentEvents.Single().data.eventName);
 		}
 
-		[Fact]
-		public void TheGameEndsInFailureOnlyOnceEverySettlementHasDied()
+		/// <summary>The host's start through the new game screen (a career game, which ends), run until the towns are laid out.</summary>
+		private static GameScene PlainStart()
 		{
-			GameScene scene = GameSceneFixture.BuildScene();
-			WorldParameters world = scene.CreateWorldParameters(7, 64, 0);
-			world.endGame = true;
-			scene.StartNewGame(world, GameScene.LoadDifficulty("Normal"));
+			string noMods = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "belnotor-no-mods");
+			System.IO.Directory.CreateDirectory(noMods);
+			GameSceneFixture.StartEngine(noMods);
+			GameScene scene = NewGameUi.StartNewGame(7, 64, 0, "Normal", out string error);
+			Assert.True(scene != null, error);
 			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
-			SettlementBase[] settlements = ManagerBehaviour<SettlementManager>.instance.settlements.ToArray();
-			foreach (SettlementBase settlement in settlements.Skip(1))
+			for (int frame = 0; frame < 2000 && ManagerBehaviour<SettlementManager>.instance.settlements.Any(s => s.buildingQueue.pendingRequestCount > 0); frame++)
 			{
-				settlement.isDead = true;
+				EngineLoop.RunFrame();
 			}
 
-			scene.RunDays(1);
-			Assert.False(ManagerBehaviour<EndGameManager>.instance.gameEnded, string.Join("\n", scene.log.Where(l => !l.StartsWith("Log"))));
-			settlements[0].isDead = true;
-			scene.RunDays(1);
+			return scene;
+		}
+
+		/// <summary>Runs frames until the end-game manager has checked its conditions again (it checks each second of real time).</summary>
+		private static void RunUntilChecked()
+		{
+			EngineLoop.RunFrames(Mathf.CeilToInt((ManagerBehaviour<EndGameManager>.instance.updateInterval + 1) / Time.unscaledDeltaTime));
+		}
+
+		[Fact]
+		public void SellingTheConditionsAmountOfItsProductToATownsShopEndsTheGameInSuccess()
+		{
+			PlainStart();
+			BuildingTests.PlaceHeadquarters();
+			ProductSoldEndGameCondition condition = GameData.instance.GetAsset<ProductSoldEndGameCondition>("ProductSold");
+			Shop shop = ManagerBehaviour<SettlementManager>.instance.settlements.SelectMany(s => s.buildings.shops).First(s => s.sold.Contains(condition.product));
+			shop.storage.Put(condition.product, condition.amount - 1, Player.localPlayer);
+			RunUntilChecked();
+			Assert.False(ManagerBehaviour<EndGameManager>.instance.gameEnded);
+
+			shop.storage.Put(condition.product, 1, Player.localPlayer);
+			RunUntilChecked();
 			Assert.True(ManagerBehaviour<EndGameManager>.instance.gameEnded);
+			EndGameUI panel = Object.FindObjectOfType<EndGameUI>();
+			Assert.True(panel.gameObject.activeSelf);
+			Assert.False(panel.isFailure);
+			Assert.Equal("Fish for the nation", panel.title);
+			Assert.Equal("You sold 50 Fish in a month.", panel.description);
+		}
+
+		/// <summary>Runs frames until done or the days have passed (not RunDays: the end popup pauses the game once it shows).</summary>
+		private static void RunFramesUntil(System.Func<bool> done, int days)
+		{
+			GameDate until = ManagerBehaviour<TimeManager>.instance.today.AddDays(days);
+			while (!done() && ManagerBehaviour<TimeManager>.instance.today < until)
+			{
+				EngineLoop.RunFrame();
+			}
+		}
+
+		[Fact]
+		public void WhenTheLastTownHasDiedOutTheGameEndsInFailure()
+		{
+			PlainStart();
+			SettlementBase[] settlements = ManagerBehaviour<SettlementManager>.instance.settlements.ToArray();
+			SettlementBase last = settlements.First(s => s.buildings.houses.Count > 1);
+			// Every other town declines a house a day unsupplied (a new game's towns wait 180 days).
+			foreach (SettlementBase settlement in settlements.Where(s => s != last))
+			{
+				settlement.GetComponent<SettlementNeeds>().daysUnsuppliedBeforeDecline = 1;
+			}
+
+			EndGameManager endGame = ManagerBehaviour<EndGameManager>.instance;
+			RunFramesUntil(() => settlements.All(s => s == last || s.isDead), 30);
+			RunUntilChecked();
+			Assert.True(settlements.All(s => s == last || s.isDead));
+			Assert.False(endGame.gameEnded);
+
+			last.GetComponent<SettlementNeeds>().daysUnsuppliedBeforeDecline = 1;
+			RunFramesUntil(() => endGame.gameEnded, 30);
+			Assert.True(last.isDead);
+			Assert.True(endGame.gameEnded);
 			EndGameUI panel = Object.FindObjectOfType<EndGameUI>();
 			Assert.True(panel.isFailure);
 			Assert.Equal("Ghost towns", panel.title);
