@@ -100,7 +100,7 @@ namespace BelnoTor.Host
 			dialog.option2Text = dialog.option2Button.gameObject.AddComponent<TextMeshProUGUI>();
 			menu.dialog = dialog;
 			NewGameUi.Build(root, menu, gameModes);
-			ScenarioUi.BuildLoadScreen(root, dialog);
+			ScenarioUi.BuildMenuScreens(root, menu, gameModes);
 			root.SetActive(true);
 		}
 

@@ -29,21 +29,32 @@ namespace BelnoTor.Host
 			modules.modules.Add(modules.defaultModule);
 			modules.SetModule(modules.defaultModule);
 
+			BuildScreen(root, menu, gameModes, "NewGame", MainMenu.ViewId.NEW_GAME, DifficultyScreenViewModel.GameMode.CAREER);
+			// From the main menu on, the host builds the scenes that the game asks for.
+			SceneManager.sceneBuilder = SceneLoading.Load;
+			SceneLoading.Scenes["MainMenu"] = () => CachedManagerBehaviour<MainMenu>.instance.NavigateTo(MainMenu.ViewId.GAME_MODES);
+		}
+
+		/// <summary>
+		/// A new game screen in that game mode, a menu view with its buttons, and the game modes
+		/// screen's button of the same name that opens it.
+		/// </summary>
+		public static GameObject BuildScreen(GameObject root, MainMenu menu, GameObject gameModes, string name, MainMenu.ViewId id, DifficultyScreenViewModel.GameMode mode)
+		{
 			GameObject screen = UnityEngine.Object.Instantiate(Resources.Load<GameObject>(ScreenPath), root.transform);
-			screen.name = "NewGame";
+			screen.name = name;
 			screen.SetActive(false);
 			DifficultyScreenViewModel viewModel = screen.GetComponent<DifficultyScreenViewModel>();
 			viewModel.dialog = menu.dialog;
+			viewModel.gameMode = mode;
 			WorldOptionsUI options = screen.GetComponent<WorldOptionsUI>();
 			ModLoading.AddButton(screen, "Play").onClick.AddListener(viewModel.Play);
 			ModLoading.AddButton(screen, "Next").onClick.AddListener(options.NextCategory);
 			ModLoading.AddButton(screen, "Previous").onClick.AddListener(options.PreviousCategory);
 			ModLoading.AddButton(screen, "Back").onClick.AddListener(() => menu.NavigateTo(MainMenu.ViewId.GAME_MODES));
-			ModLoading.AddButton(gameModes, "NewGame").onClick.AddListener(() => menu.NavigateTo(MainMenu.ViewId.NEW_GAME));
-			menu.views.Add(new MainMenu.View { id = MainMenu.ViewId.NEW_GAME, root = screen });
-			// From the main menu on, the host builds the scenes that the game asks for.
-			SceneManager.sceneBuilder = SceneLoading.Load;
-			SceneLoading.Scenes["MainMenu"] = () => CachedManagerBehaviour<MainMenu>.instance.NavigateTo(MainMenu.ViewId.GAME_MODES);
+			ModLoading.AddButton(gameModes, name).onClick.AddListener(() => menu.NavigateTo(id));
+			menu.views.Add(new MainMenu.View { id = id, root = screen });
+			return screen;
 		}
 
 		/// <summary>

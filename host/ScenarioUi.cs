@@ -54,17 +54,23 @@ namespace BelnoTor.Host
 		}
 
 		/// <summary>
-		/// The main menu's scenario load screen (data/Scenarios/LoadScreen), closed until the player
-		/// opens it; it lists the scenarios of the game data when it opens.
+		/// The main menu's scenario screens, each opened by the game modes screen's button of its
+		/// name: the new game screen in the scenario-create mode (its world is made in the scenario
+		/// editor), and the scenario load screen (data/Scenarios/LoadScreen), which lists the
+		/// scenarios of the game data when it opens.
 		/// </summary>
-		public static ScenarioLoadUIViewModel BuildLoadScreen(GameObject menu, EasyDialog dialog)
+		public static ScenarioLoadUIViewModel BuildMenuScreens(GameObject menuRoot, MainMenu menu, GameObject gameModes)
 		{
+			NewGameUi.BuildScreen(menuRoot, menu, gameModes, "NewScenario", MainMenu.ViewId.NEW_SCENARIO, DifficultyScreenViewModel.GameMode.SCENARIO_CREATE);
 			GameObject screen = new GameObject("ScenarioLoad");
 			screen.SetActive(false);
-			screen.transform.SetParent(menu.transform, false);
+			screen.transform.SetParent(menuRoot.transform, false);
+			ModLoading.AddButton(screen, "Back").onClick.AddListener(() => menu.NavigateTo(MainMenu.ViewId.GAME_MODES));
+			ModLoading.AddButton(gameModes, "Scenarios").onClick.AddListener(() => menu.NavigateTo(MainMenu.ViewId.SCENARIOS));
+			menu.views.Add(new MainMenu.View { id = MainMenu.ViewId.SCENARIOS, root = screen });
 			ScenarioLoadUIViewModel load = Object.Instantiate(Resources.Load<ScenarioLoadUIViewModel>("Scenarios/LoadScreen"), screen.transform);
 			load.name = "ScenarioLoadScreen";
-			load.dialog = dialog;
+			load.dialog = menu.dialog;
 			load.scenarioTitle = new GameObject("Title").AddComponent<TMPro.TextMeshProUGUI>();
 			load.scenarioInfo = new GameObject("Info").AddComponent<TMPro.TextMeshProUGUI>();
 			load.scenarioTitle.transform.SetParent(load.transform, false);

@@ -81,7 +81,7 @@ namespace BelnoTor
             DumpSelectedOptionsToLog();
 
             // PrepareGame must receive everything before StartGame is called.
-            CachedManagerBehaviour<MainMenu>.instance.PrepareGame(CachedManagerBehaviour<GameModuleRepository>.instance.currentModule, parameters, difficulty, wgUserSpecification, otherOptions);
+            CachedManagerBehaviour<MainMenu>.instance.PrepareGame(CachedManagerBehaviour<GameModuleRepository>.instance.currentModule, parameters, difficulty, wgUserSpecification, otherOptions, gameMode == GameMode.SCENARIO_CREATE);
             
             CachedManagerBehaviour<MainMenu>.instance.StartGame();
         }

@@ -18,7 +18,9 @@ namespace BelnoTor
 		{
 			GAME_MODES,
 			MOD_MANAGER,
-			NEW_GAME
+			NEW_GAME,
+			NEW_SCENARIO,
+			SCENARIOS
 		}
 
 		[Serializable]
@@ -88,11 +90,12 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Stages a generated world from the chosen settings for the next StartGame.
+		/// Stages a generated world from the chosen settings for the next StartGame; with the scenario
+		/// editor enabled, the world is made to create a scenario in.
 		/// </summary>
-		public void PrepareGame(GameModule module, WorldParameters parameters, DifficultyParameters difficulty, WGUserSpecification wgUserSpecification, List<KeyValuePair<string, int>> otherOptions)
+		public void PrepareGame(GameModule module, WorldParameters parameters, DifficultyParameters difficulty, WGUserSpecification wgUserSpecification, List<KeyValuePair<string, int>> otherOptions, bool scenarioEditorEnabled = false)
 		{
-			WorldStartupParameters.Stage(new WorldStartupParameters.WorldSourceGenerate(module, parameters, difficulty, wgUserSpecification, otherOptions));
+			WorldStartupParameters.Stage(new WorldStartupParameters.WorldSourceGenerate(module, parameters, difficulty, wgUserSpecification, otherOptions, null, scenarioEditorEnabled));
 		}
 
 		/// <summary>

@@ -51,10 +51,12 @@ namespace BelnoTor
 			scenario.id = GetOptionValue<string>("scenarioId");
 			scenario.gameModule = CachedManagerBehaviour<GameModuleRepository>.instance.currentModule;
 			scenario.difficultyParameters = game.difficulty;
+			// The composition is the scenario's own (its content model names it); the model's world
+			// parameters hold none.
 			scenario.composition = world.composition;
 			scenario.worldParameters = new WorldParameters
 			{
-				composition = world.composition, lane = world.lane, regionSize = world.regionSize, size = world.size, aiCount = world.aiCount,
+				lane = world.lane, regionSize = world.regionSize, size = world.size, aiCount = world.aiCount,
 				settlementNames = world.settlementNames, aiNames = world.aiNames, regions = world.regions, endGame = world.endGame,
 				techTree = world.techTree, riverCount = world.riverCount,
 				seed = int.TryParse(GetOptionValue<string>("scenarioSeed"), out int seed) ? seed : Mathf.Abs(GetOptionValue<string>("scenarioSeed").GetHashCode())

@@ -25,6 +25,14 @@ namespace BelnoTor.Tests
 
 		private static ScenarioManager scenarios => ManagerBehaviour<ScenarioManager>.instance;
 
+		/// <summary>The main menu's screen that the game modes screen's button of that name opens.</summary>
+		private static GameObject OpenMenuScreen(string button)
+		{
+			MainMenu menu = CachedManagerBehaviour<MainMenu>.instance;
+			Click(menu.views.First(view => view.id == MainMenu.ViewId.GAME_MODES).root.transform, button);
+			return menu.views.Single(view => view.root.activeSelf).root;
+		}
+
 		/// <summary>The scenario started as the host's --scenario option starts it, run until the world is ready.</summary>
 		private static GameScene StartScenario(string id = "Lumberjack")
 		{
@@ -127,9 +135,7 @@ namespace BelnoTor.Tests
 			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(mod, "content", "Lumberjack-Broken.json")));
 
 			GameSceneFixture.BuildScene(mods);
-			GameObject screen = Object.FindObjectOfType<MainMenu>().transform.Find("ScenarioLoad").gameObject;
-			screen.SetActive(true);
-			ScenarioLoadUIViewModel load = screen.GetComponentInChildren<ScenarioLoadUIViewModel>();
+			ScenarioLoadUIViewModel load = OpenMenuScreen("Scenarios").GetComponentInChildren<ScenarioLoadUIViewModel>();
 			ScenarioLoadUIViewModel.ScenarionUIEntry[] entries = load.categories.SelectMany(c => c.scenarios).ToArray();
 			ScenarioLoadUIViewModel.ScenarionUIEntry broken = entries.Single(e => e.scenarioDefinition.id == "Broken");
 			load.SetSelectedScenario(broken);
@@ -153,9 +159,17 @@ namespace BelnoTor.Tests
 		public void TheOptionsChosenOnTheEditorsScreenAreExportedAsAScenarioThatIsPlayedAgain()
 		{
 			string mods = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "belnotor-scenarios-" + System.Guid.NewGuid().ToString("N"));
-			GameScene scene = GameSceneFixture.BuildScene(mods);
-			scene.StartNewGame(scene.CreateWorldParameters(7, 64, 1), GameScene.LoadDifficulty("Normal"));
-			Assert.True(scene.RunUntilWorldReady());
+			GameSceneFixture.StartEngine(mods);
+			GameObject create = OpenMenuScreen("NewScenario");
+			string error = null;
+			Assert.True(NewGameUi.Choose(create, "Map size", "64", ref error), error);
+			NewGameUi.Enter(create, "Seed", "7");
+			Click(create.transform, "Play");
+			Assert.True(SceneLoading.gameScene.RunUntilWorldReady());
+			// The world is made in the scenario editor: no rivals, and building and demolishing need no headquarters.
+			Assert.True(scenarios.isEditing);
+			Assert.Empty(ManagerBehaviour<AiPlayerManager>.instance.aiPlayers);
+			Assert.True(BuildingTests.Bar.commands.First(c => c.command.commandName == "Demolish").isEnabled);
 			Click(GameObject.Find("ScenarioUi").transform, "EditScenario");
 			ScenarioOptionsUI screen = Object.FindObjectOfType<ScenarioOptionsUI>();
 			NewGameUi.Enter(screen.gameObject, "Id", "Edited");
@@ -173,14 +187,13 @@ namespace BelnoTor.Tests
 			Click(screen, "Export");
 
 			GameSceneFixture.BuildScene(mods);
-			GameObject loadScreen = Object.FindObjectOfType<MainMenu>().transform.Find("ScenarioLoad").gameObject;
-			loadScreen.SetActive(true);
-			ScenarioLoadUIViewModel load = loadScreen.GetComponentInChildren<ScenarioLoadUIViewModel>();
+			ScenarioLoadUIViewModel load = OpenMenuScreen("Scenarios").GetComponentInChildren<ScenarioLoadUIViewModel>();
 			load.SetSelectedScenario(load.categories.SelectMany(c => c.scenarios).Single(e => e.scenarioDefinition.id == "Edited"));
 			Assert.True(load.canLoadSelectedScenario);
 			Click(load, "Load");
 			Assert.True(SceneLoading.gameScene.RunUntilWorldReady());
 			ScenarioDefinition played = scenarios.scenario;
+			Assert.False(scenarios.isEditing);
 			Assert.Equal(12345, ManagerBehaviour<GameParametersManager>.instance.world.seed);
 			Assert.Equal(2, scenarios.ObjectivesCount);
 			Assert.True(scenarios.IsObjectiveOptional(0));
