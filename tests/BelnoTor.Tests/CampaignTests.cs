@@ -211,5 +211,52 @@ namespace BelnoTor.Tests
 			keyboard.CheckCompleted(statistics);
 			Assert.True(keyboard.isCompleted);
 		}
+
+		[Fact]
+		public void ContractEventAndHarvesterObjectivesCountOnlyWhatTheyAskFor()
+		{
+			GameScene scene = ReadyGame(campaign: "Founder");
+			while (ManagerBehaviour<SettlementManager>.instance.settlements.Any(s => s.buildingQueue.pendingRequestCount > 0))
+			{
+				EngineLoop.RunFrame();
+			}
+
+			Campaign.CampaignStatistics statistics = ManagerBehaviour<Campaign.CampaignController>.instance.statistics;
+			SettlementBase town = ManagerBehaviour<SettlementManager>.instance.settlements.First(s => s.buildings.contractTarget);
+			IProductStorage depot = town.buildings.contractTarget.storage;
+			var contracts = ScriptableObject.CreateInstance<Campaign.Objectives.CampaignObjectiveCompleteDeliveryContract>();
+			// A growth contract delivered is no delivery contract.
+			town.advancement.StartAdvancement(Player.localPlayer);
+			AdvancementContract growth = town.advancement.contracts.Single();
+			depot.Put(growth.product, growth.amount, Player.localPlayer);
+			Assert.True(growth.completed);
+			contracts.CheckCompleted(statistics);
+			Assert.False(contracts.isCompleted);
+			ProductDefinition wood = Resources.Load<ProductDefinition>("Products/Wood");
+			Assert.True(town.contracts.OfferNewContract(wood));
+			Contract delivery = town.contracts.currentContract;
+			Player.localPlayer.contracts.AcceptContract(delivery);
+			depot.Put(wood, delivery.amount, Player.localPlayer);
+			contracts.CheckCompleted(statistics);
+			Assert.True(contracts.isCompleted);
+
+			var events = ScriptableObject.CreateInstance<Campaign.Objectives.CampaignObjectiveCompleteDynamicEvents>();
+			Assert.True(ManagerBehaviour<WorldEventManager>.instance.TriggerDynamicEvent("Invest in the Sciences", Player.localPlayer.worldEvents));
+			events.CheckCompleted(statistics);
+			Assert.False(events.isCompleted);
+			Player.localPlayer.techTree.UnlockChain(Resources.Load<TechTreeUnlock>("TechTree/Planks"));
+			scene.RunDays(1);
+			events.CheckCompleted(statistics);
+			Assert.True(events.isCompleted);
+
+			// No owner asked for: met; the player's headquarters has no harvester modules.
+			var harvesters = ScriptableObject.CreateInstance<Campaign.Objectives.CampaignObjectiveHaveSupplyingHarvesters>();
+			harvesters.CheckCompleted(statistics);
+			Assert.True(harvesters.isCompleted);
+			harvesters.ownerBuilding = BuildingTests.PlaceHeadquarters().prefab;
+			harvesters.CheckCompleted(statistics);
+			Assert.False(harvesters.isCompleted);
+			Assert.Equal("0/1", harvesters.progressString);
+		}
 	}
 }
