@@ -20,7 +20,8 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Shows the overlay with the id, hiding the current one, unless the current one is locked.
+		/// Shows the overlay with the id, hiding the current one, unless the current one is locked, and
+		/// tells the game it showed.
 		/// </summary>
 		public void ShowOverlay(string uid)
 		{
@@ -35,6 +36,7 @@ namespace BelnoTor
 			}
 			this.currentOverlay = overlay;
 			overlay.gameObject.SetActive(true);
+			ManagerBehaviour<EventDispatcher>.instance.DispatchEvent(new MapOverlayShowedEvent(uid));
 		}
 
 		public void HideOverlay()

@@ -80,6 +80,8 @@ namespace BelnoTor.Tests
 			Assert.Contains(Step(2, "Found your headquarters."), scene.log);
 
 			BuildingTests.PlaceHeadquarters();
+			// The building mode showed the grid.
+			Assert.Contains("grid", ManagerBehaviour<Campaign.CampaignController>.instance.statistics.showedMapOverlays);
 			scene.RunDays(1);
 			Assert.Contains(Step(3, "Research wood and look at the gatherers."), scene.log);
 			Transform research = GameObject.Find("ProductionUi").transform.Find("ResearchPanel");
