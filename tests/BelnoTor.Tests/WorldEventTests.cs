@@ -122,16 +122,23 @@ namespace BelnoTor.Tests
 			Assert.True(manager.TriggerStaticEvent(EventWith(effects), agent, parameters));
 		}
 
-		[Fact]
-		public void EfficiencyAndRecipeDurationEffectsChangeTheSelectedBuildingsAndRecipesInTheEventsRegionOnly()
+		/// <summary>A new game with the local player's headquarters and a factory in its region, placed through the construction bar.</summary>
+		private static Building PlaceFactory(out GameScene scene)
 		{
-			GameScene scene = BuildingTests.NewGame();
+			scene = BuildingTests.NewGame();
 			Region region = BuildingTests.PlaceHeadquarters().region;
 			BuildingTests.RunCommand("Factories");
 			BuildingTests.Entry("Factory").Invoke();
 			int tile = BuildingTests.FreeTile(2, r => r == region);
 			BuildingTests.ClickAt(tile);
-			Building factory = ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
+			return ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
+		}
+
+		[Fact]
+		public void EfficiencyAndRecipeDurationEffectsChangeTheSelectedBuildingsAndRecipesInTheEventsRegionOnly()
+		{
+			Building factory = PlaceFactory(out GameScene scene);
+			Region region = factory.region;
 			BuildingEfficiency efficiency = factory.GetComponent<BuildingEfficiency>();
 			Player.localPlayer.techTree.UnlockChain(Resources.Load<TechTreeUnlock>("TechTree/Planks"));
 			var factories = new WorldEventBuildingFilter { fromBuildings = new[] { Resources.Load<Building>("Buildings/Factory") } };
@@ -154,6 +161,43 @@ namespace BelnoTor.Tests
 
 			agent.EndAllWithCondition(e => true);
 			Assert.Equal(1f, efficiency.efficiency, 3);
+		}
+
+		/// <summary>The towns laid out at world ready (a region centred on the map's edge has no room for one).</summary>
+		private static Settlement[] Towns()
+		{
+			return ManagerBehaviour<SettlementManager>.instance.settlements.Cast<Settlement>().Where(s => s.buildings.houses.Count > 0).ToArray();
+		}
+
+		[Fact]
+		public void ADemandEventInATownsRegionLowersWhatItsMarketTakesAndPaysForUntilItEnds()
+		{
+			GameScene scene = ReadyGame();
+			scene.RunDays(1);
+			Settlement town = Towns()[0], other = Towns()[1];
+			ProductDefinition planks = Resources.Load<ProductDefinition>("Products/Planks");
+			Shop market = town.buildings.shops.First(s => s.sold.Contains(planks));
+			IActor player = Player.localPlayer;
+			int demand = town.productStatistics.GetDemand(planks, player), otherDemand = other.productStatistics.GetDemand(planks, player);
+			// The market pays for ten planks put into its empty storage.
+			System.Func<double> sale = () =>
+			{
+				double before = BuildingTests.Balance(player);
+				market.storage.Put(planks, 10, player);
+				market.storage.Clear(planks);
+				return BuildingTests.Balance(player) - before;
+			};
+			double fullPrice = sale();
+
+			var planksOnly = new WorldEventProductFilter { fromProducts = new[] { planks }, fromTags = new ProductTag[0], categoryRestrictions = new DataCategory[0] };
+			TriggerIn(town.region, new WorldEventEffectData { type = WorldEventEffectType.ProductDemand, modifier = -50, whereFilter = WorldEventEffectWhereFilter.Region, productFilter = planksOnly });
+			Assert.Equal(demand / 2, town.productStatistics.GetDemand(planks, player));
+			Assert.Equal(otherDemand, other.productStatistics.GetDemand(planks, player));
+			Assert.True(sale() < fullPrice);
+
+			agent.EndAllWithCondition(e => true);
+			Assert.Equal(fullPrice, sale());
+			Assert.Equal(demand, town.productStatistics.GetDemand(planks, player));
 		}
 
 		private static StaticWorldEventData EventWith(params WorldEventEffectData[] effects)
@@ -235,8 +279,8 @@ namespace BelnoTor.Tests
 			objective.efficiencyTarget.target = 0.5f;
 			Assert.True(objective.TargetFullfilled(efficiency, 0f));
 
-			Assert.True(Data<SettlementDeliveryDynamicEventObjective>("Objectives/Delivery").FilterProduct(Resources.Load<ProductDefinition>("Products/Wood"), out ObjectiveProductTarget target));
-			Assert.Equal("Wood", target.targetName);
+			Assert.True(Data<SettlementDeliveryDynamicEventObjective>("Objectives/Delivery").FilterProduct(Resources.Load<ProductDefinition>("Products/Planks"), out ObjectiveProductTarget target));
+			Assert.Equal("Planks", target.targetName);
 			Assert.False(Data<ProductGenerationDynamicEventObjective>("Objectives/Generation").FilterProduct(Resources.Load<ProductDefinition>("Products/Wood"), out target));
 
 			ResearchDynamicEventObjective.ObjectiveResearchTarget research = Data<ResearchDynamicEventObjective>("Objectives/Research").target;
