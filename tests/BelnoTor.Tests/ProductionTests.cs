@@ -34,7 +34,7 @@ namespace BelnoTor.Tests
 		private static GameObject Part(string name) => GameObject.Find("ProductionUi").transform.Find(name).gameObject;
 
 		/// <summary>Clicks the building, which opens its panel.</summary>
-		private static T Panel<T>(Building building) where T : BuildingPanelModuleViewModel
+		internal static T Panel<T>(Building building) where T : BuildingPanelModuleViewModel
 		{
 			ClickAt(building.tile);
 			return Object.FindObjectsOfType<BuildingPanelViewModel>().Single(panel => panel.building == building).GetComponentInChildren<T>();

@@ -200,6 +200,33 @@ namespace BelnoTor.Tests
 			Assert.Equal(demand, town.productStatistics.GetDemand(planks, player));
 		}
 
+		[Fact]
+		public void ASettlementDeliveryEventCompletesAndPaysOnceTheFactorysPanelSendsTheTownHallItsPlanks()
+		{
+			Building factory = PlaceFactory(out GameScene scene);
+			scene.RunDays(1);
+			Building townHall = Towns()[0].region.regionalBuilding;
+			ProductDefinition planks = Resources.Load<ProductDefinition>("Products/Planks");
+			WorldEventCreationParams inTown = WorldEventCreationParams.GetFromPool();
+			inTown.region = townHall.region;
+			Assert.True(manager.dynamicEvents.TriggerEvent("Plank Shortage", agent, inTown));
+			DynamicWorldEvent shortage = agent.activeEvents.OfType<DynamicWorldEvent>().Single();
+
+			// The factory's stock (making planks is the production chain's job); its panel sends them to the building clicked next.
+			factory.storage.Put(planks, 6);
+			ProductionTests.Panel<ProductStorageUIView>(factory).BeginSelectingDestinationForProduct(planks);
+			BuildingTests.ClickAt(townHall.tile);
+			scene.RunDays(1);
+			Assert.Equal(4, ((SettlementDeliveryDynamicEventObjective)shortage.dynamicData.objective).NeededProduct(shortage, planks));
+			Assert.Contains(shortage, agent.activeEvents);
+
+			// Delivered at this day's end, seen met at the next one's.
+			factory.storage.Put(planks, 4);
+			scene.RunDays(2);
+			Assert.Contains("Plank Shortage: completed", Notices());
+			Assert.Equal(20000, WorldEventIncome());
+		}
+
 		private static StaticWorldEventData EventWith(params WorldEventEffectData[] effects)
 		{
 			StaticWorldEventData data = ScriptableObject.CreateInstance<StaticWorldEventData>();
