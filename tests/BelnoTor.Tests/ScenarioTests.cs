@@ -234,6 +234,7 @@ namespace BelnoTor.Tests
 			BuildingTests.PlaceHeadquarters();
 			ProductSoldEndGameCondition condition = GameData.instance.GetAsset<ProductSoldEndGameCondition>("ProductSold");
 			Shop shop = ManagerBehaviour<SettlementManager>.instance.settlements.SelectMany(s => s.buildings.shops).First(s => s.sold.Contains(condition.product));
+			// The player's planks unloaded at a town's market, as the player's trucks unload them.
 			shop.storage.Put(condition.product, condition.amount - 1, Player.localPlayer);
 			RunUntilChecked();
 			Assert.False(ManagerBehaviour<EndGameManager>.instance.gameEnded);
@@ -244,8 +245,8 @@ namespace BelnoTor.Tests
 			EndGameUI panel = Object.FindObjectOfType<EndGameUI>();
 			Assert.True(panel.gameObject.activeSelf);
 			Assert.False(panel.isFailure);
-			Assert.Equal("Fish for the nation", panel.title);
-			Assert.Equal("You sold 50 Fish in a month.", panel.description);
+			Assert.Equal("Timber trade", panel.title);
+			Assert.Equal("You sold 50 Planks in a month.", panel.description);
 		}
 
 		/// <summary>Runs frames until done or the days have passed (not RunDays: the end popup pauses the game once it shows).</summary>
