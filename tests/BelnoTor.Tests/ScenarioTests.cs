@@ -34,10 +34,11 @@ namespace BelnoTor.Tests
 		}
 
 		/// <summary>The scenario started as the host's --scenario option starts it, run until the world is ready.</summary>
-		private static GameScene StartScenario(string id = "Lumberjack")
+		private static GameScene StartScenario(System.Action<ScenarioDefinition> change = null)
 		{
 			GameScene scene = GameSceneFixture.BuildScene();
-			Assert.True(ScenarioUi.StartScenario(scene, id));
+			change?.Invoke(GameData.instance.GetAsset<ScenarioDefinition>("Lumberjack"));
+			Assert.True(ScenarioUi.StartScenario(scene, "Lumberjack"));
 			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
 			return scene;
 		}
@@ -79,8 +80,15 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void AScenarioFailsWhenItsTimeRunsOut()
 		{
-			GameScene scene = StartScenario();
-			scene.RunDays(361);
+			// The scenario's time limits (its data) shortened to a month, so the test runs a month, not a year.
+			GameScene scene = StartScenario(scenario => scenario.scenarioData.constraintsData = new IScenarioConstraintData[]
+			{
+				new ScenarioConstraintTimeData { limit = new GamePeriod { months = 1 } },
+				new ScenarioConstraintTimeData { limit = new GamePeriod { months = 1 } }
+			});
+			scene.RunDays(29);
+			Assert.False(scenarios.hasScenarioFailed);
+			scene.RunDays(2);
 			Assert.True(scenarios.hasScenarioFailed);
 			Assert.False(scenarios.hasScenarioCompleted);
 			Assert.True(Object.FindObjectOfType<ScenarioEndPanel.ScenarioEndUIViewModel>().failedScenario);
@@ -99,21 +107,10 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void AnOptionalObjectiveLeftOpenDoesNotHoldTheScenarioBack()
 		{
-			GameScene scene = GameSceneFixture.BuildScene();
-			IScenarioObjectiveData wood = GameData.instance.GetAsset<ScenarioDefinition>("Lumberjack").scenarioData.objectivesData[0];
-			wood.boolLogicType = ScenarioObjectiveBoolLogicType.Optional;
-			try
-			{
-				Assert.True(ScenarioUi.StartScenario(scene, "Lumberjack"));
-				Assert.True(scene.RunUntilWorldReady());
-				scene.RunDays(1);
-				Assert.False(scenarios.IsCompleted(0));
-				Assert.True(scenarios.hasScenarioCompleted);
-			}
-			finally
-			{
-				wood.boolLogicType = ScenarioObjectiveBoolLogicType.Normal;
-			}
+			GameScene scene = StartScenario(scenario => scenario.scenarioData.objectivesData[0].boolLogicType = ScenarioObjectiveBoolLogicType.Optional);
+			scene.RunDays(1);
+			Assert.False(scenarios.IsCompleted(0));
+			Assert.True(scenarios.hasScenarioCompleted);
 		}
 
 		[Fact]
