@@ -17,7 +17,7 @@ namespace BelnoTor
 	/// [SavegameEntityComponent]s. A saved field holding an entity or entity component is stored as
 	/// its GUID, an asset of the game data as its SavegamePrefabIdentifier, an ISavegameSerializable
 	/// as what it writes, any other object ([SavegameSpecialSerialized] or a plain serializable one)
-	/// as its own fields, and collections element by element.
+	/// as its own fields, once (where it is held again, by its id), and collections element by element.
 	/// </summary>
 	public class SavegameManager : ManagerBehaviour<SavegameManager>
 	{
@@ -28,6 +28,13 @@ namespace BelnoTor
 			public Guid guid;
 		}
 
+		/// <summary>An object written earlier in the same savegame, by its id.</summary>
+		[Serializable]
+		private struct ObjectReference
+		{
+			public long id;
+		}
+
 		/// <summary>What an ISavegameSerializable wrote of itself.</summary>
 		[Serializable]
 		private class SerializableData
@@ -36,12 +43,17 @@ namespace BelnoTor
 			public byte[] data;
 		}
 
+		/// <summary>The key of a written object's id among its fields, a name no field has.</summary>
+		private const string ObjectIdField = "#id";
+
 		private static readonly Dictionary<Type, List<FieldInfo>> SavedFields = new Dictionary<Type, List<FieldInfo>>();
 		private static readonly Dictionary<Type, bool> PlainTypes = new Dictionary<Type, bool>();
 		private static readonly Type[] Collections = { typeof(List<>), typeof(HashSet<>), typeof(Queue<>), typeof(Dictionary<,>), typeof(KeyValuePair<,>) };
 
 		private readonly HashSet<UnityEngine.Object> _entities = new HashSet<UnityEngine.Object>();
 		private readonly List<object> _loaded = new List<object>();
+		private readonly Dictionary<long, object> _loadedById = new Dictionary<long, object>();
+		private ObjectIDGenerator _ids = new ObjectIDGenerator();
 
 		/// <summary>
 		/// A savegame of the running game: the module, the world as WorldInitializer loads it back,
@@ -59,6 +71,7 @@ namespace BelnoTor
 			};
 			List<MonoBehaviour> managers = FindManagers();
 			_entities.Clear();
+			_ids = new ObjectIDGenerator();
 			foreach (MonoBehaviour manager in managers)
 			{
 				foreach (MonoBehaviour entity in GetEntities(manager))
@@ -91,6 +104,7 @@ namespace BelnoTor
 			List<MonoBehaviour> managers = FindManagers();
 			var objects = new List<KeyValuePair<object, ObjectSaveData>>();
 			_loaded.Clear();
+			_loadedById.Clear();
 			for (int i = 0; i < savegame.managers.Count; i++)
 			{
 				ManagerSaveData data = savegame.managers[i];
@@ -356,7 +370,17 @@ namespace BelnoTor
 				return collection.Cast<object>().Select(SaveValue).ToArray();
 			}
 
-			return new ObjectSaveData { typeName = TypeName(type), fields = SaveFields(value) };
+			// An object held in several places (a contract offered and auctioned) is written once and
+			// referred to by its id after that.
+			long id = _ids.GetId(value, out bool first);
+			if (!first)
+			{
+				return new ObjectReference { id = id };
+			}
+
+			var data = new ObjectSaveData { typeName = TypeName(type), fields = SaveFields(value) };
+			data.fields[ObjectIdField] = id;
+			return data;
 		}
 
 		private object LoadValue(object saved, Type type)
@@ -378,8 +402,16 @@ namespace BelnoTor
 					created.Deserialize(new BinaryReader(new MemoryStream(serializable.data)));
 					value = created;
 					break;
+				case ObjectReference reference:
+					_loadedById.TryGetValue(reference.id, out value);
+					break;
 				case ObjectSaveData data:
 					value = Create(ResolveType(data.typeName));
+					if (data.fields.TryGetValue(ObjectIdField, out object id))
+					{
+						_loadedById[(long) id] = value;
+					}
+
 					LoadFields(value, data.fields);
 					_loaded.Add(value);
 					break;

@@ -57,7 +57,8 @@ namespace BelnoTor.Tests
 			PermitManager permits = ManagerBehaviour<PermitManager>.instance;
 			foreach (IActor actor in ManagerBehaviour<ActorManager>.instance.actors)
 			{
-				lines.Add($"Actor {actor.id} {actor.GetType().Name} {actor.actorName} {actor.color} buildings {actor.buildings.count}");
+				lines.Add($"Actor {actor.id} {actor.GetType().Name} {actor.actorName} {actor.color} buildings {actor.buildings.count}"
+					+ $" contracts {string.Join(",", actor.contracts?.activeContracts.Select(c => $"{c.issuer.actorName} {c} {c.target?.building.tile} {c.delivered}") ?? new string[0])}");
 			}
 
 			foreach (Region region in RegionManager.instance.regions)
@@ -70,7 +71,8 @@ namespace BelnoTor.Tests
 
 			foreach (SettlementBase settlement in ManagerBehaviour<SettlementManager>.instance.settlements)
 			{
-				lines.Add($"Settlement {settlement.id} {settlement.settlementName} {settlement.population} {settlement.tier?.name} {settlement.region.regionName}");
+				lines.Add($"Settlement {settlement.id} {settlement.settlementName} {settlement.population} {settlement.tier?.name} {settlement.region.regionName}"
+					+ $" houses {(settlement as Settlement)?.buildings.houses.Count(h => !h.isDead)}/{(settlement as Settlement)?.buildings.houses.Count} offer {settlement.contracts?.currentContract}");
 			}
 
 			foreach (Building building in ManagerBehaviour<BuildingManager>.instance.buildingsList)
@@ -84,8 +86,8 @@ namespace BelnoTor.Tests
 				lines.Add($"Loan {loan.grantingActor?.actorName} {loan.title} {loan.amount} {loan.apr} {loan.remainingPayments} {loan.GetMonthlyPaymentAmount(Player.localPlayer)}");
 			}
 
-			Auction auction = ManagerBehaviour<AuctionsManager>.instance.currentAuction;
-			if (auction != null)
+			AuctionsManager auctions = ManagerBehaviour<AuctionsManager>.instance;
+			foreach (Auction auction in auctions.auctionQueue.Prepend(auctions.currentAuction).Where(a => a != null))
 			{
 				lines.Add($"Auction {auction} {auction.remainingDays} {auction.startBid} {auction.bidController?.name} {string.Join(",", auction.bids.Select(b => b.bidder.actorName + " " + b.amount))}");
 			}
@@ -107,6 +109,16 @@ namespace BelnoTor.Tests
 			BuildingTests.Entry("Harvester").Invoke();
 			BuildingTests.ClickAt(BuildingTests.FreeTile(2, r => r == hq.region));
 			scene.RunDays(10);
+			// The rival wins a town's contract auction, which the player lets go, and delivers a part.
+			AiPlayer rival = ManagerBehaviour<AiPlayerManager>.instance.aiPlayers[0];
+			for (int frame = 0; frame < 100000 && rival.contracts.activeContracts.Count == 0; frame++)
+			{
+				EngineLoop.RunFrame();
+			}
+
+			Contract contract = rival.contracts.activeContracts[0];
+			contract.target.storage.Put(contract.product, contract.amount / 2, rival);
+			Assert.Equal(contract.amount / 2, contract.delivered);
 			LoansAgent loans = Player.localPlayer.Get<LoansAgent>();
 			loans.AddLoan(State.instance, loans.starterLoan, 240000, 0.15f, 36);
 			PermitManager permits = ManagerBehaviour<PermitManager>.instance;
@@ -119,6 +131,9 @@ namespace BelnoTor.Tests
 			}
 
 			Assert.Equal(2, auction.bids.count);
+			// A laid-out town's next offer waits behind the permit auction.
+			Settlement town = ManagerBehaviour<SettlementManager>.instance.settlements.OfType<Settlement>().First(s => s.buildings.houses.Count > 0 && !s.contracts.hasContract);
+			Assert.True(town.contracts.OfferNewContract(OfferContractOptions.None));
 			string path = Quicksave();
 			string before = Snapshot(scene);
 
@@ -129,17 +144,39 @@ namespace BelnoTor.Tests
 			Assert.True(ManagerBehaviour<World>.instance.isLoadedFromSavegame);
 			Assert.DoesNotContain(loaded.log, line => line.StartsWith("Error") || line.StartsWith("Exception") || line.StartsWith("Warning"));
 
+			// The town's offer is the one its auction waits with; the town, supplied, grows a day later.
+			AuctionsManager auctions = ManagerBehaviour<AuctionsManager>.instance;
+			town = ManagerBehaviour<SettlementManager>.instance.settlements.OfType<Settlement>().Single(s => s.settlementName == town.settlementName);
+			Contract offer = town.contracts.currentContract;
+			Assert.Same(offer, ((ContractAuctionReward) auctions.auctionQueue.Single().reward).contract);
+			int population = town.population;
+			foreach (Shop shop in town.buildings.shops)
+			{
+				shop.storage.Put(shop.sold[0], 30, Player.localPlayer);
+			}
+
 			GameDate date = ManagerBehaviour<TimeManager>.instance.today;
 			loaded.RunDays(2);
 			Assert.Equal(date.AddDays(2), ManagerBehaviour<TimeManager>.instance.today);
-			auction = ManagerBehaviour<AuctionsManager>.instance.currentAuction;
-			while (ManagerBehaviour<AuctionsManager>.instance.currentAuction != null)
+			Assert.True(town.growth.IsGrowing(), "growing");
+			Assert.True(town.population > population, $"{population} -> {town.population}");
+
+			// The rest of the rival's contract, delivered to the loaded depot, completes it.
+			rival = ManagerBehaviour<AiPlayerManager>.instance.aiPlayers[0];
+			contract = rival.contracts.activeContracts[0];
+			contract.target.storage.Put(contract.product, contract.amount - contract.delivered, rival);
+			Assert.True(contract.completed);
+			Assert.DoesNotContain(contract, rival.contracts.activeContracts);
+
+			auction = auctions.currentAuction;
+			while (auctions.currentAuction != null || auctions.auctionQueue.Count > 0)
 			{
 				loaded.RunDays(1);
 			}
 
 			Region region = ((AssetsAuctionReward) auction.reward).regions.Single();
 			Assert.Same(auction.highestBid.bidder, ManagerBehaviour<PermitManager>.instance.GetPermitOwner(region));
+			Assert.NotSame(offer, town.contracts.currentContract);
 		}
 	
 		[Fact]
