@@ -5,6 +5,7 @@ namespace BelnoTor
 	/// <summary>
 	/// Building component that takes part in deliveries: the end point vehicles are sent to.
 	/// </summary>
+	[SavegameEntityComponent]
 	public class BuildingLogistics : BuildingBehaviour, ILogisticsUser
 	{
 		[SavegameSerialized]

@@ -177,6 +177,7 @@ namespace BelnoTor.Tests
 			Region region = ((AssetsAuctionReward) auction.reward).regions.Single();
 			Assert.Same(auction.highestBid.bidder, ManagerBehaviour<PermitManager>.instance.GetPermitOwner(region));
 			Assert.NotSame(offer, town.contracts.currentContract);
+			Assert.DoesNotContain(loaded.log, line => line.StartsWith("Exception"));
 		}
 	
 		[Fact]
