@@ -25,11 +25,16 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Nobody won: the offer lapses.
+		/// Nobody won: the offer lapses, unless its settlement handed it over meanwhile (accepted in
+		/// the town centre panel).
 		/// </summary>
 		public void ResetReward()
 		{
-			contract.Deprecate();
+			ISettlementContractsManager offers = (contract.issuer as SettlementBase)?.contracts;
+			if (offers == null || offers.currentContract == contract)
+			{
+				contract.Deprecate();
+			}
 		}
 
 		public Component GetContext()

@@ -49,13 +49,31 @@ namespace BelnoTor
 		{
 			Contract contract = _currentContract;
 			_currentContract = null;
+			EndAuction(contract);
 			return contract;
 		}
 
 		public void RejectContract()
 		{
-			_currentContract?.Deprecate();
+			Contract contract = _currentContract;
+			contract?.Deprecate();
 			_currentContract = null;
+			EndAuction(contract);
+		}
+
+		/// <summary>
+		/// An offer taken or withdrawn outside its auction (in the town centre panel, or lapsed)
+		/// ends its running auction without a winner. An auction that is over is ending already,
+		/// handing the offer to its winner.
+		/// </summary>
+		private static void EndAuction(Contract contract)
+		{
+			AuctionsManager auctions = ManagerBehaviour<AuctionsManager>.instance;
+			Auction auction = auctions.currentAuction;
+			if (contract != null && auction != null && !auction.isOver && (auction.reward as ContractAuctionReward)?.contract == contract)
+			{
+				auctions.EndCurrentAuction(false);
+			}
 		}
 
 		/// <summary>

@@ -118,6 +118,81 @@ namespace BelnoTor.Tests
 			Assert.Equal("Ruins", town.region.regionalBuilding.prefab.buildingName);
 		}
 
+		/// <summary>The town hall's panel, opened by a click on it, at its contracts tab.</summary>
+		private static SettlementContractsUIView ContractsTab(Settlement town)
+		{
+			Building hall = town.region.regionalBuilding;
+			hall.FakeClick();
+			EngineLoop.RunFrame();
+			BuildingPanelViewModel panel = hall.GetComponent<OpenContextBasedUIOnClick>().alreadyExistingUI.GetComponent<BuildingPanelViewModel>();
+			BuildingPanelModule tab = hall.GetComponent<TownCenter>().contractsModule;
+			Assert.Contains(tab, panel.modules);
+			return panel.SelectModule(tab).GetComponent<SettlementContractsUIView>();
+		}
+
+		[Fact]
+		public void TheLocalPlayerAcceptsAContractInTheTownCentrePanelAndDeliveringItPays()
+		{
+			Fixture game = NewGame();
+			Settlement town = game.towns[0];
+			Assert.True(town.contracts.hasContract);
+			var contract = (DeliveryContract) town.contracts.currentContract;
+			SettlementContractsUIView tab = ContractsTab(town);
+			Assert.Equal(town, tab.settlement);
+			Assert.Equal(contract.price * contract.amount, tab.rewardUIView.money);
+
+			BuildingTests.ClickButton(tab, "Accept");
+			IContractsAgent agent = Player.localPlayer.contracts;
+			Assert.Contains(contract, agent.activeContracts);
+			Assert.False(town.contracts.hasContract);
+			// Its auction ends with it, with no winner.
+			Assert.Null(ManagerBehaviour<AuctionsManager>.instance.currentAuction);
+			double balance = ManagerBehaviour<MoneyManager>.instance.GetBalance(Player.localPlayer.money);
+			int completed = 0;
+			ManagerBehaviour<EventDispatcher>.instance.AddReceiver<ContractCompletedEvent>(this, e => completed++);
+
+			town.buildings.contractTarget.storage.Put(contract.product, contract.amount - 1, Player.localPlayer);
+			game.scene.RunDays(1);
+			Assert.True(contract.active);
+			Assert.Contains(contract, agent.activeContracts);
+			town.buildings.contractTarget.storage.Put(contract.product, 5, Player.localPlayer);
+
+			Assert.True(contract.completed);
+			Assert.Equal(1, completed);
+			Assert.DoesNotContain(contract, agent.activeContracts);
+			Assert.Equal(balance + contract.price * contract.amount, ManagerBehaviour<MoneyManager>.instance.GetBalance(Player.localPlayer.money), 0);
+			Assert.Equal(4, town.buildings.contractTarget.storage.Count(contract.product));
+		}
+
+		[Fact]
+		public void RejectingAnOfferInThePanelEndsItAndItsAuctionAndAnOfferNobodyTakesLapsesAtItsDueDate()
+		{
+			Fixture game = NewGame();
+			Settlement town = game.towns[0];
+			// This town's offers fall due sooner than a new game's (90 to 180 days), timed by its own generator.
+			town.GetComponent<SettlementContractManager>().contractGenerator.durationRange = new RangedInt(3, 3);
+			Contract offer = town.contracts.currentContract;
+			AuctionsManager auctions = ManagerBehaviour<AuctionsManager>.instance;
+			Assert.Same(offer, ((ContractAuctionReward) auctions.currentAuction.reward).contract);
+
+			BuildingTests.ClickButton(ContractsTab(town), "Reject");
+			Assert.True(offer.deprecated);
+			Assert.False(town.contracts.hasContract);
+			Assert.Null(auctions.currentAuction);
+
+			game.scene.RunDays(1);
+			var next = (DeliveryContract) town.contracts.currentContract;
+			Assert.NotSame(offer, next);
+			Auction auction = auctions.currentAuction;
+			game.scene.RunDays(next.remainingDays + 1);
+			Assert.True(next.deprecated);
+			Assert.NotSame(auction, auctions.currentAuction);
+			foreach (IActor player in ManagerBehaviour<ActorManager>.instance.actors.Where(actor => actor is Player))
+			{
+				Assert.DoesNotContain(next, player.contracts.activeContracts);
+			}
+		}
+
 		[Fact]
 		public void TheHeadquartersEntryOfTheConstructionBarPlacesTheLocalPlayersHeadquarters()
 		{
