@@ -194,6 +194,43 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void ASuppliedTownAtItsPopulationLimitAdvancesToItsNextTierOnceItsSponsorDeliversItsContractsAndPicksAShop()
+		{
+			Fixture game = NewGame();
+			Building hq = BuildingTests.PlaceHeadquarters();
+			Settlement town = game.towns.First(t => t.region == hq.region);
+			SettlementTier tier = town.tier;
+			int advanced = 0;
+			ManagerBehaviour<EventDispatcher>.instance.AddReceiver<SettlementAdvancementCompletedEvent>(this, e => advanced += e.settlementAdvancement.settlement == town ? 1 : 0);
+			while (!town.growth.populationLimitReached)
+			{
+				game.RunDaysSupplying(town, 1, 30);
+			}
+			// A town does not start advancing while it offers a contract.
+			BuildingTests.ClickButton(ContractsTab(town), "Reject");
+			game.RunDaysSupplying(town, 1, 30);
+
+			Assert.True(town.advancement.isAdvancing);
+			AdvancementContract contract = Assert.Single(town.advancement.contracts);
+			Assert.Contains(contract, Player.localPlayer.contracts.activeContracts);
+			double balance = ManagerBehaviour<MoneyManager>.instance.GetBalance(Player.localPlayer.money);
+			double payout = ManagerBehaviour<GlobalMarket>.instance.GetFinalPrice(contract.product, Player.localPlayer) * (1 + town.advancement.payoutPriceMarkup) * contract.amount;
+			town.buildings.contractTarget.storage.Put(contract.product, contract.amount, Player.localPlayer);
+			Assert.True(contract.completed);
+			Assert.Equal(balance + payout, ManagerBehaviour<MoneyManager>.instance.GetBalance(Player.localPlayer.money), 0);
+			Assert.Same(tier, town.tier);
+
+			// The sponsor picks the next tier's shop (no panel of the game offers the choice).
+			Shop shop = Assert.Single(town.advancement.possibleShops);
+			town.advancement.SelectShop(shop);
+			Assert.Same(tier.nextTier, town.tier);
+			Assert.Equal(1, advanced);
+			Assert.Contains(Player.localPlayer.worldEvents.activeEvents, e => e.data == town.advancement.completedWorldEvent && e.region == town.region);
+			Assert.False(town.advancement.isAdvancing);
+			Assert.True(town.buildingQueue.HasRequestForBuilding(shop.building));
+		}
+
+		[Fact]
 		public void TheHeadquartersEntryOfTheConstructionBarPlacesTheLocalPlayersHeadquarters()
 		{
 			GameScene scene = GameSceneFixture.NewGame(7, 64, aiCount: 0);
