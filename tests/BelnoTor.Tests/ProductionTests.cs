@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using BelnoTor.Host;
 using UnityEngine;
@@ -279,33 +280,27 @@ namespace BelnoTor.Tests
 			GameScene scene = NewGame();
 			Region region = PlaceHeadquarters().region;
 
-			// The warehouse's entrance stands on a road.
-			int middle = FreeTile(3, r => r == region, t => TreesWithin(t, 8));
+			// A warehouse's site with its entrance on a road, and a harvester's site by trees within the warehouse's radius (8), clear of its road and itself.
+			List<int> Free(int size, System.Func<int, bool> test)
+			{
+				var tiles = new List<int>();
+				FreeTile(size, r => r == region, t => { if (test(t)) tiles.Add(t); return false; });
+				return tiles;
+			}
+			List<int> sites = Free(2, ByTrees), clear = Free(1, t => true);
+			bool Apart(Vector2Int middle, Vector2Int site) => Mathf.Abs(site.x - middle.x) > 3 || site.y < middle.y - 2 || site.y > middle.y + 5;
+			int middle = clear.First(m => clear.Contains(m + 2 * World.Size) && sites.Any(h => Tile.DistanceSq(m + 2 * World.Size, h) <= 64 && Apart(Tile.GetCoordinatesVector(m), Tile.GetCoordinatesVector(h))));
 			NetworksTests.NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
-			NetworksTests.Drag(middle - 3, middle + 3);
+			NetworksTests.Drag(middle - 1, middle + 1);
 			RunCommand("Logistics");
 			Entry("Warehouse").Invoke();
 			ClickAt(middle + 2 * World.Size);
 			Building warehouse = At(middle + 2 * World.Size);
 			Assert.NotNull(warehouse);
 
-			// The trees on a harvester site by trees within the warehouse's radius are cleared (a town takes the clear land).
 			RunCommand("Gatherers");
 			Entry("Harvester").Invoke();
-			// Trees off the site (beyond 2.9 tiles) stay within the harvester's radius of 4.
-			System.Func<int, bool> treesBesideSite = t => Enumerable.Range(-4, 9).Any(dy => Enumerable.Range(-4, 9).Any(dx =>
-				Tile.Distance(t + dx + dy * World.Size, t) is float d && d > 2.9f && d <= 4 && ResourceNode.All.Get(t + dx + dy * World.Size) is ResourceNode n && n.prefab == Tree && !n.reserved));
-			int site = FreeTile(2, r => r == region, t => treesBesideSite(t) && warehouse.GetComponent<Warehouse>().IsWithinRange(t), BlockReason.CantBuild & ~BlockReason.ResourceNode);
-			for (int dy = -2; dy <= 2; dy++)
-			{
-				for (int dx = -2; dx <= 2; dx++)
-				{
-					if (ResourceNode.All.Get(site + dx + dy * World.Size) is ResourceNode node)
-					{
-						ResourceNode.Remove(node);
-					}
-				}
-			}
+			int site = FreeTile(2, r => r == region, t => ByTrees(t) && warehouse.GetComponent<Warehouse>().IsWithinRange(t));
 			ClickAt(site);
 			Building harvester = At(site);
 			Assert.NotNull(harvester);
