@@ -197,7 +197,7 @@ namespace BelnoTor.Tests
 			Assert.True(panel.isHighest);
 			Assert.Equal(cost + 20000, auction.highestBid.amount);
 
-			while (ManagerBehaviour<AuctionsManager>.instance.currentAuction != null)
+			while (ManagerBehaviour<AuctionsManager>.instance.currentAuction == auction)
 			{
 				scene.RunDays(1);
 			}
@@ -225,10 +225,15 @@ namespace BelnoTor.Tests
 
 		private static void WinPermitAuction(Region region)
 		{
-			AuctionUIPanel auctions = ManagerBehaviour<AuctionUIPanel>.instance;
 			Click(RegionTab(region), "AuctionPermit");
-			RunUntilPermitAuction(region);
-			for (int frame = 0; frame < 200000 && ManagerBehaviour<AuctionsManager>.instance.currentAuction != null; frame++)
+			BidUntilItEnds(RunUntilPermitAuction(region));
+		}
+
+		/// <summary>Bids in the auction panel whenever the player is outbid, until the auction ends.</summary>
+		private static void BidUntilItEnds(Auction auction)
+		{
+			AuctionUIPanel auctions = ManagerBehaviour<AuctionUIPanel>.instance;
+			for (int frame = 0; frame < 200000 && ManagerBehaviour<AuctionsManager>.instance.currentAuction == auction; frame++)
 			{
 				if (!auctions.isHighest && auctions.canBid)
 				{
@@ -240,32 +245,34 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
-		public void ASettlementsContractOfferIsAuctionedAndItsWinnerPaysTheSettlementAndTakesTheContractOn()
+		public void ATownsContractAuctionOfANewGameIsWonThroughTheAuctionPanelAndTheContractIsThePlayers()
 		{
-			GameScene scene = ReadyGame(1);
+			ReadyGame(1);
 			GameDate start = ManagerBehaviour<TimeManager>.instance.today;
-			SettlementBase town = ManagerBehaviour<SettlementManager>.instance.settlements.First();
-			Int2 at = Tile.GetCoordinates(BuildingTests.FreeTile(1, r => r == town.region));
-			Building depot = Building.Create(Resources.Load<Building>("Settlements/ContractsTarget"), at.x, at.y, Direction.South, town);
+			AuctionsManager auctions = ManagerBehaviour<AuctionsManager>.instance;
 			AuctionUIPanel panel = ManagerBehaviour<AuctionUIPanel>.instance;
-
-			Assert.True(town.contracts.OfferNewContract(Resources.Load<ProductDefinition>("Products/Wood")));
-
-			Contract contract = town.contracts.currentContract;
-			Auction auction = ManagerBehaviour<AuctionsManager>.instance.currentAuction;
-			Assert.Same(contract, ((ContractAuctionReward)auction.reward).contract);
-			Assert.Equal(contract.ToString(), panel.customAuctionInfo.GetComponentInChildren<ContractsAuctionInfoUI>().descriptionString);
-			Click(panel.panel.transform, "Bid");
-			while (ManagerBehaviour<AuctionsManager>.instance.currentAuction != null)
+			// The rival's limit is a share of the player's balance when the auction starts: with little
+			// money then, and it all back once it runs, the player outbids the rival within days.
+			double savings = balance - 10000;
+			money.EasyMoneySend(Player.localPlayer.money, State.instance.money, savings, money.cheatCategory);
+			for (int frame = 0; frame < 200000 && !(auctions.currentAuction?.reward is ContractAuctionReward); frame++)
 			{
-				scene.RunDays(1);
+				EngineLoop.RunFrame();
 			}
 
-			IActor winner = auction.highestBid.bidder;
-			Assert.Contains(contract, winner.contracts.activeContracts);
+			money.EasyMoneySend(State.instance.money, Player.localPlayer.money, savings, money.cheatCategory);
+			Auction auction = auctions.currentAuction;
+			Contract contract = ((ContractAuctionReward)auction.reward).contract;
+			SettlementBase town = (SettlementBase)contract.issuer;
+			Assert.True(panel.panel.activeSelf);
+			Assert.Equal(contract.ToString(), panel.customAuctionInfo.GetComponentInChildren<ContractsAuctionInfoUI>().descriptionString);
+			BidUntilItEnds(auction);
+
+			Assert.Same(Player.localPlayer, auction.highestBid.bidder);
+			Assert.Contains(contract, Player.localPlayer.contracts.activeContracts);
 			Assert.False(town.contracts.hasContract);
-			Assert.Equal(auction.highestBid.amount, winner.money.GetExpenses(start, ManagerBehaviour<TimeManager>.instance.today, ((MoneyBidController)auction.bidController).billCategory));
-			Assert.Same(depot.GetComponent<ContractsTarget>(), contract.target);
+			Assert.Equal(auction.highestBid.amount, Player.localPlayer.money.GetExpenses(start, ManagerBehaviour<TimeManager>.instance.today, ((MoneyBidController)auction.bidController).billCategory));
+			Assert.Same(town.buildings.contractTarget, contract.target);
 		}
 
 		[Fact]
