@@ -65,14 +65,13 @@ namespace BelnoTor.Host
 
 		/// <summary>
 		/// The loans panel: the player's loans with their repay buttons, and the settlements' offers,
-		/// of which one is chosen, adjusted and confirmed (the prefab holds the buttons that call the
-		/// panel itself: SettlementLoans, Confirm, Cancel).
+		/// of which one is chosen, adjusted and confirmed (the prefab holds the lists of offers and
+		/// loans, whose rows have their buttons, and the buttons that call the panel itself:
+		/// SettlementLoans, Confirm, Cancel).
 		/// </summary>
 		private static void BuildLoansPanel(Transform canvas)
 		{
 			LoansPanelUIViewModel loans = Instantiate<LoansPanelUIViewModel>("Economy/LoansModule", canvas);
-			AddRowButtons(loans, "Repay", () => loans.loans, loan => loan.Repay());
-			AddRowButtons(loans, "Offer", () => loans.availableSettlementLoans, loans.BeginTakeLoan);
 			AddButton(loans, "MoreAmount", () => loans.selectedLoan.ChangeAmount(10000));
 			AddButton(loans, "LessAmount", () => loans.selectedLoan.ChangeAmount(-10000));
 			AddButton(loans, "LongerDuration", () => loans.selectedLoan.ChangeDuration(12));

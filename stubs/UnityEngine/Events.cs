@@ -12,7 +12,7 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
-	/// <summary>A call set on the event in a prefab: the named method of the target, taking no argument or the event's first.</summary>
+	/// <summary>A call set on the event in a prefab: the named method of the target, taking no argument, the event's first or the call's string.</summary>
 	[Serializable]
 	public class PersistentCall
 	{
@@ -21,10 +21,15 @@ namespace UnityEngine.Events
 
 		public string methodName;
 
+		/// <summary>When set, the method is handed this instead of the event's argument.</summary>
+		public string stringArgument;
+
 		internal void Invoke(object argument)
 		{
 			if (!target)
 				return;
+			if (!string.IsNullOrEmpty(stringArgument))
+				argument = stringArgument;
 			if (target is GameObject gameObject)
 			{
 				gameObject.SendMessage(methodName, argument, SendMessageOptions.RequireReceiver);

@@ -13,7 +13,8 @@ namespace UnityEngine
 	/// serialized fields by name. A prefab's type is UnityEngine.GameObject, or the component of its root that stands for
 	/// it (as a prefab in game data does), with "components" (objects as above) and "children" (prefabs). A field that
 	/// refers to an asset holds "@PATH", or holds the asset inline as an object; in a prefab, "#" refers to its root and
-	/// "#CHILD/PATH" to an object below it. An asset with a field of its own named "type" gives its type as "$type", as does an
+	/// "#CHILD/PATH" to an object below it ("#PATH:TYPE" to its component of that full type name, where the field takes any
+	/// object). An asset with a field of its own named "type" gives its type as "$type", as does an
 	/// object held by a [SerializeReference] field.
 	/// </summary>
 	internal static class JsonAssets
@@ -178,6 +179,12 @@ namespace UnityEngine
 
 		private static Object PrefabPart(string path, Type type)
 		{
+			int component = path.IndexOf(':');
+			if (component >= 0)
+			{
+				type = FindType(path.Substring(component + 1));
+				path = path.Substring(0, component);
+			}
 			Transform part = path.Length == 0 ? prefabRoot.transform : prefabRoot.transform.Find(path);
 			Object found = part == null ? null : type == typeof(GameObject) || type == typeof(Object) ? (Object)part.gameObject : part.GetComponent(type);
 			if (!found)

@@ -35,13 +35,13 @@ namespace BelnoTor.Tests
 			Achievement borrower = ManagerBehaviour<AchievementManager>.instance.achievements.Single(a => a.achievementId == "borrower");
 			LoansPanelUIViewModel panel = Object.FindObjectOfType<LoansPanelUIViewModel>();
 
-			Click(panel, "Offer0");
+			EconomyTests.ClickRow(panel, "Offers", 0, "Take");
 			Click(panel, "LessAmount");
 			Click(panel, "Confirm");
 			Assert.Equal(enabled, scene.log.Contains("Log: Achievement progress: Borrower 240000/250000"));
 			Assert.False(borrower.achieved);
 
-			Click(panel, "Offer0");
+			EconomyTests.ClickRow(panel, "Offers", 0, "Take");
 			Click(panel, "Confirm");
 			Assert.Equal(enabled, borrower.achieved);
 		}
@@ -94,7 +94,7 @@ namespace BelnoTor.Tests
 			Assert.Contains(Step(4, "Grow your company."), scene.log);
 
 			LoansPanelUIViewModel panel = Object.FindObjectOfType<LoansPanelUIViewModel>();
-			Click(panel, "Offer0");
+			EconomyTests.ClickRow(panel, "Offers", 0, "Take");
 			Click(panel, "Confirm");
 			scene.RunDays(1);
 			Assert.Contains("Log: Campaign 'Founder' finished.", scene.log);

@@ -29,6 +29,13 @@ namespace BelnoTor.Tests
 			found.GetComponent<Button>().onClick.Invoke();
 		}
 
+		/// <summary>Clicks the button of a row of the panel's list, whose rows the list shows after a frame.</summary>
+		internal static void ClickRow(Component panel, string list, int row, string button)
+		{
+			EngineLoop.RunFrame();
+			Click(panel.transform.Find(list).GetComponentsInChildren<UI.DataBindings.DataBindingListElement>()[row], button);
+		}
+
 		private static T Panel<T>() where T : Object
 		{
 			return Object.FindObjectOfType<T>();
@@ -84,7 +91,7 @@ namespace BelnoTor.Tests
 			double before = balance;
 
 			Click(panel, "SettlementLoans");
-			Click(panel, "Offer0");
+			ClickRow(panel, "Offers", 0, "Take");
 			Click(panel, "LessAmount");
 			float amount = panel.selectedLoan.selectedAmount;
 			Click(panel, "Confirm");
@@ -103,7 +110,7 @@ namespace BelnoTor.Tests
 			Assert.Equal(instalment, Player.localPlayer.money.GetExpenses(today, today, Player.localPlayer.Get<LoansAgent>().loanPaymentsBillCategory), 0);
 
 			double beforeRepaying = balance;
-			Click(panel, "Repay0");
+			ClickRow(panel, "Loans", 0, "Repay");
 			Assert.Empty(Player.localPlayer.loans.loans);
 			Assert.Equal(beforeRepaying - amount * 35 / 36, balance, 0);
 		}
@@ -130,7 +137,7 @@ namespace BelnoTor.Tests
 			LoansPanelUIViewModel loans = panel.SelectModule(tab).GetComponent<LoansPanelUIViewModel>();
 			double before = balance;
 			Click(loans, "SettlementLoans");
-			loans.BeginTakeLoan(loans.availableSettlementLoans[0]);
+			ClickRow(loans, "Offers", 0, "Take");
 			float amount = loans.selectedLoan.selectedAmount;
 			Click(loans, "Confirm");
 
@@ -148,7 +155,7 @@ namespace BelnoTor.Tests
 			LoansPanelUIViewModel panel = Panel<LoansPanelUIViewModel>();
 			for (int i = 0; i < 4; i++)
 			{
-				Click(panel, "Offer0");
+				ClickRow(panel, "Offers", 0, "Take");
 				Click(panel, "Confirm");
 			}
 
@@ -156,7 +163,7 @@ namespace BelnoTor.Tests
 			Assert.False(panel.canTakeNewLoan);
 
 			money.EasyMoneySend(Player.localPlayer.money, State.instance.money, balance - 1000, money.cheatCategory);
-			Click(panel, "Repay0");
+			ClickRow(panel, "Loans", 0, "Repay");
 
 			Assert.Equal(3, Player.localPlayer.loans.loans.Count);
 			Assert.Equal(1000, balance);
