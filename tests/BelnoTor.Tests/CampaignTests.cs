@@ -33,7 +33,7 @@ namespace BelnoTor.Tests
 		{
 			GameScene scene = ReadyGame(enabled);
 			Achievement borrower = ManagerBehaviour<AchievementManager>.instance.achievements.Single(a => a.achievementId == "borrower");
-			LoansPanelUIViewModel panel = Object.FindObjectOfType<LoansPanelUIViewModel>();
+			LoansPanelUIViewModel panel = EconomyTests.LoansPanel();
 
 			EconomyTests.ClickRow(panel, "Offers", 0, "Take");
 			Click(panel, "LessAmount");
@@ -93,7 +93,7 @@ namespace BelnoTor.Tests
 			scene.RunDays(1);
 			Assert.Contains(Step(4, "Grow your company."), scene.log);
 
-			LoansPanelUIViewModel panel = Object.FindObjectOfType<LoansPanelUIViewModel>();
+			LoansPanelUIViewModel panel = EconomyTests.LoansPanel();
 			EconomyTests.ClickRow(panel, "Offers", 0, "Take");
 			Click(panel, "Confirm");
 			scene.RunDays(1);

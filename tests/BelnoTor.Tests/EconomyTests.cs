@@ -36,6 +36,14 @@ namespace BelnoTor.Tests
 			Click(panel.transform.Find(list).GetComponentsInChildren<UI.DataBindings.DataBindingListElement>()[row], button);
 		}
 
+		/// <summary>The scene's loans panel, opened.</summary>
+		internal static LoansPanelUIViewModel LoansPanel()
+		{
+			LoansPanelUIViewModel panel = Object.FindObjectOfType<LoansPanelUIViewModel>(true);
+			panel.gameObject.SetActive(true);
+			return panel;
+		}
+
 		private static T Panel<T>() where T : Object
 		{
 			return Object.FindObjectOfType<T>();
@@ -87,7 +95,7 @@ namespace BelnoTor.Tests
 		public void TheLoansPanelTakesASettlementLoanWhoseInstalmentsArePaidMonthlyAndWhichIsRepaidEarly()
 		{
 			GameScene scene = ReadyGame();
-			LoansPanelUIViewModel panel = Panel<LoansPanelUIViewModel>();
+			LoansPanelUIViewModel panel = LoansPanel();
 			double before = balance;
 
 			Click(panel, "SettlementLoans");
@@ -152,7 +160,7 @@ namespace BelnoTor.Tests
 		public void ALoanPastTheLimitAndARepaymentWithoutTheMoneyAreRefused()
 		{
 			ReadyGame();
-			LoansPanelUIViewModel panel = Panel<LoansPanelUIViewModel>();
+			LoansPanelUIViewModel panel = LoansPanel();
 			for (int i = 0; i < 4; i++)
 			{
 				ClickRow(panel, "Offers", 0, "Take");
