@@ -134,8 +134,16 @@ namespace BelnoTor.Tests
 			return ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
 		}
 
+		private static DynamicWorldEvent TriggerDynamicIn(Region region, string eventName)
+		{
+			WorldEventCreationParams parameters = WorldEventCreationParams.GetFromPool();
+			parameters.region = region;
+			Assert.True(manager.dynamicEvents.TriggerEvent(eventName, agent, parameters));
+			return agent.activeEvents.OfType<DynamicWorldEvent>().Single(e => e.data.eventName == eventName);
+		}
+
 		[Fact]
-		public void EfficiencyAndRecipeDurationEffectsChangeTheSelectedBuildingsAndRecipesInTheEventsRegionOnly()
+		public void EfficiencyAndRecipeDurationEffectsChangeTheSelectedBuildingsAndRecipesInTheEventsRegionOnlyAndMeetAnEfficiencyObjective()
 		{
 			Building factory = PlaceFactory(out GameScene scene);
 			Region region = factory.region;
@@ -146,6 +154,7 @@ namespace BelnoTor.Tests
 
 			TriggerIn(ManagerBehaviour<RegionManager>.instance.regions.First(r => r != region), new WorldEventEffectData { type = WorldEventEffectType.BuildingEfficiency, modifier = 50, whereFilter = WorldEventEffectWhereFilter.Region, buildingFilter = factories });
 			Assert.Equal(1f, efficiency.efficiency, 3);
+			TriggerDynamicIn(region, "Efficient Works");
 			TriggerIn(region,
 				new WorldEventEffectData { type = WorldEventEffectType.BuildingEfficiency, modifier = 50, whereFilter = WorldEventEffectWhereFilter.Region, buildingFilter = factories },
 				new WorldEventEffectData { type = WorldEventEffectType.RecipeDuration, modifier = 100, whereFilter = WorldEventEffectWhereFilter.Region, recipeFilter = planksRecipe });
@@ -158,6 +167,7 @@ namespace BelnoTor.Tests
 			Assert.Equal(0, factory.storage.Count(planks));
 			scene.RunDays(1);
 			Assert.Equal(1, factory.storage.Count(planks));
+			Assert.Contains("Efficient Works: completed", Notices());
 
 			agent.EndAllWithCondition(e => true);
 			Assert.Equal(1f, efficiency.efficiency, 3);
@@ -207,10 +217,7 @@ namespace BelnoTor.Tests
 			scene.RunDays(1);
 			Building townHall = Towns()[0].region.regionalBuilding;
 			ProductDefinition planks = Resources.Load<ProductDefinition>("Products/Planks");
-			WorldEventCreationParams inTown = WorldEventCreationParams.GetFromPool();
-			inTown.region = townHall.region;
-			Assert.True(manager.dynamicEvents.TriggerEvent("Plank Shortage", agent, inTown));
-			DynamicWorldEvent shortage = agent.activeEvents.OfType<DynamicWorldEvent>().Single();
+			DynamicWorldEvent shortage = TriggerDynamicIn(townHall.region, "Plank Shortage");
 
 			// The factory's stock (making planks is the production chain's job); its panel sends them to the building clicked next.
 			factory.storage.Put(planks, 6);
