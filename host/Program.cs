@@ -78,6 +78,7 @@ namespace BelnoTor.Host
 					return 2;
 				}
 
+				composition = composition ? composition : TutorialUi.WorldComposition(world.tutorial);
 				if (options.TryGetValue("campaign", out string campaign) && !CampaignUi.StageCampaign(world, campaign))
 				{
 					Console.Error.WriteLine("No campaign at 'Campaigns/" + campaign + "'.");

@@ -15,6 +15,9 @@ namespace BelnoTor.Host
 		/// <summary>The guid of the step of data/Tutorial that the fastest speed button is the target of.</summary>
 		public const string FastSpeedTarget = "tutorial-fast-speed";
 
+		/// <summary>The guid of the step that the auction panel's bid button is the target of.</summary>
+		public const string BidTarget = "tutorial-bid";
+
 		public static void Build(GameObject managers, SpeedControlsViewModel speedControls)
 		{
 			Transform fast = speedControls.transform.Find("Speed2");
@@ -23,12 +26,41 @@ namespace BelnoTor.Host
 			Button button = fast.gameObject.AddComponent<Button>();
 			button.onClick.AddListener(() => speedControls.SetLevel(2));
 			AddTarget<TutorialObjectiveTarget>(button, FastSpeedTarget);
+			AddTarget<TutorialObjectiveTarget>(Object.FindObjectOfType<AuctionUIPanel>(true).panel.transform.Find("Bid").GetComponent<Button>(), BidTarget);
 			HelpOpener opener = new GameObject("Help").AddComponent<HelpOpener>();
 			opener.transform.SetParent(speedControls.transform, false);
 			opener.help = Resources.Load<HelpInfo>("Help/GameSpeed");
 			opener.gameObject.AddComponent<Button>().onClick.AddListener(opener.OpenHelp);
 			opener.gameObject.AddComponent<TutorialIgnoreInputFiltering>();
 			CreateHelpCard(managers.GetComponent<HelpManager>());
+		}
+
+		/// <summary>
+		/// The world generation of a tutorial played on its own world (Tutorial.worldData): that world
+		/// is imported, as an exported scenario world is (data/WorldGeneration/Imported); null for a
+		/// tutorial on a generated world.
+		/// </summary>
+		public static WGComposition WorldComposition(Tutorial tutorial)
+		{
+			if (!tutorial || !tutorial.worldData)
+			{
+				return null;
+			}
+
+			WGComposition composition = ScriptableObject.CreateInstance<WGComposition>();
+			foreach (WGOperation operation in Resources.Load<WGComposition>("WorldGeneration/Imported").operations)
+			{
+				var provider = operation as HardcodedWorldDataProviderWGOperation;
+				if (provider)
+				{
+					provider = Object.Instantiate(provider);
+					provider.worldData = tutorial.worldData;
+				}
+
+				composition.operations.Add(provider ? provider : operation);
+			}
+
+			return composition;
 		}
 
 		/// <summary>A target of the step with the guid; clicking the element performs the click as the local player.</summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using BelnoTor.Host;
 using UnityEngine;
 using Xunit;
@@ -15,7 +16,7 @@ namespace BelnoTor.Tests
 			GameScene scene = GameSceneFixture.BuildScene();
 			WorldParameters world = scene.CreateWorldParameters(7, 64, 1);
 			world.tutorial = Resources.Load<Tutorial>("Tutorial/" + name);
-			scene.StartNewGame(world, GameScene.LoadDifficulty("Normal"));
+			scene.StartNewGame(world, GameScene.LoadDifficulty("Normal"), TutorialUi.WorldComposition(world.tutorial));
 			Assert.True(scene.RunUntilWorldReady());
 			return scene;
 		}
@@ -121,6 +122,33 @@ namespace BelnoTor.Tests
 
 			Assert.Null(manager.activeObjective);
 			Assert.Contains(Player.localPlayer.worldEvents.activeEvents, e => e.data == Resources.Load<StaticWorldEventData>("WorldEvents/LumberBoom"));
+			Assert.Equal(1f, manager.tutorial._tutorialStat.value);
+		}
+
+		[Fact]
+		public void OnItsOwnWorldATutorialForcesATownsGrowthContractOffersAContractAndWaitsForTheBid()
+		{
+			TutorialGame("Towns");
+			TutorialManager manager = ManagerBehaviour<TutorialManager>.instance;
+			Assert.Equal(new[] { "Wait", "ForceGrowth", "OfferWood" }, RunUntilStep<ClickGameObjectTutorialObjective>());
+			SettlementBase town = ManagerBehaviour<SettlementManager>.instance.settlements.Single(s => s.settlementName == "Greystone");
+			// The player holds the town's permit in that world, so the growth contracts are the player's.
+			Assert.True(town.advancement.isAdvancing);
+			Assert.All(town.advancement.contracts, c => Assert.Contains(c, Player.localPlayer.contracts.activeContracts));
+			Contract offer = town.contracts.currentContract;
+			Assert.Same(Resources.Load<ProductDefinition>("Products/Wood"), offer.product);
+			AuctionUIPanel auctions = ManagerBehaviour<AuctionUIPanel>.instance;
+			for (int frame = 0; frame < 2000 && !auctions.panel.activeSelf; frame++)
+			{
+				EngineLoop.RunFrame();
+			}
+
+			Assert.Same(offer, ((ContractAuctionReward)ManagerBehaviour<AuctionsManager>.instance.currentAuction.reward).contract);
+			EngineLoop.RunFrames(30);
+			Assert.IsType<ClickGameObjectTutorialObjective>(manager.activeObjective);
+			BuildingTests.ClickButton(auctions.panel.transform, "Bid");
+			EngineLoop.RunFrames(30);
+			Assert.Null(manager.activeObjective);
 			Assert.Equal(1f, manager.tutorial._tutorialStat.value);
 		}
 
