@@ -103,7 +103,8 @@ namespace BelnoTor.Host
 
 		/// <summary>
 		/// Stages the scenario of that id as the scenario load screen does (its module, world and
-		/// difficulty, the world generation it names) and starts the scene; false when there is none.
+		/// difficulty, the world generation it names or the import of its exported world) and starts
+		/// the scene; false when there is none.
 		/// </summary>
 		public static bool StartScenario(GameScene scene, string id)
 		{
@@ -115,7 +116,11 @@ namespace BelnoTor.Host
 
 			GameModuleRepository modules = CachedManagerBehaviour<GameModuleRepository>.instance;
 			GameModule module = scenario.gameModule ? scenario.gameModule : modules.defaultModule;
-			WGComposition composition = scenario.composition && string.IsNullOrEmpty(scenario.heightmapName) ? scenario.composition : modules.currentModule.standardComposition;
+			WGComposition composition = modules.currentModule.standardComposition;
+			if (string.IsNullOrEmpty(scenario.heightmapName) && (scenario.worldData || scenario.composition))
+			{
+				composition = scenario.worldData ? Resources.Load<ScenarioLoadUIViewModel>("Scenarios/LoadScreen").worldDataComposition : scenario.composition;
+			}
 			WorldStartupParameters.Stage(new WorldStartupParameters.WorldSourceGenerate(module, scenario.worldParameters, scenario.difficultyParameters, new WGUserSpecification(composition), scenario.optionSelections, scenario));
 			scene.StartStaged();
 			return true;

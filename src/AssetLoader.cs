@@ -7,7 +7,8 @@ namespace BelnoTor
 	/// <summary>
 	/// The assets content can refer to by name: those of the game's asset manifests whose module
 	/// may load (see DlcManager), and the files in the assets folders of mods: PNG images (as
-	/// texture and sprite) and tab-separated language files (.txt, .tsv, as ImportedLanguage).
+	/// texture and sprite), tab-separated language files (.txt, .tsv, as ImportedLanguage) and
+	/// exported worlds (.world, as WorldData).
 	/// </summary>
 	public class AssetLoader : MonoBehaviour
 	{
@@ -86,6 +87,9 @@ namespace BelnoTor
 				case ".txt":
 				case ".tsv":
 					Add(ImportedLanguage.FromFile(file));
+					break;
+				case ".world":
+					Add(WorldDataSerializer.Deserialize(file));
 					break;
 				default:
 					Debug.LogWarning("Mod asset " + file + " is of a kind that cannot be loaded.");

@@ -167,6 +167,9 @@ namespace BelnoTor.Tests
 			Assert.True(scenarios.isEditing);
 			Assert.Empty(ManagerBehaviour<AiPlayerManager>.instance.aiPlayers);
 			Assert.True(BuildingTests.Bar.commands.First(c => c.command.commandName == "Demolish").isEnabled);
+			// What is built in the editor and the terrain as it stands are exported with the scenario.
+			int harvester = BuildingTests.PlaceHarvester(RegionManager.instance.GetRegionByTile(BuildingTests.FreeTile(2, null, ProductionTests.ByTrees))).tile;
+			byte[] heights = ManagerBehaviour<World>.instance.height.heights.ToArray();
 			Click(GameObject.Find("ScenarioUi").transform, "EditScenario");
 			ScenarioOptionsUI screen = Object.FindObjectOfType<ScenarioOptionsUI>();
 			NewGameUi.Enter(screen.gameObject, "Id", "Edited");
@@ -199,6 +202,10 @@ namespace BelnoTor.Tests
 			Assert.Equal(2, ((ScenarioConstraintTimeData)played.scenarioData.constraintsData[1]).limit.years);
 			Assert.Equal("Warehouse", played.scenarioParameters.restrictedBuildings.Single().name);
 			Assert.Equal("Lumber Boom", played.scenarioParameters.permanentEvents.Single().data.eventName);
+			// Its world is the exported one, not one generated again from its seed.
+			Building built = ManagerBehaviour<BuildingManager>.instance.GetBuilding(harvester);
+			Assert.Equal(("Harvester", Player.localPlayer), (built?.prefab.name, built?.buildingOwner));
+			Assert.Equal(heights, ManagerBehaviour<World>.instance.height.heights);
 		}
 
 		/// <summary>The host's start through the new game screen (a career game, which ends), run until the towns are laid out.</summary>
