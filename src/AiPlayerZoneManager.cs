@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace BelnoTor
 {
@@ -11,6 +12,37 @@ namespace BelnoTor
 	{
 		private readonly List<Region> _regions = new List<Region>();
 		private readonly Dictionary<Region, RegionZones> _zones = new Dictionary<Region, RegionZones>();
+
+		private void Start()
+		{
+			ManagerBehaviour<EventDispatcher>.instance.AddReceiver<AuctionWonEvent>(this, OnAuctionWon);
+		}
+
+		private void OnDestroy()
+		{
+			if (ManagerBehaviour<EventDispatcher>.instance)
+			{
+				ManagerBehaviour<EventDispatcher>.instance.RemoveReceiver<AuctionWonEvent>(this);
+			}
+		}
+
+		/// <summary>
+		/// A region whose full permit the player wins in an auction becomes one of its regions.
+		/// </summary>
+		private void OnAuctionWon(AuctionWonEvent won)
+		{
+			if (won.actor != (IActor) player || !(won.auction.reward is AssetsAuctionReward reward))
+			{
+				return;
+			}
+			foreach (Region region in reward.regions)
+			{
+				if (PermitManager.instance.GetPermitOwner(region) == (IActor) player && !player.ownedRegions.Contains(region))
+				{
+					player.AddRegion(region);
+				}
+			}
+		}
 
 		public void AddRegion(Region region)
 		{

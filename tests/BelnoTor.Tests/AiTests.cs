@@ -11,10 +11,19 @@ namespace BelnoTor.Tests
 	{
 		private static AiPlayerManager manager => ManagerBehaviour<AiPlayerManager>.instance;
 
-		private static GameScene ReadyGame(int aiCount = 2, int seed = 7)
+		private static GameScene ReadyGame(int aiCount = 2, int seed = 7, int size = 64)
 		{
-			GameScene scene = GameSceneFixture.NewGame(seed, 64, null, aiCount);
+			GameScene scene = GameSceneFixture.NewGame(seed, size, null, aiCount);
 			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
+			return scene;
+		}
+
+		/// <summary>A ready game where the player's headquarters stand and the rivals had 3 days to build theirs.</summary>
+		private static GameScene StartedGame(int aiCount, int seed, int size = 64)
+		{
+			GameScene scene = ReadyGame(aiCount, seed, size);
+			Assert.True(AiUi.PlaceLocalHeadquarters());
+			scene.RunDays(3);
 			return scene;
 		}
 
@@ -49,17 +58,9 @@ namespace BelnoTor.Tests
 		public void EachRivalBuildsTheChainForWhatItsTownsMarketSellsAndEarnsFromItsSales()
 		{
 			// In seed 1 each rival's town leaves room for its chain.
-			GameScene scene = ReadyGame(2, 1);
-			Assert.True(AiUi.PlaceLocalHeadquarters());
-			scene.RunDays(3);
+			GameScene scene = StartedGame(2, 1);
 			GameDate start = ManagerBehaviour<TimeManager>.instance.today;
-			// Each rival's town gets its market, as a settlement lays out its centre.
-			foreach (AiPlayer ai in manager.aiPlayers)
-			{
-				Int2 at = Tile.GetCoordinates(BuildingTests.FreeTile(2, r => r == ai.hq.region));
-				Building.Create(Resources.Load<Building>("Settlements/Market"), at.x, at.y, Direction.South, ai.hq.region.settlement);
-			}
-			scene.RunDays(25);
+			scene.RunDays(15);
 
 			ProductDefinition planks = Resources.Load<ProductDefinition>("Products/Planks");
 			ProductDefinition wood = Resources.Load<ProductDefinition>("Products/Wood");
@@ -80,10 +81,7 @@ namespace BelnoTor.Tests
 		public void ARivalOutbidsThePlayerForAPermitAndSellsThatRegionButNotItsHeadquartersOnOffer()
 		{
 			// A world where a free region holds a building whose panel opens the region tab.
-			GameScene scene = GameSceneFixture.NewGame(7, 96, null, 1);
-			Assert.True(scene.RunUntilWorldReady());
-			Assert.True(AiUi.PlaceLocalHeadquarters());
-			scene.RunDays(3);
+			GameScene scene = StartedGame(1, 7, 96);
 			AiPlayer rival = manager.aiPlayers[0];
 			PermitManager permits = PermitManager.instance;
 
@@ -102,6 +100,7 @@ namespace BelnoTor.Tests
 				EngineLoop.RunFrame();
 			}
 			Assert.Same(rival, permits.GetPermitOwner(region));
+			Assert.Contains(region, rival.ownedRegions);
 
 			// The player's purchase offers go to the rival's region purchase agent.
 			Region home = rival.hq.region;
@@ -121,6 +120,28 @@ namespace BelnoTor.Tests
 			}
 			Assert.Same(Player.localPlayer, permits.GetPermitOwner(region));
 			Assert.Equal(balance - permits.GetPermitCost(region), BuildingTests.Balance(Player.localPlayer));
+		}
+
+		[Fact]
+		public void ARivalWorthFiveTimesThePlayerBuysABundleOfThePlayersCompany()
+		{
+			// A world with many free regions: the rival holds their permits (as after winning their auctions).
+			GameScene scene = StartedGame(1, 1, 128);
+			AiPlayer rival = manager.aiPlayers[0];
+			foreach (Region free in RegionManager.instance.regions.Where(r => PermitManager.instance.GetPermitOwner(r) == null))
+			{
+				PermitManager.instance.GrantPermitToActor(free, PermitManager.instance.fullPermit, rival);
+			}
+			CompanySharesAgent company = Player.localPlayer.Get<CompanySharesAgent>();
+			int price = company.GetBundlePurchasePrice(company.bundles[0]);
+			Assert.True(price <= rival.Get<AiPlayerCompanySharesAgent>().GetBundlePurchasePrice(rival.Get<CompanySharesAgent>().bundles[0]) * 0.2f);
+
+			// The agent's cooldown ends at the day's end.
+			typeof(AiPlayerCompanySharesAgent).GetField("_cooldownInDays", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(rival.Get<AiPlayerCompanySharesAgent>(), 1);
+			double balance = BuildingTests.Balance(rival);
+			scene.RunDays(1);
+			Assert.Single(company.bundles, b => b.owner == rival);
+			Assert.Equal(balance - price, BuildingTests.Balance(rival));
 		}
 
 		[Fact]
@@ -151,9 +172,7 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void TheRivalsQueueBuildsWhereTheEvaluatorScoresAboveTheThresholdElseTheBestAndTheRivalPays()
 		{
-			GameScene scene = ReadyGame(1);
-			Assert.True(AiUi.PlaceLocalHeadquarters());
-			scene.RunDays(3);
+			StartedGame(1, 7);
 			AiPlayer rival = manager.aiPlayers[0];
 			Region region = rival.hq.region;
 			var queue = rival.Get<ActorBuildingQueue>();
