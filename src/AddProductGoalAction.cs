@@ -10,17 +10,15 @@ namespace BelnoTor {
 		public SharedAiProductGoal result;
 
 		/// <summary>
-		/// When no goal is pursued, adds one: a product of the player's contracts, else one that a
-		/// shop in the player's regions sells, that the player can make and does not hate. The first
-		/// goal pursued goes to the result; fails when there is none.
+		/// Adds a goal for each of the player's contracts whose product it can make and does not
+		/// hate; when no goal is pursued then, one for a product that a shop in the player's regions
+		/// sells. The first goal pursued goes to the result; fails when there is none.
 		/// </summary>
 		protected override TaskStatus OnUpdate(BehaviourTreeAiPlayerBrainState state) {
 			var player = state.player;
-			if (state.productGoals.count == 0) {
-				foreach (var contract in player.contracts.activeContracts) {
-					if (CanMake(player, contract.product) && state.TryAddProductGoal(contract.product, contract.target.logistics, false)) {
-						break;
-					}
+			foreach (var contract in player.contracts.activeContracts) {
+				if (CanMake(player, contract.product)) {
+					state.TryAddProductGoal(contract.product, contract.target.logistics, false);
 				}
 			}
 			if (state.productGoals.count == 0) {
@@ -41,7 +39,7 @@ namespace BelnoTor {
 			return result.Value != null ? TaskStatus.Success : TaskStatus.Failure;
 		}
 
-		private static bool CanMake(AiPlayer player, ProductDefinition product) {
+		public static bool CanMake(AiPlayer player, ProductDefinition product) {
 			return RecipeDatabase.instance.GetOriginsOfProduct(product).count > 0 && !player.HatesProduct(product);
 		}
 	}

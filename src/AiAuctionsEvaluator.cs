@@ -25,7 +25,8 @@ namespace BelnoTor
 
 		/// <summary>
 		/// Bids when the next bid is valid for the rival and its money stays within the rival's
-		/// limit for this auction.
+		/// limit for this auction; for a delivery contract, only when the rival can make its product
+		/// and at most what the contract pays above the market's price.
 		/// </summary>
 		public bool ShouldBid(Auction auction, Bid lastBid, AiPlayer aiPlayer)
 		{
@@ -37,6 +38,12 @@ namespace BelnoTor
 
 			MoneyBidController moneyBidController = auction.bidController as MoneyBidController;
 			float amount = moneyBidController ? moneyBidController.CalculateAmount(auction.reward, bid) : bid.amount;
+			DeliveryContract contract = (auction.reward as ContractAuctionReward)?.contract as DeliveryContract;
+			if (contract != null && (!AddProductGoalAction.CanMake(aiPlayer, contract.product)
+				|| amount > (contract.price - ManagerBehaviour<GlobalMarket>.instance.GetFinalPrice(contract.product, contract.issuer)) * contract.amount))
+			{
+				return false;
+			}
 			return amount <= aiPlayer.Get<AutoBiddingAuctionsAgent>().currentAuctionMoneyThreshold;
 		}
 	}

@@ -55,7 +55,7 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
-		public void EachRivalBuildsTheChainForWhatItsTownsMarketSellsAndEarnsFromItsSales()
+		public void EachRivalBuildsTheChainForWhatItsTownsMarketSellsEarnsFromItsSalesAndDeliversAContractItWon()
 		{
 			// In seed 1 each rival's town leaves room for its chain.
 			GameScene scene = StartedGame(2, 1);
@@ -75,6 +75,8 @@ namespace BelnoTor.Tests
 				Assert.True(factory.GetProducedInRange(planks, start, today) > 0, ai.actorName + "'s factory made no planks");
 				Assert.True(ai.money.GetIncome(start, today, ManagerBehaviour<MoneyManager>.instance.productTradeCategory) > 0, ai.actorName + " sold nothing");
 			}
+			// The rivals bid for a town's planks contract up to what it pays above the market; the winner delivers.
+			Assert.Contains(manager.aiPlayers, ai => ai.contracts.activeContracts.Any(c => c.product == planks && c.delivered > 0));
 		}
 
 		[Fact]

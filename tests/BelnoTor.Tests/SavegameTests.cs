@@ -117,8 +117,9 @@ namespace BelnoTor.Tests
 			}
 
 			Contract contract = rival.contracts.activeContracts[0];
+			int delivered = contract.delivered;
 			contract.target.storage.Put(contract.product, contract.amount / 2, rival);
-			Assert.Equal(contract.amount / 2, contract.delivered);
+			Assert.Equal(delivered + contract.amount / 2, contract.delivered);
 			LoansAgent loans = Player.localPlayer.Get<LoansAgent>();
 			loans.AddLoan(State.instance, loans.starterLoan, 240000, 0.15f, 36);
 			PermitManager permits = ManagerBehaviour<PermitManager>.instance;
@@ -176,6 +177,8 @@ namespace BelnoTor.Tests
 
 			Region region = ((AssetsAuctionReward) auction.reward).regions.Single();
 			Assert.Same(auction.highestBid.bidder, ManagerBehaviour<PermitManager>.instance.GetPermitOwner(region));
+			// Won, or lapsed without a bid (a rival bids only for a contract worth it) and dropped at the day's end.
+			loaded.RunDays(1);
 			Assert.NotSame(offer, town.contracts.currentContract);
 			Assert.DoesNotContain(loaded.log, line => line.StartsWith("Exception"));
 		}
