@@ -275,5 +275,23 @@ namespace BelnoTor.Tests
 			Assert.Same(Player.localPlayer, Player.localPlayer.hq.buildingOwner);
 			Assert.Null(ManagerBehaviour<BuildingManager>.instance.GetBuilding(oldTile));
 		}
+
+		[Fact]
+		public void ChangingTheHeadquartersAppearanceMovesItsPriceModifiersOnThePlayer()
+		{
+			GameScene scene = GameSceneFixture.NewGame(7, 64, aiCount: 0);
+			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
+			Headquarters hq = BuildingTests.PlaceHeadquarters().GetComponent<Headquarters>();
+			HeadquartersVisualsConfig office = Resources.Load<HeadquartersVisualsConfig>("Settlements/HeadquartersVisualsTier1");
+			ProductDefinition wood = Resources.Load<ProductDefinition>("Products/Wood");
+			double balance = BuildingTests.Balance(Player.localPlayer);
+
+			// Nothing of the game's offers the choice: SetVisuals is called as a panel would.
+			Assert.True(hq.SetVisuals(office));
+			Assert.Equal(1.1f, Player.localPlayer.modifiers.GetProductPriceModifier(wood, null), 3);
+			Assert.Equal(balance - office.cost, BuildingTests.Balance(Player.localPlayer), 0);
+			Assert.True(hq.SetVisuals(hq.GetDefaultVisuals()));
+			Assert.Equal(1f, Player.localPlayer.modifiers.GetProductPriceModifier(wood, null), 3);
+		}
 	}
 }
