@@ -63,8 +63,8 @@ namespace BelnoTor
 
 		/// <summary>
 		/// An offer taken or withdrawn outside its auction (in the town centre panel, or lapsed)
-		/// ends its running auction without a winner. An auction that is over is ending already,
-		/// handing the offer to its winner.
+		/// ends its running auction without a winner, or takes its waiting one out of the queue. An
+		/// auction that is over is ending already, handing the offer to its winner.
 		/// </summary>
 		private static void EndAuction(Contract contract)
 		{
@@ -73,6 +73,14 @@ namespace BelnoTor
 			if (contract != null && auction != null && !auction.isOver && (auction.reward as ContractAuctionReward)?.contract == contract)
 			{
 				auctions.EndCurrentAuction(false);
+			}
+			for (int waiting = auctions.auctionQueue.Count; contract != null && waiting > 0; waiting--)
+			{
+				Auction queued = auctions.auctionQueue.Dequeue();
+				if ((queued.reward as ContractAuctionReward)?.contract != contract)
+				{
+					auctions.auctionQueue.Enqueue(queued);
+				}
 			}
 		}
 

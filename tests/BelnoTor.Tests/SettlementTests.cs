@@ -174,6 +174,12 @@ namespace BelnoTor.Tests
 			Contract offer = town.contracts.currentContract;
 			AuctionsManager auctions = ManagerBehaviour<AuctionsManager>.instance;
 			Assert.Same(offer, ((ContractAuctionReward) auctions.currentAuction.reward).contract);
+			// An offer made while that auction runs (as a campaign step makes one) waits in the queue;
+			// rejected in its panel, its auction leaves the queue.
+			Settlement other = game.towns.First(t => t != town && t.contracts.OfferNewContract(OfferContractOptions.IgnoreMinPlayerCountWithUnlock));
+			Contract waiting = other.contracts.currentContract;
+			BuildingTests.ClickButton(ContractsTab(other), "Reject");
+			Assert.DoesNotContain(auctions.auctionQueue, a => (a.reward as ContractAuctionReward)?.contract == waiting);
 
 			BuildingTests.ClickButton(ContractsTab(town), "Reject");
 			Assert.True(offer.deprecated);
