@@ -1,12 +1,13 @@
 using System.Collections.Generic;
 using Achievements;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace BelnoTor.Host
 {
 	/// <summary>
 	/// The game scene's achievements (data/Achievements, held by the AchievementManager and their
-	/// progress logger) and the staging of a campaign of data/Campaigns.
+	/// progress logger), the map's labels button and the staging of a campaign of data/Campaigns.
 	/// </summary>
 	public static class CampaignUi
 	{
@@ -15,6 +16,10 @@ namespace BelnoTor.Host
 			Achievement[] achievements = Resources.LoadAll<Achievement>("Achievements");
 			managers.GetComponent<AchievementManager>().achievements.AddRange(achievements);
 			new GameObject("AchievementsProgressLogger").AddComponent<AchievementsProgressLogger>().achievements = new List<Achievement>(achievements);
+			MapObjectLabels labels = new GameObject("MapObjectLabels").AddComponent<MapObjectLabels>();
+			var cycle = new GameObject("CycleMode").AddComponent<Button>();
+			cycle.transform.SetParent(labels.transform, false);
+			cycle.onClick.AddListener(labels.CycleMode);
 		}
 
 		/// <summary>

@@ -125,6 +125,20 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void TheLabelsStepCompletesOnlyWhenTheMapsLabelsAreCycledTheAskedNumberOfTimes()
+		{
+			GameScene scene = ReadyGame(campaign: "Labels");
+			Transform labels = GameObject.Find("MapObjectLabels").transform;
+			Click(labels, "CycleMode");
+			Click(labels, "CycleMode");
+			scene.RunDays(1);
+			Assert.NotNull(ManagerBehaviour<Campaign.CampaignController>.instance.currentStep);
+			Click(labels, "CycleMode");
+			scene.RunDays(1);
+			Assert.Contains("Log: Campaign 'Labels' finished.", scene.log);
+		}
+
+		[Fact]
 		public void BuildingResearchAndTransportObjectivesCountOnlyWhatTheyAskFor()
 		{
 			ReadyGame();
