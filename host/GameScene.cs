@@ -99,6 +99,7 @@ namespace BelnoTor.Host
 			ScenarioUi.Build();
 			AiUi.Build();
 			TutorialUi.Build(scene.managers, scene.speedControlsUi);
+			NotificationsUi.Build();
 			CampaignUi.Build(scene.managers);
 			SettlementsUi.Build();
 			SceneLoading.Opened(scene);

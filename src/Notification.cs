@@ -19,6 +19,11 @@ namespace BelnoTor
 
 		public GameDate date { get; }
 
+		/// <summary>
+		/// The world event the notice tells of, or null; opening the notice tells the game so.
+		/// </summary>
+		public StaticWorldEventData worldEvent { get; set; }
+
 		public Notification(NotificationSpecification specification, Component context, string message, GameDate date)
 		{
 			this.specification = specification;

@@ -50,7 +50,7 @@ namespace BelnoTor
 		{
 			if (e.agent.actor == (IActor)Player.localPlayer)
 			{
-				ManagerBehaviour<NotificationManager>.instance.AddNotification(eventStartedNotification, e.agent as Component, e.activatedEvent.data.eventName, e.activatedEvent.data.description);
+				ManagerBehaviour<NotificationManager>.instance.AddNotification(eventStartedNotification, e.agent as Component, e.activatedEvent.data.eventName, e.activatedEvent.data.description).worldEvent = e.activatedEvent.data as StaticWorldEventData;
 			}
 		}
 

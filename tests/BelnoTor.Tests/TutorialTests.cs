@@ -110,18 +110,29 @@ namespace BelnoTor.Tests
 			Assert.IsType<PressButtonTutorialObjective>(ManagerBehaviour<TutorialManager>.instance.activeObjective);
 		}
 
+		/// <summary>The notifications panel's row of the newest notice.</summary>
+		private static Transform NewestNotice()
+		{
+			Transform panel = GameObject.Find("Notifications").transform;
+			return panel.GetChild(panel.childCount - 1);
+		}
+
 		[Fact]
-		public void StepsThatActOnTheWorldDoWhatTheyNameAndComplete()
+		public void AnEventStepStartsTheEventAndTheNextWaitsUntilThePlayerOpensItsNotice()
 		{
 			TutorialGame("Events");
 			TutorialManager manager = ManagerBehaviour<TutorialManager>.instance;
-			for (int frame = 0; frame < 200 && manager.activeObjective; frame++)
-			{
-				EngineLoop.RunFrame();
-			}
+			var boom = Resources.Load<StaticWorldEventData>("WorldEvents/LumberBoom");
+			Assert.Equal(new[] { "TriggerLumberBoom" }, RunUntilStep<WorldEventNotificationOpenedTutorialObjective>());
+			Assert.Contains(Player.localPlayer.worldEvents.activeEvents, e => e.data == boom);
+			Transform notice = NewestNotice();
+			Assert.StartsWith(boom.eventName, notice.GetComponentInChildren<TMPro.TextMeshProUGUI>().text);
+			EngineLoop.RunFrames(30);
+			Assert.IsType<WorldEventNotificationOpenedTutorialObjective>(manager.activeObjective);
 
+			notice.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			EngineLoop.RunFrames(30);
 			Assert.Null(manager.activeObjective);
-			Assert.Contains(Player.localPlayer.worldEvents.activeEvents, e => e.data == Resources.Load<StaticWorldEventData>("WorldEvents/LumberBoom"));
 			Assert.Equal(1f, manager.tutorial._tutorialStat.value);
 		}
 
@@ -208,6 +219,12 @@ namespace BelnoTor.Tests
 			Assert.Null(help.activeInfo);
 			notifications.AddNotification(Resources.Load<NotificationSpecification>("Auctions/Won"), null, "a permit");
 			Assert.Same(Resources.Load<HelpInfo>("Help/AuctionWon"), help.activeInfo);
+			help.CloseInfo();
+			NewestNotice().GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			Assert.Null(help.activeInfo);
+			ManagerBehaviour<WorldEventManager>.instance.TriggerStaticEvent(Resources.Load<StaticWorldEventData>("WorldEvents/LumberBoom"), Player.localPlayer.worldEvents);
+			NewestNotice().GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+			Assert.Same(Resources.Load<HelpInfo>("Help/WorldEvent"), help.activeInfo);
 			help.CloseInfo();
 
 			EventDispatcher events = ManagerBehaviour<EventDispatcher>.instance;
