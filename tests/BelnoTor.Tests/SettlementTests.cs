@@ -199,15 +199,14 @@ namespace BelnoTor.Tests
 			}
 		}
 
-		[Fact]
-		public void ASuppliedTownAtItsPopulationLimitAdvancesToItsNextTierOnceItsSponsorDeliversItsContractsAndPicksAShop()
+		/// <summary>
+		/// The HQ region's town, supplied up to its population limit, starts advancing with the local
+		/// player (the region's permit holder) as its sponsor.
+		/// </summary>
+		private static Settlement AdvancingTown(Fixture game)
 		{
-			Fixture game = NewGame();
 			Building hq = BuildingTests.PlaceHeadquarters();
 			Settlement town = game.towns.First(t => t.region == hq.region);
-			SettlementTier tier = town.tier;
-			int advanced = 0;
-			ManagerBehaviour<EventDispatcher>.instance.AddReceiver<SettlementAdvancementCompletedEvent>(this, e => advanced += e.settlementAdvancement.settlement == town ? 1 : 0);
 			while (!town.growth.populationLimitReached)
 			{
 				game.RunDaysSupplying(town, 1, 30);
@@ -215,8 +214,19 @@ namespace BelnoTor.Tests
 			// A town does not start advancing while it offers a contract.
 			BuildingTests.ClickButton(ContractsTab(town), "Reject");
 			game.RunDaysSupplying(town, 1, 30);
-
 			Assert.True(town.advancement.isAdvancing);
+			return town;
+		}
+
+		[Fact]
+		public void ASuppliedTownAtItsPopulationLimitAdvancesToItsNextTierOnceItsSponsorDeliversItsContractsAndPicksAShop()
+		{
+			Fixture game = NewGame();
+			Settlement town = AdvancingTown(game);
+			SettlementTier tier = town.tier;
+			int advanced = 0;
+			ManagerBehaviour<EventDispatcher>.instance.AddReceiver<SettlementAdvancementCompletedEvent>(this, e => advanced += e.settlementAdvancement.settlement == town ? 1 : 0);
+
 			AdvancementContract contract = Assert.Single(town.advancement.contracts);
 			Assert.Contains(contract, Player.localPlayer.contracts.activeContracts);
 			double balance = ManagerBehaviour<MoneyManager>.instance.GetBalance(Player.localPlayer.money);
@@ -234,6 +244,28 @@ namespace BelnoTor.Tests
 			Assert.Contains(Player.localPlayer.worldEvents.activeEvents, e => e.data == town.advancement.completedWorldEvent && e.region == town.region);
 			Assert.False(town.advancement.isAdvancing);
 			Assert.True(town.buildingQueue.HasRequestForBuilding(shop.building));
+		}
+
+		[Fact]
+		public void AnAdvancementInProgressIsCancelledWhenItsTownDiesAndItsContractsLeaveTheSponsor()
+		{
+			Fixture game = NewGame();
+			Settlement town = AdvancingTown(game);
+			AdvancementContract contract = Assert.Single(town.advancement.contracts);
+			// An advancing town doesn't grow; unsupplied, once its shops run dry it declines, this one
+			// by a house a day.
+			town.GetComponent<SettlementNeeds>().daysUnsuppliedBeforeDecline = 1;
+			for (int day = 0; day < 30 && !town.isDead; day++)
+			{
+				game.scene.RunDays(1);
+			}
+			Assert.True(town.isDead);
+
+			Assert.False(town.advancement.isAdvancing);
+			Assert.Empty(town.advancement.contracts);
+			Assert.True(contract.deprecated);
+			game.scene.RunDays(1);
+			Assert.DoesNotContain(contract, Player.localPlayer.contracts.activeContracts);
 		}
 
 		[Fact]
