@@ -289,6 +289,26 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void InTheAssistantsCampaignTheHeadquartersGoOnlyIntoARegionWithTheResourcesTheCampaignNeeds()
+		{
+			GameScene scene = GameSceneFixture.BuildScene();
+			WorldParameters world = scene.CreateWorldParameters(7, 64, 0);
+			Assert.True(CampaignUi.StageCampaign(world, "Assistant"));
+			scene.StartNewGame(world, GameScene.LoadDifficulty("Normal"));
+			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
+			ProductDefinition needed = Assert.Single(world.campaign.headquartersResources);
+			HQConstructionBarUIViewModel bar = Object.FindObjectOfType<HQConstructionBarUIViewModel>();
+
+			BuildingTests.ClickButton(bar, "BuildHeadquarters");
+			BuildingTests.ClickAt(BuildingTests.FreeTile(2, region => !region.IsResourceAvailable(needed)));
+			Assert.Null(Player.localPlayer.hq);
+			Assert.Contains("YOUR HEADQUARTERS NEED A REGION WITH THE RESOURCES OF YOUR CAMPAIGN", BuildingTests.Tooltip);
+			int tile = BuildingTests.FreeTile(2, region => region.IsResourceAvailable(needed));
+			BuildingTests.ClickAt(tile);
+			Assert.Equal(tile, Player.localPlayer.hq.tile);
+		}
+
+		[Fact]
 		public void RelocatingTheHeadquartersPlacesItElsewhereAndCancellingBuildsItAgainWhereItStood()
 		{
 			GameScene scene = GameSceneFixture.NewGame(7, 64, aiCount: 0);
