@@ -60,22 +60,21 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
-		public void APaymentIsBookedAsABillOfItsCategoryAndShownThroughTheCurrencyFormatter()
+		public void TheHeadquartersPlacedFromTheConstructionBarIsBilledAsConstructionAndItsCostShownThroughTheCurrencyFormatter()
 		{
-			ReadyGame();
+			BuildingTests.NewGame();
 			double before = balance;
 			GameDate today = ManagerBehaviour<TimeManager>.instance.today;
 
-			money.EasyMoneySend(Player.localPlayer.money, State.instance.money, 1500, money.buildingConstructionCategory, Vector3.zero);
-			EngineLoop.RunFrame();
+			Building hq = BuildingTests.PlaceHeadquarters();
 
-			Assert.Equal(before - 1500, balance);
-			Assert.Equal(1500, Player.localPlayer.money.GetExpenses(today, today, money.buildingConstructionCategory));
-			Assert.Equal(0, Player.localPlayer.money.GetExpenses(today, today, money.upkeepCategory));
+			Assert.Equal(before - hq.paidToBuildAmount, balance);
+			Assert.Equal(hq.paidToBuildAmount, Player.localPlayer.money.GetExpenses(today, ManagerBehaviour<TimeManager>.instance.today, money.buildingConstructionCategory));
+			Assert.Equal(0, Player.localPlayer.money.GetExpenses(today, ManagerBehaviour<TimeManager>.instance.today, money.upkeepCategory));
 			MoneyOverviewCategory group = GameData.instance.GetAssets<MoneyOverviewCategory>().Single(c => c.billCategories.Contains(money.buildingConstructionCategory));
 			Assert.Equal(MoneyOverviewCategory.Type.ONE_TIME, group.type);
 			TMP_Text popup = ManagerBehaviour<TextPopupManager>.instance.GetComponentInChildren<TMP_Text>();
-			Assert.Equal("$1,500", popup.text);
+			Assert.Equal("$20,000", popup.text);
 			Assert.Equal(Color.red, popup.color);
 		}
 
