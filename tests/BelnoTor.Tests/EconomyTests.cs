@@ -289,16 +289,23 @@ namespace BelnoTor.Tests
 			Assert.Same(town.buildings.contractTarget, contract.target);
 		}
 
-		[Fact]
-		public void APermitWonFromTheRegionTabIsBuiltOnAndARivalsPurchaseOfferForItIsAcceptedInItsWindow()
+		/// <summary>The player's headquarters placed from the construction bar, then the permit of a region with a building won from its region tab.</summary>
+		private static Region HeadquartersAndAWonRegion(out GameScene scene)
 		{
 			// A world large enough that the rival starts in another region than the one the player wins.
-			Assert.True(GameSceneFixture.NewGame(7, 96, null, 1).RunUntilWorldReady());
+			scene = GameSceneFixture.NewGame(7, 96, null, 1);
+			Assert.True(scene.RunUntilWorldReady());
 			Region region = Object.FindObjectOfType<Building>().region;
 			BuildingTests.Entry("Headquarters").Invoke();
 			BuildingTests.ClickAt(BuildingTests.FreeTile(2, r => r != region));
-
 			WinPermitAuction(region);
+			return region;
+		}
+
+		[Fact]
+		public void APermitWonFromTheRegionTabIsBuiltOnAndARivalsPurchaseOfferForItIsAcceptedInItsWindow()
+		{
+			Region region = HeadquartersAndAWonRegion(out _);
 			Assert.Same(Player.localPlayer, PermitManager.instance.GetPermitOwner(region));
 			BuildingTests.RunCommand("Gatherers");
 			BuildingTests.Entry("Harvester").Invoke();
@@ -310,7 +317,7 @@ namespace BelnoTor.Tests
 			AiPlayer rival = ManagerBehaviour<AiPlayerManager>.instance.aiPlayers[0];
 			PermitPurchaseOfferWindowViewModel window = Panel<PermitPurchaseOfferWindowViewModel>();
 			window.Close();
-			Player.localPlayer.Get<LocalPlayerPurchaseOfferAgent>().HandleOffer(region, rival);
+			Player.localPlayer.Get<LocalPlayerPurchaseOfferAgent>().DebugForceRandomOffer();
 			Assert.True(window.isOpen);
 			int offered = window.offeredAmount;
 			Assert.Equal(Mathf.RoundToInt(PermitManager.instance.GetPermitCost(region) + 0.75f * (float)harvester.paidToBuildAmount), offered);
@@ -454,20 +461,18 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void ARivalsOfferRejectedInItsWindowOrLeftToExpireLeavesTheRegion()
 		{
-			GameScene scene = ReadyGame(1);
-			Region region = Object.FindObjectOfType<Building>().region;
-			WinPermitAuction(region);
-			AiPlayer rival = ManagerBehaviour<AiPlayerManager>.instance.aiPlayers[0];
+			Region region = HeadquartersAndAWonRegion(out GameScene scene);
 			LocalPlayerPurchaseOfferAgent offers = Player.localPlayer.Get<LocalPlayerPurchaseOfferAgent>();
 			PermitPurchaseOfferWindowViewModel window = Panel<PermitPurchaseOfferWindowViewModel>();
 			double before = balance;
 
-			offers.HandleOffer(region, rival);
+			offers.DebugForceRandomOffer();
+			Assert.Same(region, offers.currentOffer.region);
 			Click(window, "Reject");
 			Assert.False(window.isOpen);
 			Assert.False(offers.HasOffer());
 
-			offers.HandleOffer(region, rival);
+			offers.DebugForceRandomOffer();
 			Assert.True(window.isOpen);
 			scene.RunDays(offers.autoRejectAfterDays - 1);
 			Assert.True(window.isOpen);
