@@ -214,6 +214,31 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void AHarvesterModuleSuppliesItsHubOnlyOnceARoadJoinsThem()
+		{
+			ReadyGame();
+			Region region = BuildingTests.PlaceHeadquarters().region;
+			int entrance = BuildingTests.FreeTile(3, r => r == region);
+			BuildingTests.RunCommand("Gatherers");
+			BuildingTests.Entry("Harvester hub").Invoke();
+			BuildingTests.ClickAt(entrance + 2 * World.Size);
+			// Placing the hub starts its module: the next click places the harvester module.
+			BuildingTests.ClickAt(entrance - 3 + 2 * World.Size);
+			Building hub = ManagerBehaviour<BuildingManager>.instance.GetBuilding(entrance + 2 * World.Size);
+			Assert.Single(hub.moduleOwner.modules);
+
+			var harvesters = ScriptableObject.CreateInstance<Campaign.Objectives.CampaignObjectiveHaveSupplyingHarvesters>();
+			harvesters.ownerBuilding = hub.prefab;
+			harvesters.CheckCompleted(new Campaign.CampaignStatistics());
+			Assert.False(harvesters.isCompleted);
+			NetworksTests.NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
+			NetworksTests.Drag(entrance - 3, entrance + 1);
+			harvesters.CheckCompleted(new Campaign.CampaignStatistics());
+			Assert.True(harvesters.isCompleted);
+			Assert.Equal("1/1", harvesters.progressString);
+		}
+
+		[Fact]
 		public void ACameraObjectiveCompletesOnlyForTheInputItAsksFor()
 		{
 			var statistics = new Campaign.CampaignStatistics();
