@@ -8,7 +8,7 @@ namespace BelnoTor
 	/// tutorial's steps in order, one objective at a time.
 	/// </summary>
 	[SavegameManagerObject]
-	public class TutorialManager : ManagerBehaviour<TutorialManager>, IWorldReadyListener
+	public class TutorialManager : ManagerBehaviour<TutorialManager>
 	{
 		[SavegameSerialized]
 		public Tutorial tutorial;
@@ -145,6 +145,15 @@ namespace BelnoTor
 			}
 		}
 
+		/// <summary>
+		/// The steps act on the laid-out world (its towns), so they start on the WorldReadyEvent,
+		/// after every world-ready listener, the settlements' initial build among them, has run.
+		/// </summary>
+		private void Start()
+		{
+			ManagerBehaviour<EventDispatcher>.instance.AddReceiver<WorldReadyEvent>(this, e => OnWorldBecameReady(e.isLoadedFromSavegame));
+		}
+
 		public void OnWorldBecameReady(bool isLoadedFromSavegame)
 		{
 			if (!isTutorialActive || !tutorial || activeObjective)
@@ -219,6 +228,7 @@ namespace BelnoTor
 			if (ManagerBehaviour<EventDispatcher>.instance)
 			{
 				ManagerBehaviour<EventDispatcher>.instance.RemoveReceiver<GameActionPerformedEvent>(this);
+				ManagerBehaviour<EventDispatcher>.instance.RemoveReceiver<WorldReadyEvent>(this);
 			}
 		}
 	}

@@ -141,7 +141,7 @@ namespace BelnoTor.Tests
 		{
 			TutorialGame("Towns");
 			TutorialManager manager = ManagerBehaviour<TutorialManager>.instance;
-			Assert.Equal(new[] { "Wait", "ForceGrowth", "OfferWood" }, RunUntilStep<ClickGameObjectTutorialObjective>());
+			Assert.Equal(new[] { "ForceGrowth", "OfferWood" }, RunUntilStep<ClickGameObjectTutorialObjective>());
 			SettlementBase town = ManagerBehaviour<SettlementManager>.instance.settlements.Single(s => s.settlementName == "Greystone");
 			// The player holds the town's permit in that world, so the growth contracts are the player's.
 			Assert.True(town.advancement.isAdvancing);
