@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -11,9 +10,6 @@ namespace BelnoTor.Host
 	/// </summary>
 	public static class EconomyUi
 	{
-		/// <summary>Rows of offers or loans a panel shows.</summary>
-		private const int Rows = 8;
-
 		public static void Build()
 		{
 			var canvas = new GameObject("EconomyUi");
@@ -44,23 +40,6 @@ namespace BelnoTor.Host
 			button.transform.SetParent(parent.transform, false);
 			button.onClick.AddListener(() => onClick());
 			return button;
-		}
-
-		/// <summary>Buttons name0..nameN-1 that run the action on the list's item of their row, when there is one.</summary>
-		private static void AddRowButtons<T>(Component parent, string name, Func<IList<T>> items, Action<T> onClick, int rows = Rows)
-		{
-			for (int row = 0; row < rows; row++)
-			{
-				int index = row;
-				AddButton(parent, name + row, () =>
-				{
-					IList<T> list = items();
-					if (index < list.Count)
-					{
-						onClick(list[index]);
-					}
-				});
-			}
 		}
 
 		/// <summary>
@@ -121,7 +100,7 @@ namespace BelnoTor.Host
 		}
 
 		/// <summary>
-		/// The players panel: a row of each company with its share bundles to buy or sell, and the
+		/// The players panel: the prefab lists each company with its share bundles to buy or sell; the
 		/// confirmation that sells the buildings of a company taken over.
 		/// </summary>
 		private static void BuildPlayersPanel(Transform canvas)
@@ -131,16 +110,6 @@ namespace BelnoTor.Host
 			sell.gameObject.SetActive(false);
 			AddButton(sell, "No", () => sell.gameObject.SetActive(false));
 			AddButton(players, "Toggle", players.TogglePanel);
-			int bundles = Resources.Load<CompanySharesAgent>("Players/AiPlayer").bundleCount;
-			for (int row = 0; row < Rows; row++)
-			{
-				int index = row;
-				var company = new GameObject("Company" + row);
-				company.transform.SetParent(players.transform, false);
-				Func<IList<SharesBundleViewModel>> shares = () => index < players.players.Count ? players.players[index].companySharesViewModel.bundles : new List<SharesBundleViewModel>();
-				AddRowButtons(company.transform, "Buy", shares, bundle => bundle.Purchase(), bundles);
-				AddRowButtons(company.transform, "Sell", shares, bundle => bundle.Sell(), bundles);
-			}
 		}
 	}
 }

@@ -348,6 +348,9 @@ namespace BelnoTor.Tests
 			return new[] { hq, warehouse };
 		}
 
+		/// <summary>The row of the players panel's list of companies that shows the player of that index.</summary>
+		private static Component Company(PlayersInfoUIPanel panel, int row) => panel.transform.Find("Companies").GetChild(row);
+
 		[Fact]
 		public void TheSharesPanelBuysARivalsBundlesUntilATakeoverWhoseBuildingsAreSoldThroughTheConfirmation()
 		{
@@ -357,7 +360,7 @@ namespace BelnoTor.Tests
 			Assert.Same(buildings[0], rival.hq);
 			PlayersInfoUIPanel panel = Panel<PlayersInfoUIPanel>();
 			int row = panel.players.FindIndex(p => p.actorName == rival.actorName);
-			Component company = panel.transform.Find("Company" + row);
+			Component company = Company(panel, row);
 			CompanySharesAgent shares = rival.Get<CompanySharesAgent>();
 			int regionsValue = rival.Get<CompanyStats>().ComputeRegionsValue();
 
@@ -366,18 +369,18 @@ namespace BelnoTor.Tests
 				int price = shares.GetBundlePurchasePrice(shares.bundles[bundle]);
 				Assert.Equal(Mathf.RoundToInt(0.1f * Mathf.RoundToInt(regionsValue * (1 + 0.1f * bundle))), price);
 				double before = balance;
-				Click(company, "Buy" + bundle);
+				ClickRow(company, "Bundles", bundle, "Buy");
 				Assert.Equal(before - price, balance);
 				Assert.Same(Player.localPlayer, shares.bundles[bundle].owner);
 			}
 
 			double beforeSale = balance;
-			Click(company, "Sell0");
+			ClickRow(company, "Bundles", 0, "Sell");
 			Assert.Same(rival, shares.bundles[0].owner);
 			Assert.Equal(beforeSale + Mathf.RoundToInt(0.1f * regionsValue), balance);
 
-			Click(company, "Buy0");
-			Click(company, "Buy" + (shares.bundleCount - 1));
+			ClickRow(company, "Bundles", 0, "Buy");
+			ClickRow(company, "Bundles", shares.bundleCount - 1, "Buy");
 			EngineLoop.RunFrame();
 
 			Assert.DoesNotContain(rival, ManagerBehaviour<ActorManager>.instance.actors);
@@ -489,16 +492,16 @@ namespace BelnoTor.Tests
 		{
 			GameScene scene = ReadyGame(1);
 			AiPlayer rival = ManagerBehaviour<AiPlayerManager>.instance.aiPlayers[0];
-			Component company = Panel<PlayersInfoUIPanel>().transform.Find("Company1");
+			Component company = Company(Panel<PlayersInfoUIPanel>(), 1);
 			CompanyShareBundle bundle = rival.Get<CompanySharesAgent>().bundles[0];
 			double before = balance;
 
-			Click(company, "Buy0");
+			ClickRow(company, "Bundles", 0, "Buy");
 			Assert.Same(rival, bundle.owner);
 
 			RivalCompany(scene, rival);
 			money.EasyMoneySend(Player.localPlayer.money, State.instance.money, before - bundle.GetPrice() + 1, money.cheatCategory);
-			Click(company, "Buy0");
+			ClickRow(company, "Bundles", 0, "Buy");
 			Assert.Same(rival, bundle.owner);
 			Assert.Equal(bundle.GetPrice() - 1, balance);
 		}
