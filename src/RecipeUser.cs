@@ -8,7 +8,8 @@ namespace BelnoTor
 	/// storage and puts the results there, and remembers what it made on which day. It waits while
 	/// the storage has no room for the results. A recipe the
 	/// owner has not unlocked does not run; a harvester's recipe needs a node of its first result in
-	/// range and mines the results from it.
+	/// range and mines the results from it, and a gatherer hub's runs once for each harvester module
+	/// that supplies it.
 	/// </summary>
 	[SavegameEntityComponent]
 	public class RecipeUser : BuildingBehaviour, IDiscoverable, IQueryInfoProvider
@@ -69,9 +70,9 @@ namespace BelnoTor
 			Recipe recipe = this._currentRecipe;
 			IProductStorage productStorage = base.storage;
 			IActor owner = base.building.buildingOwner;
-			Harvester harvester = base.building.harvester;
+			List<Harvester> harvesters = new List<Harvester>();
 			bool canWork = recipe != null && productStorage != null && base.building.IsStateFlagSet(BuildingStateFlags.UserEnabled) && this.HasIngredients(productStorage, recipe) && this.HasRoomForResults(productStorage, recipe)
-				&& (owner?.techTree == null || owner.techTree.IsRecipeUnlocked(recipe)) && (!harvester || harvester.HasResource(recipe.firstResult));
+				&& (owner?.techTree == null || owner.techTree.IsRecipeUnlocked(recipe)) && this.GetHarvesters(recipe, harvesters);
 			base.building.SetStateFlag(BuildingStateFlags.CanWork, canWork);
 			base.building.SetStateFlag(BuildingStateFlags.IsWorking, canWork);
 			if (!canWork)
@@ -84,22 +85,59 @@ namespace BelnoTor
 				return;
 			}
 			this._progressDays = 0f;
-			foreach (Product ingredient in recipe.ingredients)
+			foreach (Harvester harvester in harvesters)
 			{
-				productStorage.Pull(ingredient.definition, ingredient.amount, owner);
+				if (!this.HasIngredients(productStorage, recipe) || !this.HasRoomForResults(productStorage, recipe))
+				{
+					break;
+				}
+				foreach (Product ingredient in recipe.ingredients)
+				{
+					productStorage.Pull(ingredient.definition, ingredient.amount, owner);
+				}
+				foreach (Product result in recipe.result)
+				{
+					if (harvester)
+					{
+						harvester.Harvest(result.amount);
+					}
+					int put = productStorage.Put(result.definition, result.amount, owner);
+					if (put > 0)
+					{
+						this._produced.Add(new KeyValuePair<GameDate, Product>(today, Product.Create(result.definition, put)));
+					}
+				}
 			}
-			foreach (Product result in recipe.result)
+		}
+
+		/// <summary>
+		/// Fills in who mines each run of the recipe, and tells whether there is one: a building
+		/// without a harvester runs it once (null), a harvester once while its resource is in range,
+		/// and a gatherer hub once for each of its harvester modules that has the resource in its own
+		/// range and whose transport reaches the hub by road.
+		/// </summary>
+		private bool GetHarvesters(Recipe recipe, List<Harvester> harvesters)
+		{
+			if (!base.GetComponent<GathererHub>())
 			{
-				if (harvester)
+				Harvester own = base.building.harvester;
+				if (!own || own.HasResource(recipe.firstResult))
 				{
-					harvester.Harvest(result.amount);
-				}
-				int put = productStorage.Put(result.definition, result.amount, owner);
-				if (put > 0)
-				{
-					this._produced.Add(new KeyValuePair<GameDate, Product>(today, Product.Create(result.definition, put)));
+					harvesters.Add(own);
 				}
 			}
+			else
+			{
+				foreach (Module module in base.building.moduleOwner.modules)
+				{
+					Harvester harvester = module.building.harvester;
+					if (harvester && module.transport.HasPath(base.building.logistics, ConnectivityNetworks.Road) && harvester.HasResource(recipe.firstResult))
+					{
+						harvesters.Add(harvester);
+					}
+				}
+			}
+			return harvesters.Count > 0;
 		}
 
 		private bool HasIngredients(IProductStorage productStorage, Recipe recipe)

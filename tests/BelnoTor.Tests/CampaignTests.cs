@@ -216,9 +216,9 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void AHarvesterModuleSuppliesItsHubOnlyOnceARoadJoinsThem()
 		{
-			ReadyGame();
+			GameScene scene = ReadyGame();
 			Region region = BuildingTests.PlaceHeadquarters().region;
-			int entrance = BuildingTests.FreeTile(3, r => r == region);
+			int entrance = BuildingTests.FreeTile(3, r => r == region, t => ProductionTests.ByTrees(t - 3 + 2 * World.Size));
 			BuildingTests.RunCommand("Gatherers");
 			BuildingTests.Entry("Harvester hub").Invoke();
 			BuildingTests.ClickAt(entrance + 2 * World.Size);
@@ -231,11 +231,23 @@ namespace BelnoTor.Tests
 			harvesters.ownerBuilding = hub.prefab;
 			harvesters.CheckCompleted(new Campaign.CampaignStatistics());
 			Assert.False(harvesters.isCompleted);
+			// The hub gathers its wood through the module, and only once the road carries it.
+			Transform research = GameObject.Find("ProductionUi").transform.Find("ResearchPanel");
+			research.gameObject.SetActive(true);
+			Click(research, "Wood");
+			ProductDefinition wood = Resources.Load<ProductDefinition>("Products/Wood");
+			scene.RunDays(2);
+			Assert.Equal(0, hub.storage.Count(wood));
 			NetworksTests.NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
 			NetworksTests.Drag(entrance - 3, entrance + 1);
 			harvesters.CheckCompleted(new Campaign.CampaignStatistics());
 			Assert.True(harvesters.isCompleted);
 			Assert.Equal("1/1", harvesters.progressString);
+			scene.RunDays(2);
+			Assert.True(hub.storage.Count(wood) > 0);
+			Assert.Same(hub.moduleOwner.modules[0].building.harvester, hub.moduleOwner.modules[0].building.harvester.node.reserver);
+			// The rivals build wood's first origin, the plain harvester, not the hub, which gathers nothing until a road joins its module.
+			Assert.Equal("Harvester", RecipeDatabase.instance.GetOriginsOfProduct(wood)[0].buildingName);
 		}
 
 		[Fact]
