@@ -6,6 +6,7 @@ namespace BelnoTor
 	/// A building that modules (e.g. fields of a farm) can be built for, up to maxModuleCount
 	/// within radius tiles. Modules join it when they are created with it as context.
 	/// </summary>
+	[SavegameEntityComponent]
 	public class ModuleOwner : BuildingBehaviour
 	{
 		public Building modulePrefab;

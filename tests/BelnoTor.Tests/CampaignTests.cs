@@ -248,6 +248,12 @@ namespace BelnoTor.Tests
 			Assert.Same(hub.moduleOwner.modules[0].building.harvester, hub.moduleOwner.modules[0].building.harvester.node.reserver);
 			// The rivals build wood's first origin, the plain harvester, not the hub, which gathers nothing until a road joins its module.
 			Assert.Equal("Harvester", RecipeDatabase.instance.GetOriginsOfProduct(wood)[0].buildingName);
+			// A loaded game's hub still has its module.
+			string path = SavegameTests.Quicksave();
+			GameScene loaded = GameSceneFixture.BuildScene();
+			loaded.LoadGame(path);
+			Assert.True(loaded.RunUntilWorldReady());
+			Assert.Single(ManagerBehaviour<BuildingManager>.instance.GetBuilding(entrance + 2 * World.Size).moduleOwner.modules);
 		}
 
 		[Fact]

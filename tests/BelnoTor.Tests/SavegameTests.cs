@@ -31,7 +31,7 @@ namespace BelnoTor.Tests
 			EngineLoop.RunFrames(10);
 		}
 
-		private static string Quicksave()
+		internal static string Quicksave()
 		{
 			string path = SavegameStorage.GetSavegamePath("Quicksave");
 			File.Delete(path);
