@@ -15,7 +15,8 @@ namespace BelnoTor.Host
 		/// <summary>
 		/// Places the local player's headquarters as the player does at the start, so that the
 		/// rivals get their start regions: the construction bar's headquarters entry, then a click
-		/// on the first tile, from the map's middle, with free land around it.
+		/// on the first tile, from the map's middle, with free land around it; where the placement is
+		/// refused (a campaign's rule for the region), on the first such tile of the next region.
 		/// </summary>
 		public static bool PlaceLocalHeadquarters()
 		{
@@ -26,21 +27,24 @@ namespace BelnoTor.Host
 			int middle = World.Size / 2;
 			IEnumerable<int> tiles = Enumerable.Range(4, World.Size - 8).SelectMany(y => Enumerable.Range(4, World.Size - 8).Select(x => Tile.GetIndex(x, y)))
 				.OrderBy(tile => Tile.DistanceSq(tile, Tile.GetIndex(middle, middle)));
-			int free = tiles.First(tile =>
+			IEnumerable<int> places = tiles.Where(tile =>
 			{
 				Tile.GetCoordinates(tile, out int x, out int y);
 				Region region = RegionManager.instance.GetRegionByTile(tile);
 				return Enumerable.Range(-2, 5).All(dy => Enumerable.Range(-2, 5).All(dx =>
 					!block.IsBlocked(Tile.GetIndex(x + dx, y + dy), BlockReason.CantBuild) && RegionManager.instance.GetRegionByTile(Tile.GetIndex(x + dx, y + dy)) == region));
-			});
-			Input.SetMousePosition(Camera.main.WorldToScreenPoint(Tile.GetPosition(free)));
-			EngineLoop.RunFrame();
-			Input.SetMouseButton(0, true);
-			EngineLoop.RunFrame();
-			Input.SetMouseButton(0, false);
-			for (int frame = 0; frame < 120 && !Player.localPlayer.hqBuilt; frame++)
+			}).GroupBy(tile => RegionManager.instance.GetRegionByTile(tile)).Select(region => region.First());
+			foreach (int free in places.TakeWhile(tile => !Player.localPlayer.hqBuilt))
 			{
+				Input.SetMousePosition(Camera.main.WorldToScreenPoint(Tile.GetPosition(free)));
 				EngineLoop.RunFrame();
+				Input.SetMouseButton(0, true);
+				EngineLoop.RunFrame();
+				Input.SetMouseButton(0, false);
+				for (int frame = 0; frame < 120 && !Player.localPlayer.hqBuilt; frame++)
+				{
+					EngineLoop.RunFrame();
+				}
 			}
 
 			return Player.localPlayer.hqBuilt;
