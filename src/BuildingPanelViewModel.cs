@@ -42,9 +42,18 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Shows the module's content in the panel, made on first use, and hides the other modules.
+		/// A tab row's click: the player opens the module.
 		/// </summary>
-		public BuildingPanelModule SelectModule(BuildingPanelModule module)
+		public void SelectTab(BuildingPanelModule module)
+		{
+			SelectModule(module, true);
+		}
+
+		/// <summary>
+		/// Shows the module's content in the panel, made on first use, and hides the other modules;
+		/// userSelected when the player picked it.
+		/// </summary>
+		public BuildingPanelModule SelectModule(BuildingPanelModule module, bool userSelected = false)
 		{
 			if (!_modules.TryGetValue(module, out BuildingPanelModule content))
 			{
@@ -57,6 +66,7 @@ namespace BelnoTor
 				shown.gameObject.SetActive(shown == content);
 			}
 
+			ManagerBehaviour<EventDispatcher>.instance.DispatchEvent(new BuildingModuleOpenEvent(this, module, userSelected));
 			return content;
 		}
 

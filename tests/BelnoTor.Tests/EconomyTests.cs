@@ -141,7 +141,8 @@ namespace BelnoTor.Tests
 			BuildingPanelViewModel panel = ClickedPanel(hq);
 			BuildingPanelModule tab = Assert.Single(panel.modules);
 			Assert.Same(hq.GetComponent<Headquarters>().loansBuildingPanelModule, tab);
-			LoansPanelUIViewModel loans = panel.SelectModule(tab).GetComponent<LoansPanelUIViewModel>();
+			ClickRow(panel, "Tabs", 0, "Open");
+			LoansPanelUIViewModel loans = panel.GetComponentInChildren<LoansPanelUIViewModel>();
 			double before = balance;
 			Click(loans, "SettlementLoans");
 			ClickRow(loans, "Offers", 0, "Take");

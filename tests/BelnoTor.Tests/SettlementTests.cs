@@ -118,8 +118,8 @@ namespace BelnoTor.Tests
 			Assert.Equal("Ruins", town.region.regionalBuilding.prefab.buildingName);
 		}
 
-		/// <summary>The town hall's panel, opened by a click on it, at its contracts tab.</summary>
-		private static SettlementContractsUIView ContractsTab(Settlement town)
+		/// <summary>The town hall's panel, opened by a click on it, at its contracts tab, opened by a click on its row.</summary>
+		internal static SettlementContractsUIView ContractsTab(Settlement town)
 		{
 			Building hall = town.region.regionalBuilding;
 			hall.FakeClick();
@@ -127,7 +127,8 @@ namespace BelnoTor.Tests
 			BuildingPanelViewModel panel = hall.GetComponent<OpenContextBasedUIOnClick>().alreadyExistingUI.GetComponent<BuildingPanelViewModel>();
 			BuildingPanelModule tab = hall.GetComponent<TownCenter>().contractsModule;
 			Assert.Contains(tab, panel.modules);
-			return panel.SelectModule(tab).GetComponent<SettlementContractsUIView>();
+			EconomyTests.ClickRow(panel, "Tabs", panel.modules.IndexOf(tab), "Open");
+			return panel.GetComponentInChildren<SettlementContractsUIView>();
 		}
 
 		[Fact]

@@ -256,6 +256,15 @@ namespace BelnoTor.Tests
 			Assert.Null(help.activeInfo);
 			BuildingTests.ClickAt(harvester.tile);
 			Assert.Same(Resources.Load<HelpInfo>("Help/Harvester"), help.activeInfo);
+			help.CloseInfo();
+
+			// The town hall's contracts tab, opened by the game's code, shows nothing; the player's click on its tab the card.
+			Settlement town = ManagerBehaviour<SettlementManager>.instance.settlements.OfType<Settlement>().First();
+			town.region.regionalBuilding.GetComponent<TownCenter>().OpenBuildingPanelContractsTab();
+			EngineLoop.RunFrame();
+			Assert.Null(help.activeInfo);
+			SettlementTests.ContractsTab(town);
+			Assert.Same(Resources.Load<HelpInfo>("Help/ContractsTab"), help.activeInfo);
 		}
 
 		[Fact]
