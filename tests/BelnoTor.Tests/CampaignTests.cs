@@ -106,15 +106,7 @@ namespace BelnoTor.Tests
 		{
 			ReadyGame(campaign: "Founder");
 			MoveCamera(false);
-			string path = SavegameStorage.GetSavegamePath("Quicksave");
-			System.IO.File.Delete(path);
-			BuildingTests.PressKey(KeyCode.F5);
-			for (int frame = 0; frame < 600 && !System.IO.File.Exists(path); frame++)
-			{
-				EngineLoop.RunFrame();
-			}
-
-			EngineLoop.RunFrames(10);
+			string path = SavegameTests.Quicksave();
 			GameScene loaded = GameSceneFixture.BuildScene();
 			loaded.LoadGame(path);
 			Assert.True(loaded.RunUntilWorldReady(), string.Join("\n", loaded.log.FindAll(line => !line.StartsWith("Log"))));

@@ -233,15 +233,7 @@ namespace BelnoTor.Tests
 			// Three road tiles and a bridge as long as the water is wide, and one tile more.
 			Assert.Equal(before - 3 * 40 - (landing - shore) * 100, BuildingTests.Balance(Player.localPlayer));
 
-			string path = SavegameStorage.GetSavegamePath("Quicksave");
-			System.IO.File.Delete(path);
-			BuildingTests.PressKey(KeyCode.F5);
-			for (int frame = 0; frame < 600 && !System.IO.File.Exists(path); frame++)
-			{
-				EngineLoop.RunFrame();
-			}
-
-			EngineLoop.RunFrames(10);
+			string path = SavegameTests.Quicksave();
 			GameScene loaded = GameSceneFixture.BuildScene();
 			loaded.LoadGame(path);
 			Assert.True(loaded.RunUntilWorldReady(), string.Join("\n", loaded.log));

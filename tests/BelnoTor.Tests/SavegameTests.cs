@@ -10,14 +10,6 @@ namespace BelnoTor.Tests
 	[Collection("Engine")]
 	public class SavegameTests
 	{
-		private static void Press(KeyCode key)
-		{
-			Input.SetKey(key, true);
-			EngineLoop.RunFrame();
-			Input.SetKey(key, false);
-			EngineLoop.RunFrame();
-		}
-
 		/// <summary>Runs frames until the file is written, at most a few seconds' worth.</summary>
 		private static void RunUntilWritten(string path)
 		{
@@ -35,7 +27,7 @@ namespace BelnoTor.Tests
 		{
 			string path = SavegameStorage.GetSavegamePath("Quicksave");
 			File.Delete(path);
-			Press(KeyCode.F5);
+			BuildingTests.PressKey(KeyCode.F5);
 			RunUntilWritten(path);
 			return path;
 		}
@@ -190,7 +182,7 @@ namespace BelnoTor.Tests
 			string path = SavegameStorage.GetSavegamePath("Quicksave");
 			File.Delete(path);
 			ManagerBehaviour<QuicksaveManager>.instance.Lock();
-			Press(KeyCode.F5);
+			BuildingTests.PressKey(KeyCode.F5);
 			EngineLoop.RunFrames(120);
 			Assert.False(File.Exists(path));
 			Assert.Contains(scene.log, line => line.StartsWith("Warning") && line.Contains("locked"));
@@ -199,7 +191,7 @@ namespace BelnoTor.Tests
 			Quicksave();
 			string saved = Snapshot(scene);
 			scene.RunDays(2);
-			Press(KeyCode.F9);
+			BuildingTests.PressKey(KeyCode.F9);
 			GameScene loaded = SceneLoading.gameScene;
 			Assert.NotSame(scene, loaded);
 			Assert.True(loaded.RunUntilWorldReady());
@@ -236,19 +228,19 @@ namespace BelnoTor.Tests
 			ReadyGame();
 			GameDate date = ManagerBehaviour<TimeManager>.instance.today;
 			// The construction bar's menu, open at a new game's start, takes Escape first.
-			Press(KeyCode.Escape);
+			BuildingTests.PressKey(KeyCode.Escape);
 			Assert.False(PauseMenuHelper.instance.gameObject.activeSelf);
-			Press(KeyCode.Escape);
+			BuildingTests.PressKey(KeyCode.Escape);
 			Assert.True(PauseMenuHelper.instance.gameObject.activeSelf);
 			Assert.Equal(0f, Time.timeScale);
 			EngineLoop.RunFrames(600);
 			Assert.Equal(date, ManagerBehaviour<TimeManager>.instance.today);
 
-			Press(KeyCode.Escape);
+			BuildingTests.PressKey(KeyCode.Escape);
 			Assert.False(PauseMenuHelper.instance.gameObject.activeSelf);
 			Assert.NotEqual(0f, Time.timeScale);
 
-			Press(KeyCode.Escape);
+			BuildingTests.PressKey(KeyCode.Escape);
 			PauseMenuHelper.instance.transform.Find("ExitToMainMenu").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 			EngineLoop.RunFrame();
 			Assert.Equal("MainMenu", SceneLoading.activeScene);
@@ -288,9 +280,9 @@ namespace BelnoTor.Tests
 			}
 
 			Assert.True(scene.RunUntilWorldReady());
-			Press(KeyCode.F9);
+			BuildingTests.PressKey(KeyCode.F9);
 			Assert.Same(scene, SceneLoading.gameScene);
-			Press(KeyCode.F10);
+			BuildingTests.PressKey(KeyCode.F10);
 			Assert.NotSame(scene, SceneLoading.gameScene);
 		}
 

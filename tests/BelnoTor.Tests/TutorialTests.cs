@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using BelnoTor.Host;
 using UnityEngine;
@@ -183,17 +182,7 @@ namespace BelnoTor.Tests
 			scene.speedControlsUi.SetLevel(2);
 			Assert.Equal(new[] { speed }, shown);
 
-			string path = SavegameStorage.GetSavegamePath("Quicksave");
-			File.Delete(path);
-			Input.SetKey(KeyCode.F5, true);
-			EngineLoop.RunFrame();
-			Input.SetKey(KeyCode.F5, false);
-			for (int frame = 0; frame < 600 && !File.Exists(path); frame++)
-			{
-				EngineLoop.RunFrame();
-			}
-
-			EngineLoop.RunFrames(10);
+			string path = SavegameTests.Quicksave();
 			GameScene loaded = GameSceneFixture.BuildScene();
 			loaded.LoadGame(path);
 			Assert.True(loaded.RunUntilWorldReady(), string.Join("\n", loaded.log.FindAll(line => !line.StartsWith("Log"))));

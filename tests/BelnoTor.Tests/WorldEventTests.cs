@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using BelnoTor.Host;
 using UnityEngine;
@@ -96,15 +95,7 @@ namespace BelnoTor.Tests
 		{
 			ReadyGame();
 			Assert.True(manager.TriggerStaticEvent("Lumber Boom", agent));
-			string path = SavegameStorage.GetSavegamePath("Quicksave");
-			File.Delete(path);
-			Input.SetKey(KeyCode.F5, true);
-			for (int frame = 0; frame < 600 && !File.Exists(path); frame++)
-			{
-				EngineLoop.RunFrame();
-				Input.SetKey(KeyCode.F5, false);
-			}
-			EngineLoop.RunFrames(10);
+			string path = SavegameTests.Quicksave();
 
 			GameScene loaded = GameSceneFixture.BuildScene();
 			loaded.LoadGame(path);
