@@ -68,13 +68,17 @@ namespace BelnoTor
 		/// </summary>
 		private static void EndAuction(Contract contract)
 		{
+			if (contract == null)
+			{
+				return;
+			}
 			AuctionsManager auctions = ManagerBehaviour<AuctionsManager>.instance;
 			Auction auction = auctions.currentAuction;
-			if (contract != null && auction != null && !auction.isOver && (auction.reward as ContractAuctionReward)?.contract == contract)
+			if (auction != null && !auction.isOver && (auction.reward as ContractAuctionReward)?.contract == contract)
 			{
 				auctions.EndCurrentAuction(false);
 			}
-			for (int waiting = auctions.auctionQueue.Count; contract != null && waiting > 0; waiting--)
+			for (int waiting = auctions.auctionQueue.Count; waiting > 0; waiting--)
 			{
 				Auction queued = auctions.auctionQueue.Dequeue();
 				if ((queued.reward as ContractAuctionReward)?.contract != contract)
