@@ -157,6 +157,7 @@ namespace BelnoTor.Tests
 			Building placed = ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
 			Assert.Same(mill, placed.prefab);
 			Assert.Same(Player.localPlayer, placed.buildingOwner);
+			Assert.NotNull(ProductionTests.Panel<ProductStorageUIView>(placed));
 		}
 
 		[Fact]
