@@ -1,6 +1,7 @@
 using System;
 using Steamworks;
 using TMPro;
+using UI.DataBindings;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -69,7 +70,7 @@ namespace BelnoTor.Host
 
 		/// <summary>
 		/// The main menu: its navigation, the game modes screen with the button that opens the mod
-		/// manager, the mod manager screen with its back button, and the dialog.
+		/// manager, the mod manager screen with its back button and its mods' rows, and the dialog.
 		/// </summary>
 		private static void BuildMainMenu()
 		{
@@ -86,6 +87,11 @@ namespace BelnoTor.Host
 			ModManagerViewModel modManager = modManagerRoot.AddComponent<ModManagerViewModel>();
 			modManager._mainNavigation = navigation.GetComponent<NavigationMenuUI>();
 			AddButton(modManagerRoot, "Back").onClick.AddListener(modManager.GoBack);
+			// The mods' rows, each with its Toggle, Up and Down buttons.
+			DataBindingListLeaf modList = AddChild(modManagerRoot, "Mods").AddComponent<DataBindingListLeaf>();
+			modList.source = modManager;
+			modList.path = nameof(ModManagerViewModel.mods);
+			modList.elementPrefab = Resources.Load<DataBindingListElement>("ModManager/ModRow");
 			menu.views.Add(new MainMenu.View { id = MainMenu.ViewId.GAME_MODES, root = gameModes });
 			menu.views.Add(new MainMenu.View { id = MainMenu.ViewId.MOD_MANAGER, root = modManagerRoot });
 

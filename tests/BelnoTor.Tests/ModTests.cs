@@ -308,8 +308,8 @@ namespace BelnoTor.Tests
 			Assert.Equal(new[] { "A", "B", "Steel" }.Select(Name), listed.OrderBy(name => name));
 			Assert.False(modManager.mods[0].canMoveUp);
 
-			modManager.MoveModDown(modManager.mods[0]);
-			modManager.mods.First(mod => mod.name == Name("Steel")).ToggleEnabledState();
+			EconomyTests.ClickRow(modManager, "Mods", 0, "Down");
+			EconomyTests.ClickRow(modManager, "Mods", modManager.mods.FindIndex(mod => mod.name == Name("Steel")), "Toggle");
 			modManagerRoot.transform.Find("Back").GetComponent<Button>().onClick.Invoke();
 
 			Assert.Equal(new[] { listed[1], listed[0], listed[2] }, modManager.mods.Select(mod => mod.name));
