@@ -151,10 +151,16 @@ namespace BelnoTor.Tests
 			Choose(screen, "Resources", "Many");
 			Choose(screen, "Upkeep", "Low");
 			Assert.Equal(options.minScore, options.ComputeScoreModifier());
+			Choose(screen, "Preset", "Hard");
+			EngineLoop.RunFrame();
 
 			screen = OpenScreen();
 			Assert.Equal(3, Dropdown(screen, "Map size").value);
 			Assert.Equal(1, Dropdown(screen, "Rivers").value);
+			NewGameUi.Press(screen, "Next");
+			EngineLoop.RunFrames(2);
+			Assert.Equal(2, Dropdown(screen, "Preset").value);
+			Assert.Equal("160%", screen.GetComponent<WorldOptionsUI>().scoreModifierFormatted);
 		}
 	}
 }
