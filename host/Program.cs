@@ -46,10 +46,10 @@ namespace BelnoTor.Host
 			GameScene scene;
 			if (options.TryGetValue("scenario", out string scenario))
 			{
-				scene = GameScene.Build();
-				if (!ScenarioUi.StartScenario(scene, scenario))
+				scene = ScenarioUi.StartScenario(scenario, out string error);
+				if (scene == null)
 				{
-					Console.Error.WriteLine("No scenario named '" + scenario + "'.");
+					Console.Error.WriteLine(error);
 					return 2;
 				}
 			}

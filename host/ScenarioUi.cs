@@ -102,28 +102,29 @@ namespace BelnoTor.Host
 		}
 
 		/// <summary>
-		/// Stages the scenario of that id as the scenario load screen does (its module, world and
-		/// difficulty, the world generation it names or the import of its exported world) and starts
-		/// the scene; false when there is none.
+		/// Starts the scenario of that id as a player does: opens the main menu's scenario load screen,
+		/// selects it there and presses Load, which stages its module, world and difficulty and has the
+		/// game scene built. Null, with the reason, when there is none or the screen refuses it.
 		/// </summary>
-		public static bool StartScenario(GameScene scene, string id)
+		public static GameScene StartScenario(string id, out string error)
 		{
-			ScenarioDefinition scenario = GameData.instance.GetAsset<ScenarioDefinition>(id);
-			if (!scenario)
+			MainMenu menu = CachedManagerBehaviour<MainMenu>.instance;
+			menu.views.First(view => view.id == MainMenu.ViewId.GAME_MODES).root.transform.Find("Scenarios").GetComponent<Button>().onClick.Invoke();
+			ScenarioLoadUIViewModel load = menu.views.First(view => view.id == MainMenu.ViewId.SCENARIOS).root.GetComponentInChildren<ScenarioLoadUIViewModel>();
+			ScenarioLoadUIViewModel.ScenarionUIEntry entry = load.categories.SelectMany(c => c.scenarios).FirstOrDefault(e => e.scenarioDefinition.id == id);
+			error = "No scenario named '" + id + "'.";
+			if (entry == null)
 			{
-				return false;
+				return null;
 			}
 
-			GameModuleRepository modules = CachedManagerBehaviour<GameModuleRepository>.instance;
-			GameModule module = scenario.gameModule ? scenario.gameModule : modules.defaultModule;
-			WGComposition composition = modules.currentModule.standardComposition;
-			if (string.IsNullOrEmpty(scenario.heightmapName) && (scenario.worldData || scenario.composition))
-			{
-				composition = scenario.worldData ? Resources.Load<ScenarioLoadUIViewModel>("Scenarios/LoadScreen").worldDataComposition : scenario.composition;
-			}
-			WorldStartupParameters.Stage(new WorldStartupParameters.WorldSourceGenerate(module, scenario.worldParameters, scenario.difficultyParameters, new WGUserSpecification(composition), scenario.optionSelections, scenario));
-			scene.StartStaged();
-			return true;
+			load.SetSelectedScenario(entry);
+			GameScene before = SceneLoading.gameScene;
+			load.transform.Find("Load").GetComponent<Button>().onClick.Invoke();
+			EngineLoop.RunFrame();
+			bool started = SceneLoading.gameScene != before;
+			error = started ? null : menu.dialog.bodyText.text;
+			return started ? SceneLoading.gameScene : null;
 		}
 
 		private static void AddButton(Component parent, string name, UnityEngine.Events.UnityAction onClick)

@@ -34,13 +34,21 @@ namespace BelnoTor.Tests
 		}
 
 		/// <summary>The scenario started as the host's --scenario option starts it, run until the world is ready.</summary>
-		private static GameScene StartScenario(System.Action<ScenarioDefinition> change = null)
+		private static GameScene StartScenario(System.Action<ScenarioDefinition> change = null, string mods = null)
 		{
-			GameScene scene = GameSceneFixture.BuildScene();
+			GameSceneFixture.StartEngine(mods ?? NoMods());
 			change?.Invoke(GameData.instance.GetAsset<ScenarioDefinition>("Lumberjack"));
-			Assert.True(ScenarioUi.StartScenario(scene, "Lumberjack"));
+			GameScene scene = ScenarioUi.StartScenario("Lumberjack", out string error);
+			Assert.True(scene != null, error);
 			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
 			return scene;
+		}
+
+		private static string NoMods()
+		{
+			string noMods = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "belnotor-no-mods");
+			System.IO.Directory.CreateDirectory(noMods);
+			return noMods;
 		}
 
 		[Fact]
@@ -95,6 +103,15 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void AScenarioOnAModuleThePlayerMayNotLoadIsRefused()
+		{
+			GameSceneFixture.StartEngine(NoMods());
+			GameData.instance.GetAsset<ScenarioDefinition>("Lumberjack").gameModule = Resources.Load<GameModule>("Modules/Expansion");
+			Assert.Null(ScenarioUi.StartScenario("Lumberjack", out string error));
+			Assert.Equal("This scenario needs the module Expansion.", error);
+		}
+
+		[Fact]
 		public void InWinOneModeTheFirstNormalObjectiveMetCompletesTheScenario()
 		{
 			GameScene scene = StartScenario();
@@ -117,9 +134,7 @@ namespace BelnoTor.Tests
 		public void AnExportedScenarioIsListedAgainAndStartedAndAnInvalidOneCannotBeStarted()
 		{
 			string mods = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "belnotor-scenarios-" + System.Guid.NewGuid().ToString("N"));
-			GameScene scene = GameSceneFixture.BuildScene(mods);
-			Assert.True(ScenarioUi.StartScenario(scene, "Lumberjack"));
-			Assert.True(scene.RunUntilWorldReady());
+			StartScenario(null, mods);
 			ScenarioDefinition scenario = scenarios.scenario;
 			Transform exporter = Object.FindObjectOfType<ScenarioExporter>().transform;
 			scenario.id = "Exported";
@@ -211,9 +226,7 @@ namespace BelnoTor.Tests
 		/// <summary>The host's start through the new game screen (a career game, which ends), run until the towns are laid out.</summary>
 		private static GameScene PlainStart()
 		{
-			string noMods = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "belnotor-no-mods");
-			System.IO.Directory.CreateDirectory(noMods);
-			GameSceneFixture.StartEngine(noMods);
+			GameSceneFixture.StartEngine(NoMods());
 			GameScene scene = NewGameUi.StartNewGame(7, 64, 0, "Normal", out string error);
 			Assert.True(scene != null, error);
 			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
