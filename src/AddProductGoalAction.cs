@@ -3,7 +3,6 @@ using BehaviorDesigner.Runtime.Tasks;
 
 namespace BelnoTor {
 
-	[TaskCategory("Rise of Industry")]
 	[TaskName("Add Product Goal")]
 	public class AddProductGoalAction : AiPlayerAction {
 

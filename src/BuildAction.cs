@@ -2,7 +2,6 @@ using BehaviorDesigner.Runtime.Tasks;
 
 namespace BelnoTor {
 
-	[TaskCategory("Rise of Industry")]
 	[TaskName("Build")]
 	public class BuildAction : AiPlayerAction {
 

@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace BelnoTor {
 
-	[TaskCategory("Rise of Industry")]
 	[TaskName("Get Next Product")]
 	public class GetNextProductAction : AiPlayerAction {
 

@@ -6,7 +6,7 @@ namespace BelnoTor
 	/// Fails once the game has run for the scenario's limit (its data, which starts as limit);
 	/// scores the days that were left.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Scenarios/Constraints/Time Limit")]
+	[CreateAssetMenu(menuName = "Scenarios/Constraints/Time Limit")]
 	public class ScenarioConstraintTimeLimit : ScenarioConstraint
 	{
 		public GamePeriod limit;

@@ -6,7 +6,7 @@ namespace BelnoTor
 	/// <summary>
 	/// Met when the local player's balance reaches amount at a day's end.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Scenarios/Objectives/Money")]
+	[CreateAssetMenu(menuName = "Scenarios/Objectives/Money")]
 	public class ScenarioObjectiveMoney : ScenarioObjective<ScenarioObjectiveAmountData>
 	{
 		public int score = 1000;

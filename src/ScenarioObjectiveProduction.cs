@@ -7,7 +7,7 @@ namespace BelnoTor
 	/// Met when the local player's buildings have produced amount of product since the game began,
 	/// as the scenario manager's recipe user tracker counts it at each day's end.
 	/// </summary>
-	[CreateAssetMenu(menuName = "Rise of Industry/Scenarios/Objectives/Production")]
+	[CreateAssetMenu(menuName = "Scenarios/Objectives/Production")]
 	public class ScenarioObjectiveProduction : ScenarioObjective<ScenarioObjectiveAmountData>
 	{
 		[GameDataObjectProperty(typeof(ProductDefinition))]

@@ -252,7 +252,9 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void AChangedKeyBindingIsSavedAloneAndAppliedAtTheNextStart()
 		{
-			string file = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyDocuments), "RiseOfIndustry", "Keybindings.json");
+			var serializer = new InputSerializer();
+			serializer.Initialize();
+			string file = (string)typeof(InputSerializer).GetField("keybindingsFilePath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(serializer);
 			string earlier = File.Exists(file) ? File.ReadAllText(file) : null;
 			ReadyGame();
 			Quicksave();
