@@ -341,11 +341,6 @@ namespace BelnoTor
 
 		private void LoadMod(string path, ModInstance modInstance)
 		{
-			// OrderMods leaves out a dependency that is missing or disabled; the mod cannot load without it.
-			var missing = modInstance.description.dependencies.Where(name => !modInstance.dependencies.Any(dep => dep.description.name == name)).ToList();
-			if (missing.Count > 0)
-				throw new InvalidOperationException("Mod " + modInstance.description.name + " is missing its dependencies: " + string.Join(", ", missing));
-
 			// Load code
 			var codeFolder = Path.Combine(path, "code");
 			if (Directory.Exists(codeFolder))

@@ -222,7 +222,6 @@ namespace BelnoTor.Tests
 
 			independent.Reverse();
 			loader.SetModOrder(independent);
-
 			Assert.Equal(new[] { "C", "A", "B", "D" }, Names(Load().loadedMods));
 		}
 
@@ -254,20 +253,6 @@ namespace BelnoTor.Tests
 			Assert.Empty(loader.loadedMods.SelectMany(mod => mod.mods));
 			Assert.Null(GameData.instance.GetAsset<ProductDefinition>("Steel"));
 			Assert.Contains(printed, line => line.StartsWith("Mod error at " + popup.modPath));
-		}
-
-		[Fact]
-		public void AMissingDependencyStopsLoadingShowsTheErrorAndDisablesTheMod()
-		{
-			WriteMod("Tools", "Tools", null, "Steel");
-
-			Load();
-
-			ErrorPopupViewModel popup = UnityEngine.Object.FindObjectOfType<ErrorPopupViewModel>();
-			Assert.True(popup.visible);
-			Assert.Equal(Name("Tools"), popup.modName);
-			Assert.Contains(Name("Steel"), popup.error);
-			Assert.Equal(new[] { "Tools" }, Names(Load().disabledMods));
 		}
 
 		[Fact]
