@@ -56,16 +56,24 @@ namespace BelnoTor
 			_savegameLayers = layers.Select(layer => layer.Serialize()).ToArray();
 		}
 
-		public void AfterSavegameLoad()
+		/// <summary>Each layer of a loaded network is set up with what it wrote of itself.</summary>
+		public void OnSavegameDeserialize()
 		{
 			ConnectivityNetworkLayer[] all = layers.ToArray();
-			for (int i = 0; _savegameLayers != null && i < all.Length && i < _savegameLayers.Length; i++)
+			for (int i = 0; i < all.Length; i++)
 			{
-				all[i].Deserialize(_savegameLayers[i]);
-				all[i].AfterSavegameLoad();
+				all[i].Initialize(_savegameLayers != null && i < _savegameLayers.Length ? _savegameLayers[i] : null);
 			}
 
 			_savegameLayers = null;
+		}
+
+		public void AfterSavegameLoad()
+		{
+			foreach (ConnectivityNetworkLayer layer in layers)
+			{
+				layer.AfterSavegameLoad();
+			}
 		}
 
 		public IEnumerable<ConnectivityNetworkLayer> layers
@@ -123,9 +131,13 @@ namespace BelnoTor
 				SavegamePrefabIdentifier.Create(typeof(ConnectivityNetwork), prefab.name)
 			};
 			ManagerBehaviour<ConnectivityNetworkManager>.instance.Register(network);
-			foreach (ConnectivityNetworkLayer layer in network.layers)
+			// A loaded network's layers are set up with their saved data in OnSavegameDeserialize.
+			if (!ManagerBehaviour<World>.instance.isLoadedFromSavegame)
 			{
-				layer.Initialize(null);
+				foreach (ConnectivityNetworkLayer layer in network.layers)
+				{
+					layer.Initialize(null);
+				}
 			}
 			return network;
 		}

@@ -463,7 +463,12 @@ namespace BelnoTor {
 				// Their graph nodes have to be rebuilt here, after Deserialize has filled the
 				// maps.
 				if (wasLoadedFromSavegame) {
-					UpdatePathfinderGraphOfTiles();
+					// Update tiles with connectivity
+					for (int i = 0; i < World.SizeIndex; i++) {
+						if (At(i)) {
+							pathfinderGraph.UpdateTile(i);
+						}
+					}
 				}
 			}
 
@@ -1002,12 +1007,6 @@ namespace BelnoTor {
 		}
 
 		public void AfterSavegameLoad() {
-			// The game's load hands the data to Deserialize after the layer has set up its
-			// pathfinding, so the loaded tiles get their graph nodes here.
-			if (pathfinderGraph != null) {
-				UpdatePathfinderGraphOfTiles();
-			}
-
 			for (int i = 0; i < modules.Count; i++) {
 				modules[i].AfterSavegameLoad();
 			}
@@ -1070,15 +1069,6 @@ namespace BelnoTor {
 			}
 
 			InitPathfinding(savegameData != null);
-		}
-
-		/// <summary>Updates the vehicle graph of the tiles with connectivity.</summary>
-		private void UpdatePathfinderGraphOfTiles() {
-			for (int i = 0; i < World.SizeIndex; i++) {
-				if (At(i)) {
-					pathfinderGraph.UpdateTile(i);
-				}
-			}
 		}
 
 		public void UpdateAllTiles() {
