@@ -173,7 +173,7 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// The game is marked ended after the UI opens, so gameEnded blocks later success checks.
+		/// The game is marked ended after the UI opens, so gameEnded blocks later checks.
 		/// </summary>
 		private void EndGame(EndGameCondition condition)
 		{

@@ -52,8 +52,7 @@ namespace BelnoTor
                 State.Create();
             }
 
-            // The state building sits at tile 0,0 and is owned by the state with no parent
-            // object.
+            // The state building sits at tile 0,0 and is owned by the state.
             Building building = Building.Create(
                 prefab: prefab,
                 x: 0,

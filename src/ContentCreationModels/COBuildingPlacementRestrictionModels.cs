@@ -41,10 +41,6 @@ namespace BelnoTor.ContentCreationModels
 	{
 	}
 
-	/// <summary>
-	/// These fields get defaults but are never copied onto the asset here, so only the validation
-	/// error reaches it.
-	/// </summary>
 	[ContentCreationModel(entityType = typeof(CanBuildAtExRestriction))]
 	public class CCCanBuildAtExRestrictionModel : CCBuildingPlacementRestrictionModelBase<CanBuildAtExRestriction>
 	{
