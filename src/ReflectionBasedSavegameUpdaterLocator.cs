@@ -1,26 +1,18 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace BelnoTor
 {
 	/// <summary>
-	/// Finds the savegame updaters of the game assembly (or of the one given): every concrete
-	/// subclass of SavegameUpdaterSystem.Updater, ordered by the version it updates to.
+	/// Finds the savegame updaters of the game assembly: every concrete subclass of
+	/// SavegameUpdaterSystem.Updater, ordered by the version it updates to.
 	/// </summary>
 	public class ReflectionBasedSavegameUpdaterLocator
 	{
-		private readonly Assembly _assembly;
-
-		public ReflectionBasedSavegameUpdaterLocator(Assembly assembly = null)
-		{
-			_assembly = assembly ?? typeof(SavegameUpdaterSystem).Assembly;
-		}
-
 		public List<SavegameUpdaterSystem.Updater> FindUpdaters()
 		{
 			var updaters = new List<SavegameUpdaterSystem.Updater>();
-			foreach (Type type in _assembly.GetTypes())
+			foreach (Type type in typeof(SavegameUpdaterSystem).Assembly.GetTypes())
 			{
 				if (!type.IsAbstract && typeof(SavegameUpdaterSystem.Updater).IsAssignableFrom(type))
 				{

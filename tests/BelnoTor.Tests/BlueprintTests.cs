@@ -111,6 +111,7 @@ namespace BelnoTor.Tests
 			Assert.Equal(before - harvesterCost - 7 * 40, BuildingTests.Balance(Player.localPlayer));
 			Assert.False(BlueprintPlaceMode.instance.enabled);
 		}
+
 		[Fact]
 		public void ABridgeOfABlueprintIsValidatedPaidAndBuiltWhereItIsPlaced()
 		{

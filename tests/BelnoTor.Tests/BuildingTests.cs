@@ -150,6 +150,7 @@ namespace BelnoTor.Tests
 		{
 			NewGame();
 			double before = Balance(Player.localPlayer);
+			GameDate today = ManagerBehaviour<TimeManager>.instance.today;
 
 			// A new game opens the administrative menu for the headquarters.
 			Assert.True(Bar.menu.isOpen);
@@ -166,6 +167,13 @@ namespace BelnoTor.Tests
 			Assert.Contains(hq, Player.localPlayer.buildings);
 			Assert.Equal(before - 20000, Balance(Player.localPlayer));
 			Assert.False(BuildBuildingMode.instance.enabled);
+			// Billed as a one-time construction cost, its cost shown through the currency formatter.
+			MoneyManager money = ManagerBehaviour<MoneyManager>.instance;
+			Assert.Equal(20000, Player.localPlayer.money.GetExpenses(today, ManagerBehaviour<TimeManager>.instance.today, money.buildingConstructionCategory));
+			Assert.Equal(0, Player.localPlayer.money.GetExpenses(today, ManagerBehaviour<TimeManager>.instance.today, money.upkeepCategory));
+			Assert.Equal(MoneyOverviewCategory.Type.ONE_TIME, GameData.instance.GetAssets<MoneyOverviewCategory>().Single(c => c.billCategories.Contains(money.buildingConstructionCategory)).type);
+			TMPro.TMP_Text popup = ManagerBehaviour<TextPopupManager>.instance.GetComponentInChildren<TMPro.TMP_Text>();
+			Assert.Equal(("$20,000", Color.red), (popup.text, popup.color));
 		}
 	
 		[Fact]

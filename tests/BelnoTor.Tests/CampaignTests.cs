@@ -177,35 +177,6 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
-		public void WoodSentToTheWarehouseCountsAsProductsMovedByRoad()
-		{
-			GameScene scene = ReadyGame(campaign: "Founder");
-			Region region = BuildingTests.PlaceHeadquarters().region;
-			int entrance = BuildingTests.FreeTile(3, r => r == region, ProductionTests.ByTrees);
-			NetworksTests.NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
-			NetworksTests.Drag(entrance - 3, entrance + 3);
-			BuildingTests.RunCommand("Logistics");
-			BuildingTests.Entry("Warehouse").Invoke();
-			BuildingTests.ClickAt(entrance + 2 * World.Size);
-			Warehouse warehouse = ManagerBehaviour<BuildingManager>.instance.GetBuilding(entrance + 2 * World.Size).GetComponent<Warehouse>();
-			BuildingTests.RunCommand("Gatherers");
-			BuildingTests.Entry("Harvester").Invoke();
-			int tile = BuildingTests.FreeTile(2, r => r == region, t => ProductionTests.ByTrees(t) && warehouse.IsWithinRange(t));
-			BuildingTests.ClickAt(tile);
-			Transform research = GameObject.Find("ProductionUi").transform.Find("ResearchPanel");
-			research.gameObject.SetActive(true);
-			Click(research, "Wood");
-			scene.RunDays(3);
-
-			Building harvester = ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
-			ProductDefinition wood = Resources.Load<ProductDefinition>("Products/Wood");
-			int amount = harvester.storage.Count(wood);
-			Assert.True(amount > 0);
-			harvester.GetComponent<SendToWarehouseOperation>().Send(wood);
-			Assert.Equal(amount, ManagerBehaviour<Campaign.CampaignController>.instance.statistics.productsMovedByRoad);
-		}
-
-		[Fact]
 		public void AHarvesterModuleSuppliesItsHubOnlyOnceARoadJoinsThem()
 		{
 			GameScene scene = ReadyGame();

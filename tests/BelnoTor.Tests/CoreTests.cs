@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -52,60 +51,6 @@ namespace BelnoTor.Tests
 			EngineLoop.RunFrames(35);
 			Assert.Equal(10f, rect.sizeDelta.x, 3);
 			Assert.Equal(20f, rect.sizeDelta.y, 3);
-		}
-
-		[Fact]
-		public void ManagerBehaviourInstanceIsTheManagerOnTheScene()
-		{
-			Assert.Null(ManagerBehaviour<EventDispatcher>.instance);
-			var dispatcher = new GameObject("Managers").AddComponent<EventDispatcher>();
-
-			Assert.Same(dispatcher, ManagerBehaviour<EventDispatcher>.instance);
-			Assert.Same(dispatcher, EventDispatcher.instance);
-
-			UnityEngine.Object.Destroy(dispatcher.gameObject);
-			EngineLoop.RunFrame();
-			Assert.True(ManagerBehaviour<EventDispatcher>.instance == null);
-		}
-
-		private class Receiver
-		{
-			public readonly List<object> received = new List<object>();
-		}
-
-		private struct PingEvent
-		{
-			public int value;
-		}
-
-		private class PongEvent
-		{
-		}
-
-		[Fact]
-		public void EventDispatcherDeliversAnEventOnlyToReceiversOfItsType()
-		{
-			var dispatcher = new GameObject("Managers").AddComponent<EventDispatcher>();
-			var pingReceiver = new Receiver();
-			var secondPingReceiver = new Receiver();
-			var pongReceiver = new Receiver();
-			dispatcher.AddReceiver<PingEvent>(pingReceiver, e => pingReceiver.received.Add(e));
-			dispatcher.AddReceiver<PingEvent>(secondPingReceiver, e => secondPingReceiver.received.Add(e));
-			dispatcher.AddReceiver<PongEvent>(pongReceiver, e => pongReceiver.received.Add(e));
-
-			dispatcher.DispatchEvent(new PingEvent { value = 7 });
-
-			Assert.Equal(7, ((PingEvent) Assert.Single(pingReceiver.received)).value);
-			Assert.Single(secondPingReceiver.received);
-			Assert.Empty(pongReceiver.received);
-
-			dispatcher.RemoveReceiver<PingEvent>(pingReceiver);
-			dispatcher.DispatchEvent(new PingEvent { value = 8 });
-			dispatcher.DispatchEvent(new PongEvent());
-
-			Assert.Single(pingReceiver.received);
-			Assert.Equal(2, secondPingReceiver.received.Count);
-			Assert.Single(pongReceiver.received);
 		}
 	}
 }

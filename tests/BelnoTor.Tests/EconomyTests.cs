@@ -1,6 +1,5 @@
 using System.Linq;
 using BelnoTor.Host;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -57,25 +56,6 @@ namespace BelnoTor.Tests
 			{
 				scene.RunDays(1);
 			}
-		}
-
-		[Fact]
-		public void TheHeadquartersPlacedFromTheConstructionBarIsBilledAsConstructionAndItsCostShownThroughTheCurrencyFormatter()
-		{
-			BuildingTests.NewGame();
-			double before = balance;
-			GameDate today = ManagerBehaviour<TimeManager>.instance.today;
-
-			Building hq = BuildingTests.PlaceHeadquarters();
-
-			Assert.Equal(before - hq.paidToBuildAmount, balance);
-			Assert.Equal(hq.paidToBuildAmount, Player.localPlayer.money.GetExpenses(today, ManagerBehaviour<TimeManager>.instance.today, money.buildingConstructionCategory));
-			Assert.Equal(0, Player.localPlayer.money.GetExpenses(today, ManagerBehaviour<TimeManager>.instance.today, money.upkeepCategory));
-			MoneyOverviewCategory group = GameData.instance.GetAssets<MoneyOverviewCategory>().Single(c => c.billCategories.Contains(money.buildingConstructionCategory));
-			Assert.Equal(MoneyOverviewCategory.Type.ONE_TIME, group.type);
-			TMP_Text popup = ManagerBehaviour<TextPopupManager>.instance.GetComponentInChildren<TMP_Text>();
-			Assert.Equal("$20,000", popup.text);
-			Assert.Equal(Color.red, popup.color);
 		}
 
 		[Fact]
@@ -225,7 +205,6 @@ namespace BelnoTor.Tests
 			Assert.False(panel.panel.activeSelf);
 		}
 
-		/// <summary>Puts the region's permit up for auction from the region tab and bids whenever outbid until it ends.</summary>
 		/// <summary>Runs frames until the region's permit auction is the current one: a town's contract auction may be running before it.</summary>
 		internal static Auction RunUntilPermitAuction(Region region)
 		{
@@ -238,6 +217,7 @@ namespace BelnoTor.Tests
 			return auctions.currentAuction;
 		}
 
+		/// <summary>Puts the region's permit up for auction from the region tab and bids whenever outbid until it ends.</summary>
 		private static void WinPermitAuction(Region region)
 		{
 			Click(RegionTab(region), "AuctionPermit");

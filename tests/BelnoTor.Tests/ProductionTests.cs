@@ -82,7 +82,6 @@ namespace BelnoTor.Tests
 			ClickAt(site);
 			Building harvester = At(site);
 			Assert.NotNull(harvester);
-			Assert.NotNull(harvester);
 			scene.RunDays(2);
 			Assert.Null(harvester.harvester.node);
 

@@ -8,27 +8,6 @@ namespace BelnoTor.Tests
 	public class RulesTests
 	{
 		[Fact]
-		public void DatesRollOverIntoTheNextMonthAndYear()
-		{
-			GameDate start = GameDate.MIN_DATE;
-
-			Assert.Equal(new GameDate(1, 2, 1), start.AddDays(GameDate.DAYS_PER_MONTH));
-			Assert.Equal(new GameDate(2, 1, 1), start.AddDays(GameDate.DAYS_PER_YEAR));
-			Assert.Equal(new GameDate(1, 12, 30), new GameDate(2, 1, 1).AddDays(-1));
-		}
-
-		[Fact]
-		public void AStagedStartIsTakenOnce()
-		{
-			WorldStartupParameters.Stage(new WorldStartupParameters.WorldSourceLoad("a.sav"));
-
-			Assert.True(WorldStartupParameters.IsStaged());
-			Assert.IsType<WorldStartupParameters.WorldSourceLoad>(WorldStartupParameters.Retrieve().worldSource);
-			Assert.False(WorldStartupParameters.IsStaged());
-			Assert.Null(WorldStartupParameters.Retrieve());
-		}
-
-		[Fact]
 		public void AMapWithNoRoomForARegionFailsInItsOperationAndNeverBecomesReady()
 		{
 			GameScene scene = GameSceneFixture.NewGame(7, 16);

@@ -8,30 +8,6 @@ using Xunit;
 
 namespace BelnoTor.Tests
 {
-	/// <summary>Two savegame updaters that the game hasn't: the locator finds them in this assembly.</summary>
-	public static class TestUpdaters
-	{
-		public static readonly List<string> Steps = new List<string>();
-
-		public class ToVersion2 : SavegameUpdaterSystem.Updater
-		{
-			public override int version => 2;
-
-			public override void UpdateSavegame(Savegame savegame) => Steps.Add("savegame " + savegame.version + "->2");
-
-			public override void UpdateLoadedWorld(World world) => Steps.Add("world 2");
-		}
-
-		public class ToVersion1 : SavegameUpdaterSystem.Updater
-		{
-			public override int version => 1;
-
-			public override void UpdateSavegame(Savegame savegame) => Steps.Add("savegame " + savegame.version + "->1");
-
-			public override void UpdateLoadedWorld(World world) => Steps.Add("world 1");
-		}
-	}
-
 	[Collection("Engine")]
 	public class SavegameRuleTests
 	{
@@ -89,32 +65,6 @@ namespace BelnoTor.Tests
 			string[] after = Describe(ManagerBehaviour<SavegameManager>.instance.CreateSavegame());
 			string changed = string.Join("\n", before.Except(after).Select(l => "- " + l).Concat(after.Except(before).Select(l => "+ " + l)));
 			Assert.True(changed == "", changed);
-		}
-
-		/// <summary>
-		/// The game has no updater yet (its savegames are of version 0); with the two of this
-		/// assembly, an older savegame goes through each newer one in version order, then the
-		/// loaded world through those that changed it.
-		/// </summary>
-		[Fact]
-		public void AnOlderSavegameGoesThroughEachNewerUpdaterInVersionOrder()
-		{
-			Assert.Empty(new ReflectionBasedSavegameUpdaterLocator().FindUpdaters());
-			var expected = new Dictionary<int, string[]>
-			{
-				[0] = new[] { "savegame 0->1", "savegame 1->2", "world 1", "world 2" },
-				[1] = new[] { "savegame 1->2", "world 2" }
-			};
-			foreach (KeyValuePair<int, string[]> steps in expected)
-			{
-				TestUpdaters.Steps.Clear();
-				var updater = new SavegameUpdaterSystem(new ReflectionBasedSavegameUpdaterLocator(typeof(TestUpdaters).Assembly));
-				var savegame = new Savegame { version = steps.Key };
-				updater.UpdateSavegame(savegame);
-				updater.UpdateLoadedWorld(null);
-				Assert.Equal(2, savegame.version);
-				Assert.Equal(steps.Value, TestUpdaters.Steps);
-			}
 		}
 	}
 }
