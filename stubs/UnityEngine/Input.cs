@@ -44,14 +44,6 @@ namespace UnityEngine
 		/// <summary>Host/test side: sets a named virtual axis (e.g. "Horizontal", "Mouse ScrollWheel").</summary>
 		public static void SetAxis(string axisName, float value) => axes[axisName] = value;
 
-		/// <summary>Host/test side: releases everything and clears pointer and axes.</summary>
-		public static void ResetInputAxes()
-		{
-			keys.Clear();
-			axes.Clear();
-			mouseScrollDelta = Vector2.zero;
-		}
-
 		public static bool GetKey(KeyCode key)
 		{
 			if (!keys.TryGetValue(key, out KeyState state))
