@@ -48,11 +48,11 @@ namespace BelnoTor
 				byte travel;
 				if (i + 1 < path.Count)
 				{
-					travel = Tile.GetDirection(path[i], path[i + 1]);
+					travel = Tile.GetDirectionNonAdjacent(path[i], path[i + 1]);
 				}
 				else if (i > 0)
 				{
-					travel = Tile.GetDirection(path[i - 1], path[i]);
+					travel = Tile.GetDirectionNonAdjacent(path[i - 1], path[i]);
 				}
 				else
 				{

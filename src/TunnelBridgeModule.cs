@@ -52,11 +52,17 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Vehicles cross a built link as they would the tiles it spans.
+		/// Vehicles cross a built link as they would the tiles it spans, a one-way link only in its direction.
 		/// </summary>
 		public override int OnVehiclePathfinderGetCost(int from, int to, int currentCost)
 		{
-			return _exitByEntrance.TryGetValue(from, out int exit) && exit == to ? Pathfinding.StepCost * Tile.AxisDistance(from, to) : currentCost;
+			if (!_exitByEntrance.TryGetValue(from, out int exit) || exit != to)
+			{
+				return currentCost;
+			}
+
+			OneWayTraversabilityModule oneWay = layer.GetModule<OneWayTraversabilityModule>();
+			return oneWay != null && oneWay.IsOneWayTile(from) && oneWay.GetOneWayDirection(from) != Tile.GetDirectionNonAdjacent(from, to) ? int.MaxValue : Pathfinding.StepCost * Tile.AxisDistance(from, to);
 		}
 
 		public override void OnBuildPathfinderGetAdditionalConnections(int tile, List<int> lst)

@@ -66,10 +66,14 @@ namespace BelnoTor.Tests
 
 		internal static void Drag(int from, int to, System.Action whileHeld = null) => Drag(from, Tile.GetPosition(to), whileHeld);
 
-		/// <summary>The entry of the given name of the bridges and tunnels menu, opened by its hotkey.</summary>
+		/// <summary>The entry of the given name of the bridges and tunnels menu, opened by its hotkey unless it is open.</summary>
 		private static ConnectivityNetworkConstructionBarMenuEntryViewModel BridgesAndTunnelsEntry(string name)
 		{
-			BuildingTests.PressKey(KeyCode.B);
+			if (!BuildingTests.Bar.menu.groups.SelectMany(g => g.entries).OfType<OverpassesConstructionBarMenuEntryViewModel>().Any())
+			{
+				BuildingTests.PressKey(KeyCode.B);
+			}
+
 			return BuildingTests.Bar.menu.groups.SelectMany(g => g.entries).OfType<ConnectivityNetworkConstructionBarMenuEntryViewModel>().First(e => e.name == name);
 		}
 
@@ -188,6 +192,12 @@ namespace BelnoTor.Tests
 			// Two ramps and six tiles of bridge.
 			Assert.Equal(before - 2 * 40 - 6 * 100, BuildingTests.Balance(Player.localPlayer));
 			Assert.Equal(new List<int> { center - 3, center + 3 }, FindVehiclePath(center - 3, center + 3).tiles);
+
+			// A one-way bridge is crossed only in the direction it was dragged.
+			BridgesAndTunnelsEntry("One-way bridge").Invoke();
+			Drag(center - 3 + 2 * World.Size, center + 3 + 2 * World.Size);
+			Assert.True(FindVehiclePath(center - 3 + 2 * World.Size, center + 3 + 2 * World.Size).wasFound);
+			Assert.False(FindVehiclePath(center + 3 + 2 * World.Size, center - 3 + 2 * World.Size).wasFound);
 		}
 
 		[Fact]
