@@ -74,24 +74,36 @@ namespace BelnoTor
 				}
 			}
 
+			// A start or target that cannot hold a road (a region centre on a diagonal slope or
+			// a tree, a building) is left out: every road to it ends on the same tile next to it.
+			from = RoadEnd(from);
+			to = RoadEnd(to);
 			_target = to;
 			Path result = _pathfinder.FindPath(from, to);
 			_blockedTiles = null;
 			_plannedTiles.Clear();
-
-			// A start or target that cannot hold a road (a region centre on a diagonal slope or
-			// a tree, a building) is left out: the road ends on the buildable tile next to it.
-			if (result.wasFound && !IsRoadOrBuildable(to))
-			{
-				result.tiles.RemoveAt(result.tiles.Count - 1);
-			}
-
-			if (result.wasFound && result.tiles.Count > 0 && !IsRoadOrBuildable(from))
-			{
-				result.tiles.RemoveAt(0);
-			}
-
 			return result;
+		}
+
+		/// <summary>
+		/// The tile, or when it cannot hold a road its first neighbour that can.
+		/// </summary>
+		private int RoadEnd(int tile)
+		{
+			if (IsRoadOrBuildable(tile))
+			{
+				return tile;
+			}
+
+			foreach (int offset in Tile.dir4)
+			{
+				if (Tile.IsValid(tile + offset) && Tile.IsAdjacent(tile, tile + offset) && IsRoadOrBuildable(tile + offset))
+				{
+					return tile + offset;
+				}
+			}
+
+			return tile;
 		}
 
 		/// <summary>

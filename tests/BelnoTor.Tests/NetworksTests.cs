@@ -323,14 +323,17 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void RegionCentresThatCannotHoldARoadAreJoinedByRoadsEndingBesideThem()
 		{
-			// Seed 12: one region centre has a tree on it, another lies on a diagonal slope.
-			GameScene scene = ReadyGame(12);
+			// Seed 58: one region centre lies on a diagonal slope; the roads to it and to the border
+			// end on the same tile beside it, so every region's road and the border exit are one network.
+			GameScene scene = ReadyGame(58);
 
 			Assert.DoesNotContain(scene.log, line => line.Contains("find path") || line.Contains("place path"));
 			Assert.Contains(RegionManager.instance.regions, region => World.Block.IsBlocked(region.center, BlockReason.DiagonalSlope));
+			int exit = State.instance.stateConnections[0];
 			foreach (Region region in RegionManager.instance.regions)
 			{
 				Assert.Contains(Tile.dir4, offset => Roads.At(region.center + offset));
+				Assert.All(Tile.dir4.Where(offset => Roads.At(region.center + offset)), offset => Assert.True(FindVehiclePath(exit, region.center + offset).wasFound, region.regionName));
 			}
 		}
 	}
