@@ -33,9 +33,12 @@ namespace BelnoTor
 					return false;
 				}
 				modifiedEdges[edge] = (byte)target;
-				open.Enqueue(edge);
+				if (target != worldHeight.GetEdgeHeight(edge))
+				{
+					open.Enqueue(edge);
+				}
 			}
-			// Neighbouring corners follow so that adjacent corners differ by one level at most.
+			// Neighbouring corners of the changed ones follow so that they differ by one level at most.
 			while (open.Count > 0)
 			{
 				int edge = open.Dequeue();

@@ -281,13 +281,22 @@ namespace BelnoTor.Tests
 		{
 			NewGame();
 			WorldHeight heights = World.Height;
-			int tile = FreeTile(3, null, null, BlockReason.CantTerraform);
+			var rect = new List<int>();
+			var around = new List<int>();
+			// A rectangle without steep steps inside, beside one outside.
+			System.Func<List<int>, bool> steep = edges => rect.Any(a => edges.Any(b => Tile.AxisDistance(a, b) == 1 && System.Math.Abs(heights.GetEdgeHeight(a) - heights.GetEdgeHeight(b)) > 1));
+			int tile = FreeTile(3, null, t =>
+			{
+				rect.Clear();
+				around.Clear();
+				TileEdge.GetAllEdgesRect(t - 1 - World.Size, t + 1 + World.Size, rect);
+				TileEdge.GetAllEdgesRect(t - 2 - 2 * World.Size, t + 2 + 2 * World.Size, around);
+				return !steep(rect) && steep(around);
+			}, BlockReason.CantTerraform);
 			Tile.GetCoordinates(tile, out int x, out int y);
 			Region region = RegionManager.instance.GetRegionByTile(tile);
 			Entry("Headquarters").Invoke();
 			ClickAt(FreeTile(2, r => r == region, t => Vector3.Distance(Tile.GetPosition(t), Tile.GetPosition(tile)) > 7));
-			var rect = new List<int>();
-			TileEdge.GetAllEdgesRect(tile - 1 - World.Size, tile + 1 + World.Size, rect);
 			Dictionary<int, byte> start = rect.ToDictionary(edge => edge, edge => heights.GetEdgeHeight(edge));
 
 			foreach (float pixels in new[] { 40f, -40f })
@@ -296,6 +305,8 @@ namespace BelnoTor.Tests
 				PressKey(KeyCode.Alpha5);
 				Bar.menu.groups.Single().entries.First(e => e.name == "Raise or lower").Invoke();
 				Drag(NearEdge(x - 1, y - 1), NearEdge(x + 1, y + 1));
+				// Before the pointer moves nothing changes, though a steep step is beside the rectangle.
+				Assert.EndsWith(" x 0 - $0", Tooltip);
 				// Up (or down) the screen from where the drag ended, then a click to apply.
 				Input.SetMousePosition(Input.mousePosition + new Vector3(0f, pixels, 0f));
 				EngineLoop.RunFrame();
