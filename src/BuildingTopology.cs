@@ -96,7 +96,9 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Sizes the building's box collider to the footprint.
+		/// Sizes the building's box collider to the footprint. The building's rotation (Tile.GetRotation)
+		/// turns its object half a turn further than Connection.RotateOffset turns the offsets, so the
+		/// box is centred on the offsets turned by half a turn.
 		/// </summary>
 		public void InitializeCollider()
 		{
@@ -106,7 +108,7 @@ namespace BelnoTor
 				slot = base.gameObject.AddComponent<BoxCollider>();
 			}
 			slot.size = new Vector3((float)this.width, 1f, (float)this.height);
-			slot.center = new Vector3((this.xMinOffset + this.xMaxOffset) * 0.5f, 0.5f, (this.yMinOffset + this.yMaxOffset) * 0.5f);
+			slot.center = new Vector3((this.xMinOffset + this.xMaxOffset) * -0.5f, 0.5f, (this.yMinOffset + this.yMaxOffset) * -0.5f);
 		}
 
 		/// <summary>

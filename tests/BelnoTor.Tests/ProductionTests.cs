@@ -34,10 +34,12 @@ namespace BelnoTor.Tests
 
 		private static GameObject Part(string name) => GameObject.Find("ProductionUi").transform.Find(name).gameObject;
 
-		/// <summary>Clicks the building, which opens its panel.</summary>
+		/// <summary>Clicks the middle of the building's footprint, which opens its panel.</summary>
 		internal static T Panel<T>(Building building) where T : BuildingPanelModuleViewModel
 		{
-			ClickAt(building.tile);
+			var footprint = new List<int>();
+			building.topology.GetAffectedTiles(footprint);
+			ClickAt(footprint[footprint.Count / 2]);
 			return Object.FindObjectsOfType<BuildingPanelViewModel>().Single(panel => panel.building == building).GetComponentInChildren<T>();
 		}
 
