@@ -55,12 +55,21 @@ namespace UnityEngine
 			SceneManagement.SceneManager.LoadPending();
 		}
 
-		/// <summary>Destroys the open scene's objects, all but those kept with DontDestroyOnLoad.</summary>
+		/// <summary>Destroys the open scene's objects, all but those kept with DontDestroyOnLoad; as in the engine, every one is disabled before any is destroyed.</summary>
 		internal static void UnloadScene()
 		{
-			foreach (GameObject go in gameObjects.ToArray())
+			List<GameObject> scene = gameObjects.FindAll(go => !go.isDestroyed && !go.isAsset && !go.dontDestroyOnLoad && go.transform.parent == null);
+			List<Component> all = new List<Component>();
+			foreach (GameObject go in scene)
+				go.CollectInChildren(typeof(Component), true, all);
+			foreach (Component c in all)
 			{
-				if (!go.isDestroyed && !go.isAsset && !go.dontDestroyOnLoad && go.transform.parent == null)
+				if (c.enableCalled)
+					Disable(c);
+			}
+			foreach (GameObject go in scene)
+			{
+				if (!go.isDestroyed)
 					DestroyNow(go);
 			}
 			pendingDestroys.Clear();

@@ -197,6 +197,8 @@ namespace BelnoTor.Tests
 			Assert.True(loaded.RunUntilWorldReady());
 			Assert.Equal(saved, Snapshot(loaded));
 			Assert.Single(Object.FindObjectsOfType<World>());
+			// Leaving the game disabled its objects before destroying any.
+			Assert.DoesNotContain(scene.log, line => line.StartsWith("Exception"));
 		}
 
 		[Fact]
