@@ -66,10 +66,14 @@ namespace BelnoTor.Tests
 
 		internal static void Drag(int from, int to, System.Action whileHeld = null) => Drag(from, Tile.GetPosition(to), whileHeld);
 
-		/// <summary>The entry of the given name of the bridges and tunnels menu, opened by its hotkey.</summary>
+		/// <summary>The entry of the given name of the bridges and tunnels menu, opened by its hotkey unless it is open.</summary>
 		private static ConnectivityNetworkConstructionBarMenuEntryViewModel BridgesAndTunnelsEntry(string name)
 		{
-			BuildingTests.PressKey(KeyCode.B);
+			if (!BuildingTests.Bar.menu.groups.SelectMany(g => g.entries).OfType<OverpassesConstructionBarMenuEntryViewModel>().Any())
+			{
+				BuildingTests.PressKey(KeyCode.B);
+			}
+
 			return BuildingTests.Bar.menu.groups.SelectMany(g => g.entries).OfType<ConnectivityNetworkConstructionBarMenuEntryViewModel>().First(e => e.name == name);
 		}
 
@@ -188,6 +192,12 @@ namespace BelnoTor.Tests
 			// Two ramps and six tiles of bridge.
 			Assert.Equal(before - 2 * 40 - 6 * 100, BuildingTests.Balance(Player.localPlayer));
 			Assert.Equal(new List<int> { center - 3, center + 3 }, FindVehiclePath(center - 3, center + 3).tiles);
+
+			// A one-way bridge is crossed only in the direction it was dragged.
+			BridgesAndTunnelsEntry("One-way bridge").Invoke();
+			Drag(center - 3 + 2 * World.Size, center + 3 + 2 * World.Size);
+			Assert.True(FindVehiclePath(center - 3 + 2 * World.Size, center + 3 + 2 * World.Size).wasFound);
+			Assert.False(FindVehiclePath(center + 3 + 2 * World.Size, center - 3 + 2 * World.Size).wasFound);
 		}
 
 		[Fact]
@@ -313,14 +323,17 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void RegionCentresThatCannotHoldARoadAreJoinedByRoadsEndingBesideThem()
 		{
-			// Seed 12: one region centre has a tree on it, another lies on a diagonal slope.
-			GameScene scene = ReadyGame(12);
+			// Seed 58: one region centre lies on a diagonal slope; the roads to it and to the border
+			// end on the same tile beside it, so every region's road and the border exit are one network.
+			GameScene scene = ReadyGame(58);
 
 			Assert.DoesNotContain(scene.log, line => line.Contains("find path") || line.Contains("place path"));
 			Assert.Contains(RegionManager.instance.regions, region => World.Block.IsBlocked(region.center, BlockReason.DiagonalSlope));
+			int exit = State.instance.stateConnections[0];
 			foreach (Region region in RegionManager.instance.regions)
 			{
 				Assert.Contains(Tile.dir4, offset => Roads.At(region.center + offset));
+				Assert.All(Tile.dir4.Where(offset => Roads.At(region.center + offset)), offset => Assert.True(FindVehiclePath(exit, region.center + offset).wasFound, region.regionName));
 			}
 		}
 	}
