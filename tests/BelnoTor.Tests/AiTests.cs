@@ -80,6 +80,30 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void ARivalWhoseHarvesterStandsOutsideItsWarehousesRangeSendsItsWoodThereByAManualRoute()
+		{
+			// In seed 5 the first rival's harvester lands just outside its warehouse's range.
+			GameScene scene = StartedGame(2, 5);
+			GameDate start = ManagerBehaviour<TimeManager>.instance.today;
+			scene.RunDays(3);
+
+			AiPlayer rival = manager.aiPlayers[0];
+			ProductDefinition wood = Resources.Load<ProductDefinition>("Products/Wood");
+			Building harvester = rival.buildings.Single(b => b.buildingName == "Harvester");
+			Building warehouse = rival.buildings.Single(b => b.buildingName == "Warehouse");
+			Assert.False(warehouse.GetComponent<Warehouse>().IsWithinRange(harvester.tile));
+			ManualDestinationSlot route = Assert.Single(harvester.GetComponent<ManualDestinationManager>().slots);
+			Assert.Same(wood, route.product);
+			Assert.Same(warehouse.logistics, route.destination);
+			Assert.True(harvester.recipeUser.GetProducedInRange(wood, start, ManagerBehaviour<TimeManager>.instance.today) > 0);
+			Assert.Equal(0, harvester.storage.Count(wood));
+			Assert.True(warehouse.storage.Count(wood) > 0);
+			// Neither rival stalls: each goes on to its factory.
+			scene.RunDays(2);
+			Assert.All(manager.aiPlayers, ai => Assert.Contains(ai.buildings, b => b.buildingName == "Factory"));
+		}
+
+		[Fact]
 		public void ARivalOutbidsThePlayerForAPermitAndSellsThatRegionButNotItsHeadquartersOnOffer()
 		{
 			// A world where a free region holds a building whose panel opens the region tab.
