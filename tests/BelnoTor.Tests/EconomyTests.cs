@@ -73,6 +73,8 @@ namespace BelnoTor.Tests
 			Assert.Equal(0, Player.localPlayer.money.GetExpenses(today, ManagerBehaviour<TimeManager>.instance.today, money.upkeepCategory));
 			MoneyOverviewCategory group = GameData.instance.GetAssets<MoneyOverviewCategory>().Single(c => c.billCategories.Contains(money.buildingConstructionCategory));
 			Assert.Equal(MoneyOverviewCategory.Type.ONE_TIME, group.type);
+			// Every bill of the game is in a group of the overview.
+			Assert.All(GameData.instance.GetAssets<MoneyBillCategory>(), bill => Assert.Contains(GameData.instance.GetAssets<MoneyOverviewCategory>(), g => g.billCategories.Contains(bill)));
 			TMP_Text popup = ManagerBehaviour<TextPopupManager>.instance.GetComponentInChildren<TMP_Text>();
 			Assert.Equal("$20,000", popup.text);
 			Assert.Equal(Color.red, popup.color);
