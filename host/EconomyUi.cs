@@ -101,7 +101,8 @@ namespace BelnoTor.Host
 
 		/// <summary>
 		/// The players panel: the prefab lists each company with its share bundles to buy or sell; the
-		/// confirmation that sells the buildings of a company taken over.
+		/// confirmation that sells the buildings of a company taken over; beside it, the button that
+		/// hides and shows it.
 		/// </summary>
 		private static void BuildPlayersPanel(Transform canvas)
 		{
@@ -109,7 +110,7 @@ namespace BelnoTor.Host
 			SellCompanyBuildingsConfirmation sell = players.sellCompanyBuildingPopup;
 			sell.gameObject.SetActive(false);
 			AddButton(sell, "No", () => sell.gameObject.SetActive(false));
-			AddButton(players, "Toggle", players.TogglePanel);
+			AddButton(canvas, "Toggle", players.TogglePanel);
 		}
 	}
 }

@@ -362,6 +362,12 @@ namespace BelnoTor.Tests
 			Building[] buildings = RivalCompany(scene, rival);
 			Assert.Same(buildings[0], rival.hq);
 			PlayersInfoUIPanel panel = Panel<PlayersInfoUIPanel>();
+			// The toggle beside the panel hides it and brings it back.
+			Click(panel.transform.parent, "Toggle");
+			Assert.False(panel.gameObject.activeSelf);
+			Assert.True(panel.transform.parent.Find("Toggle").gameObject.activeInHierarchy);
+			Click(panel.transform.parent, "Toggle");
+			Assert.True(panel.gameObject.activeSelf);
 			int row = panel.players.FindIndex(p => p.actorName == rival.actorName);
 			Component company = Company(panel, row);
 			CompanySharesAgent shares = rival.Get<CompanySharesAgent>();
