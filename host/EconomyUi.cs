@@ -13,7 +13,6 @@ namespace BelnoTor.Host
 		public static void Build()
 		{
 			var canvas = new GameObject("EconomyUi");
-			BuildLoansPanel(canvas.transform);
 			BuildAuctionPanel(canvas.transform);
 			BuildRegionTab();
 			BuildPurchaseOfferWindow(canvas.transform);
@@ -40,23 +39,6 @@ namespace BelnoTor.Host
 			button.transform.SetParent(parent.transform, false);
 			button.onClick.AddListener(() => onClick());
 			return button;
-		}
-
-		/// <summary>
-		/// The loans panel: the player's loans with their repay buttons, and the settlements' offers,
-		/// of which one is chosen, adjusted and confirmed (the prefab holds the lists of offers and
-		/// loans, whose rows have their buttons, and the buttons that call the panel itself:
-		/// SettlementLoans, Confirm, Cancel). Hidden until opened, as the headquarters' tab is: its lists
-		/// read the local player's loans, which a game being loaded does not have yet.
-		/// </summary>
-		private static void BuildLoansPanel(Transform canvas)
-		{
-			LoansPanelUIViewModel loans = Instantiate<LoansPanelUIViewModel>("Economy/LoansModule", canvas);
-			loans.gameObject.SetActive(false);
-			AddButton(loans, "MoreAmount", () => loans.selectedLoan.ChangeAmount(10000));
-			AddButton(loans, "LessAmount", () => loans.selectedLoan.ChangeAmount(-10000));
-			AddButton(loans, "LongerDuration", () => loans.selectedLoan.ChangeDuration(12));
-			AddButton(loans, "ShorterDuration", () => loans.selectedLoan.ChangeDuration(-12));
 		}
 
 		/// <summary>

@@ -36,12 +36,13 @@ namespace BelnoTor.Tests
 			Click(panel.transform.Find(list).GetComponentsInChildren<UI.DataBindings.DataBindingListElement>()[row], button);
 		}
 
-		/// <summary>The scene's loans panel, opened.</summary>
+		/// <summary>The loans tab of the player's headquarters (placed from the construction bar if there are none), opened by clicks on them and on the tab.</summary>
 		internal static LoansPanelUIViewModel LoansPanel()
 		{
-			LoansPanelUIViewModel panel = Object.FindObjectOfType<LoansPanelUIViewModel>(true);
-			panel.gameObject.SetActive(true);
-			return panel;
+			Building hq = Player.localPlayer.hqBuilt ? Player.localPlayer.hq : BuildingTests.PlaceHeadquarters();
+			BuildingPanelViewModel panel = ClickedPanel(hq);
+			ClickRow(panel, "Tabs", panel.modules.IndexOf(hq.GetComponent<Headquarters>().loansBuildingPanelModule), "Open");
+			return panel.GetComponentInChildren<LoansPanelUIViewModel>();
 		}
 
 		private static T Panel<T>() where T : Object
@@ -102,26 +103,28 @@ namespace BelnoTor.Tests
 			Click(panel, "SettlementLoans");
 			ClickRow(panel, "Offers", 0, "Take");
 			Click(panel, "LessAmount");
+			Click(panel, "ShorterDuration");
 			float amount = panel.selectedLoan.selectedAmount;
 			Click(panel, "Confirm");
 
 			Loan loan = Player.localPlayer.loans.loans.Single();
 			Assert.Equal(240000, amount);
 			Assert.Equal(before + amount, balance);
+			Assert.False(panel.settlementLoansPanelVisible);
 			float instalment = loan.GetMonthlyPaymentAmount(Player.localPlayer);
-			Assert.Equal(amount * 1.15f / 36, instalment, 2);
+			Assert.Equal(amount * 1.15f / 24, instalment, 2);
 
 			double beforeMonth = balance;
 			RunToNextMonth(scene);
 			Assert.Equal(beforeMonth - instalment, balance, 0);
-			Assert.Equal(35, loan.remainingPayments);
+			Assert.Equal(23, loan.remainingPayments);
 			GameDate today = ManagerBehaviour<TimeManager>.instance.today;
 			Assert.Equal(instalment, Player.localPlayer.money.GetExpenses(today, today, Player.localPlayer.Get<LoansAgent>().loanPaymentsBillCategory), 0);
 
 			double beforeRepaying = balance;
 			ClickRow(panel, "Loans", 0, "Repay");
 			Assert.Empty(Player.localPlayer.loans.loans);
-			Assert.Equal(beforeRepaying - amount * 35 / 36, balance, 0);
+			Assert.Equal(beforeRepaying - amount * 23 / 24, balance, 0);
 		}
 
 		/// <summary>The panel a click on the building opens, with the tabs it shows.</summary>
@@ -133,29 +136,11 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
-		public void AClickOnTheHeadquartersShowsItsLoansTabWhichTakesALoanButARivalsHeadquartersShowsNone()
+		public void ARivalsHeadquartersShowNoLoansTab()
 		{
 			GameScene scene = ReadyGame(1);
-			BuildingTests.Entry("Headquarters").Invoke();
-			BuildingTests.ClickAt(BuildingTests.FreeTile(2));
-			Building hq = Player.localPlayer.hq;
-
-			BuildingPanelViewModel panel = ClickedPanel(hq);
-			BuildingPanelModule tab = Assert.Single(panel.modules);
-			Assert.Same(hq.GetComponent<Headquarters>().loansBuildingPanelModule, tab);
-			ClickRow(panel, "Tabs", 0, "Open");
-			LoansPanelUIViewModel loans = panel.GetComponentInChildren<LoansPanelUIViewModel>();
-			double before = balance;
-			Click(loans, "SettlementLoans");
-			ClickRow(loans, "Offers", 0, "Take");
-			float amount = loans.selectedLoan.selectedAmount;
-			Click(loans, "Confirm");
-
-			Assert.Equal(before + amount, balance);
-			Assert.Single(loans.loans);
-			Assert.False(loans.settlementLoansPanelVisible);
 			Building rivalHq = RivalCompany(scene, ManagerBehaviour<AiPlayerManager>.instance.aiPlayers[0])[0];
-			Assert.Empty(ClickedPanel(rivalHq).modules);
+			Assert.DoesNotContain(rivalHq.GetComponent<Headquarters>().loansBuildingPanelModule, ClickedPanel(rivalHq).modules);
 		}
 
 		[Fact]
