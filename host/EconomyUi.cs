@@ -14,7 +14,6 @@ namespace BelnoTor.Host
 		{
 			var canvas = new GameObject("EconomyUi");
 			BuildAuctionPanel(canvas.transform);
-			BuildRegionTab();
 			BuildPurchaseOfferWindow(canvas.transform);
 			BuildPlayersPanel(canvas.transform);
 		}
@@ -52,24 +51,6 @@ namespace BelnoTor.Host
 			AddButton(auctions.panel.transform, "Bid", auctions.MakeBid);
 			AddButton(auctions.panel.transform, "Hide", () => auctions.panel.SetActive(false));
 			AddButton(auctions, "Open", auctions.Open);
-		}
-
-		/// <summary>
-		/// The region tab of the building panel: the permit of the shown building's region is put up
-		/// for auction, or bought from the rival who holds it.
-		/// </summary>
-		private static void BuildRegionTab()
-		{
-			BuildingPanelViewModel buildingPanel = UnityEngine.Object.FindObjectOfType<BuildingPanelViewModel>(true);
-			if (!buildingPanel)
-			{
-				throw new InvalidOperationException("The region tab needs the scene's building panel.");
-			}
-
-			RegionTabViewModel region = Instantiate<RegionTabViewModel>("Economy/RegionTab", buildingPanel.transform);
-			AddButton(region, "AuctionPermit", region.AuctionPermit);
-			AddButton(region, "OpenAuction", region.OpenAuction);
-			AddButton(region, "PurchasePermit", region.MakePermitPurchaseOffer);
 		}
 
 		/// <summary>The window of a rival's offer for one of the player's regions.</summary>

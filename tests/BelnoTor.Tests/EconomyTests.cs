@@ -164,13 +164,13 @@ namespace BelnoTor.Tests
 			Assert.Equal(1000, balance);
 		}
 
-		/// <summary>The region tab of the building panel, opened on a building of the region as when the player selects it.</summary>
+		/// <summary>The region tab of a building of the region, opened by clicks on the building and on the tab.</summary>
 		internal static RegionTabViewModel RegionTab(Region region)
 		{
-			BuildingPanelViewModel panel = Object.FindObjectOfType<BuildingPanelViewModel>(true);
-			panel.building = Object.FindObjectsOfType<Building>().First(b => b.region == region);
-			panel.gameObject.SetActive(true);
-			return panel.GetComponentInChildren<RegionTabViewModel>(true);
+			Building building = Object.FindObjectsOfType<OpenContextBasedUIOnClick>().Select(c => c.GetComponent<Building>()).First(b => b.region == region);
+			BuildingPanelViewModel panel = ClickedPanel(building);
+			ClickRow(panel, "Tabs", panel.modules.FindIndex(m => m.GetComponent<RegionTabViewModel>()), "Open");
+			return panel.GetComponentInChildren<RegionTabViewModel>();
 		}
 
 		[Fact]
