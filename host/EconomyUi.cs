@@ -13,9 +13,7 @@ namespace BelnoTor.Host
 		public static void Build()
 		{
 			var canvas = new GameObject("EconomyUi");
-			BuildLoansPanel(canvas.transform);
 			BuildAuctionPanel(canvas.transform);
-			BuildRegionTab();
 			BuildPurchaseOfferWindow(canvas.transform);
 			BuildPlayersPanel(canvas.transform);
 		}
@@ -43,23 +41,6 @@ namespace BelnoTor.Host
 		}
 
 		/// <summary>
-		/// The loans panel: the player's loans with their repay buttons, and the settlements' offers,
-		/// of which one is chosen, adjusted and confirmed (the prefab holds the lists of offers and
-		/// loans, whose rows have their buttons, and the buttons that call the panel itself:
-		/// SettlementLoans, Confirm, Cancel). Hidden until opened, as the headquarters' tab is: its lists
-		/// read the local player's loans, which a game being loaded does not have yet.
-		/// </summary>
-		private static void BuildLoansPanel(Transform canvas)
-		{
-			LoansPanelUIViewModel loans = Instantiate<LoansPanelUIViewModel>("Economy/LoansModule", canvas);
-			loans.gameObject.SetActive(false);
-			AddButton(loans, "MoreAmount", () => loans.selectedLoan.ChangeAmount(10000));
-			AddButton(loans, "LessAmount", () => loans.selectedLoan.ChangeAmount(-10000));
-			AddButton(loans, "LongerDuration", () => loans.selectedLoan.ChangeDuration(12));
-			AddButton(loans, "ShorterDuration", () => loans.selectedLoan.ChangeDuration(-12));
-		}
-
-		/// <summary>
 		/// The auction panel, hidden until an auction starts: the bid button, the button that hides it
 		/// and the one that opens it again.
 		/// </summary>
@@ -70,24 +51,6 @@ namespace BelnoTor.Host
 			AddButton(auctions.panel.transform, "Bid", auctions.MakeBid);
 			AddButton(auctions.panel.transform, "Hide", () => auctions.panel.SetActive(false));
 			AddButton(auctions, "Open", auctions.Open);
-		}
-
-		/// <summary>
-		/// The region tab of the building panel: the permit of the shown building's region is put up
-		/// for auction, or bought from the rival who holds it.
-		/// </summary>
-		private static void BuildRegionTab()
-		{
-			BuildingPanelViewModel buildingPanel = UnityEngine.Object.FindObjectOfType<BuildingPanelViewModel>(true);
-			if (!buildingPanel)
-			{
-				throw new InvalidOperationException("The region tab needs the scene's building panel.");
-			}
-
-			RegionTabViewModel region = Instantiate<RegionTabViewModel>("Economy/RegionTab", buildingPanel.transform);
-			AddButton(region, "AuctionPermit", region.AuctionPermit);
-			AddButton(region, "OpenAuction", region.OpenAuction);
-			AddButton(region, "PurchasePermit", region.MakePermitPurchaseOffer);
 		}
 
 		/// <summary>The window of a rival's offer for one of the player's regions.</summary>
@@ -101,7 +64,8 @@ namespace BelnoTor.Host
 
 		/// <summary>
 		/// The players panel: the prefab lists each company with its share bundles to buy or sell; the
-		/// confirmation that sells the buildings of a company taken over.
+		/// confirmation that sells the buildings of a company taken over; beside it, the button that
+		/// hides and shows it.
 		/// </summary>
 		private static void BuildPlayersPanel(Transform canvas)
 		{
@@ -109,7 +73,7 @@ namespace BelnoTor.Host
 			SellCompanyBuildingsConfirmation sell = players.sellCompanyBuildingPopup;
 			sell.gameObject.SetActive(false);
 			AddButton(sell, "No", () => sell.gameObject.SetActive(false));
-			AddButton(players, "Toggle", players.TogglePanel);
+			AddButton(canvas, "Toggle", players.TogglePanel);
 		}
 	}
 }

@@ -172,6 +172,8 @@ namespace BelnoTor.Tests
 			Assert.Equal(20000, Player.localPlayer.money.GetExpenses(today, ManagerBehaviour<TimeManager>.instance.today, money.buildingConstructionCategory));
 			Assert.Equal(0, Player.localPlayer.money.GetExpenses(today, ManagerBehaviour<TimeManager>.instance.today, money.upkeepCategory));
 			Assert.Equal(MoneyOverviewCategory.Type.ONE_TIME, GameData.instance.GetAssets<MoneyOverviewCategory>().Single(c => c.billCategories.Contains(money.buildingConstructionCategory)).type);
+			// Every bill of the game is in a group of the overview.
+			Assert.All(GameData.instance.GetAssets<MoneyBillCategory>(), bill => Assert.Contains(GameData.instance.GetAssets<MoneyOverviewCategory>(), g => g.billCategories.Contains(bill)));
 			TMPro.TMP_Text popup = ManagerBehaviour<TextPopupManager>.instance.GetComponentInChildren<TMPro.TMP_Text>();
 			Assert.Equal(("$20,000", Color.red), (popup.text, popup.color));
 		}
