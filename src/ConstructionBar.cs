@@ -28,12 +28,13 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Runs the command's logic and then tells listeners through a ConstructionBarCommandExecuteEvent.
+		/// Runs the command's logic and then tells listeners through a ConstructionBarCommandExecuteEvent;
+		/// a disabled command does nothing.
 		/// </summary>
 		public static void Execute(ConstructionBarCommand command, bool fromHotkey)
 		{
 			IConstructionBarCommandLogic logic;
-			if (!_logics.TryGetValue(command, out logic))
+			if (!_logics.TryGetValue(command, out logic) || !logic.IsEnabled(command))
 			{
 				return;
 			}

@@ -53,6 +53,8 @@ namespace BelnoTor.Tests
 			BuildingTests.RunCommand("Logistics");
 			Assert.DoesNotContain(BuildingTests.Bar.menu.groups.SelectMany(g => g.entries).OfType<BuildingConstructionBarMenuEntryViewModel>(), e => e.building.name == "Warehouse");
 			Assert.False(BuildingTests.Bar.commands.First(c => c.command.commandName == "Demolish").isEnabled);
+			BuildingTests.PressKey(KeyCode.X);
+			Assert.False(DemolishBuildMode.instance.enabled);
 
 			scene.RunDays(1);
 			Assert.True(scenarios.IsCompleted(1), scenarios.GetObjectiveStatus(1));
