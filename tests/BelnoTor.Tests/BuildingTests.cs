@@ -314,23 +314,23 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
-		public void TheTerraformingMenuPlantsTreesOnTheFreeTilesUnderTheBrushForOnePayment()
+		public void TheTreeHotkeyPlantsGrowingTreesOnTheFreeTilesUnderTheBrushItsKeysSizeForOnePayment()
 		{
 			NewGame();
 			Building hq = PlaceHeadquarters();
 			int tile = FreeTile(2, r => r == hq.region);
 			var brush = new List<int>();
-			Tile.GetAllTilesRect(tile - 1 - World.Size, tile + 1 + World.Size, brush);
+			Tile.GetAllTilesRect(tile - 2 - 2 * World.Size, tile + 2 + 2 * World.Size, brush);
 			double before = Balance(Player.localPlayer);
 
-			RunCommand("Terraforming");
-			Bar.menu.groups[0].entries.First(e => e.name == "Plant trees").Invoke();
+			PressKey(KeyCode.T);
 			Assert.True(BuildResourceNodeBuildMode.instance.enabled);
+			PressKey(KeyCode.Equals);
 			ClickAt(tile, 2);
 
 			int planted = brush.Count(t => World.ResourceNodes.resourceNodes[t]);
 			Assert.InRange(planted, 1, brush.Count);
-			Assert.True(World.ResourceNodes.resourceNodes[tile]);
+			Assert.IsType<ResourceNodeConstructable>(World.ResourceNodes.resourceNodes[tile + 2]);
 			Assert.Equal(before - planted * 100, Balance(Player.localPlayer));
 		}
 	
