@@ -13,6 +13,17 @@ namespace BelnoTor
 		private List<IDemolishValidator> validators = new List<IDemolishValidator>();
 
 		/// <summary>
+		/// Networks and resource nodes are demolishable beside the buildings, which their manager
+		/// registers.
+		/// </summary>
+		protected override void Awake()
+		{
+			base.Awake();
+			RegisterProvider(new NetworkDemolishableProvider());
+			RegisterProvider(new ResourceNodeDemolishableProvider());
+		}
+
+		/// <summary>
 		/// One shared lookup set spans every tile, so providers can skip an object that covers
 		/// several tiles.
 		/// </summary>

@@ -131,6 +131,9 @@ namespace BelnoTor.Tests
 			return DemolishBuildMode.instance.popup;
 		}
 
+		/// <summary>The map's demolishable resource nodes (its trees).</summary>
+		private static ResourceNode[] Trees => World.ResourceNodes.resourceNodes.Where(node => node is ResourceNodeDemolishable).ToArray();
+
 		internal static void ClickButton(Component parent, string name)
 		{
 			parent.transform.Find(name).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
@@ -230,18 +233,25 @@ namespace BelnoTor.Tests
 			Building hq = PlaceHeadquarters();
 			Building first = PlaceHarvester(hq.region);
 			Building second = PlaceHarvester(hq.region);
+			List<int> road = Enumerable.Range(2, 3).Select(i => second.tile + i).ToList();
+			NetworksTests.NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
+			NetworksTests.Drag(road[0], road[2]);
+			ResourceNode[] trees = Trees;
 			double before = Balance(Player.localPlayer);
 
 			ConfirmationPopup popup = DragDemolishOver(hq, first, second);
 			Assert.True(popup.visible);
-			Assert.Equal(7500, popup.refundAmount);
 			Assert.True(first);
 
 			ClickButton(popup, "Confirm");
 			Assert.False(first);
 			Assert.False(second);
 			Assert.True(hq);
-			Assert.Equal(before + 7500, Balance(Player.localPlayer));
+			Assert.All(road, tile => Assert.False(NetworksTests.Roads.At(tile)));
+			int felled = trees.Count(tree => !tree);
+			Assert.InRange(felled, 1, trees.Length - 1);
+			Assert.Equal(7500 + 3 * 40 - felled * 100, popup.refundAmount);
+			Assert.Equal(before + popup.refundAmount, Balance(Player.localPlayer));
 		}
 	
 		[Fact]
@@ -431,10 +441,10 @@ namespace BelnoTor.Tests
 			scene.speedControlsUi.SetLevel(-1);
 			EngineLoop.RunFrame();
 			Building newer = PlaceHarvester(hq.region);
+			ResourceNode[] trees = Trees;
 			double before = Balance(Player.localPlayer);
 
 			ConfirmationPopup popup = DragDemolishOver(older, newer);
-			Assert.Equal(5000 + 3750, popup.refundAmount);
 			ClickButton(popup, "Cancel");
 			Assert.True(older && newer);
 			Assert.Equal(before, Balance(Player.localPlayer));
@@ -442,7 +452,8 @@ namespace BelnoTor.Tests
 			DragDemolishOver(older, newer);
 			ClickButton(popup, "Confirm");
 			Assert.False(older || newer);
-			Assert.Equal(before + 8750, Balance(Player.localPlayer));
+			Assert.Equal(5000 + 3750 - 100 * trees.Count(tree => !tree), popup.refundAmount);
+			Assert.Equal(before + popup.refundAmount, Balance(Player.localPlayer));
 			Assert.False(ManagerBehaviour<BuildModeUndo>.instance.canUndo);
 		}
 	}
