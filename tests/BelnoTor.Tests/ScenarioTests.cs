@@ -165,12 +165,14 @@ namespace BelnoTor.Tests
 			NewGameUi.Enter(create, "Seed", "7");
 			Click(create.transform, "Play");
 			Assert.True(SceneLoading.gameScene.RunUntilWorldReady());
-			// The world is made in the scenario editor: no rivals, and building and demolishing need no headquarters.
+			// The world is made in the scenario editor: no rivals, and terraforming (its menu open) and demolishing need no headquarters.
 			Assert.True(scenarios.isEditing);
 			Assert.Empty(ManagerBehaviour<AiPlayerManager>.instance.aiPlayers);
 			Assert.True(BuildingTests.Bar.commands.First(c => c.command.commandName == "Demolish").isEnabled);
-			// What is built in the editor and the terrain as it stands are exported with the scenario.
-			int harvester = BuildingTests.PlaceHarvester(RegionManager.instance.GetRegionByTile(BuildingTests.FreeTile(2, null, ProductionTests.ByTrees))).tile;
+			// What is planted in the editor and the terrain as it stands are exported with the scenario.
+			int tree = BuildingTests.FreeTile(2);
+			BuildingTests.Bar.menu.groups[0].entries.First(e => e.name == "Plant trees").Invoke();
+			BuildingTests.ClickAt(tree, 2);
 			byte[] heights = ManagerBehaviour<World>.instance.height.heights.ToArray();
 			Click(GameObject.Find("ScenarioUi").transform, "EditScenario");
 			ScenarioOptionsUI screen = Object.FindObjectOfType<ScenarioOptionsUI>();
@@ -205,8 +207,7 @@ namespace BelnoTor.Tests
 			Assert.Equal("Warehouse", played.scenarioParameters.restrictedBuildings.Single().name);
 			Assert.Equal("Lumber Boom", played.scenarioParameters.permanentEvents.Single().data.eventName);
 			// Its world is the exported one, not one generated again from its seed.
-			Building built = ManagerBehaviour<BuildingManager>.instance.GetBuilding(harvester);
-			Assert.Equal(("Harvester", Player.localPlayer), (built?.prefab.name, built?.buildingOwner));
+			Assert.IsType<ResourceNodeConstructable>(World.ResourceNodes.resourceNodes[tree]);
 			Assert.Equal(heights, ManagerBehaviour<World>.instance.height.heights);
 		}
 
