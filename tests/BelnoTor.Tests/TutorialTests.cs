@@ -10,10 +10,10 @@ namespace BelnoTor.Tests
 	public class TutorialTests
 	{
 		/// <summary>A new game with the tutorial of data/Tutorial/NAME, staged as the host's --tutorial stages it.</summary>
-		private static GameScene TutorialGame(string name)
+		private static GameScene TutorialGame(string name, int seed = 7)
 		{
 			GameScene scene = GameSceneFixture.BuildScene();
-			WorldParameters world = scene.CreateWorldParameters(7, 64, 1);
+			WorldParameters world = scene.CreateWorldParameters(seed, 64, 1);
 			world.tutorial = Resources.Load<Tutorial>("Tutorial/" + name);
 			scene.StartNewGame(world, GameScene.LoadDifficulty("Normal"), TutorialUi.WorldComposition(world.tutorial));
 			Assert.True(scene.RunUntilWorldReady());
@@ -257,20 +257,23 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
-		public void APlacePathStepLimitsTheLocalPlayersBuildingToItsPathAndNoOneElses()
+		public void APlacePathStepLimitsTheLocalPlayersBuildingToItsPathAndNoOneElsesAndEndsOnceThePathIsBuilt()
 		{
-			TutorialGame("Roads");
-			Assert.IsType<PlacePathTutorialObjective>(ManagerBehaviour<TutorialManager>.instance.activeObjective);
+			// On its own world, whatever the seed (the host's default here), with the headquarters off the path.
+			TutorialGame("Roads", 1);
+			TutorialManager manager = ManagerBehaviour<TutorialManager>.instance;
+			var step = Assert.IsType<PlacePathTutorialObjective>(manager.activeObjective);
 			var restriction = Resources.Load<TutorialPlacementRestriction>("Tutorial/TutorialPlacement");
 			Building hq = Resources.Load<Building>("Buildings/Headquarters");
-			int offPath = BuildingTests.FreeTile(2, r => true, t => System.Math.Abs(t - 533) > 3 * World.Size);
+			int offPath = BuildingTests.FreeTile(2, r => true, t => System.Math.Abs(t - step.pathFrom) > 3 * World.Size);
 			Assert.True(restriction.ValidatePlacement(hq, State.instance, null, offPath, default(Direction), null));
 			Assert.False(restriction.ValidatePlacement(hq, Player.localPlayer, null, offPath, default(Direction), null));
-			Assert.True(restriction.ValidatePlacement(hq, Player.localPlayer, null, 533, default(Direction), null));
+			Assert.True(restriction.ValidatePlacement(hq, Player.localPlayer, null, step.pathFrom + 3, default(Direction), null));
 
-			BuildingTests.Entry("Headquarters").Invoke();
-			BuildingTests.ClickAt(offPath);
-			Assert.Null(Player.localPlayer.hq);
+			NetworksTests.NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
+			NetworksTests.Drag(step.pathFrom, step.pathTo);
+			Assert.Null(manager.activeObjective);
+			Assert.Equal(1f, manager.tutorial._tutorialStat.value);
 		}
 	}
 }
