@@ -52,7 +52,7 @@ namespace BelnoTor.Tests
 		{
 			GameScene scene = TutorialGame("Basics");
 			TutorialManager manager = ManagerBehaviour<TutorialManager>.instance;
-			Assert.Equal(new[] { "Wait", "GrantPlanks", "ForceAiBid" }, RunUntilStep<ClickGameObjectTutorialObjective>());
+			Assert.Equal(new[] { "Wait", "GrantPlanks" }, RunUntilStep<ClickGameObjectTutorialObjective>());
 			Assert.True(Player.localPlayer.techTree.IsUnlocked(Resources.Load<TechTreeUnlock>("TechTree/Planks")));
 			var targets = new List<TutorialObjectiveTarget>();
 			GameObject fast = scene.speedControlsUi.transform.Find("Speed2").gameObject;
@@ -140,7 +140,7 @@ namespace BelnoTor.Tests
 		{
 			TutorialGame("Towns");
 			TutorialManager manager = ManagerBehaviour<TutorialManager>.instance;
-			Assert.Equal(new[] { "ForceGrowth", "OfferWood" }, RunUntilStep<ClickGameObjectTutorialObjective>());
+			Assert.Equal(new[] { "ForceGrowth", "OfferWood", "ForceAiBid" }, RunUntilStep<ClickGameObjectTutorialObjective>());
 			SettlementBase town = ManagerBehaviour<SettlementManager>.instance.settlements.Single(s => s.settlementName == "Greystone");
 			// The player holds the town's permit in that world, so the growth contracts are the player's.
 			Assert.True(town.advancement.isAdvancing);
@@ -153,10 +153,14 @@ namespace BelnoTor.Tests
 				EngineLoop.RunFrame();
 			}
 
-			Assert.Same(offer, ((ContractAuctionReward)ManagerBehaviour<AuctionsManager>.instance.currentAuction.reward).contract);
+			Auction auction = ManagerBehaviour<AuctionsManager>.instance.currentAuction;
+			Assert.Same(offer, ((ContractAuctionReward)auction.reward).contract);
 			EngineLoop.RunFrames(30);
 			Assert.IsType<ClickGameObjectTutorialObjective>(manager.activeObjective);
+			// The rival's forced bid stands; the player's bid outbids it.
+			Assert.Same(ManagerBehaviour<AiPlayerManager>.instance.aiPlayers[0], auction.highestBid.bidder);
 			BuildingTests.ClickButton(auctions.panel.transform, "Bid");
+			Assert.Same(Player.localPlayer, auction.highestBid.bidder);
 			EngineLoop.RunFrames(30);
 			Assert.Null(manager.activeObjective);
 			Assert.Equal(1f, manager.tutorial._tutorialStat.value);
