@@ -11,7 +11,7 @@ namespace BelnoTor
 	/// </summary>
 	public class WorldEventManager : ManagerBehaviour<WorldEventManager>
 	{
-		/// <summary>Tells the local player that an event started: {0} its name, {1} its description.</summary>
+		/// <summary>Tells the local player that an event started: {0} its name, {1} its description (a dynamic event's followed by its objective's).</summary>
 		public NotificationSpecification eventStartedNotification;
 
 		/// <summary>Tells the local player that a dynamic event ended: {0} its name, {1} completed or failed.</summary>
@@ -50,7 +50,9 @@ namespace BelnoTor
 		{
 			if (e.agent.actor == (IActor)Player.localPlayer)
 			{
-				ManagerBehaviour<NotificationManager>.instance.AddNotification(eventStartedNotification, e.agent as Component, e.activatedEvent.data.eventName, e.activatedEvent.data.description).worldEvent = e.activatedEvent.data as StaticWorldEventData;
+				DynamicWorldEvent dynamicEvent = e.activatedEvent as DynamicWorldEvent;
+				string objective = dynamicEvent != null && dynamicEvent.dynamicData.objective ? " " + dynamicEvent.dynamicData.objective.Description(dynamicEvent) : "";
+				ManagerBehaviour<NotificationManager>.instance.AddNotification(eventStartedNotification, e.agent as Component, e.activatedEvent.data.eventName, e.activatedEvent.data.description + objective).worldEvent = e.activatedEvent.data as StaticWorldEventData;
 			}
 		}
 

@@ -73,7 +73,7 @@ namespace BelnoTor.Tests
 				scene.RunDays(1);
 			}
 			DynamicWorldEvent picked = agent.activeEvents.OfType<DynamicWorldEvent>().Single();
-			Assert.Contains(picked.data.eventName + ": " + picked.data.description, Notices());
+			Assert.Contains(picked.data.eventName + ": " + picked.data.description + " " + picked.dynamicData.objective.Description(picked), Notices());
 			agent.EndAllWithCondition(e => true);
 
 			// Met: research a technology while the research event runs.
@@ -209,6 +209,8 @@ namespace BelnoTor.Tests
 			Building townHall = Towns()[0].region.regionalBuilding;
 			ProductDefinition planks = Resources.Load<ProductDefinition>("Products/Planks");
 			DynamicWorldEvent shortage = TriggerDynamicIn(townHall.region, "Plank Shortage");
+			// Its notice says which town wants what.
+			Assert.Contains(Notices(), n => n.StartsWith("Plank Shortage: A town runs short of planks. Deliver to " + Towns()[0].settlementName + ": 10 Planks"));
 
 			// The factory's stock (making planks is the production chain's job); its panel sends them to the building clicked next.
 			factory.storage.Put(planks, 6);
