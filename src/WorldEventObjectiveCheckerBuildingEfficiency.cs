@@ -5,9 +5,9 @@ using UnityEngine;
 namespace BelnoTor
 {
 	/// <summary>
-	/// Picks which of the objective's building kinds the event is about, preferring one that
-	/// stands in the event's region, and remembers the efficiency of those buildings at the start;
-	/// met once one of them reaches the objective's target.
+	/// Picks which of the objective's building kinds the event is about, preferring one that the
+	/// event's actor has in the event's region, and remembers the efficiency of those buildings at
+	/// the start; met once one of them reaches the objective's target. Only the actor's buildings count.
 	/// </summary>
 	[SavegameSpecialSerialized]
 	public class WorldEventObjectiveCheckerBuildingEfficiency : WorldEventObjectiveChecker
@@ -58,9 +58,9 @@ namespace BelnoTor
 			return GetBuildings(region, _selectedPrefab).Select(b => b.GetComponent<BuildingEfficiency>()).Where(e => e);
 		}
 
-		private static IEnumerable<Building> GetBuildings(Region region, Building prefab)
+		private IEnumerable<Building> GetBuildings(Region region, Building prefab)
 		{
-			return ManagerBehaviour<BuildingManager>.instance.buildingsList.Where(b => b && b.region == region && b.prefab == prefab);
+			return ManagerBehaviour<BuildingManager>.instance.buildingsList.Where(b => b && b.region == region && b.prefab == prefab && b.buildingOwner == actor);
 		}
 	}
 }

@@ -134,7 +134,7 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
-		public void EfficiencyAndRecipeDurationEffectsChangeTheSelectedBuildingsAndRecipesInTheEventsRegionOnlyAndMeetAnEfficiencyObjective()
+		public void EfficiencyAndRecipeDurationEffectsChangeTheSelectedBuildingsAndRecipesInTheEventsRegionOnly()
 		{
 			Building factory = PlaceFactory(out GameScene scene);
 			Region region = factory.region;
@@ -145,7 +145,6 @@ namespace BelnoTor.Tests
 
 			TriggerIn(ManagerBehaviour<RegionManager>.instance.regions.First(r => r != region), new WorldEventEffectData { type = WorldEventEffectType.BuildingEfficiency, modifier = 50, whereFilter = WorldEventEffectWhereFilter.Region, buildingFilter = factories });
 			Assert.Equal(1f, efficiency.efficiency, 3);
-			TriggerDynamicIn(region, "Efficient Works");
 			TriggerIn(region,
 				new WorldEventEffectData { type = WorldEventEffectType.BuildingEfficiency, modifier = 50, whereFilter = WorldEventEffectWhereFilter.Region, buildingFilter = factories },
 				new WorldEventEffectData { type = WorldEventEffectType.RecipeDuration, modifier = 100, whereFilter = WorldEventEffectWhereFilter.Region, recipeFilter = planksRecipe });
@@ -158,10 +157,43 @@ namespace BelnoTor.Tests
 			Assert.Equal(0, factory.storage.Count(planks));
 			scene.RunDays(1);
 			Assert.Equal(1, factory.storage.Count(planks));
-			Assert.Contains("Efficient Works: completed", Notices());
 
 			agent.EndAllWithCondition(e => true);
 			Assert.Equal(1f, efficiency.efficiency, 3);
+		}
+
+		[Fact]
+		public void AnEfficiencyObjectiveAsksForAHarvesterAndIsMetByTheEventsActorsOneAndNotByARivals()
+		{
+			GameScene scene = GameSceneFixture.NewGame(7, 64, aiCount: 1);
+			Assert.True(scene.RunUntilWorldReady());
+			Region region = BuildingTests.PlaceHeadquarters().region;
+			scene.RunDays(3);
+			AiPlayer rival = ManagerBehaviour<AiPlayerManager>.instance.aiPlayers[0];
+			Assert.Contains(rival.buildings, b => b.buildingName == "Harvester");
+			var harvesters = new WorldEventBuildingFilter { fromBuildings = new[] { Resources.Load<Building>("Buildings/Harvester") } };
+			System.Func<WorldEventEffectData> raise = () => new WorldEventEffectData { type = WorldEventEffectType.BuildingEfficiency, modifier = 50, whereFilter = WorldEventEffectWhereFilter.Region, buildingFilter = harvesters };
+
+			// The player's event in the rival's region: the rival's harvester working better meets nothing.
+			TriggerDynamicIn(rival.hq.region, "Efficient Works");
+			WorldEventCreationParams parameters = WorldEventCreationParams.GetFromPool();
+			parameters.region = rival.hq.region;
+			Assert.True(manager.TriggerStaticEvent(EventWith(raise()), rival.worldEvents, parameters));
+			scene.RunDays(2);
+			Assert.DoesNotContain("Efficient Works: completed", Notices());
+			agent.EndAllWithCondition(e => true);
+
+			// Beside the player's factory (whose efficiency nothing in play raises) it asks for a harvester.
+			BuildingTests.RunCommand("Factories");
+			BuildingTests.Entry("Factory").Invoke();
+			BuildingTests.ClickAt(BuildingTests.FreeTile(2, r => r == region));
+			TriggerDynamicIn(region, "Efficient Works");
+			Assert.EndsWith("Raise the efficiency of Harvester near " + region.settlement.settlementName + ".", Notices().Last());
+			BuildingTests.PlaceHarvester(region);
+			scene.RunDays(1);
+			TriggerIn(region, raise());
+			scene.RunDays(1);
+			Assert.Contains("Efficient Works: completed", Notices());
 		}
 
 		/// <summary>The towns laid out at world ready (a region centred on the map's edge has no room for one).</summary>
