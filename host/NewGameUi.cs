@@ -58,18 +58,18 @@ namespace BelnoTor.Host
 		}
 
 		/// <summary>
-		/// Opens the new game screen, picks the seed, map size, rival count and difficulty preset
-		/// there and presses Play; the game scene is built at the end of that frame. Null, with the
-		/// reason, when the screen offers no such value.
+		/// Opens the new game screen, picks the seed, map size, rival count, the assistant if asked and
+		/// the difficulty preset there and presses Play; the game scene is built at the end of that
+		/// frame. Null, with the reason, when the screen offers no such value.
 		/// </summary>
-		public static GameScene StartNewGame(int seed, int size, int aiCount, string difficulty, out string error)
+		public static GameScene StartNewGame(int seed, int size, int aiCount, string difficulty, out string error, bool assistant = false)
 		{
 			MainMenu menu = CachedManagerBehaviour<MainMenu>.instance;
 			menu.views.First(view => view.id == MainMenu.ViewId.GAME_MODES).root.transform.Find("NewGame").GetComponent<Button>().onClick.Invoke();
 			GameObject screen = menu.views.First(view => view.id == MainMenu.ViewId.NEW_GAME).root;
 			EngineLoop.RunFrame();
 			error = null;
-			if (!Choose(screen, "Map size", size.ToString(), ref error) || !Choose(screen, "Rivals", aiCount + " rivals", ref error))
+			if (!Choose(screen, "Map size", size.ToString(), ref error) || !Choose(screen, "Rivals", aiCount + " rivals", ref error) || assistant && !Choose(screen, "Assistant", "On", ref error))
 			{
 				return null;
 			}

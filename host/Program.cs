@@ -43,6 +43,8 @@ namespace BelnoTor.Host
 				return 2;
 			}
 
+			// The module's assistant campaign is started as the new game screen's assistant option starts it.
+			bool assistant = options.TryGetValue("campaign", out string named) && named == CachedManagerBehaviour<GameModuleRepository>.instance.currentModule.assistantCampaign?.name;
 			GameScene scene;
 			if (options.TryGetValue("scenario", out string scenario))
 			{
@@ -58,10 +60,10 @@ namespace BelnoTor.Host
 				scene = GameScene.Build();
 				scene.LoadGame(savegame);
 			}
-			else if (!composition && !options.ContainsKey("tutorial") && !options.ContainsKey("campaign"))
+			else if (!composition && !options.ContainsKey("tutorial") && (assistant || !options.ContainsKey("campaign")))
 			{
 				// A new game starts as a player starts it: through the main menu's new game screen.
-				scene = NewGameUi.StartNewGame(seed, size, aiCount, options.TryGetValue("difficulty", out string preset) ? preset : "Normal", out string error);
+				scene = NewGameUi.StartNewGame(seed, size, aiCount, options.TryGetValue("difficulty", out string preset) ? preset : "Normal", out string error, assistant);
 				if (scene == null)
 				{
 					Console.Error.WriteLine(error);

@@ -45,7 +45,7 @@ namespace BelnoTor.Tests
 		{
 			Directory.CreateDirectory(NoMods);
 			GameSceneFixture.StartEngine(NoMods);
-			GameScene scene = NewGameUi.StartNewGame(7, 48, 1, "Hard", out string error);
+			GameScene scene = NewGameUi.StartNewGame(7, 48, 1, "Hard", out string error, assistant: true);
 
 			Assert.Null(error);
 			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
@@ -56,6 +56,9 @@ namespace BelnoTor.Tests
 			Assert.Equal(2, difficulty.eventDifficulty);
 			Assert.Equal(0.75f, difficulty.prices);
 			Assert.Equal(1.6f, difficulty.scoreModifier, 3);
+			// The assistant runs the module's assistant campaign.
+			Assert.Same(Resources.Load<CampaignConfig>("Campaigns/Assistant"), ManagerBehaviour<GameParametersManager>.instance.world.campaign);
+			Assert.True(ManagerBehaviour<Campaign.CampaignController>.instance.headquartersMustBePlacedInRegionWithResource);
 			Assert.Equal(1, PlayerPrefs.GetInt("NewGame.mapSize", -1));
 			Assert.Equal(2, PlayerPrefs.GetInt("NewGame.preset", -1));
 			Assert.False(View(MainMenu.ViewId.NEW_GAME).activeSelf);
