@@ -257,14 +257,16 @@ namespace BelnoTor.Tests
 			ReadyGame();
 			Quicksave();
 			InputButton quickload = ManagerBehaviour<QuicksaveManager>.instance.quickLoadButton;
+			InputButton logistics = BuildingTests.Bar.commands.First(c => c.command.commandName == "Logistics").command.hotkeyButton;
 			GameScene scene;
-			// Every test run of the machine reads this file at its starts: the binding changed is one
+			// Every test run of the machine reads this file at its starts: the bindings changed are ones
 			// that no other test presses, and the file is put back once the next start has read it.
 			try
 			{
 				ManagerBehaviour<InputManager>.instance.SetKeys(quickload, new[] { new Key { keyCode = KeyCode.F10 } });
+				ManagerBehaviour<InputManager>.instance.SetKeys(logistics, new[] { new Key { keyCode = KeyCode.Alpha7 } });
 				Newtonsoft.Json.Linq.JObject saved = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file));
-				Assert.Equal(new[] { "Quickload" }, saved.Properties().Select(p => p.Name));
+				Assert.Equal(new[] { "Quickload", "Logistics" }, saved.Properties().Select(p => p.Name));
 				scene = GameSceneFixture.NewGame(7, 64);
 			}
 			finally
@@ -280,6 +282,9 @@ namespace BelnoTor.Tests
 			}
 
 			Assert.True(scene.RunUntilWorldReady());
+			Assert.Equal("Logistics (Alpha7)", BuildingTests.Bar.commands.First(c => c.command.commandName == "Logistics").tooltip);
+			BuildingTests.PressKey(KeyCode.Alpha7);
+			Assert.Equal("Logistics", BuildingTests.Bar.menu.groups.First().name);
 			BuildingTests.PressKey(KeyCode.F9);
 			Assert.Same(scene, SceneLoading.gameScene);
 			BuildingTests.PressKey(KeyCode.F10);
