@@ -50,6 +50,7 @@ namespace BelnoTor.Host
 			modules.modules.AddRange(Resources.LoadAll<GameModule>("Modules"));
 			modules.SetModule(modules.defaultModule);
 			LocalizationUi.LoadLanguages();
+			ScenarioUi.LoadScenarios();
 			loader.InitializeModdingApi();
 			loader.LoadAssets();
 			foreach (object step in loader.LoadMods((status, progress) => print(status + " (" + Mathf.RoundToInt(progress * 100) + "%)")))

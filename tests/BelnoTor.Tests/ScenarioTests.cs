@@ -33,14 +33,32 @@ namespace BelnoTor.Tests
 			return menu.views.Single(view => view.root.activeSelf).root;
 		}
 
-		/// <summary>The scenario started as the host's --scenario option starts it, run until the world is ready.</summary>
+		/// <summary>The scenario started from the main menu's Scenarios screen at a fresh start, run until the world is ready.</summary>
 		private static GameScene StartScenario(System.Action<ScenarioDefinition> change = null)
 		{
-			GameScene scene = GameSceneFixture.BuildScene();
+			GameSceneFixture.StartEngine(NoMods());
 			change?.Invoke(GameData.instance.GetAsset<ScenarioDefinition>("Lumberjack"));
-			Assert.True(ScenarioUi.StartScenario(scene, "Lumberjack"));
+			ScenarioLoadUIViewModel load = OpenMenuScreen("Scenarios").GetComponentInChildren<ScenarioLoadUIViewModel>();
+			load.SetSelectedScenario(load.categories.SelectMany(c => c.scenarios).Single(e => e.scenarioDefinition.id == "Lumberjack"));
+			ClickLoad(load);
+			GameScene scene = SceneLoading.gameScene;
 			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
 			return scene;
+		}
+
+		private static string NoMods()
+		{
+			string noMods = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "belnotor-no-mods");
+			System.IO.Directory.CreateDirectory(noMods);
+			return noMods;
+		}
+
+		/// <summary>Clicks the load screen's Load button with the pointer, a frame after the selection.</summary>
+		private static void ClickLoad(ScenarioLoadUIViewModel load)
+		{
+			EngineLoop.RunFrame();
+			load.transform.Find("Load").GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+			EngineLoop.RunFrame();
 		}
 
 		[Fact]
@@ -211,9 +229,7 @@ namespace BelnoTor.Tests
 		/// <summary>The host's start through the new game screen (a career game, which ends), run until the towns are laid out.</summary>
 		private static GameScene PlainStart()
 		{
-			string noMods = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "belnotor-no-mods");
-			System.IO.Directory.CreateDirectory(noMods);
-			GameSceneFixture.StartEngine(noMods);
+			GameSceneFixture.StartEngine(NoMods());
 			GameScene scene = NewGameUi.StartNewGame(7, 64, 0, "Normal", out string error);
 			Assert.True(scene != null, error);
 			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
