@@ -75,7 +75,10 @@ namespace BelnoTor.Host
 			load.scenarioInfo = new GameObject("Info").AddComponent<TMPro.TextMeshProUGUI>();
 			load.scenarioTitle.transform.SetParent(load.transform, false);
 			load.scenarioInfo.transform.SetParent(load.transform, false);
-			AddButton(load, "Load", load.LoadSelectedScenario);
+			// Load takes a click only while the selected scenario can be loaded.
+			InteractableBinding loadable = AddButton(load, "Load", load.LoadSelectedScenario).gameObject.AddComponent<InteractableBinding>();
+			loadable.source = load;
+			loadable.path = nameof(ScenarioLoadUIViewModel.canLoadSelectedScenario);
 			return load;
 		}
 
@@ -126,11 +129,21 @@ namespace BelnoTor.Host
 			return true;
 		}
 
-		private static void AddButton(Component parent, string name, UnityEngine.Events.UnityAction onClick)
+		private static Button AddButton(Component parent, string name, UnityEngine.Events.UnityAction onClick)
 		{
 			var button = new GameObject(name).AddComponent<Button>();
 			button.transform.SetParent(parent.transform, false);
 			button.onClick.AddListener(onClick);
+			return button;
+		}
+	}
+
+	/// <summary>Keeps its control interactable only while the bound value is true, as the scene's data binding does.</summary>
+	public class InteractableBinding : UI.DataBindings.DataBindingLeaf
+	{
+		protected override void OnValueChanged(object value)
+		{
+			GetComponent<Selectable>().interactable = true.Equals(value);
 		}
 	}
 }

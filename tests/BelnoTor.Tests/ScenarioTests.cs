@@ -155,9 +155,12 @@ namespace BelnoTor.Tests
 			ScenarioLoadUIViewModel.ScenarionUIEntry broken = entries.Single(e => e.scenarioDefinition.id == "Broken");
 			load.SetSelectedScenario(broken);
 			Assert.False(load.canLoadSelectedScenario);
+			GameScene menuScene = SceneLoading.gameScene;
+			ClickLoad(load);
+			Assert.Same(menuScene, SceneLoading.gameScene);
 			load.SetSelectedScenario(entries.Single(e => e.scenarioDefinition.id == "Exported"));
 			Assert.True(load.canLoadSelectedScenario);
-			Click(load, "Load");
+			ClickLoad(load);
 			Assert.True(SceneLoading.gameScene.RunUntilWorldReady());
 			Assert.Equal("Exported", scenarios.scenario.id);
 			Assert.True(scenarios.isScenarioActive);
