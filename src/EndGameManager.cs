@@ -60,7 +60,7 @@ namespace BelnoTor
 			float sum = 0;
 
 			sum += (float)ManagerBehaviour<MoneyManager>.instance.GetBalance(Player.localPlayer.Get<IMoneyAgent>());
-			sum += ((Component)Player.localPlayer.hq).GetComponent<Headquarters>().totalAssets;
+			sum += Player.localPlayer.hq ? ((Component)Player.localPlayer.hq).GetComponent<Headquarters>().totalAssets : 0;
 
 			return sum;
 		}

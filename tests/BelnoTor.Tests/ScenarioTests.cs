@@ -327,6 +327,8 @@ namespace BelnoTor.Tests
 			Assert.True(panel.isFailure);
 			Assert.Equal("Taken over", panel.title);
 			Assert.Equal(0, panel.years);
+			Assert.Equal(ManagerBehaviour<MoneyManager>.instance.GetBalance(Player.localPlayer.money).ToString("N0"), panel.totalAssets);
+			Assert.True(panel.score > 0);
 
 			// The end popup shows after its wait and pauses the game until the player continues.
 			EndPopup popup = panel.GetComponentInChildren<EndPopup>();
