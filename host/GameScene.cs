@@ -206,7 +206,7 @@ namespace BelnoTor.Host
 			return worldReadyEventReceived;
 		}
 
-		/// <summary>Runs frames until the given number of in-game days has passed.</summary>
+		/// <summary>Runs frames until the given number of in-game days has passed, or the game has ended and its end popup paused it.</summary>
 		public void RunDays(int days)
 		{
 			TimeManager time = ManagerBehaviour<TimeManager>.instance;
@@ -215,7 +215,7 @@ namespace BelnoTor.Host
 			time.onDayStart += onDay;
 			try
 			{
-				while (passed < days)
+				while (passed < days && !(ManagerBehaviour<EndGameManager>.instance.gameEnded && Time.timeScale == 0f))
 				{
 					EngineLoop.RunFrame();
 				}

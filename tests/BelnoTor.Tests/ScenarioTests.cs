@@ -253,7 +253,7 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void SellingTheConditionsAmountOfItsProductToATownsShopEndsTheGameInSuccess()
 		{
-			PlainStart();
+			GameScene scene = PlainStart();
 			BuildingTests.PlaceHeadquarters();
 			ProductSoldEndGameCondition condition = GameData.instance.GetAsset<ProductSoldEndGameCondition>("ProductSold");
 			Shop shop = ManagerBehaviour<SettlementManager>.instance.settlements.SelectMany(s => s.buildings.shops).First(s => s.sold.Contains(condition.product));
@@ -270,9 +270,14 @@ namespace BelnoTor.Tests
 			Assert.False(panel.isFailure);
 			Assert.Equal("Timber trade", panel.title);
 			Assert.Equal("You sold 50 Planks in a month.", panel.description);
+			// The days run end once the end popup has paused the game.
+			GameDate ended = ManagerBehaviour<TimeManager>.instance.today;
+			scene.RunDays(30);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.True(ManagerBehaviour<TimeManager>.instance.today < ended.AddDays(30));
 		}
 
-		/// <summary>Runs frames until done or the days have passed (not RunDays: the end popup pauses the game once it shows).</summary>
+		/// <summary>Runs frames until done or the days have passed.</summary>
 		private static void RunFramesUntil(System.Func<bool> done, int days)
 		{
 			GameDate until = ManagerBehaviour<TimeManager>.instance.today.AddDays(days);
