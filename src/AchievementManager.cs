@@ -6,6 +6,7 @@ namespace BelnoTor
 	/// Whether the running game may earn achievements. Starts tracking the achievements it holds
 	/// and keeps their enabled state in step with its own.
 	/// </summary>
+	[SavegameManagerObject]
 	public class AchievementManager : ManagerBehaviour<AchievementManager>, IWorldReadyListener
 	{
 		public List<Achievement> achievements = new List<Achievement>();

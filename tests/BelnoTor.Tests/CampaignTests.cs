@@ -31,7 +31,12 @@ namespace BelnoTor.Tests
 		[InlineData(false)]
 		public void TakingALoanLogsTheBorrowersProgressAndMeetsItOnlyWhenAchievementsAreEnabled(bool enabled)
 		{
-			GameScene scene = ReadyGame(enabled);
+			ReadyGame(enabled);
+			// Whether they are enabled is kept through a quicksave and quickload.
+			SavegameTests.Quicksave();
+			BuildingTests.PressKey(KeyCode.F9);
+			GameScene scene = SceneLoading.gameScene;
+			Assert.True(scene.RunUntilWorldReady());
 			Achievement borrower = ManagerBehaviour<AchievementManager>.instance.achievements.Single(a => a.achievementId == "borrower");
 			LoansPanelUIViewModel panel = EconomyTests.LoansPanel();
 
