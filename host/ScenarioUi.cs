@@ -75,7 +75,10 @@ namespace BelnoTor.Host
 			load.scenarioInfo = new GameObject("Info").AddComponent<TMPro.TextMeshProUGUI>();
 			load.scenarioTitle.transform.SetParent(load.transform, false);
 			load.scenarioInfo.transform.SetParent(load.transform, false);
-			AddButton(load, "Load", load.LoadSelectedScenario);
+			// Load takes a click only while the selected scenario can be loaded.
+			InteractableBinding loadable = AddButton(load, "Load", load.LoadSelectedScenario).gameObject.AddComponent<InteractableBinding>();
+			loadable.source = load;
+			loadable.path = nameof(ScenarioLoadUIViewModel.canLoadSelectedScenario);
 			return load;
 		}
 
@@ -119,19 +122,30 @@ namespace BelnoTor.Host
 			}
 
 			load.SetSelectedScenario(entry);
+			EngineLoop.RunFrame();
 			GameScene before = SceneLoading.gameScene;
-			load.transform.Find("Load").GetComponent<Button>().onClick.Invoke();
+			load.transform.Find("Load").GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
 			EngineLoop.RunFrame();
 			bool started = SceneLoading.gameScene != before;
-			error = started ? null : menu.dialog.bodyText.text;
+			error = started ? null : entry.isValid ? menu.dialog.bodyText.text : entry.description;
 			return started ? SceneLoading.gameScene : null;
 		}
 
-		private static void AddButton(Component parent, string name, UnityEngine.Events.UnityAction onClick)
+		private static Button AddButton(Component parent, string name, UnityEngine.Events.UnityAction onClick)
 		{
 			var button = new GameObject(name).AddComponent<Button>();
 			button.transform.SetParent(parent.transform, false);
 			button.onClick.AddListener(onClick);
+			return button;
+		}
+	}
+
+	/// <summary>Keeps its control interactable only while the bound value is true, as the scene's data binding does.</summary>
+	public class InteractableBinding : UI.DataBindings.DataBindingLeaf
+	{
+		protected override void OnValueChanged(object value)
+		{
+			GetComponent<Selectable>().interactable = true.Equals(value);
 		}
 	}
 }

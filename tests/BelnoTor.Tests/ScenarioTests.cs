@@ -148,16 +148,10 @@ namespace BelnoTor.Tests
 			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(mod, "assets", "Lumberjack-Exported.world")));
 			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(mod, "content", "Lumberjack-Broken.json")));
 
-			GameSceneFixture.BuildScene(mods);
-			ScenarioLoadUIViewModel load = OpenMenuScreen("Scenarios").GetComponentInChildren<ScenarioLoadUIViewModel>();
-			ScenarioLoadUIViewModel.ScenarionUIEntry[] entries = load.categories.SelectMany(c => c.scenarios).ToArray();
-			ScenarioLoadUIViewModel.ScenarionUIEntry broken = entries.Single(e => e.scenarioDefinition.id == "Broken");
-			load.SetSelectedScenario(broken);
-			Assert.False(load.canLoadSelectedScenario);
-			load.SetSelectedScenario(entries.Single(e => e.scenarioDefinition.id == "Exported"));
-			Assert.True(load.canLoadSelectedScenario);
-			Click(load, "Load");
-			Assert.True(SceneLoading.gameScene.RunUntilWorldReady());
+			GameSceneFixture.StartEngine(mods);
+			Assert.Null(ScenarioUi.StartScenario("Broken", out string error));
+			Assert.Contains("An objective asks for an amount of 0.", error);
+			Assert.True(ScenarioUi.StartScenario("Exported", out error).RunUntilWorldReady(), error);
 			Assert.Equal("Exported", scenarios.scenario.id);
 			Assert.True(scenarios.isScenarioActive);
 		}
@@ -250,7 +244,7 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void SellingTheConditionsAmountOfItsProductToATownsShopEndsTheGameInSuccess()
 		{
-			PlainStart();
+			GameScene scene = PlainStart();
 			BuildingTests.PlaceHeadquarters();
 			ProductSoldEndGameCondition condition = GameData.instance.GetAsset<ProductSoldEndGameCondition>("ProductSold");
 			Shop shop = ManagerBehaviour<SettlementManager>.instance.settlements.SelectMany(s => s.buildings.shops).First(s => s.sold.Contains(condition.product));
@@ -267,9 +261,14 @@ namespace BelnoTor.Tests
 			Assert.False(panel.isFailure);
 			Assert.Equal("Timber trade", panel.title);
 			Assert.Equal("You sold 50 Planks in a month.", panel.description);
+			// The days run end once the end popup has paused the game.
+			GameDate ended = ManagerBehaviour<TimeManager>.instance.today;
+			scene.RunDays(30);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.True(ManagerBehaviour<TimeManager>.instance.today < ended.AddDays(30));
 		}
 
-		/// <summary>Runs frames until done or the days have passed (not RunDays: the end popup pauses the game once it shows).</summary>
+		/// <summary>Runs frames until done or the days have passed.</summary>
 		private static void RunFramesUntil(System.Func<bool> done, int days)
 		{
 			GameDate until = ManagerBehaviour<TimeManager>.instance.today.AddDays(days);
@@ -324,6 +323,8 @@ namespace BelnoTor.Tests
 			Assert.True(panel.isFailure);
 			Assert.Equal("Taken over", panel.title);
 			Assert.Equal(0, panel.years);
+			Assert.Equal(ManagerBehaviour<MoneyManager>.instance.GetBalance(Player.localPlayer.money).ToString("N0"), panel.totalAssets);
+			Assert.True(panel.score > 0);
 
 			// The end popup shows after its wait and pauses the game until the player continues.
 			EndPopup popup = panel.GetComponentInChildren<EndPopup>();
