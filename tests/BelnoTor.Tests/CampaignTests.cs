@@ -32,6 +32,7 @@ namespace BelnoTor.Tests
 		public void TakingALoanLogsTheBorrowersProgressAndMeetsItOnlyWhenAchievementsAreEnabled(bool enabled)
 		{
 			ReadyGame(enabled);
+			BuildingTests.PlaceHeadquarters();
 			// Whether they are enabled is kept through a quicksave and quickload.
 			SavegameTests.Quicksave();
 			BuildingTests.PressKey(KeyCode.F9);

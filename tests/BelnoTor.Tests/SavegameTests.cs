@@ -286,6 +286,7 @@ namespace BelnoTor.Tests
 			}
 
 			Assert.True(scene.RunUntilWorldReady());
+			BuildingTests.PlaceHeadquarters();
 			Assert.Equal("Logistics (Alpha7)", BuildingTests.Bar.commands.First(c => c.command.commandName == "Logistics").tooltip);
 			BuildingTests.PressKey(KeyCode.Alpha7);
 			Assert.Equal("Logistics", BuildingTests.Bar.menu.groups.First().name);
