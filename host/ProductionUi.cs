@@ -5,8 +5,8 @@ using UnityEngine.EventSystems;
 namespace BelnoTor.Host
 {
 	/// <summary>
-	/// The production objects of the game scene: the query tool's window, a building panel (that the
-	/// economy's region tab is built into) and the research tab, each closed until the player opens
+	/// The production objects of the game scene: the query tool's window and a building panel (that
+	/// the economy's region tab is built into), each closed until the player opens
 	/// it. They stand under one object, "ProductionUi". A click on a production building opens its
 	/// own panel, data/Production/BuildingPanel, with the storage and pollution cleaning modules.
 	/// </summary>
@@ -37,11 +37,6 @@ namespace BelnoTor.Host
 			var panel = new GameObject("BuildingPanel", typeof(BuildingPanelViewModel));
 			panel.SetActive(false);
 			panel.transform.SetParent(root, false);
-
-			var research = new GameObject("ResearchPanel");
-			research.SetActive(false);
-			research.transform.SetParent(root, false);
-			research.AddComponent<ResearchPanelViewModel>();
 		}
 	}
 }

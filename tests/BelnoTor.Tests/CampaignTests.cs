@@ -84,9 +84,7 @@ namespace BelnoTor.Tests
 			Assert.Contains("grid", ManagerBehaviour<Campaign.CampaignController>.instance.statistics.showedMapOverlays);
 			scene.RunDays(1);
 			Assert.Contains(Step(3, "Research wood and look at the gatherers."), scene.log);
-			Transform research = GameObject.Find("ProductionUi").transform.Find("ResearchPanel");
-			research.gameObject.SetActive(true);
-			Click(research, "Wood");
+			ProductionTests.Research("Wood");
 			scene.RunDays(1);
 			Assert.DoesNotContain(Step(4, "Grow your company."), scene.log);
 			BuildingTests.RunCommand("Gatherers");
@@ -155,9 +153,7 @@ namespace BelnoTor.Tests
 			var research = ScriptableObject.CreateInstance<Campaign.Objectives.CampaignObjectiveBeginResearchTechnologies>();
 			research.unlocks.Add(Resources.Load<TechTreeUnlock>("TechTree/Wood"));
 			research.unlocks.Add(Resources.Load<TechTreeUnlock>("TechTree/Planks"));
-			Transform panel = GameObject.Find("ProductionUi").transform.Find("ResearchPanel");
-			panel.gameObject.SetActive(true);
-			Click(panel, "Wood");
+			ProductionTests.Research("Wood");
 			research.CheckCompleted(statistics);
 			Assert.False(research.isCompleted);
 
@@ -192,9 +188,7 @@ namespace BelnoTor.Tests
 			BuildingTests.Entry("Harvester").Invoke();
 			int tile = BuildingTests.FreeTile(2, r => r == region, t => ProductionTests.ByTrees(t) && warehouse.IsWithinRange(t));
 			BuildingTests.ClickAt(tile);
-			Transform research = GameObject.Find("ProductionUi").transform.Find("ResearchPanel");
-			research.gameObject.SetActive(true);
-			Click(research, "Wood");
+			ProductionTests.Research("Wood");
 			scene.RunDays(3);
 
 			Building harvester = ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
@@ -224,9 +218,7 @@ namespace BelnoTor.Tests
 			harvesters.CheckCompleted(new Campaign.CampaignStatistics());
 			Assert.False(harvesters.isCompleted);
 			// The hub gathers its wood through the module, and only once the road carries it.
-			Transform research = GameObject.Find("ProductionUi").transform.Find("ResearchPanel");
-			research.gameObject.SetActive(true);
-			Click(research, "Wood");
+			ProductionTests.Research("Wood");
 			ProductDefinition wood = Resources.Load<ProductDefinition>("Products/Wood");
 			scene.RunDays(2);
 			Assert.Equal(0, hub.storage.Count(wood));

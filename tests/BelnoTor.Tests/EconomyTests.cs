@@ -123,7 +123,7 @@ namespace BelnoTor.Tests
 		}
 
 		/// <summary>The panel a click on the building opens, with the tabs it shows.</summary>
-		private static BuildingPanelViewModel ClickedPanel(Building building)
+		internal static BuildingPanelViewModel ClickedPanel(Building building)
 		{
 			building.FakeClick();
 			EngineLoop.RunFrame();
@@ -139,8 +139,8 @@ namespace BelnoTor.Tests
 			Building hq = Player.localPlayer.hq;
 
 			BuildingPanelViewModel panel = ClickedPanel(hq);
-			BuildingPanelModule tab = Assert.Single(panel.modules);
-			Assert.Same(hq.GetComponent<Headquarters>().loansBuildingPanelModule, tab);
+			Headquarters headquarters = hq.GetComponent<Headquarters>();
+			Assert.Equal(new[] { headquarters.loansBuildingPanelModule, headquarters.researchBuildingPanelModule }, panel.modules);
 			ClickRow(panel, "Tabs", 0, "Open");
 			LoansPanelUIViewModel loans = panel.GetComponentInChildren<LoansPanelUIViewModel>();
 			double before = balance;

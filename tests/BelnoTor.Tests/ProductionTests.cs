@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BelnoTor.Host;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using static BelnoTor.Tests.BuildingTests;
 
@@ -32,8 +31,6 @@ namespace BelnoTor.Tests
 			return tile;
 		}
 
-		private static GameObject Part(string name) => GameObject.Find("ProductionUi").transform.Find(name).gameObject;
-
 		/// <summary>Clicks the building, which opens its panel.</summary>
 		internal static T Panel<T>(Building building) where T : BuildingPanelModuleViewModel
 		{
@@ -41,12 +38,13 @@ namespace BelnoTor.Tests
 			return Object.FindObjectsOfType<BuildingPanelViewModel>().Single(panel => panel.building == building).GetComponentInChildren<T>();
 		}
 
-		/// <summary>Clicks the technology's button in the research tab.</summary>
-		private static void Research(string unlock)
+		/// <summary>Clicks the headquarters, the research tab of their panel and the technology's button.</summary>
+		internal static void Research(string unlock)
 		{
-			GameObject panel = Part("ResearchPanel");
-			panel.SetActive(true);
-			panel.transform.Find(unlock).GetComponent<Button>().onClick.Invoke();
+			Building hq = Player.localPlayer.hq;
+			BuildingPanelViewModel panel = EconomyTests.ClickedPanel(hq);
+			EconomyTests.ClickRow(panel, "Tabs", panel.modules.IndexOf(hq.GetComponent<Headquarters>().researchBuildingPanelModule), "Open");
+			EconomyTests.Click(panel.GetComponentInChildren<ResearchPanelViewModel>(), unlock);
 		}
 
 		private sealed class Chain
@@ -249,6 +247,7 @@ namespace BelnoTor.Tests
 		public void ResearchNeedsTheMoneyUnlocksWhatItRequiresAndRunsTheQueueInOrder()
 		{
 			GameScene scene = NewGame();
+			PlaceHeadquarters();
 			ITechTreeAgent techTree = Player.localPlayer.techTree;
 			TechTreeUnlock wood = Resources.Load<TechTreeUnlock>("TechTree/Wood"), planks = Resources.Load<TechTreeUnlock>("TechTree/Planks");
 			MoneyManager money = ManagerBehaviour<MoneyManager>.instance;

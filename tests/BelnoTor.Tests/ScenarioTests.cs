@@ -57,9 +57,7 @@ namespace BelnoTor.Tests
 			scene.RunDays(1);
 			Assert.True(scenarios.IsCompleted(1), scenarios.GetObjectiveStatus(1));
 			Assert.False(scenarios.IsCompleted(0));
-			Transform research = GameObject.Find("ProductionUi").transform.Find("ResearchPanel");
-			research.gameObject.SetActive(true);
-			Click(research, "Wood");
+			ProductionTests.Research("Wood");
 			BuildingTests.RunCommand("Gatherers");
 			BuildingTests.Entry("Harvester").Invoke();
 			BuildingTests.ClickAt(BuildingTests.FreeTile(2, r => r == hq.region, ProductionTests.ByTrees));
