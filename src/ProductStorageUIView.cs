@@ -28,6 +28,11 @@ namespace BelnoTor
 			{
 				module.BeginSelectingDestinationForProduct(product);
 			}
+
+			public void Dump()
+			{
+				module.Dump(product);
+			}
 		}
 
 		[GameDataObjectProperty(typeof(BuildingPanelModule))]

@@ -38,6 +38,14 @@ namespace BelnoTor.Tests
 			return Object.FindObjectsOfType<BuildingPanelViewModel>().Single(panel => panel.building == building).GetComponentInChildren<T>();
 		}
 
+		/// <summary>Clicks the button of the product's row in the storage tab of the building's panel.</summary>
+		internal static void ClickStorageRow(Building building, ProductDefinition product, string button)
+		{
+			ProductStorageUIView storage = Panel<ProductStorageUIView>(building);
+			EngineLoop.RunFrame();
+			EconomyTests.Click(storage.transform.Find("Products").GetComponentsInChildren<UI.DataBindings.DataBindingListElement>().Single(row => ((ProductStorageUIView.ProductUIViewModel) row.cachedObject).product == product), button);
+		}
+
 		/// <summary>Clicks the headquarters, the research tab of their panel and the technology's button.</summary>
 		internal static void Research(string unlock)
 		{
@@ -94,17 +102,16 @@ namespace BelnoTor.Tests
 			Assert.True(harvester.storage.Count(Product("Wood")) > 0);
 
 			// The player dumps the wood from the building panel so that the harvester goes on.
-			ProductStorageUIView storage = Panel<ProductStorageUIView>(harvester);
 			int nodeTile = Tile.GetIndex(node.transform.position);
 			for (int days = 0; node && days < 100; days += 4)
 			{
-				storage.DumpAll();
+				ClickStorageRow(harvester, Product("Wood"), "Dump");
 				scene.RunDays(4);
 			}
 
 			Assert.False(node);
 			Assert.Null(World.ResourceNodes.GetResource(nodeTile));
-			storage.DumpAll();
+			ClickStorageRow(harvester, Product("Wood"), "Dump");
 			scene.RunDays(1);
 			Assert.NotSame(node, harvester.harvester.node);
 		}
@@ -205,7 +212,7 @@ namespace BelnoTor.Tests
 			GameDate from = time.today;
 
 			// The storage's send picks a destination: the building clicked next.
-			Panel<ProductStorageUIView>(chain.factory).BeginSelectingDestinationForProduct(planks);
+			ClickStorageRow(chain.factory, planks, "SendTo");
 			ClickAt(market.building.tile);
 			Assert.Same(market.building.logistics, chain.factory.manualDestinations.slots.Single().destination);
 

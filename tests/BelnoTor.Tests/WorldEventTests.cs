@@ -212,7 +212,7 @@ namespace BelnoTor.Tests
 
 			// The factory's stock (making planks is the production chain's job); its panel sends them to the building clicked next.
 			factory.storage.Put(planks, 6);
-			ProductionTests.Panel<ProductStorageUIView>(factory).BeginSelectingDestinationForProduct(planks);
+			ProductionTests.ClickStorageRow(factory, planks, "SendTo");
 			BuildingTests.ClickAt(townHall.tile);
 			scene.RunDays(1);
 			Assert.Equal(4, ((SettlementDeliveryDynamicEventObjective)shortage.dynamicData.objective).NeededProduct(shortage, planks));
