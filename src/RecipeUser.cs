@@ -4,7 +4,7 @@ namespace BelnoTor
 {
 	/// <summary>
 	/// A building that makes products by a recipe. At the end of each day it works on the
-	/// current recipe; after the recipe's days it takes the ingredients from the building's
+	/// current recipe as much as the building's efficiency (a day at 100%); after the recipe's days it takes the ingredients from the building's
 	/// storage and puts the results there, and remembers what it made on which day. It waits while
 	/// the storage has no room for the results. A recipe the
 	/// owner has not unlocked does not run; a harvester's recipe needs a node of its first result in
@@ -79,7 +79,8 @@ namespace BelnoTor
 			{
 				return;
 			}
-			this._progressDays += 1f;
+			BuildingEfficiency efficiency = base.GetComponent<BuildingEfficiency>();
+			this._progressDays += efficiency ? efficiency.efficiency : 1f;
 			if (this._progressDays < recipe.gameDays * (owner?.modifiers.GetRecipeDurationModifier(recipe, base.building.region) ?? 1f))
 			{
 				return;

@@ -185,8 +185,17 @@ namespace BelnoTor.Tests
 			Assert.True(polluted > 0.1f);
 			Assert.Equal(Mathf.FloorToInt((1f - polluted) * 100f) + "%", Efficiency());
 
+			// Over the same days (the depot takes its wood away) the polluted harvester gathers less than a clean one.
+			ProductDefinition wood = Product("Wood");
+			Building clean = At(Place("Gatherers", "Harvester", chain.harvester.region, t => ByTrees(t) && pollution.GetPollution(t) == 0f));
+			GameDate from = ManagerBehaviour<TimeManager>.instance.today;
+			chain.scene.RunDays(4);
+			GameDate to = ManagerBehaviour<TimeManager>.instance.today;
+			Assert.True(chain.harvester.recipeUser.GetProducedInRange(wood, from, to) < clean.recipeUser.GetProducedInRange(wood, from, to));
+			PointAt(chain.harvester.tile);
+
 			// Nothing takes the planks away: once its storage is full the factory stops.
-			for (int days = 0; chain.factory.IsStateFlagSet(BuildingStateFlags.IsWorking) && days < 60; days++)
+			for (int days = 0; (chain.factory.IsStateFlagSet(BuildingStateFlags.IsWorking) || chain.factory.storage.FreeSpace(Product("Planks")) > 0) && days < 90; days++)
 			{
 				chain.scene.RunDays(1);
 			}

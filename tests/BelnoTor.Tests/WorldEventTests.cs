@@ -151,10 +151,10 @@ namespace BelnoTor.Tests
 				new WorldEventEffectData { type = WorldEventEffectType.RecipeDuration, modifier = 100, whereFilter = WorldEventEffectWhereFilter.Region, recipeFilter = planksRecipe });
 			Assert.Equal(1.5f, efficiency.efficiency, 3);
 
-			// Planks take four days instead of two.
+			// Planks take four days' work instead of two, which the factory at 150% does in three days.
 			ProductDefinition planks = Resources.Load<ProductDefinition>("Products/Planks");
 			factory.storage.Put(Resources.Load<ProductDefinition>("Products/Wood"), 2, Player.localPlayer);
-			scene.RunDays(3);
+			scene.RunDays(2);
 			Assert.Equal(0, factory.storage.Count(planks));
 			scene.RunDays(1);
 			Assert.Equal(1, factory.storage.Count(planks));
