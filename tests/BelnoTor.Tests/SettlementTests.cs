@@ -287,6 +287,13 @@ namespace BelnoTor.Tests
 			Assert.Equal(tile, hq.tile);
 			Assert.Same(Player.localPlayer, hq.buildingOwner);
 			Assert.False(bar.menuEntryActive);
+
+			// Once the headquarters stand the bar is gone, and the entry of the H menu (open since the start) refuses a second one.
+			Assert.False(bar.gameObject.activeSelf);
+			BuildingTests.Entry("Headquarters").Invoke();
+			BuildingTests.ClickAt(BuildingTests.FreeTile(2, tileTest: t => Tile.DistanceSq(t, tile) > 100));
+			Assert.Same(hq, Assert.Single(Player.localPlayer.buildings.Where(b => b.GetComponent<Headquarters>())));
+			Assert.Contains("YOUR HEADQUARTERS STAND ALREADY", BuildingTests.Tooltip);
 		}
 
 		[Fact]
@@ -298,9 +305,10 @@ namespace BelnoTor.Tests
 			scene.StartNewGame(world, GameScene.LoadDifficulty("Normal"));
 			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
 			ProductDefinition needed = Assert.Single(world.campaign.headquartersResources);
-			HQConstructionBarUIViewModel bar = Object.FindObjectOfType<HQConstructionBarUIViewModel>();
 
-			BuildingTests.ClickButton(bar, "BuildHeadquarters");
+			// With the assistant the bar's headquarters area stays hidden: the player picks them from the open menu.
+			Assert.Null(Object.FindObjectOfType<HQConstructionBarUIViewModel>());
+			BuildingTests.Entry("Headquarters").Invoke();
 			BuildingTests.ClickAt(BuildingTests.FreeTile(2, region => !region.IsResourceAvailable(needed)));
 			Assert.Null(Player.localPlayer.hq);
 			Assert.Contains("YOUR HEADQUARTERS NEED A REGION WITH THE RESOURCES OF YOUR CAMPAIGN", BuildingTests.Tooltip);
@@ -314,11 +322,11 @@ namespace BelnoTor.Tests
 		{
 			GameScene scene = GameSceneFixture.NewGame(7, 64, aiCount: 0);
 			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
+			HQConstructionBarUIViewModel bar = Object.FindObjectOfType<HQConstructionBarUIViewModel>();
 			Building old = BuildingTests.PlaceHeadquarters();
 			int oldTile = old.tile;
-			HQConstructionBarUIViewModel bar = Object.FindObjectOfType<HQConstructionBarUIViewModel>();
 
-			BuildingTests.ClickButton(bar, "RelocateHeadquarters");
+			BuildingTests.ClickButton(BuildingTests.Bar, "RelocateHeadquarters");
 			Assert.False(old);
 			Assert.Null(Player.localPlayer.hq);
 			Assert.True(bar.menuEntryActive);
@@ -326,7 +334,7 @@ namespace BelnoTor.Tests
 			EngineLoop.RunFrame();
 			Assert.Equal(oldTile, Player.localPlayer.hq.tile);
 
-			BuildingTests.ClickButton(bar, "RelocateHeadquarters");
+			BuildingTests.ClickButton(BuildingTests.Bar, "RelocateHeadquarters");
 			int tile = BuildingTests.FreeTile(2, tileTest: t => Tile.DistanceSq(t, oldTile) > 100);
 			BuildingTests.ClickAt(tile);
 			EngineLoop.RunFrame();
