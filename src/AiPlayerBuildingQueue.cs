@@ -38,7 +38,8 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Queues a warehouse in the zone.
+		/// Queues a warehouse in the zone, with a road from its entrance to the region's centre, where
+		/// the state's roads join the regions.
 		/// </summary>
 		public void BuildWarehouse(RegionZone zone, BuildingQueueRequestHandledDelegate callback = null)
 		{
@@ -46,7 +47,8 @@ namespace BelnoTor
 			{
 				owner = actor,
 				region = zone.region,
-				zone = zone
+				zone = zone,
+				connectionsTarget = zone.region.center
 			};
 			RequestBuilding(warehousePrefab, context, callback);
 		}

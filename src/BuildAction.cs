@@ -17,8 +17,9 @@ namespace BelnoTor {
 		private BuildingQueueRequestHandledDelegateArgs _handled;
 
 		/// <summary>
-		/// Queues the building in the zone, as a module of the module owner when there is one, and
-		/// runs until the queue has handled the request; succeeds with the new building.
+		/// Queues the building in the zone, as a module of the module owner when there is one, with
+		/// roads from its entrances to the region's centre, and runs until the queue has handled the
+		/// request; succeeds with the new building.
 		/// </summary>
 		protected override TaskStatus OnUpdate(BehaviourTreeAiPlayerBrainState state) {
 			if (!_requested) {
@@ -30,7 +31,8 @@ namespace BelnoTor {
 					owner = state.player,
 					region = whereToBuild.Value.region,
 					zone = whereToBuild.Value,
-					hub = moduleOwner.Value
+					hub = moduleOwner.Value,
+					connectionsTarget = whereToBuild.Value.region.center
 				};
 				state.player.buildingQueue.RequestBuilding(whatToBuild.Value, context, args => _handled = args);
 			}

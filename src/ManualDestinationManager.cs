@@ -5,7 +5,8 @@ namespace BelnoTor
 {
 	/// <summary>
 	/// Destinations the player set by hand for the building's deliveries, one per slot. At the end
-	/// of each day every slot with a product and a destination that is not paused moves what the
+	/// of each day every slot with a product and a destination that is not paused and that a road
+	/// joins to the building moves what the
 	/// building holds of the product above minStoredAtSource to the destination, as far as the
 	/// destination has room and holds less than maxAcceptedAtDestination; the owner is the putter,
 	/// so a shop buys it.
@@ -32,7 +33,8 @@ namespace BelnoTor
 			IActor owner = building.buildingOwner;
 			foreach (ManualDestinationSlot slot in slots)
 			{
-				if (!slot.hasValidDestinationAndProduct || slot.paused || storage == null || slot.destination.storage == null)
+				if (!slot.hasValidDestinationAndProduct || slot.paused || storage == null || slot.destination.storage == null
+					|| !transport.HasPath(slot.destination, ConnectivityNetworks.Road))
 				{
 					continue;
 				}

@@ -4,7 +4,7 @@ namespace BelnoTor
 {
 	/// <summary>
 	/// Sends products from the building's storage to the closest warehouse of its owner that has
-	/// the building in range.
+	/// the building in range and that a road joins to it.
 	/// </summary>
 	public class SendToWarehouseOperation : BuildingBehaviour
 	{
@@ -36,7 +36,7 @@ namespace BelnoTor
 			{
 				int moved = storage.Pull(product, amount, owner);
 				warehouse.storage.Put(product, moved, owner);
-				// Sent products go by road: the warehouse's entrance stands on one.
+				// Sent products go by road: one joins the two.
 				ManagerBehaviour<Campaign.CampaignController>.instance.statistics.OnTransportRequestCompleted(new TransportRequest(building, warehouse.building, ConnectivityNetworks.Road, product, moved));
 			}
 		}
@@ -48,7 +48,7 @@ namespace BelnoTor
 			foreach (Building other in building.buildingOwner.buildings)
 			{
 				Warehouse warehouse = other != building ? other.GetComponent<Warehouse>() : null;
-				if (warehouse == null || !warehouse.IsWithinRange(building.tile))
+				if (warehouse == null || !warehouse.IsWithinRange(building.tile) || !transport.HasPath(other.logistics, ConnectivityNetworks.Road))
 				{
 					continue;
 				}

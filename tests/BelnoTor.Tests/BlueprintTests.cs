@@ -108,7 +108,8 @@ namespace BelnoTor.Tests
 			Assert.Same(Player.localPlayer, copy.buildingOwner);
 			Assert.All(blueprint.connectivityData, d => Assert.Same(Player.localPlayer, NetworksTests.Roads.GetOwner(Moved(target, d.position))));
 			Assert.True(NetworksTests.Roads.IsConnected(Moved(target, blueprint.connectivityData[0].position), Moved(target, blueprint.connectivityData[0].position) + 1));
-			Assert.Equal(before - harvesterCost - 7 * 40, BuildingTests.Balance(Player.localPlayer));
+			// The road's tile at the harvester's entrance comes with the harvester.
+			Assert.Equal(before - harvesterCost - 6 * 40, BuildingTests.Balance(Player.localPlayer));
 			Assert.False(BlueprintPlaceMode.instance.enabled);
 		}
 		[Fact]

@@ -188,10 +188,11 @@ namespace BelnoTor.Tests
 			BuildingTests.Entry("Harvester").Invoke();
 			int tile = BuildingTests.FreeTile(2, r => r == region, t => ProductionTests.ByTrees(t) && warehouse.IsWithinRange(t));
 			BuildingTests.ClickAt(tile);
+			Building harvester = ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
+			ProductionTests.LayRoad(harvester, warehouse.building);
 			ProductionTests.Research("Wood");
 			scene.RunDays(3);
 
-			Building harvester = ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
 			ProductDefinition wood = Resources.Load<ProductDefinition>("Products/Wood");
 			int amount = harvester.storage.Count(wood);
 			Assert.True(amount > 0);

@@ -46,6 +46,13 @@ namespace BelnoTor.Tests
 			EconomyTests.Click(storage.transform.Find("Products").GetComponentsInChildren<UI.DataBindings.DataBindingListElement>().Single(row => ((ProductStorageUIView.ProductUIViewModel) row.cachedObject).product == product), button);
 		}
 
+		/// <summary>Drags a dirt road from the one building's entrance to the other's.</summary>
+		internal static void LayRoad(Building from, Building to)
+		{
+			NetworksTests.NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
+			NetworksTests.Drag(from.topology.GetAnyConnectionTile("Road", true), to.topology.GetAnyConnectionTile("Road", true));
+		}
+
 		/// <summary>Clicks the headquarters, the research tab of their panel and the technology's button.</summary>
 		internal static void Research(string unlock)
 		{
@@ -225,6 +232,11 @@ namespace BelnoTor.Tests
 			ClickAt(market.building.tile);
 			Assert.Same(market.building.logistics, chain.factory.manualDestinations.slots.Single().destination);
 
+			// Nothing goes until a road joins the factory to the market.
+			chain.scene.RunDays(1);
+			Assert.Equal(0, market.GetSoldCount(Player.localPlayer, planks, from, time.today));
+			Assert.True(chain.factory.storage.Count(planks) >= made);
+			LayRoad(chain.factory, market.building);
 			chain.scene.RunDays(1);
 			int sold = market.GetSoldCount(Player.localPlayer, planks, from, time.today);
 			Assert.True(sold >= made);
@@ -319,6 +331,7 @@ namespace BelnoTor.Tests
 			ClickAt(site);
 			Building harvester = At(site);
 			Assert.NotNull(harvester);
+			LayRoad(harvester, warehouse);
 			Research("Wood");
 			scene.RunDays(3);
 			ProductStorageUIView storage = Panel<ProductStorageUIView>(harvester);

@@ -214,6 +214,7 @@ namespace BelnoTor.Tests
 			factory.storage.Put(planks, 6);
 			ProductionTests.ClickStorageRow(factory, planks, "SendTo");
 			BuildingTests.ClickAt(townHall.tile);
+			ProductionTests.LayRoad(factory, townHall);
 			scene.RunDays(1);
 			Assert.Equal(4, ((SettlementDeliveryDynamicEventObjective)shortage.dynamicData.objective).NeededProduct(shortage, planks));
 			Assert.Contains(shortage, agent.activeEvents);
