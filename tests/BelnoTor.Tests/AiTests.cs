@@ -64,15 +64,19 @@ namespace BelnoTor.Tests
 
 			ProductDefinition planks = Resources.Load<ProductDefinition>("Products/Planks");
 			ProductDefinition wood = Resources.Load<ProductDefinition>("Products/Wood");
+			ProductDefinition fish = Resources.Load<ProductDefinition>("Products/Fish");
 			GameDate today = ManagerBehaviour<TimeManager>.instance.today;
 			foreach (AiPlayer ai in manager.aiPlayers)
 			{
-				Assert.Equal(planks, ai.GetBehaviourTreeState().productGoals[0].product);
-				Assert.Equal(new[] { "Factory", "Harvester", "Warehouse" }, ai.buildings.Where(b => b != ai.hq).Select(b => b.buildingName).OrderBy(n => n));
-				RecipeUser harvester = ai.buildings.recipeUsers.Single(r => r.currentRecipe.result.entries[0].definition == wood);
-				RecipeUser factory = ai.buildings.recipeUsers.Single(r => r.currentRecipe.result.entries[0].definition == planks);
-				Assert.True(harvester.GetProducedInRange(wood, start, today) > 0, ai.actorName + "'s harvester made no wood");
-				Assert.True(factory.GetProducedInRange(planks, start, today) > 0, ai.actorName + "'s factory made no planks");
+				// The market sells fish and planks: a rival whose region has fish gathers them, the other makes planks of its wood.
+				ProductDefinition goal = ai.GetBehaviourTreeState().productGoals[0].product;
+				Assert.Equal(ai.hq.region.IsResourceAvailable(fish) ? fish : planks, goal);
+				Assert.Equal(goal == fish ? new[] { "Fish harvester", "Warehouse" } : new[] { "Factory", "Harvester", "Warehouse" }, ai.buildings.Where(b => b != ai.hq).Select(b => b.buildingName).OrderBy(n => n));
+				foreach (ProductDefinition product in goal == fish ? new[] { fish } : new[] { wood, planks })
+				{
+					RecipeUser maker = ai.buildings.recipeUsers.Single(r => r.currentRecipe.result.entries[0].definition == product);
+					Assert.True(maker.GetProducedInRange(product, start, today) > 0, ai.actorName + " made no " + product.productName);
+				}
 				Assert.True(ai.money.GetIncome(start, today, ManagerBehaviour<MoneyManager>.instance.productTradeCategory) > 0, ai.actorName + " sold nothing");
 			}
 			// The rivals bid for a town's planks contract up to what it pays above the market; the winner delivers.

@@ -238,7 +238,7 @@ namespace BelnoTor.Tests
 			return auctions.currentAuction;
 		}
 
-		private static void WinPermitAuction(Region region)
+		internal static void WinPermitAuction(Region region)
 		{
 			Click(RegionTab(region), "AuctionPermit");
 			BidUntilItEnds(RunUntilPermitAuction(region));

@@ -8,9 +8,9 @@ namespace BelnoTor.Tests
 	[Collection("Engine")]
 	public class SettlementTests
 	{
-		private static Fixture NewGame()
+		private static Fixture NewGame(int aiCount = 2)
 		{
-			GameScene scene = GameSceneFixture.NewGame(7, 64);
+			GameScene scene = GameSceneFixture.NewGame(7, 64, aiCount: aiCount);
 			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
 			// The towns' initial buildings are placed one at a time, over frames.
 			while (ManagerBehaviour<SettlementManager>.instance.settlements.Any(s => s.buildingQueue.pendingRequestCount > 0))
@@ -222,7 +222,8 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void ASuppliedTownAtItsPopulationLimitAdvancesToItsNextTierOnceItsSponsorDeliversItsContractsAndPicksAShop()
 		{
-			Fixture game = NewGame();
+			// Without rivals, none has its headquarters in the region with fish.
+			Fixture game = NewGame(0);
 			Settlement town = AdvancingTown(game);
 			SettlementTier tier = town.tier;
 			int advanced = 0;
@@ -230,11 +231,36 @@ namespace BelnoTor.Tests
 
 			AdvancementContract contract = Assert.Single(town.advancement.contracts);
 			Assert.Contains(contract, Player.localPlayer.contracts.activeContracts);
-			double balance = ManagerBehaviour<MoneyManager>.instance.GetBalance(Player.localPlayer.money);
-			double payout = ManagerBehaviour<GlobalMarket>.instance.GetFinalPrice(contract.product, Player.localPlayer) * (1 + town.advancement.payoutPriceMarkup) * contract.amount;
-			town.buildings.contractTarget.storage.Put(contract.product, contract.amount, Player.localPlayer);
+			ProductDefinition fish = Resources.Load<ProductDefinition>("Products/Fish");
+			Assert.Same(fish, contract.product);
+
+			// The sponsor fishes for it: wins the permit of a region with fish, researches fish, builds a fish
+			// harvester by the water and sends its fish by road to the town's trade depot.
+			Region sea = RegionManager.instance.regions.First(r => r.IsResourceAvailable(fish));
+			EconomyTests.WinPermitAuction(sea);
+			ProductionTests.Research("Fish");
+			BuildingTests.RunCommand("Gatherers");
+			BuildingConstructionBarMenuEntryViewModel entry = BuildingTests.Entry("Fish harvester");
+			entry.Invoke();
+			// By the water, with room for the harvester and its entrance (two tiles south).
+			int site = BuildingTests.FreeTile(1, r => r == sea, t => ResourceNode.All.Any(t, entry.building.harvester.radius, node => node.resourceProduct == fish) && !World.Block.IsBlocked(t - 2 * World.Size, BlockReason.CantBuildNetwork));
+			BuildingTests.ClickAt(site);
+			Building harvester = ManagerBehaviour<BuildingManager>.instance.GetBuilding(site);
+			game.scene.RunDays(1);
+			Building depot = town.buildings.contractTarget.building;
+			ProductionTests.ClickStorageRow(harvester, fish, "SendTo");
+			BuildingTests.ClickAt(depot.tile);
+			// The region's market stands on the state's roads, which join it to the depot.
+			ProductionTests.LayRoad(harvester, ((Settlement)sea.settlement).buildings.shops[0].building);
+			TimeManager time = ManagerBehaviour<TimeManager>.instance;
+			GameDate from = time.today;
+			for (int day = 0; day < 60 && !contract.completed; day++)
+			{
+				game.scene.RunDays(1);
+			}
 			Assert.True(contract.completed);
-			Assert.Equal(balance + payout, ManagerBehaviour<MoneyManager>.instance.GetBalance(Player.localPlayer.money), 0);
+			double payout = ManagerBehaviour<GlobalMarket>.instance.GetFinalPrice(fish, Player.localPlayer) * (1 + town.advancement.payoutPriceMarkup) * contract.amount;
+			Assert.Equal(payout, Player.localPlayer.money.GetIncome(from, time.today, ManagerBehaviour<MoneyManager>.instance.contracts), 0);
 			Assert.Same(tier, town.tier);
 
 			// The sponsor picks the next tier's shop (no panel of the game offers the choice).
