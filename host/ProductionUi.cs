@@ -5,8 +5,8 @@ using UnityEngine.EventSystems;
 namespace BelnoTor.Host
 {
 	/// <summary>
-	/// The production objects of the game scene: the query tool's window and the research tab, each
-	/// closed until the player opens it. They stand under one object, "ProductionUi". A click on a production building opens its
+	/// The production objects of the game scene: the query tool's window, closed until the player
+	/// opens it, under one object, "ProductionUi". A click on a production building opens its
 	/// own panel, data/Production/BuildingPanel, with the storage and pollution cleaning modules.
 	/// </summary>
 	public static class ProductionUi
@@ -32,11 +32,6 @@ namespace BelnoTor.Host
 			parameter.transform.SetParent(queryTool.transform, false);
 			ui.listLeaf.elementPrefab = parameter.AddComponent<DataBindingListElement>();
 			queryTool.SetActive(true);
-
-			var research = new GameObject("ResearchPanel");
-			research.SetActive(false);
-			research.transform.SetParent(root, false);
-			research.AddComponent<ResearchPanelViewModel>();
 		}
 	}
 }

@@ -106,7 +106,7 @@ namespace BelnoTor.Tests
 		}
 
 		/// <summary>The panel a click on the building opens, with the tabs it shows.</summary>
-		private static BuildingPanelViewModel ClickedPanel(Building building)
+		internal static BuildingPanelViewModel ClickedPanel(Building building)
 		{
 			building.FakeClick();
 			EngineLoop.RunFrame();
@@ -203,7 +203,7 @@ namespace BelnoTor.Tests
 		}
 
 		/// <summary>Puts the region's permit up for auction from the region tab and bids whenever outbid until it ends.</summary>
-		private static void WinPermitAuction(Region region)
+		internal static void WinPermitAuction(Region region)
 		{
 			Click(RegionTab(region), "AuctionPermit");
 			BidUntilItEnds(RunUntilPermitAuction(region));

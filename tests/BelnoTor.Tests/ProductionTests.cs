@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using BelnoTor.Host;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using static BelnoTor.Tests.BuildingTests;
 
@@ -32,8 +31,6 @@ namespace BelnoTor.Tests
 			return tile;
 		}
 
-		private static GameObject Part(string name) => GameObject.Find("ProductionUi").transform.Find(name).gameObject;
-
 		/// <summary>Clicks the middle of the building's footprint, which opens its panel.</summary>
 		internal static T Panel<T>(Building building) where T : BuildingPanelModuleViewModel
 		{
@@ -43,12 +40,28 @@ namespace BelnoTor.Tests
 			return Object.FindObjectsOfType<BuildingPanelViewModel>().Single(panel => panel.building == building).GetComponentInChildren<T>();
 		}
 
-		/// <summary>Clicks the technology's button in the research tab.</summary>
-		private static void Research(string unlock)
+		/// <summary>Clicks the button of the product's row in the storage tab of the building's panel.</summary>
+		internal static void ClickStorageRow(Building building, ProductDefinition product, string button)
 		{
-			GameObject panel = Part("ResearchPanel");
-			panel.SetActive(true);
-			panel.transform.Find(unlock).GetComponent<Button>().onClick.Invoke();
+			ProductStorageUIView storage = Panel<ProductStorageUIView>(building);
+			EngineLoop.RunFrame();
+			EconomyTests.Click(storage.transform.Find("Products").GetComponentsInChildren<UI.DataBindings.DataBindingListElement>().Single(row => ((ProductStorageUIView.ProductUIViewModel) row.cachedObject).product == product), button);
+		}
+
+		/// <summary>Drags a dirt road from the one building's entrance to the other's.</summary>
+		internal static void LayRoad(Building from, Building to)
+		{
+			NetworksTests.NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
+			NetworksTests.Drag(from.topology.GetAnyConnectionTile("Road", true), to.topology.GetAnyConnectionTile("Road", true));
+		}
+
+		/// <summary>Clicks the headquarters, the research tab of their panel and the technology's button.</summary>
+		internal static void Research(string unlock)
+		{
+			Building hq = Player.localPlayer.hq;
+			BuildingPanelViewModel panel = EconomyTests.ClickedPanel(hq);
+			EconomyTests.ClickRow(panel, "Tabs", panel.modules.IndexOf(hq.GetComponent<Headquarters>().researchBuildingPanelModule), "Open");
+			EconomyTests.Click(panel.GetComponentInChildren<ResearchPanelViewModel>(), unlock);
 		}
 
 		private sealed class Chain
@@ -97,17 +110,16 @@ namespace BelnoTor.Tests
 			Assert.True(harvester.storage.Count(Product("Wood")) > 0);
 
 			// The player dumps the wood from the building panel so that the harvester goes on.
-			ProductStorageUIView storage = Panel<ProductStorageUIView>(harvester);
 			int nodeTile = Tile.GetIndex(node.transform.position);
 			for (int days = 0; node && days < 100; days += 4)
 			{
-				storage.DumpAll();
+				ClickStorageRow(harvester, Product("Wood"), "Dump");
 				scene.RunDays(4);
 			}
 
 			Assert.False(node);
 			Assert.Null(World.ResourceNodes.GetResource(nodeTile));
-			storage.DumpAll();
+			ClickStorageRow(harvester, Product("Wood"), "Dump");
 			scene.RunDays(1);
 			Assert.NotSame(node, harvester.harvester.node);
 		}
@@ -181,8 +193,17 @@ namespace BelnoTor.Tests
 			Assert.True(polluted > 0.1f);
 			Assert.Equal(Mathf.FloorToInt((1f - polluted) * 100f) + "%", Efficiency());
 
+			// Over the same days (the depot takes its wood away) the polluted harvester gathers less than a clean one.
+			ProductDefinition wood = Product("Wood");
+			Building clean = At(Place("Gatherers", "Harvester", chain.harvester.region, t => ByTrees(t) && pollution.GetPollution(t) == 0f));
+			GameDate from = ManagerBehaviour<TimeManager>.instance.today;
+			chain.scene.RunDays(4);
+			GameDate to = ManagerBehaviour<TimeManager>.instance.today;
+			Assert.True(chain.harvester.recipeUser.GetProducedInRange(wood, from, to) < clean.recipeUser.GetProducedInRange(wood, from, to));
+			PointAt(chain.harvester.tile);
+
 			// Nothing takes the planks away: once its storage is full the factory stops.
-			for (int days = 0; chain.factory.IsStateFlagSet(BuildingStateFlags.IsWorking) && days < 60; days++)
+			for (int days = 0; (chain.factory.IsStateFlagSet(BuildingStateFlags.IsWorking) || chain.factory.storage.FreeSpace(Product("Planks")) > 0) && days < 90; days++)
 			{
 				chain.scene.RunDays(1);
 			}
@@ -208,10 +229,15 @@ namespace BelnoTor.Tests
 			GameDate from = time.today;
 
 			// The storage's send picks a destination: the building clicked next.
-			Panel<ProductStorageUIView>(chain.factory).BeginSelectingDestinationForProduct(planks);
+			ClickStorageRow(chain.factory, planks, "SendTo");
 			ClickAt(market.building.tile);
 			Assert.Same(market.building.logistics, chain.factory.manualDestinations.slots.Single().destination);
 
+			// Nothing goes until a road joins the factory to the market.
+			chain.scene.RunDays(1);
+			Assert.Equal(0, market.GetSoldCount(Player.localPlayer, planks, from, time.today));
+			Assert.True(chain.factory.storage.Count(planks) >= made);
+			LayRoad(chain.factory, market.building);
 			chain.scene.RunDays(1);
 			int sold = market.GetSoldCount(Player.localPlayer, planks, from, time.today);
 			Assert.True(sold >= made);
@@ -250,6 +276,7 @@ namespace BelnoTor.Tests
 		public void ResearchNeedsTheMoneyUnlocksWhatItRequiresAndRunsTheQueueInOrder()
 		{
 			GameScene scene = NewGame();
+			PlaceHeadquarters();
 			ITechTreeAgent techTree = Player.localPlayer.techTree;
 			TechTreeUnlock wood = Resources.Load<TechTreeUnlock>("TechTree/Wood"), planks = Resources.Load<TechTreeUnlock>("TechTree/Planks");
 			MoneyManager money = ManagerBehaviour<MoneyManager>.instance;
@@ -305,6 +332,7 @@ namespace BelnoTor.Tests
 			ClickAt(site);
 			Building harvester = At(site);
 			Assert.NotNull(harvester);
+			LayRoad(harvester, warehouse);
 			Research("Wood");
 			scene.RunDays(3);
 			ProductStorageUIView storage = Panel<ProductStorageUIView>(harvester);
