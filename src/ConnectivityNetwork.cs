@@ -47,25 +47,10 @@ namespace BelnoTor
 		[SavegameConstructorParams]
 		public object[] constructorParams;
 
-		/// <summary>What each layer wrote of itself at the last save, handed back to it on load.</summary>
-		[SavegameSerialized]
-		private byte[][] _savegameLayers;
-
+		/// <summary>Each layer writes itself into the constructor's parameters, so that a loaded network's layers are set up with it before the buildings are made again.</summary>
 		public void OnSavegameSerialize()
 		{
-			_savegameLayers = layers.Select(layer => layer.Serialize()).ToArray();
-		}
-
-		/// <summary>Each layer of a loaded network is set up with what it wrote of itself.</summary>
-		public void OnSavegameDeserialize()
-		{
-			ConnectivityNetworkLayer[] all = layers.ToArray();
-			for (int i = 0; i < all.Length; i++)
-			{
-				all[i].Initialize(_savegameLayers != null && i < _savegameLayers.Length ? _savegameLayers[i] : null);
-			}
-
-			_savegameLayers = null;
+			constructorParams = new object[] { constructorParams[0], layers.Select(layer => layer.Serialize()).ToArray() };
 		}
 
 		public void AfterSavegameLoad()
@@ -118,10 +103,11 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Makes the network of a game data prefab for this game, registers it and sets up its layers.
+		/// Makes the network of a game data prefab for this game, registers it and sets up its layers,
+		/// on load with what each of them wrote of itself.
 		/// </summary>
 		[SavegameEntityConstructor]
-		public static ConnectivityNetwork Create(ConnectivityNetwork prefab)
+		public static ConnectivityNetwork Create(ConnectivityNetwork prefab, byte[][] savegameLayers = null)
 		{
 			ConnectivityNetwork network = Object.Instantiate<ConnectivityNetwork>(prefab, SceneFolders.GetFolder("NetworksFolder", null));
 			network.name = prefab.name;
@@ -131,13 +117,10 @@ namespace BelnoTor
 				SavegamePrefabIdentifier.Create(typeof(ConnectivityNetwork), prefab.name)
 			};
 			ManagerBehaviour<ConnectivityNetworkManager>.instance.Register(network);
-			// A loaded network's layers are set up with their saved data in OnSavegameDeserialize.
-			if (!ManagerBehaviour<World>.instance.isLoadedFromSavegame)
+			ConnectivityNetworkLayer[] layers = network.layers.ToArray();
+			for (int i = 0; i < layers.Length; i++)
 			{
-				foreach (ConnectivityNetworkLayer layer in network.layers)
-				{
-					layer.Initialize(null);
-				}
+				layers[i].Initialize(savegameLayers != null && i < savegameLayers.Length ? savegameLayers[i] : null);
 			}
 			return network;
 		}
