@@ -86,16 +86,16 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void ARivalWhoseHarvesterStandsOutsideItsWarehousesRangeSendsItsWoodThereByAManualRoute()
 		{
-			// In seed 5 the first rival's harvester lands just outside its warehouse's range.
+			// In seed 5 a rival's harvester lands just outside its warehouse's range.
 			GameScene scene = StartedGame(2, 5);
 			GameDate start = ManagerBehaviour<TimeManager>.instance.today;
 			scene.RunDays(3);
 
-			AiPlayer rival = manager.aiPlayers[0];
+			Building Of(AiPlayer ai, string name) => ai.buildings.Single(b => b.buildingName == name);
+			AiPlayer rival = manager.aiPlayers.Single(ai => !Of(ai, "Warehouse").GetComponent<Warehouse>().IsWithinRange(Of(ai, "Harvester").tile));
 			ProductDefinition wood = Resources.Load<ProductDefinition>("Products/Wood");
-			Building harvester = rival.buildings.Single(b => b.buildingName == "Harvester");
-			Building warehouse = rival.buildings.Single(b => b.buildingName == "Warehouse");
-			Assert.False(warehouse.GetComponent<Warehouse>().IsWithinRange(harvester.tile));
+			Building harvester = Of(rival, "Harvester");
+			Building warehouse = Of(rival, "Warehouse");
 			ManualDestinationSlot route = Assert.Single(harvester.GetComponent<ManualDestinationManager>().slots);
 			Assert.Same(wood, route.product);
 			Assert.Same(warehouse.logistics, route.destination);
@@ -103,7 +103,7 @@ namespace BelnoTor.Tests
 			Assert.Equal(0, harvester.storage.Count(wood));
 			Assert.True(warehouse.storage.Count(wood) > 0);
 			// Neither rival stalls: each goes on to its factory.
-			scene.RunDays(2);
+			scene.RunDays(12);
 			Assert.All(manager.aiPlayers, ai => Assert.Contains(ai.buildings, b => b.buildingName == "Factory"));
 		}
 

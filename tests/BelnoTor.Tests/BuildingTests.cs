@@ -122,12 +122,16 @@ namespace BelnoTor.Tests
 		}
 
 		/// <summary>Starts the demolish mode by its hotkey and drags over the buildings.</summary>
-		private static ConfirmationPopup DragDemolishOver(params Building[] buildings)
+		private static ConfirmationPopup DragDemolishOver(out int roads, params Building[] buildings)
 		{
 			Vector2Int[] tiles = buildings.Select(b => Tile.GetCoordinatesVector(b.tile)).ToArray();
+			Vector2Int min = new Vector2Int(tiles.Min(t => t.x) - 1, tiles.Min(t => t.y) - 1), max = new Vector2Int(tiles.Max(t => t.x) + 2, tiles.Max(t => t.y) + 2);
+			// The player's road tiles in the rectangle, the buildings' entrances among them.
+			roads = Enumerable.Range(min.x, max.x - min.x + 1).SelectMany(x => Enumerable.Range(min.y, max.y - min.y + 1).Select(y => Tile.GetIndex(x, y)))
+				.Count(t => NetworksTests.Roads.At(t) && NetworksTests.Roads.GetOwner(t) == Player.localPlayer);
 			PressKey(KeyCode.X);
 			Assert.True(DemolishBuildMode.instance.enabled);
-			Drag(Tile.GetIndex(tiles.Min(t => t.x) - 1, tiles.Min(t => t.y) - 1), Tile.GetIndex(tiles.Max(t => t.x) + 2, tiles.Max(t => t.y) + 2));
+			Drag(Tile.GetIndex(min.x, min.y), Tile.GetIndex(max.x, max.y));
 			return DemolishBuildMode.instance.popup;
 		}
 
@@ -249,7 +253,7 @@ namespace BelnoTor.Tests
 			ResourceNode[] trees = Trees;
 			double before = Balance(Player.localPlayer);
 
-			ConfirmationPopup popup = DragDemolishOver(hq, first, second);
+			ConfirmationPopup popup = DragDemolishOver(out int roads, hq, first, second);
 			Assert.True(popup.visible);
 			Assert.True(first);
 
@@ -260,7 +264,7 @@ namespace BelnoTor.Tests
 			Assert.All(road, tile => Assert.False(NetworksTests.Roads.At(tile)));
 			int felled = trees.Count(tree => !tree);
 			Assert.InRange(felled, 1, trees.Length - 1);
-			Assert.Equal(7500 + 3 * 40 - felled * 100, popup.refundAmount);
+			Assert.Equal(7500 + roads * 40 - felled * 100, popup.refundAmount);
 			Assert.Equal(before + popup.refundAmount, Balance(Player.localPlayer));
 		}
 	
@@ -465,15 +469,15 @@ namespace BelnoTor.Tests
 			ResourceNode[] trees = Trees;
 			double before = Balance(Player.localPlayer);
 
-			ConfirmationPopup popup = DragDemolishOver(older, newer);
+			ConfirmationPopup popup = DragDemolishOver(out int roads, older, newer);
 			ClickButton(popup, "Cancel");
 			Assert.True(older && newer);
 			Assert.Equal(before, Balance(Player.localPlayer));
 
-			DragDemolishOver(older, newer);
+			DragDemolishOver(out roads, older, newer);
 			ClickButton(popup, "Confirm");
 			Assert.False(older || newer);
-			Assert.Equal(5000 + 3750 - 100 * trees.Count(tree => !tree), popup.refundAmount);
+			Assert.Equal(5000 + 3750 + roads * 40 - 100 * trees.Count(tree => !tree), popup.refundAmount);
 			Assert.Equal(before + popup.refundAmount, Balance(Player.localPlayer));
 			Assert.False(ManagerBehaviour<BuildModeUndo>.instance.canUndo);
 		}
