@@ -118,7 +118,8 @@ namespace BelnoTor.Tests
 			}
 
 			Assert.False(node);
-			Assert.Null(World.ResourceNodes.GetResource(nodeTile));
+			// Its tile no longer holds it (the map's tree spawner may have grown a new tree there since).
+			Assert.NotSame(node, World.ResourceNodes.GetResource(nodeTile));
 			ClickStorageRow(harvester, Product("Wood"), "Dump");
 			scene.RunDays(1);
 			Assert.NotSame(node, harvester.harvester.node);

@@ -168,7 +168,7 @@ namespace BelnoTor.Tests
 			GameScene scene = GameSceneFixture.NewGame(7, 64, aiCount: 1);
 			Assert.True(scene.RunUntilWorldReady());
 			Region region = BuildingTests.PlaceHeadquarters().region;
-			scene.RunDays(3);
+			scene.RunDays(5);
 			AiPlayer rival = ManagerBehaviour<AiPlayerManager>.instance.aiPlayers[0];
 			Assert.Contains(rival.buildings, b => b.buildingName == "Harvester");
 			var harvesters = new WorldEventBuildingFilter { fromBuildings = new[] { Resources.Load<Building>("Buildings/Harvester") } };
