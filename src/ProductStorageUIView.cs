@@ -33,6 +33,11 @@ namespace BelnoTor
 			{
 				module.Dump(product);
 			}
+
+			public void SendToWarehouse()
+			{
+				module.SendToWarehouse(product);
+			}
 		}
 
 		[GameDataObjectProperty(typeof(BuildingPanelModule))]

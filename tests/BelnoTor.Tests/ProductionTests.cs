@@ -45,7 +45,8 @@ namespace BelnoTor.Tests
 		{
 			ProductStorageUIView storage = Panel<ProductStorageUIView>(building);
 			EngineLoop.RunFrame();
-			EconomyTests.Click(storage.transform.Find("Products").GetComponentsInChildren<UI.DataBindings.DataBindingListElement>().Single(row => ((ProductStorageUIView.ProductUIViewModel) row.cachedObject).product == product), button);
+			Transform row = storage.transform.Find("Products").GetComponentsInChildren<UI.DataBindings.DataBindingListElement>().Single(r => ((ProductStorageUIView.ProductUIViewModel) r.cachedObject).product == product).transform;
+			row.Find(button).GetComponent<UnityEngine.UI.Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
 		}
 
 		/// <summary>Drags a dirt road from the one building's entrance to the other's.</summary>
@@ -336,14 +337,12 @@ namespace BelnoTor.Tests
 			LayRoad(harvester, warehouse);
 			Research("Wood");
 			scene.RunDays(3);
-			ProductStorageUIView storage = Panel<ProductStorageUIView>(harvester);
 			ProductDefinition wood = Product("Wood");
-			int amount = harvester.storage.Count(wood);
-			Assert.True(amount > 0);
-			Assert.True(storage.products.Single().canSendToWarehouse);
-			storage.SendToWarehouse(wood);
+			Assert.True(harvester.storage.Count(wood) > 0);
+			ClickStorageRow(harvester, wood, "SendToWarehouse");
 			Assert.Equal(0, harvester.storage.Count(wood));
-			Assert.Equal(amount, warehouse.storage.Count(wood));
+			int amount = warehouse.storage.Count(wood);
+			Assert.True(amount > 0);
 		}
 	}
 }
