@@ -343,6 +343,13 @@ namespace BelnoTor.Tests
 			Assert.Equal(0, harvester.storage.Count(wood));
 			int amount = warehouse.storage.Count(wood);
 			Assert.True(amount > 0);
+
+			// The row's SendTo picks the warehouse clicked next, and the wood goes there by the road.
+			scene.RunDays(3);
+			ClickStorageRow(harvester, wood, "SendTo");
+			ClickAt(warehouse.tile);
+			scene.RunDays(2);
+			Assert.True(warehouse.storage.Count(wood) > amount);
 		}
 	}
 }
