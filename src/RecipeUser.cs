@@ -170,7 +170,7 @@ namespace BelnoTor
 		/// </summary>
 		public void CollectParameters(List<IQueryParameter> parameters)
 		{
-			parameters.Add(new QueryParameter { name = "Recipe", valueGetter = context => this._currentRecipe ? this._currentRecipe.Title + " (" + this._progressDays + "/" + this._currentRecipe.gameDays + " days)" : "None" });
+			parameters.Add(new QueryParameter { name = "Recipe", valueGetter = context => this._currentRecipe ? this._currentRecipe.Title + " (" + this._progressDays.ToString("0.00") + "/" + this._currentRecipe.gameDays.ToString("0.00") + " days)" : "None" });
 		}
 
 		/// <summary>

@@ -202,6 +202,8 @@ namespace BelnoTor.Tests
 			GameDate to = ManagerBehaviour<TimeManager>.instance.today;
 			Assert.True(chain.harvester.recipeUser.GetProducedInRange(wood, from, to) < clean.recipeUser.GetProducedInRange(wood, from, to));
 			PointAt(chain.harvester.tile);
+			// The query shows the harvester's fractional progress as its other figures.
+			Assert.Matches(@"^Wood \(\d+\.\d\d/\d+\.\d\d days\)$", queryTool.parameters.Single(p => p.name == "Recipe").value);
 
 			// Nothing takes the planks away: once its storage is full the factory stops.
 			for (int days = 0; (chain.factory.IsStateFlagSet(BuildingStateFlags.IsWorking) || chain.factory.storage.FreeSpace(Product("Planks")) > 0) && days < 90; days++)
