@@ -279,7 +279,7 @@ namespace BelnoTor.Tests
 			WriteMod("A", "A");
 			WriteMod("B", "B");
 			WriteMod("Steel", "Steel", SteelContent);
-			Load();
+			GameScene scene = GameSceneFixture.BuildScene(mods, printed.Add);
 			MainMenu menu = CachedManagerBehaviour<MainMenu>.instance;
 			GameObject gameModes = menu.views.First(view => view.id == MainMenu.ViewId.GAME_MODES).root;
 			GameObject modManagerRoot = menu.views.First(view => view.id == MainMenu.ViewId.MOD_MANAGER).root;
@@ -292,6 +292,11 @@ namespace BelnoTor.Tests
 			string[] listed = modManager.mods.Select(mod => mod.name).ToArray();
 			Assert.Equal(new[] { "A", "B", "Steel" }.Select(Name), listed.OrderBy(name => name));
 			Assert.False(modManager.mods[0].canMoveUp);
+			// The first row's Up takes no click.
+			EngineLoop.RunFrame();
+			modManagerRoot.transform.Find("Mods").GetComponentsInChildren<UI.DataBindings.DataBindingListElement>()[0].transform.Find("Up").GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+			Assert.Equal(listed, modManager.mods.Select(mod => mod.name));
+			Assert.DoesNotContain(scene.log, line => line.StartsWith("Exception"));
 
 			EconomyTests.ClickRow(modManager, "Mods", 0, "Down");
 			EconomyTests.ClickRow(modManager, "Mods", modManager.mods.FindIndex(mod => mod.name == Name("Steel")), "Toggle");
