@@ -13,12 +13,21 @@ namespace BelnoTor
 
 		public int maxPathLength = 64;
 
+		public BuildingCategory gathererCategory;
+
 		/// <summary>
 		/// Scores what does not depend on paths: the distance to a TILE target. Without a target
-		/// every site scores 1.
+		/// every site scores 1. A recipe user that is no gatherer takes no site outside its AI zone's
+		/// warehouse's range (the rival's transport links only gatherers from outside).
 		/// </summary>
 		public virtual void EvaluatePlacement(Placement placement, IActor actor, Building prefab, PlacementContext context, List<int> affectedTiles, out PlacementEvaluation evaluation)
 		{
+			Warehouse warehouse = context.zone != null ? context.zone.lastWarehouse : null;
+			if (warehouse != null && prefab.recipeUser != null && !prefab.category.IsInCategory(this.gathererCategory) && !warehouse.IsWithinRange(placement.tile))
+			{
+				evaluation = new PlacementEvaluation(0f, true);
+				return;
+			}
 			if (context.connectionsTargetType != PlacementConnectionTargetType.TILE || context.connectionsTarget < 0)
 			{
 				evaluation = new PlacementEvaluation(1f, false);

@@ -86,8 +86,8 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void ARivalWhoseHarvesterStandsOutsideItsWarehousesRangeSendsItsWoodThereByAManualRoute()
 		{
-			// In seed 5 a rival's harvester lands just outside its warehouse's range.
-			GameScene scene = StartedGame(2, 5);
+			// In seed 4 a rival's harvester lands outside its warehouse's range.
+			GameScene scene = StartedGame(2, 4);
 			GameDate start = ManagerBehaviour<TimeManager>.instance.today;
 			scene.RunDays(3);
 
@@ -102,9 +102,14 @@ namespace BelnoTor.Tests
 			Assert.True(harvester.recipeUser.GetProducedInRange(wood, start, ManagerBehaviour<TimeManager>.instance.today) > 0);
 			Assert.Equal(0, harvester.storage.Count(wood));
 			Assert.True(warehouse.storage.Count(wood) > 0);
-			// Neither rival stalls: each goes on to its factory.
+			// Neither rival stalls: each goes on to its factory, which stands within its warehouse's range and makes planks.
 			scene.RunDays(12);
-			Assert.All(manager.aiPlayers, ai => Assert.Contains(ai.buildings, b => b.buildingName == "Factory"));
+			ProductDefinition planks = Resources.Load<ProductDefinition>("Products/Planks");
+			foreach (AiPlayer ai in manager.aiPlayers)
+			{
+				Assert.True(Of(ai, "Warehouse").GetComponent<Warehouse>().IsWithinRange(Of(ai, "Factory").tile), ai.actorName + "'s factory stands outside its warehouse's range");
+				Assert.True(Of(ai, "Factory").recipeUser.GetProducedInRange(planks, start, ManagerBehaviour<TimeManager>.instance.today) > 0, ai.actorName + " made no planks");
+			}
 		}
 
 		[Fact]
