@@ -118,17 +118,22 @@ namespace BelnoTor.Tests
 			Assert.Equal("Ruins", town.region.regionalBuilding.prefab.buildingName);
 		}
 
-		/// <summary>The town hall's panel, opened by a click on it, at its contracts tab, opened by a click on its row.</summary>
 		internal static SettlementContractsUIView ContractsTab(Settlement town)
+		{
+			return Tab<SettlementContractsUIView>(town);
+		}
+
+		/// <summary>The town hall's panel, opened by a click on it, at its contracts (or advancement) tab, opened by a click on its row.</summary>
+		private static T Tab<T>(Settlement town, bool advancement = false) where T : Component
 		{
 			Building hall = town.region.regionalBuilding;
 			hall.FakeClick();
 			EngineLoop.RunFrame();
 			BuildingPanelViewModel panel = hall.GetComponent<OpenContextBasedUIOnClick>().alreadyExistingUI.GetComponent<BuildingPanelViewModel>();
-			BuildingPanelModule tab = hall.GetComponent<TownCenter>().contractsModule;
+			BuildingPanelModule tab = advancement ? hall.GetComponent<TownCenter>().advancementModule : hall.GetComponent<TownCenter>().contractsModule;
 			Assert.Contains(tab, panel.modules);
 			EconomyTests.ClickRow(panel, "Tabs", panel.modules.IndexOf(tab), "Open");
-			return panel.GetComponentInChildren<SettlementContractsUIView>();
+			return panel.GetComponentInChildren<T>();
 		}
 
 		[Fact]
@@ -233,6 +238,9 @@ namespace BelnoTor.Tests
 			Assert.Contains(contract, Player.localPlayer.contracts.activeContracts);
 			ProductDefinition fish = Resources.Load<ProductDefinition>("Products/Fish");
 			Assert.Same(fish, contract.product);
+			// Its hall's advancement tab shows the sponsor the product sought.
+			SettlementUiViewModel tab = Tab<SettlementUiViewModel>(town, true);
+			Assert.Equal(new[] { fish }, tab.seekedProduct);
 
 			// The sponsor fishes for it: wins the permit of a region with fish, researches fish, builds a fish
 			// harvester by the water and sends its fish by road to the town's trade depot.
@@ -270,6 +278,7 @@ namespace BelnoTor.Tests
 			Assert.Equal(1, advanced);
 			Assert.Contains(Player.localPlayer.worldEvents.activeEvents, e => e.data == town.advancement.completedWorldEvent && e.region == town.region);
 			Assert.False(town.advancement.isAdvancing);
+			Assert.DoesNotContain(town.region.regionalBuilding.GetComponent<TownCenter>().advancementModule, tab.buildingPanel.modules);
 			Assert.True(town.buildingQueue.HasRequestForBuilding(shop.building));
 		}
 
