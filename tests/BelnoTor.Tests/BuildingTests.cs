@@ -349,11 +349,12 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
-		public void TheTreeHotkeyPlantsGrowingTreesOnTheFreeTilesUnderTheBrushItsKeysSizeForOnePayment()
+		public void TheTreeHotkeyPlantsTreesOnTheFreeTilesUnderTheBrushItsKeysSizeForOnePaymentAndAHarvesterStandsByThem()
 		{
 			NewGame();
 			Building hq = PlaceHeadquarters();
-			int tile = FreeTile(2, r => r == hq.region);
+			// Room for the brush and for a harvester clicked four tiles east (the mode turns it over the tiles below and left of the click), none of the map's trees in its range.
+			int tile = FreeTile(3, r => r == hq.region, t => !ProductionTests.ByTrees(t + 3)) - 1;
 			var brush = new List<int>();
 			Tile.GetAllTilesRect(tile - 2 - 2 * World.Size, tile + 2 + 2 * World.Size, brush);
 			double before = Balance(Player.localPlayer);
@@ -367,6 +368,11 @@ namespace BelnoTor.Tests
 			Assert.InRange(planted, 1, brush.Count);
 			Assert.IsType<ResourceNodeConstructable>(World.ResourceNodes.resourceNodes[tile + 2]);
 			Assert.Equal(before - planted * 100, Balance(Player.localPlayer));
+
+			RunCommand("Gatherers");
+			Entry("Harvester").Invoke();
+			ClickAt(tile + 4);
+			Assert.NotNull(ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile + 4));
 		}
 	
 		[Fact]
