@@ -1,11 +1,14 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace BelnoTor
 {
 	/// <summary>
 	/// Founds a settlement in every region that the resources step gave a settlement type, named
-	/// after its region, using the first settlement config that supports the type.
+	/// after its region, using the first settlement config that supports the type. The region's
+	/// centre, where the town centre stands, moves to the tile with most room for it and the ring
+	/// round it, nearest the centre; the state's roads, laid after, lead there.
 	/// </summary>
 	public class SettlementsWGOperation : WGOperation
 	{
@@ -29,9 +32,21 @@ namespace BelnoTor
 				SettlementConfig config = configs.Find(candidate => candidate.CanSpawnType(type));
 				int population = Mathf.Max(1, initialPopulation.RandomInRange(true));
 				ManagerBehaviour<SettlementManager>.instance.CreateSettlement(region.regionName, type, population, region, config);
+				region.center = region.tiles.OrderBy(tile => Crowding(region, tile, 1)).ThenBy(tile => Crowding(region, tile, 2)).ThenBy(tile => Tile.DistanceSq(tile, region.center)).First();
 			}
 
 			return WGResult.Success();
+		}
+
+		/// <summary>
+		/// The tiles within the distance of the tile on both axes that are off the map, outside the
+		/// region or not free to build on.
+		/// </summary>
+		private static int Crowding(Region region, int tile, int distance)
+		{
+			Tile.GetCoordinates(tile, out int x, out int y);
+			return Enumerable.Range(x - distance, 2 * distance + 1).Sum(ox => Enumerable.Range(y - distance, 2 * distance + 1).Count(oy =>
+				!Tile.IsValid(ox, oy) || !region.Contains(Tile.GetIndex(ox, oy)) || World.Block.IsBlocked(Tile.GetIndex(ox, oy), BlockReason.CantBuild)));
 		}
 	}
 }

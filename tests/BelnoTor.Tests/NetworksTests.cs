@@ -323,12 +323,11 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void RegionCentresThatCannotHoldARoadAreJoinedByRoadsEndingBesideThem()
 		{
-			// Seed 58: one region centre lies on a diagonal slope; the roads to it and to the border
-			// end on the same tile beside it, so every region's road and the border exit are one network.
+			// Seed 58: the roads to each region centre and to the border end on the same tile beside it,
+			// so every region's road and the border exit are one network.
 			GameScene scene = ReadyGame(58);
 
 			Assert.DoesNotContain(scene.log, line => line.Contains("find path") || line.Contains("place path"));
-			Assert.Contains(RegionManager.instance.regions, region => World.Block.IsBlocked(region.center, BlockReason.DiagonalSlope));
 			int exit = State.instance.stateConnections[0];
 			foreach (Region region in RegionManager.instance.regions)
 			{

@@ -29,8 +29,7 @@ namespace BelnoTor.Tests
 			public Fixture(GameScene scene)
 			{
 				this.scene = scene;
-				// The settlements whose town was laid out (a region centred on the map's edge has no room).
-				towns = ManagerBehaviour<SettlementManager>.instance.settlements.Cast<Settlement>().Where(s => s.buildings.houses.Count > 0).ToArray();
+				towns = ManagerBehaviour<SettlementManager>.instance.settlements.Cast<Settlement>().ToArray();
 				Assert.True(towns.Length >= 2);
 			}
 
@@ -64,6 +63,7 @@ namespace BelnoTor.Tests
 				Assert.NotNull(town.region.regionalBuilding.GetComponent<TownCenter>());
 				Assert.True(town.buildings.contractTarget);
 				Assert.NotEmpty(town.buildings.shops);
+				Assert.NotEmpty(town.buildings.houses);
 				foreach (ResidentialBuilding house in town.buildings.houses)
 				{
 					Assert.True(town.IsWithinUrbanArea(house.building.tile));
@@ -71,6 +71,14 @@ namespace BelnoTor.Tests
 					house.building.topology.GetPathAroundBuilding(house.building.tile, house.building.rotation, ring, PathHelper.MakePathOptions.INCLUDE_CORNERS);
 					Assert.Contains(ring, tile => ConnectivityNetworks.Road.At(tile));
 				}
+			}
+
+			// Supplied, each town keeps its population: its houses hold it.
+			foreach (Settlement town in game.towns)
+			{
+				int population = town.population;
+				game.RunDaysSupplying(town, 1, 30);
+				Assert.True(town.population >= population, town.settlementName);
 			}
 		}
 
@@ -250,8 +258,10 @@ namespace BelnoTor.Tests
 			Building depot = town.buildings.contractTarget.building;
 			ProductionTests.ClickStorageRow(harvester, fish, "SendTo");
 			BuildingTests.ClickAt(depot.tile);
-			// The region's market stands on the state's roads, which join it to the depot.
-			ProductionTests.LayRoad(harvester, ((Settlement)sea.settlement).buildings.shops[0].building);
+			// The state's roads join the depot; a road joins the harvester to the nearest of them.
+			int entrance = harvester.topology.GetAnyConnectionTile("Road", true);
+			NetworksTests.NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
+			NetworksTests.Drag(entrance, NetworksTests.Roads.GetAllTiles().Where(tile => NetworksTests.Roads.GetOwner(tile) == State.instance).OrderBy(tile => Tile.DistanceSq(tile, entrance)).First());
 			TimeManager time = ManagerBehaviour<TimeManager>.instance;
 			GameDate from = time.today;
 			for (int day = 0; day < 60 && !contract.completed; day++)
