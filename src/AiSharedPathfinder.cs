@@ -86,10 +86,17 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// The tile, or when it cannot hold a road its first neighbour that can.
+		/// The tile, or when it cannot hold a road its first neighbour that can; a building's tile (a
+		/// town hall on its region's centre) gives its entrance.
 		/// </summary>
 		private int RoadEnd(int tile)
 		{
+			Building building = ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
+			if (building)
+			{
+				return building.topology.GetAnyConnectionTile(ConnectivityNetworks.Road.networkName, false);
+			}
+
 			if (IsRoadOrBuildable(tile))
 			{
 				return tile;

@@ -6,9 +6,9 @@ namespace BelnoTor
 {
 	/// <summary>
 	/// Founds a settlement in every region that the resources step gave a settlement type, named
-	/// after its region, using the first settlement config that supports the type. The region's
-	/// centre, where the town centre stands, moves to the tile with most room for it and the ring
-	/// round it, nearest the centre; the state's roads, laid after, lead there.
+	/// after its region, using the first settlement config that supports the type, and builds its
+	/// town centre on the tile with most room for it and the ring round it, nearest the region's
+	/// centre, which moves there: the state's roads, laid after, end at the town centre's entrance.
 	/// </summary>
 	public class SettlementsWGOperation : WGOperation
 	{
@@ -31,8 +31,10 @@ namespace BelnoTor
 
 				SettlementConfig config = configs.Find(candidate => candidate.CanSpawnType(type));
 				int population = Mathf.Max(1, initialPopulation.RandomInRange(true));
-				ManagerBehaviour<SettlementManager>.instance.CreateSettlement(region.regionName, type, population, region, config);
+				SettlementBase settlement = ManagerBehaviour<SettlementManager>.instance.CreateSettlement(region.regionName, type, population, region, config);
 				region.center = region.tiles.OrderBy(tile => Crowding(region, tile, 1)).ThenBy(tile => Crowding(region, tile, 2)).ThenBy(tile => Tile.DistanceSq(tile, region.center)).First();
+				Tile.GetCoordinates(region.center, out int x, out int y);
+				region.regionalBuilding = Building.Create(type.townCenterPrefab, x, y, Direction.South, settlement, null);
 			}
 
 			return WGResult.Success();

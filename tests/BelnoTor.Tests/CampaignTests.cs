@@ -183,7 +183,8 @@ namespace BelnoTor.Tests
 		{
 			GameScene scene = ReadyGame();
 			Region region = BuildingTests.PlaceHeadquarters().region;
-			int entrance = BuildingTests.FreeTile(3, r => r == region, t => ProductionTests.ByTrees(t - 3 + 2 * World.Size));
+			// Free ground round the hub, its module (the two tiles three and four west of it) and the road below them.
+			int entrance = BuildingTests.FreeTile(3, r => r == region, t => ProductionTests.ByTrees(t - 2 + 2 * World.Size)) + 1;
 			BuildingTests.RunCommand("Gatherers");
 			BuildingTests.Entry("Harvester hub").Invoke();
 			BuildingTests.ClickAt(entrance + 2 * World.Size);

@@ -23,6 +23,12 @@ namespace BelnoTor.Tests
 			return path;
 		}
 
+		/// <summary>Where the roads to the region's centre end: the entrance of its town hall.</summary>
+		private static int Entrance(Region region)
+		{
+			return region.regionalBuilding.topology.GetAnyConnectionTile(ConnectivityNetworks.Road.networkName, false);
+		}
+
 		internal static ConnectivityNetworkLayer Roads => ConnectivityNetworks.Road.realityLayer;
 
 		/// <summary>A new game whose player has built the headquarters.</summary>
@@ -313,26 +319,26 @@ namespace BelnoTor.Tests
 			ConnectivityNetworkLayer roads = ConnectivityNetworks.Road.realityLayer;
 			TunnelBridgeModule bridges = roads.GetModule<TunnelBridgeModule>();
 			Assert.Contains(roads.GetAllTiles(), tile => bridges.HasBridgeOrTunnelEntrance(tile));
-			int first = RegionManager.instance.regions.First().center;
+			int first = Entrance(RegionManager.instance.regions.First());
 			foreach (Region region in RegionManager.instance.regions)
 			{
-				Assert.True(FindVehiclePath(first, region.center).wasFound, region.regionName);
+				Assert.True(FindVehiclePath(first, Entrance(region)).wasFound, region.regionName);
 			}
 		}
 
 		[Fact]
 		public void RegionCentresThatCannotHoldARoadAreJoinedByRoadsEndingBesideThem()
 		{
-			// Seed 58: the roads to each region centre and to the border end on the same tile beside it,
-			// so every region's road and the border exit are one network.
+			// Seed 58: each region's centre holds its town hall; the roads to it and to the border end at
+			// the hall's entrance, so every region's road and the border exit are one network.
 			GameScene scene = ReadyGame(58);
 
 			Assert.DoesNotContain(scene.log, line => line.Contains("find path") || line.Contains("place path"));
 			int exit = State.instance.stateConnections[0];
 			foreach (Region region in RegionManager.instance.regions)
 			{
-				Assert.Contains(Tile.dir4, offset => Roads.At(region.center + offset));
-				Assert.All(Tile.dir4.Where(offset => Roads.At(region.center + offset)), offset => Assert.True(FindVehiclePath(exit, region.center + offset).wasFound, region.regionName));
+				Assert.True(World.Block.IsBlocked(region.center, BlockReason.Building));
+				Assert.True(FindVehiclePath(exit, Entrance(region)).wasFound, region.regionName);
 			}
 		}
 	}

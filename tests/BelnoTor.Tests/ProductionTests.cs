@@ -31,6 +31,20 @@ namespace BelnoTor.Tests
 			return tile;
 		}
 
+		/// <summary>
+		/// Clicks a factory onto the first tile of the region that passes the test where its footprint (the
+		/// three tiles up and right of its tile) and its entrance (below it) find free ground: a site beside
+		/// other buildings, which Place's wider square of free ground round the tile misses.
+		/// </summary>
+		private static int PlaceFactory(Region region, System.Func<int, bool> tileTest)
+		{
+			RunCommand("Factories");
+			Entry("Factory").Invoke();
+			int tile = FreeTile(1, r => r == region, t => tileTest(t - 1 - World.Size) && NetworksTests.CanHoldRoad(t - 1 - 2 * World.Size)) - 1 - World.Size;
+			ClickAt(tile);
+			return tile;
+		}
+
 		/// <summary>Clicks the middle of the building's footprint, which opens its panel.</summary>
 		internal static T Panel<T>(Building building) where T : BuildingPanelModuleViewModel
 		{
@@ -78,7 +92,9 @@ namespace BelnoTor.Tests
 			chain.harvester = At(Place("Gatherers", "Harvester", region, t => ByTrees(t)));
 			int near = chain.harvester.tile;
 			chain.depot = At(Place("Logistics", "Depot", region, t => Tile.DistanceSq(t, near) <= 25));
-			chain.factory = At(Place("Factories", "Factory", region, t => Tile.DistanceSq(t, chain.depot.tile) <= 100 && (!factoryByHarvester || Tile.DistanceSq(t, near) <= 25)));
+			chain.factory = At(factoryByHarvester
+				? PlaceFactory(region, t => Tile.DistanceSq(t, chain.depot.tile) <= 100 && Tile.DistanceSq(t, near) <= 25)
+				: Place("Factories", "Factory", region, t => Tile.DistanceSq(t, chain.depot.tile) <= 100));
 			Assert.All(new[] { chain.harvester, chain.depot, chain.factory }, Assert.NotNull);
 			return chain;
 		}
@@ -171,7 +187,7 @@ namespace BelnoTor.Tests
 			PollutionManager pollution = ManagerBehaviour<PollutionManager>.instance;
 			Assert.True(pollution.GetPollution(chain.factory.tile) > 0.5f);
 			Assert.Equal(0f, pollution.GetPollution(0));
-			int polluted = Place("Factories", "Factory", chain.factory.region, t => pollution.GetPollution(t) > 0.5f);
+			int polluted = PlaceFactory(chain.factory.region, t => pollution.GetPollution(t) > 0.5f);
 			Assert.Null(At(polluted));
 			Assert.Contains("TOO POLLUTED", Tooltip);
 		}
