@@ -25,7 +25,7 @@ namespace BelnoTor.Tests
 		{
 			Transform found = panel.transform.Find(button);
 			Assert.True(found != null, "No button " + button + " on " + panel.name);
-			found.GetComponent<Button>().onClick.Invoke();
+			found.GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
 		}
 
 		/// <summary>Clicks the button of a row of the panel's list, whose rows the list shows after a frame.</summary>

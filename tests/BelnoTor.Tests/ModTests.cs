@@ -293,8 +293,7 @@ namespace BelnoTor.Tests
 			Assert.Equal(new[] { "A", "B", "Steel" }.Select(Name), listed.OrderBy(name => name));
 			Assert.False(modManager.mods[0].canMoveUp);
 			// The first row's Up takes no click.
-			EngineLoop.RunFrame();
-			modManagerRoot.transform.Find("Mods").GetComponentsInChildren<UI.DataBindings.DataBindingListElement>()[0].transform.Find("Up").GetComponent<Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+			EconomyTests.ClickRow(modManager, "Mods", 0, "Up");
 			Assert.Equal(listed, modManager.mods.Select(mod => mod.name));
 			Assert.DoesNotContain(scene.log, line => line.StartsWith("Exception"));
 

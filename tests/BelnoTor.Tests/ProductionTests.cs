@@ -59,8 +59,7 @@ namespace BelnoTor.Tests
 		{
 			ProductStorageUIView storage = Panel<ProductStorageUIView>(building);
 			EngineLoop.RunFrame();
-			Transform row = storage.transform.Find("Products").GetComponentsInChildren<UI.DataBindings.DataBindingListElement>().Single(r => ((ProductStorageUIView.ProductUIViewModel) r.cachedObject).product == product).transform;
-			row.Find(button).GetComponent<UnityEngine.UI.Button>().OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));
+			EconomyTests.Click(storage.transform.Find("Products").GetComponentsInChildren<UI.DataBindings.DataBindingListElement>().Single(row => ((ProductStorageUIView.ProductUIViewModel) row.cachedObject).product == product), button);
 		}
 
 		/// <summary>Drags a dirt road from the one building's entrance to the other's.</summary>
