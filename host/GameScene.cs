@@ -129,11 +129,15 @@ namespace BelnoTor.Host
 			viewModel.normalColor = Color.black;
 			for (int level = 0; level < speedControls.speeds.Length; level++)
 			{
-				new GameObject("Speed" + level, typeof(SVGImage)).transform.SetParent(ui.transform, false);
+				int speed = level;
+				var button = new GameObject("Speed" + level, typeof(SVGImage), typeof(UnityEngine.UI.Button));
+				button.transform.SetParent(ui.transform, false);
+				button.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => viewModel.SetLevel(speed));
 			}
 
-			var pause = new GameObject("Pause");
+			var pause = new GameObject("Pause", typeof(UnityEngine.UI.Button));
 			pause.transform.SetParent(ui.transform, false);
+			pause.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => viewModel.SetLevel(-1));
 			viewModel.pauseButton = pause.AddComponent<LoopAnimationController>();
 			ui.SetActive(true);
 			return viewModel;

@@ -23,9 +23,7 @@ namespace BelnoTor.Host
 			Transform fast = speedControls.transform.Find("Speed2");
 			new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
 			speedControls.gameObject.AddComponent<RoiGraphicRaycaster>();
-			Button button = fast.gameObject.AddComponent<Button>();
-			button.onClick.AddListener(() => speedControls.SetLevel(2));
-			AddTarget<TutorialObjectiveTarget>(button, FastSpeedTarget);
+			AddTarget<TutorialObjectiveTarget>(fast.GetComponent<Button>(), FastSpeedTarget);
 			AddTarget<TutorialObjectiveTarget>(Object.FindObjectOfType<AuctionUIPanel>(true).panel.transform.Find("Bid").GetComponent<Button>(), BidTarget);
 			HelpOpener opener = new GameObject("Help").AddComponent<HelpOpener>();
 			opener.transform.SetParent(speedControls.transform, false);

@@ -37,13 +37,13 @@ namespace BelnoTor.Tests
 			FramesForADay();
 			int normal = FramesForADay();
 
-			scene.speedControlsUi.SetLevel(2);
+			EconomyTests.Click(scene.speedControlsUi, "Speed2");
 			int fast = FramesForADay();
 			Assert.InRange(fast * 4, normal - 4, normal + 4);
 			SVGImage[] buttons = scene.speedControlsUi.GetComponentsInChildren<SVGImage>(true);
 			Assert.All(buttons, button => Assert.Equal(scene.speedControlsUi.activeColor, button.color));
 
-			scene.speedControlsUi.SetLevel(-1);
+			EconomyTests.Click(scene.speedControlsUi, "Pause");
 			GameDate paused = ManagerBehaviour<TimeManager>.instance.today;
 			EngineLoop.RunFrames(normal * 3);
 			Assert.Equal(paused, ManagerBehaviour<TimeManager>.instance.today);
