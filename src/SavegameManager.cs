@@ -102,6 +102,8 @@ namespace BelnoTor
 		public IEnumerator<WorldLoadState> LoadSavegame(Savegame savegame)
 		{
 			List<MonoBehaviour> managers = FindManagers();
+			// The loaded resource nodes and network tiles set no block reasons of their own.
+			Array.Copy(savegame.worldData.blocked, World.Block.blocked, World.Block.blocked.Length);
 			var objects = new List<KeyValuePair<object, ObjectSaveData>>();
 			_loaded.Clear();
 			_loadedById.Clear();
@@ -169,7 +171,8 @@ namespace BelnoTor
 				biomes = Array.ConvertAll(world.biomes.biomes, biome => (byte) biome),
 				water = Utils.CopyArray(world.water.water),
 				worldName = world.worldName,
-				randomState = Utils.CopyArray((int[]) typeof(System.Random).GetField("_seedArray", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(world.deterministicRandom))
+				randomState = Utils.CopyArray((int[]) typeof(System.Random).GetField("_seedArray", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(world.deterministicRandom)),
+				blocked = Utils.CopyArray(world.block.blocked)
 			};
 			foreach (ResourceNode node in world.resourceNodes.resourceNodes)
 			{

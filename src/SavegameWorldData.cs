@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace BelnoTor
 {
 	/// <summary>
-	/// The saved world: size, terrain per tile, name, the state of the seeded random generator and
-	/// the resource nodes by resource id.
+	/// The saved world: size, terrain per tile, name, the state of the seeded random generator,
+	/// the resource nodes by resource id and the block reasons of every tile.
 	/// </summary>
 	public class SavegameWorldData
 	{
@@ -16,5 +16,6 @@ namespace BelnoTor
 		public string worldName;
 		public int[] randomState;
 		public Dictionary<string, List<SavegameResourceNodeData>> resourceNodes = new Dictionary<string, List<SavegameResourceNodeData>>();
+		public BlockReason[] blocked;
 	}
 }

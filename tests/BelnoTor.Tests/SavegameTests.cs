@@ -136,6 +136,11 @@ namespace BelnoTor.Tests
 			Assert.Equal(before, Snapshot(loaded));
 			Assert.True(ManagerBehaviour<World>.instance.isLoadedFromSavegame);
 			Assert.DoesNotContain(loaded.log, line => line.StartsWith("Error") || line.StartsWith("Exception") || line.StartsWith("Warning"));
+			// A tree of the player's region still blocks its ground.
+			BuildingTests.RunCommand("Gatherers");
+			BuildingTests.Entry("Harvester").Invoke();
+			BuildingTests.ClickAt(BuildingTests.FreeTile(2, r => r == Player.localPlayer.hq.region, t => World.ResourceNodes.resourceNodes[t] is ResourceNodeDemolishable, BlockReason.CantBuild & ~BlockReason.ResourceNode));
+			Assert.Contains("THE GROUND IS BLOCKED", BuildingTests.Tooltip);
 
 			// The town's offer is the one its auction waits with; the town, supplied, grows a day later.
 			AuctionsManager auctions = ManagerBehaviour<AuctionsManager>.instance;
