@@ -8,7 +8,7 @@ namespace BelnoTor
 	/// </summary>
 	public class SendToWarehouseOperation : BuildingBehaviour
 	{
-		public bool canSend => FindClosestWarehouse() != null;
+		public bool canSend => building.buildingOwner != null && FindClosestWarehouse() != null;
 
 		/// <summary>
 		/// Whether the closest warehouse has room for the amount of the product.

@@ -243,28 +243,35 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void DemolishingADraggedRectangleAsksFirstAndRefundsTheSumOnce()
 		{
-			NewGame();
+			GameScene scene = NewGame();
 			Building hq = PlaceHeadquarters();
 			Building first = PlaceHarvester(hq.region);
 			Building second = PlaceHarvester(hq.region);
+			Building depot = ManagerBehaviour<BuildingManager>.instance.GetBuilding(ProductionTests.Place("Logistics", "Depot", hq.region, t => Tile.DistanceSq(t, second.tile) <= 25));
 			List<int> road = Enumerable.Range(2, 3).Select(i => second.tile + i).ToList();
 			NetworksTests.NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
 			NetworksTests.Drag(road[0], road[2]);
+			// A stocked harvester: its storage row's send button is read once more as it goes.
+			ProductionTests.Research("Wood");
+			scene.RunDays(4);
+			Assert.False(ProductionTests.Panel<ProductStorageUIView>(first).isEmpty);
 			ResourceNode[] trees = Trees;
 			double before = Balance(Player.localPlayer);
 
-			ConfirmationPopup popup = DragDemolishOver(out int roads, hq, first, second);
+			ConfirmationPopup popup = DragDemolishOver(out int roads, hq, first, second, depot);
 			Assert.True(popup.visible);
 			Assert.True(first);
 
 			ClickButton(popup, "Confirm");
 			Assert.False(first);
 			Assert.False(second);
+			Assert.False(depot);
+			Assert.DoesNotContain(scene.log, line => line.StartsWith("Exception"));
 			Assert.True(hq);
 			Assert.All(road, tile => Assert.False(NetworksTests.Roads.At(tile)));
 			int felled = trees.Count(tree => !tree);
 			Assert.InRange(felled, 1, trees.Length - 1);
-			Assert.Equal(7500 + roads * 40 - felled * 100, popup.refundAmount);
+			Assert.Equal(10500 + roads * 40 - felled * 100, popup.refundAmount);
 			Assert.Equal(before + popup.refundAmount, Balance(Player.localPlayer));
 		}
 	

@@ -22,7 +22,7 @@ namespace BelnoTor.Tests
 		private static ProductDefinition Product(string name) => Resources.Load<ProductDefinition>("Products/" + name);
 
 		/// <summary>Picks the building from the command's menu and clicks it onto the first free tile of the region that passes the test.</summary>
-		private static int Place(string command, string buildingName, Region region, System.Func<int, bool> tileTest)
+		internal static int Place(string command, string buildingName, Region region, System.Func<int, bool> tileTest)
 		{
 			RunCommand(command);
 			Entry(buildingName).Invoke();
