@@ -249,6 +249,7 @@ namespace BelnoTor.Tests
 			// Its hall's advancement tab shows the sponsor the product sought.
 			SettlementUiViewModel tab = Tab<SettlementUiViewModel>(town, true);
 			Assert.Equal(new[] { fish }, tab.seekedProduct);
+			Assert.Contains(tab.shops, shop => shop.buildingName == "Market");
 
 			// The sponsor fishes for it: wins the permit of a region with fish, researches fish, builds a fish
 			// harvester by the water and sends its fish by road to the town's trade depot.
