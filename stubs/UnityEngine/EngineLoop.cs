@@ -39,9 +39,11 @@ namespace UnityEngine
 						StartCoroutine(b, routine);
 				}
 			}
-			foreach (MonoBehaviour b in current)
+			// As in the engine, a behaviour enabled during the updates gets its first Update in the next frame.
+			MonoBehaviour[] updating = Array.FindAll(current, b => b.started && Runs(b));
+			foreach (MonoBehaviour b in updating)
 			{
-				if (b.started && Runs(b))
+				if (Runs(b))
 					Hook(b, 0)?.Invoke();
 			}
 			StepCoroutines(false);

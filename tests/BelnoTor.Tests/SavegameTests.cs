@@ -243,6 +243,7 @@ namespace BelnoTor.Tests
 			Assert.NotEqual(0f, Time.timeScale);
 
 			BuildingTests.PressKey(KeyCode.Escape);
+			Assert.True(PauseMenuHelper.instance.gameObject.activeSelf);
 			PauseMenuHelper.instance.transform.Find("ExitToMainMenu").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
 			EngineLoop.RunFrame();
 			Assert.Equal("MainMenu", SceneLoading.activeScene);
