@@ -7,8 +7,9 @@ namespace BelnoTor
 	/// <summary>
 	/// Founds a settlement in every region that the resources step gave a settlement type, named
 	/// after its region, using the first settlement config that supports the type, and builds its
-	/// town centre on the tile with most room for it and the ring round it, nearest the region's
-	/// centre, which moves there: the state's roads, laid after, end at the town centre's entrance.
+	/// town centre on the tile with most room for it, an entrance a road can reach, most room for
+	/// houses within its urban area and for the ring round it, nearest the region's centre, which
+	/// moves there: the state's roads, laid after, end at the town centre's entrance.
 	/// </summary>
 	public class SettlementsWGOperation : WGOperation
 	{
@@ -32,7 +33,9 @@ namespace BelnoTor
 				SettlementConfig config = configs.Find(candidate => candidate.CanSpawnType(type));
 				int population = Mathf.Max(1, initialPopulation.RandomInRange(true));
 				SettlementBase settlement = ManagerBehaviour<SettlementManager>.instance.CreateSettlement(region.regionName, type, population, region, config);
-				region.center = region.tiles.OrderBy(tile => Crowding(region, tile, 1)).ThenBy(tile => Crowding(region, tile, 2)).ThenBy(tile => Tile.DistanceSq(tile, region.center)).First();
+				// The town centre's entrance, two tiles north of it, is where the state's roads end.
+				region.center = region.tiles.OrderBy(tile => Crowding(region, tile, 1)).ThenBy(tile => World.Block.IsBlocked(tile + 2 * World.Size, BlockReason.CantBuildNetwork))
+					.ThenBy(tile => Crowding(region, tile, config.urbanArea.urbanAreaRadius, true)).ThenBy(tile => Crowding(region, tile, 2)).ThenBy(tile => Tile.DistanceSq(tile, region.center)).First();
 				Tile.GetCoordinates(region.center, out int x, out int y);
 				region.regionalBuilding = Building.Create(type.townCenterPrefab, x, y, Direction.South, settlement, null);
 			}
@@ -42,13 +45,15 @@ namespace BelnoTor
 
 		/// <summary>
 		/// The tiles within the distance of the tile on both axes that are off the map, outside the
-		/// region or not free to build on.
+		/// region or not free to build on; for houses also those beside a tile no road may take, which
+		/// the houses' residential location refuses.
 		/// </summary>
-		private static int Crowding(Region region, int tile, int distance)
+		private static int Crowding(Region region, int tile, int distance, bool forHouses = false)
 		{
 			Tile.GetCoordinates(tile, out int x, out int y);
 			return Enumerable.Range(x - distance, 2 * distance + 1).Sum(ox => Enumerable.Range(y - distance, 2 * distance + 1).Count(oy =>
-				!Tile.IsValid(ox, oy) || !region.Contains(Tile.GetIndex(ox, oy)) || World.Block.IsBlocked(Tile.GetIndex(ox, oy), BlockReason.CantBuild)));
+				!Tile.IsValid(ox, oy) || !region.Contains(Tile.GetIndex(ox, oy)) || World.Block.IsBlocked(Tile.GetIndex(ox, oy), BlockReason.CantBuild)
+				|| forHouses && Tile.dir4.Any(offset => World.Block.IsBlocked(Tile.GetIndex(ox, oy) + offset, BlockReason.CantBuildNetwork))));
 		}
 	}
 }

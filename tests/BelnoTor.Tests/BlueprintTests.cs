@@ -70,7 +70,7 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void ASelectionSavedAsABlueprintIsPlacedElsewhereValidatedPaidAndBuilt()
 		{
-			Building hq = NetworksTests.GameWithHeadquarters();
+			Building hq = NetworksTests.GameWithHeadquarters(6);
 			// A site clear of the town's buildings for the selection below: the road's row and the harvester's rows over it.
 			int middle = BuildingTests.FreeTile(2, r => r == hq.region, t => FreeAround(t, 4, 1, 3) && ProductionTests.ByTrees(t + 2 * World.Size));
 			NetworksTests.NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();

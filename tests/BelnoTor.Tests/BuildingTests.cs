@@ -26,9 +26,9 @@ namespace BelnoTor.Tests
 			return ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
 		}
 
-		internal static GameScene NewGame()
+		internal static GameScene NewGame(int seed = 7)
 		{
-			GameScene scene = GameSceneFixture.NewGame(7, 64, aiCount: 0);
+			GameScene scene = GameSceneFixture.NewGame(seed, 64, aiCount: 0);
 			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
 			return scene;
 		}

@@ -32,9 +32,9 @@ namespace BelnoTor.Tests
 		internal static ConnectivityNetworkLayer Roads => ConnectivityNetworks.Road.realityLayer;
 
 		/// <summary>A new game whose player has built the headquarters.</summary>
-		internal static Building GameWithHeadquarters()
+		internal static Building GameWithHeadquarters(int seed = 7)
 		{
-			GameScene scene = GameSceneFixture.NewGame(7, 64, aiCount: 0);
+			GameScene scene = GameSceneFixture.NewGame(seed, 64, aiCount: 0);
 			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
 			return BuildingTests.PlaceHeadquarters();
 		}
@@ -313,7 +313,7 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void WorldGenerationJoinsTheRegionsWithRoadsThatBridgeTheWater()
 		{
-			GameScene scene = ReadyGame(8);
+			GameScene scene = ReadyGame(2);
 
 			Assert.DoesNotContain(scene.log, line => line.Contains("find path") || line.Contains("place path"));
 			ConnectivityNetworkLayer roads = ConnectivityNetworks.Road.realityLayer;

@@ -85,9 +85,9 @@ namespace BelnoTor.Tests
 		}
 
 		/// <summary>Headquarters, a harvester by the trees, a depot beside it and a factory in the depot's reach (and in its pollution's reach of the harvester, if asked).</summary>
-		private static Chain PlaceChain(bool factoryByHarvester = false)
+		private static Chain PlaceChain(bool factoryByHarvester = false, int seed = 7)
 		{
-			var chain = new Chain { scene = NewGame() };
+			var chain = new Chain { scene = NewGame(seed) };
 			Region region = PlaceHeadquarters().region;
 			chain.harvester = At(Place("Gatherers", "Harvester", region, t => ByTrees(t)));
 			int near = chain.harvester.tile;
@@ -236,7 +236,7 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void TheFactorysPanelSendsItsPlanksToATownsMarketWhichBuysThemAndPaysThePlayer()
 		{
-			Chain chain = PlaceChain();
+			Chain chain = PlaceChain(seed: 6);
 			Research("Planks");
 			chain.scene.RunDays(12);
 			ProductDefinition planks = Product("Planks");

@@ -70,7 +70,7 @@ namespace BelnoTor.Tests
 			ProductionTests.Research("Wood");
 			BuildingTests.RunCommand("Gatherers");
 			BuildingTests.Entry("Harvester").Invoke();
-			BuildingTests.ClickAt(BuildingTests.FreeTile(2, r => r == hq.region, ProductionTests.ByTrees));
+			BuildingTests.ClickAt(BuildingTests.FreeTile(1, r => r == hq.region, t => ProductionTests.ByTrees(t) && !World.Block.IsBlocked(t - 2 * World.Size, BlockReason.CantBuildNetwork)));
 			Assert.False(scenarios.IsCompleted(0));
 			for (int day = 0; day < 60 && !scenarios.hasScenarioCompleted; day++)
 			{
