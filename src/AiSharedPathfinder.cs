@@ -32,7 +32,14 @@ namespace BelnoTor
 		/// </summary>
 		public int bridgeStepCost = 30;
 
+		/// <summary>
+		/// Extra cost of a step of the state's roads into a town's urban area, so that they keep off
+		/// the ground the town's houses need.
+		/// </summary>
+		public int urbanStepCost = 100;
+
 		private PathfinderInstance _pathfinder;
+		private bool _forState;
 		private List<int> _blockedTiles;
 		private readonly HashSet<int> _plannedTiles = new HashSet<int>();
 		private int _target;
@@ -65,6 +72,7 @@ namespace BelnoTor
 			}
 
 			_blockedTiles = affectedTiles;
+			_forState = owner is State;
 			_plannedTiles.Clear();
 			if (paths != null)
 			{
@@ -220,7 +228,8 @@ namespace BelnoTor
 				return bridgeStepCost * Tile.AxisDistance(from, to);
 			}
 
-			return (blocked & BlockReason.Slope) != 0 ? Pathfinding.StepCost + slopeStepCost : Pathfinding.StepCost;
+			int cost = (blocked & BlockReason.Slope) != 0 ? Pathfinding.StepCost + slopeStepCost : Pathfinding.StepCost;
+			return _forState && ManagerBehaviour<SettlementManager>.instance.settlements.Exists(settlement => settlement.IsWithinUrbanArea(to)) ? cost + urbanStepCost : cost;
 		}
 
 		private void GetWormholes(int tile, List<int> result)

@@ -86,8 +86,8 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void ARivalWhoseHarvesterStandsOutsideItsWarehousesRangeSendsItsWoodThereByAManualRoute()
 		{
-			// In seed 14 a rival's harvester lands outside its warehouse's range.
-			GameScene scene = StartedGame(2, 14);
+			// In seed 2 a rival's harvester lands outside its warehouse's range.
+			GameScene scene = StartedGame(2, 2);
 			GameDate start = ManagerBehaviour<TimeManager>.instance.today;
 			scene.RunDays(3);
 

@@ -236,7 +236,7 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void TheFactorysPanelSendsItsPlanksToATownsMarketWhichBuysThemAndPaysThePlayer()
 		{
-			Chain chain = PlaceChain(seed: 6);
+			Chain chain = PlaceChain(seed: 10);
 			Research("Planks");
 			chain.scene.RunDays(12);
 			ProductDefinition planks = Product("Planks");

@@ -56,15 +56,16 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void AtWorldGenerationEachSettlementLaysOutItsTownCentreStreetsAndHouses()
 		{
-			// Seed 6: Carnhill's first site had no free ground for houses within its urban area.
-			Fixture game = NewGame(seed: 6);
+			// Seed 11: Greystone's first site had too little free ground for houses within its urban
+			// area, and Pennfield's was crossed by the state's roads.
+			Fixture game = NewGame(seed: 11);
 
 			foreach (Settlement town in game.towns)
 			{
 				Assert.NotNull(town.region.regionalBuilding.GetComponent<TownCenter>());
 				Assert.True(town.buildings.contractTarget);
 				Assert.NotEmpty(town.buildings.shops);
-				Assert.NotEmpty(town.buildings.houses);
+				Assert.True(town.buildings.houses.Sum(house => house.capacity) >= town.population, town.settlementName);
 				foreach (ResidentialBuilding house in town.buildings.houses)
 				{
 					Assert.True(town.IsWithinUrbanArea(house.building.tile));
