@@ -7,9 +7,10 @@ namespace BelnoTor
 	/// <summary>
 	/// Founds a settlement in every region that the resources step gave a settlement type, named
 	/// after its region, using the first settlement config that supports the type, and builds its
-	/// town centre on the tile with most room for it, an entrance a road can reach, most room for
-	/// houses within its urban area and for the ring round it, nearest the region's centre, which
-	/// moves there: the state's roads, laid after, end at the town centre's entrance.
+	/// town centre on the tile with most room for it, an entrance a road can reach, room for more
+	/// houses than its population needs, most room for houses within its urban area and for the
+	/// ring round it, nearest the region's centre, which moves there: the state's roads, laid
+	/// after, end at the town centre's entrance.
 	/// </summary>
 	public class SettlementsWGOperation : WGOperation
 	{
@@ -33,8 +34,10 @@ namespace BelnoTor
 				SettlementConfig config = configs.Find(candidate => candidate.CanSpawnType(type));
 				int population = Mathf.Max(1, initialPopulation.RandomInRange(true));
 				SettlementBase settlement = ManagerBehaviour<SettlementManager>.instance.CreateSettlement(region.regionName, type, population, region, config);
+				int houses = Mathf.CeilToInt(population / (float)type.GetAverageHouseCapacity(settlement.tier));
 				// The town centre's entrance, two tiles north of it, is where the state's roads end.
 				region.center = region.tiles.OrderBy(tile => Crowding(region, tile, 1)).ThenBy(tile => World.Block.IsBlocked(tile + 2 * World.Size, BlockReason.CantBuildNetwork))
+					.ThenBy(tile => HouseSites(settlement, region, tile) <= houses)
 					.ThenBy(tile => Crowding(region, tile, config.urbanArea.urbanAreaRadius, true)).ThenBy(tile => Crowding(region, tile, 2)).ThenBy(tile => Tile.DistanceSq(tile, region.center)).First();
 				Tile.GetCoordinates(region.center, out int x, out int y);
 				region.regionalBuilding = Building.Create(type.townCenterPrefab, x, y, Direction.South, settlement, null);
@@ -54,6 +57,20 @@ namespace BelnoTor
 			return Enumerable.Range(x - distance, 2 * distance + 1).Sum(ox => Enumerable.Range(y - distance, 2 * distance + 1).Count(oy =>
 				!Tile.IsValid(ox, oy) || !region.Contains(Tile.GetIndex(ox, oy)) || World.Block.IsBlocked(Tile.GetIndex(ox, oy), BlockReason.CantBuild)
 				|| forHouses && Tile.dir4.Any(offset => World.Block.IsBlocked(Tile.GetIndex(ox, oy) + offset, BlockReason.CantBuildNetwork))));
+		}
+
+		/// <summary>
+		/// The tiles within the urban area round the tile, in the region and free to build on, where
+		/// the town's planner takes a house with its residential block round it.
+		/// </summary>
+		private static int HouseSites(SettlementBase settlement, Region region, int tile)
+		{
+			int radius = settlement.config.urbanArea.urbanAreaRadius;
+			Building house = settlement.type.GetHousePrefabs(settlement.tier)[0];
+			Tile.GetCoordinates(tile, out int x, out int y);
+			return Enumerable.Range(x - radius, 2 * radius + 1).Sum(ox => Enumerable.Range(y - radius, 2 * radius + 1).Where(oy => Tile.IsValid(ox, oy)).Select(oy => Tile.GetIndex(ox, oy)).Count(site =>
+				Mathf.CeilToInt(Tile.Distance(tile, site)) <= radius && region.Contains(site) && !World.Block.IsBlocked(site, BlockReason.CantBuild)
+				&& settlement.urbanPlanner.ValidateTile(site) && settlement.urbanPlanner.CanPlaceBlockAroundBuilding(house, site, Direction.South)));
 		}
 	}
 }

@@ -56,9 +56,9 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void AtWorldGenerationEachSettlementLaysOutItsTownCentreStreetsAndHouses()
 		{
-			// Seed 11: Greystone's first site had too little free ground for houses within its urban
-			// area, and Pennfield's was crossed by the state's roads.
-			Fixture game = NewGame(seed: 11);
+			// Seed 14: Hollowmead's first sites had room for fewer houses than it needs, or too little
+			// free ground within its urban area, or were crossed by the state's roads.
+			Fixture game = NewGame(seed: 14);
 
 			foreach (Settlement town in game.towns)
 			{
