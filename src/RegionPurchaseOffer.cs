@@ -9,10 +9,7 @@ namespace BelnoTor
 		[SavegameSerialized]
 		public IActor offeringActor;
 
-		/// <summary>
-		/// The amount is not saved, so an offer loaded from a save has an amount of 0, and
-		/// accepting it transfers the region for free.
-		/// </summary>
+		[SavegameSerialized]
 		public int offeredAmount;
 
 		[SavegameSerialized]

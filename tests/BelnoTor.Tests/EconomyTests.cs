@@ -287,6 +287,16 @@ namespace BelnoTor.Tests
 			Assert.True(window.isOpen);
 			int offered = window.offeredAmount;
 			Assert.Equal(Mathf.RoundToInt(PermitManager.instance.GetPermitCost(region) + 0.75f * (float)harvester.paidToBuildAmount), offered);
+
+			// The offer is kept through a save and load, with its amount.
+			SavegameTests.Quicksave();
+			BuildingTests.PressKey(KeyCode.F9);
+			Assert.True(SceneLoading.gameScene.RunUntilWorldReady());
+			window = Panel<PermitPurchaseOfferWindowViewModel>();
+			Assert.Equal(offered, window.offeredAmount);
+			region = window.region;
+			harvester = ManagerBehaviour<BuildingManager>.instance.GetBuilding(tile);
+			rival = ManagerBehaviour<AiPlayerManager>.instance.aiPlayers[0];
 			double before = balance;
 
 			Click(window, "Accept");
