@@ -42,6 +42,7 @@ namespace BelnoTor
 		private bool _forState;
 		private List<int> _blockedTiles;
 		private readonly HashSet<int> _plannedTiles = new HashSet<int>();
+		private readonly Dictionary<int, int> _plannedJumps = new Dictionary<int, int>();
 		private int _target;
 
 		public void Initialize()
@@ -79,6 +80,14 @@ namespace BelnoTor
 				foreach (Path path in paths)
 				{
 					_plannedTiles.UnionWith(path.tiles);
+					for (int i = 1; i < path.tiles.Count; i++)
+					{
+						if (!Tile.IsAdjacent(path.tiles[i - 1], path.tiles[i]))
+						{
+							_plannedJumps[path.tiles[i - 1]] = path.tiles[i];
+							_plannedJumps[path.tiles[i]] = path.tiles[i - 1];
+						}
+					}
 				}
 			}
 
@@ -90,6 +99,7 @@ namespace BelnoTor
 			Path result = _pathfinder.FindPath(from, to);
 			_blockedTiles = null;
 			_plannedTiles.Clear();
+			_plannedJumps.Clear();
 			return result;
 		}
 
@@ -236,11 +246,20 @@ namespace BelnoTor
 		{
 			for (int direction = 0; direction < 4; direction++)
 			{
-				if (ManagerBehaviour<WormholeManager>.instance.TryGetWormhole(tile, direction, out WormholeType type, out int exit))
+				if (ManagerBehaviour<WormholeManager>.instance.TryGetWormhole(tile, direction, out WormholeType type, out int exit) && IsFreeJumpEnd(tile, exit) && IsFreeJumpEnd(exit, tile))
 				{
 					result.Add(exit);
 				}
 			}
+		}
+
+		/// <summary>
+		/// Whether the tile is no end of a built or planned bridge or tunnel to another tile than
+		/// other: the road keeps one such link per tile.
+		/// </summary>
+		private bool IsFreeJumpEnd(int tile, int other)
+		{
+			return !(ConnectivityNetworks.Road.realityLayer.GetModule<TunnelBridgeModule>().TryGetBridgeOrTunnelExit(tile, out int exit) || _plannedJumps.TryGetValue(tile, out exit)) || exit == other;
 		}
 	}
 }

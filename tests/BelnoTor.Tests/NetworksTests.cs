@@ -313,7 +313,8 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void WorldGenerationJoinsTheRegionsWithRoadsThatBridgeTheWater()
 		{
-			GameScene scene = ReadyGame(2);
+			// Seed 90: two of the state's tunnels would share an end at Millbrook's hall, which keeps one.
+			GameScene scene = ReadyGame(90);
 
 			Assert.DoesNotContain(scene.log, line => line.Contains("find path") || line.Contains("place path"));
 			ConnectivityNetworkLayer roads = ConnectivityNetworks.Road.realityLayer;
@@ -323,6 +324,7 @@ namespace BelnoTor.Tests
 			foreach (Region region in RegionManager.instance.regions)
 			{
 				Assert.True(FindVehiclePath(first, Entrance(region)).wasFound, region.regionName);
+				Assert.True(FindVehiclePath(Entrance(region), first).wasFound, region.regionName);
 			}
 		}
 
