@@ -61,16 +61,27 @@ namespace BelnoTor
 
 		/// <summary>
 		/// The tiles within the urban area round the tile, in the region and free to build on, where
-		/// the town's planner takes a house with its residential block round it.
+		/// the town's planner takes a house with its residential block round it, with the town centre's
+		/// footprint on the tile counted as built on.
 		/// </summary>
 		private static int HouseSites(SettlementBase settlement, Region region, int tile)
 		{
 			int radius = settlement.config.urbanArea.urbanAreaRadius;
 			Building house = settlement.type.GetHousePrefabs(settlement.tier)[0];
+			var taken = new List<int>();
+			settlement.type.townCenterPrefab.topology.GetAffectedTiles(tile, Direction.South, taken);
+			BlockReason[] blocked = taken.Select(site => World.Block.blocked[site]).ToArray();
+			taken.ForEach(site => World.Block.blocked[site] |= BlockReason.Building);
 			Tile.GetCoordinates(tile, out int x, out int y);
-			return Enumerable.Range(x - radius, 2 * radius + 1).Sum(ox => Enumerable.Range(y - radius, 2 * radius + 1).Where(oy => Tile.IsValid(ox, oy)).Select(oy => Tile.GetIndex(ox, oy)).Count(site =>
+			int sites = Enumerable.Range(x - radius, 2 * radius + 1).Sum(ox => Enumerable.Range(y - radius, 2 * radius + 1).Where(oy => Tile.IsValid(ox, oy)).Select(oy => Tile.GetIndex(ox, oy)).Count(site =>
 				Mathf.CeilToInt(Tile.Distance(tile, site)) <= radius && region.Contains(site) && !World.Block.IsBlocked(site, BlockReason.CantBuild)
 				&& settlement.urbanPlanner.ValidateTile(site) && settlement.urbanPlanner.CanPlaceBlockAroundBuilding(house, site, Direction.South)));
+			for (int i = 0; i < taken.Count; i++)
+			{
+				World.Block.blocked[taken[i]] = blocked[i];
+			}
+
+			return sites;
 		}
 	}
 }

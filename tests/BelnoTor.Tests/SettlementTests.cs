@@ -57,30 +57,34 @@ namespace BelnoTor.Tests
 		public void AtWorldGenerationEachSettlementLaysOutItsTownCentreStreetsAndHouses()
 		{
 			// Seed 14: Hollowmead's first sites had room for fewer houses than it needs, or too little
-			// free ground within its urban area, or were crossed by the state's roads.
-			Fixture game = NewGame(seed: 14);
-
-			foreach (Settlement town in game.towns)
+			// free ground within its urban area, or were crossed by the state's roads. Seed 34: Thornbury's
+			// first sites had that room only before its town centre stood on them.
+			foreach (int seed in new[] { 14, 34 })
 			{
-				Assert.NotNull(town.region.regionalBuilding.GetComponent<TownCenter>());
-				Assert.True(town.buildings.contractTarget);
-				Assert.NotEmpty(town.buildings.shops);
-				Assert.True(town.buildings.houses.Sum(house => house.capacity) >= town.population, town.settlementName);
-				foreach (ResidentialBuilding house in town.buildings.houses)
+				Fixture game = NewGame(seed: seed);
+
+				foreach (Settlement town in game.towns)
 				{
-					Assert.True(town.IsWithinUrbanArea(house.building.tile));
-					var ring = new System.Collections.Generic.List<int>();
-					house.building.topology.GetPathAroundBuilding(house.building.tile, house.building.rotation, ring, PathHelper.MakePathOptions.INCLUDE_CORNERS);
-					Assert.Contains(ring, tile => ConnectivityNetworks.Road.At(tile));
+					Assert.NotNull(town.region.regionalBuilding.GetComponent<TownCenter>());
+					Assert.True(town.buildings.contractTarget);
+					Assert.NotEmpty(town.buildings.shops);
+					Assert.True(town.buildings.houses.Sum(house => house.capacity) >= town.population, town.settlementName);
+					foreach (ResidentialBuilding house in town.buildings.houses)
+					{
+						Assert.True(town.IsWithinUrbanArea(house.building.tile));
+						var ring = new System.Collections.Generic.List<int>();
+						house.building.topology.GetPathAroundBuilding(house.building.tile, house.building.rotation, ring, PathHelper.MakePathOptions.INCLUDE_CORNERS);
+						Assert.Contains(ring, tile => ConnectivityNetworks.Road.At(tile));
+					}
 				}
-			}
 
-			// Supplied, each town keeps its population: its houses hold it.
-			foreach (Settlement town in game.towns)
-			{
-				int population = town.population;
-				game.RunDaysSupplying(town, 1, 30);
-				Assert.True(town.population >= population, town.settlementName);
+				// Supplied, each town keeps its population: its houses hold it.
+				foreach (Settlement town in game.towns)
+				{
+					int population = town.population;
+					game.RunDaysSupplying(town, 1, 30);
+					Assert.True(town.population >= population, town.settlementName);
+				}
 			}
 		}
 
