@@ -7,10 +7,10 @@ namespace BelnoTor
 	/// <summary>
 	/// Founds a settlement in every region that the resources step gave a settlement type, named
 	/// after its region, using the first settlement config that supports the type, and builds its
-	/// town centre on the tile with most room for it, an entrance a road can reach, room for more
-	/// houses than its population needs, most room for houses within its urban area and for the
-	/// ring round it, nearest the region's centre, which moves there: the state's roads, laid
-	/// after, end at the town centre's entrance.
+	/// town centre on the tile with most room for it, an entrance a road can reach, residential
+	/// blocks holding the houses its population needs, room for more houses than it needs, most
+	/// room for houses within its urban area and for the ring round it, nearest the region's
+	/// centre, which moves there: the state's roads, laid after, end at the town centre's entrance.
 	/// </summary>
 	public class SettlementsWGOperation : WGOperation
 	{
@@ -37,7 +37,7 @@ namespace BelnoTor
 				int houses = Mathf.CeilToInt(population / (float)type.GetAverageHouseCapacity(settlement.tier));
 				// The town centre's entrance, two tiles north of it, is where the state's roads end.
 				region.center = region.tiles.OrderBy(tile => Crowding(region, tile, 1)).ThenBy(tile => World.Block.IsBlocked(tile + 2 * World.Size, BlockReason.CantBuildNetwork))
-					.ThenBy(tile => HouseSites(settlement, region, tile) <= houses)
+					.ThenBy(tile => HouseSites(settlement, region, tile, true) < houses).ThenBy(tile => HouseSites(settlement, region, tile) <= houses)
 					.ThenBy(tile => Crowding(region, tile, config.urbanArea.urbanAreaRadius, true)).ThenBy(tile => Crowding(region, tile, 2)).ThenBy(tile => Tile.DistanceSq(tile, region.center)).First();
 				Tile.GetCoordinates(region.center, out int x, out int y);
 				region.regionalBuilding = Building.Create(type.townCenterPrefab, x, y, Direction.South, settlement, null);
@@ -62,9 +62,9 @@ namespace BelnoTor
 		/// <summary>
 		/// The tiles within the urban area round the tile, in the region and free to build on, where
 		/// the town's planner takes a house with its residential block round it, with the town centre's
-		/// footprint on the tile counted as built on.
+		/// footprint on the tile counted as built on; in blocks, the houses that those blocks hold.
 		/// </summary>
-		private static int HouseSites(SettlementBase settlement, Region region, int tile)
+		private static int HouseSites(SettlementBase settlement, Region region, int tile, bool inBlocks = false)
 		{
 			int radius = settlement.config.urbanArea.urbanAreaRadius;
 			Building house = settlement.type.GetHousePrefabs(settlement.tier)[0];
@@ -73,15 +73,40 @@ namespace BelnoTor
 			BlockReason[] blocked = taken.Select(site => World.Block.blocked[site]).ToArray();
 			taken.ForEach(site => World.Block.blocked[site] |= BlockReason.Building);
 			Tile.GetCoordinates(tile, out int x, out int y);
-			int sites = Enumerable.Range(x - radius, 2 * radius + 1).Sum(ox => Enumerable.Range(y - radius, 2 * radius + 1).Where(oy => Tile.IsValid(ox, oy)).Select(oy => Tile.GetIndex(ox, oy)).Count(site =>
+			List<int> sites = Enumerable.Range(x - radius, 2 * radius + 1).SelectMany(ox => Enumerable.Range(y - radius, 2 * radius + 1).Where(oy => Tile.IsValid(ox, oy)).Select(oy => Tile.GetIndex(ox, oy))).Where(site =>
 				Mathf.CeilToInt(Tile.Distance(tile, site)) <= radius && region.Contains(site) && !World.Block.IsBlocked(site, BlockReason.CantBuild)
-				&& settlement.urbanPlanner.ValidateTile(site) && settlement.urbanPlanner.CanPlaceBlockAroundBuilding(house, site, Direction.South)));
+				&& settlement.urbanPlanner.ValidateTile(site) && settlement.urbanPlanner.CanPlaceBlockAroundBuilding(house, site, Direction.South)).OrderBy(site => Tile.DistanceSq(tile, site)).ToList();
+			int room = inBlocks ? BlockRoom(settlement, house, sites) : sites.Count;
 			for (int i = 0; i < taken.Count; i++)
 			{
 				World.Block.blocked[taken[i]] = blocked[i];
 			}
 
-			return sites;
+			return room;
+		}
+
+		/// <summary>
+		/// The houses that the residential blocks round the sites hold, a block round the nearest site
+		/// first, as the planner takes them, each on ground that no block before it nor its street took.
+		/// </summary>
+		private static int BlockRoom(SettlementBase settlement, Building house, List<int> sites)
+		{
+			var taken = new HashSet<int>();
+			int room = 0;
+			foreach (int site in sites.Where(site => !taken.Contains(site)))
+			{
+				List<int> street = settlement.GetComponent<ResidentialBlockPlanner>().TryGetBlockPath(house, site, Direction.South);
+				List<Int2> ring = street.Select(Tile.GetCoordinates).ToList();
+				int minX = ring.Min(c => c.x), maxX = ring.Max(c => c.x), minY = ring.Min(c => c.y), maxY = ring.Max(c => c.y);
+				List<int> block = Enumerable.Range(minX + 1, maxX - minX - 1).SelectMany(bx => Enumerable.Range(minY + 1, maxY - minY - 1).Select(by => Tile.GetIndex(bx, by))).ToList();
+				if (!block.Any(taken.Contains))
+				{
+					room += block.Count(blockTile => !World.Block.IsBlocked(blockTile, BlockReason.CantBuild));
+					taken.UnionWith(block.Concat(street));
+				}
+			}
+
+			return room;
 		}
 	}
 }

@@ -32,6 +32,14 @@ namespace BelnoTor
 			}
 		}
 
+		/// <summary>
+		/// Tiles that are not neighbours are joined only in line.
+		/// </summary>
+		public override bool CanConnect(int tile1, int tile2)
+		{
+			return Tile.IsAdjacent(tile1, tile2) || Tile.GetDirectionNonAdjacent(tile1, tile2) < 4;
+		}
+
 		public override void OnPostRemove(int tile, byte prevConnectivity)
 		{
 			if (_exitByEntrance.TryGetValue(tile, out int exit))

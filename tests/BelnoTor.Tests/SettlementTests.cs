@@ -58,8 +58,9 @@ namespace BelnoTor.Tests
 		{
 			// Seed 14: Hollowmead's first sites had room for fewer houses than it needs, or too little
 			// free ground within its urban area, or were crossed by the state's roads. Seed 34: Thornbury's
-			// first sites had that room only before its town centre stood on them.
-			foreach (int seed in new[] { 14, 34 })
+			// first sites had that room only before its town centre stood on them. Seed 51: Millbrook's
+			// blocks hold its 3 houses on one site alone, and blocks across the map's east edge looked like room.
+			foreach (int seed in new[] { 14, 34, 51 })
 			{
 				Fixture game = NewGame(seed: seed);
 
