@@ -35,9 +35,10 @@ namespace BelnoTor
 				int population = Mathf.Max(1, initialPopulation.RandomInRange(true));
 				SettlementBase settlement = ManagerBehaviour<SettlementManager>.instance.CreateSettlement(region.regionName, type, population, region, config);
 				int houses = Mathf.CeilToInt(population / (float)type.GetAverageHouseCapacity(settlement.tier));
+				Dictionary<int, (int sites, int inBlocks)> room = region.tiles.ToDictionary(tile => tile, tile => HouseSites(settlement, region, tile));
 				// The town centre's entrance, two tiles north of it, is where the state's roads end.
 				region.center = region.tiles.OrderBy(tile => Crowding(region, tile, 1)).ThenBy(tile => World.Block.IsBlocked(tile + 2 * World.Size, BlockReason.CantBuildNetwork))
-					.ThenBy(tile => HouseSites(settlement, region, tile, true) < houses).ThenBy(tile => HouseSites(settlement, region, tile) <= houses)
+					.ThenBy(tile => room[tile].inBlocks < houses).ThenBy(tile => room[tile].sites <= houses)
 					.ThenBy(tile => Crowding(region, tile, config.urbanArea.urbanAreaRadius, true)).ThenBy(tile => Crowding(region, tile, 2)).ThenBy(tile => Tile.DistanceSq(tile, region.center)).First();
 				Tile.GetCoordinates(region.center, out int x, out int y);
 				region.regionalBuilding = Building.Create(type.townCenterPrefab, x, y, Direction.South, settlement, null);
@@ -62,9 +63,9 @@ namespace BelnoTor
 		/// <summary>
 		/// The tiles within the urban area round the tile, in the region and free to build on, where
 		/// the town's planner takes a house with its residential block round it, with the town centre's
-		/// footprint on the tile counted as built on; in blocks, the houses that those blocks hold.
+		/// footprint on the tile counted as built on, and the houses that those sites' blocks hold.
 		/// </summary>
-		private static int HouseSites(SettlementBase settlement, Region region, int tile, bool inBlocks = false)
+		private static (int sites, int inBlocks) HouseSites(SettlementBase settlement, Region region, int tile)
 		{
 			int radius = settlement.config.urbanArea.urbanAreaRadius;
 			Building house = settlement.type.GetHousePrefabs(settlement.tier)[0];
@@ -76,7 +77,7 @@ namespace BelnoTor
 			List<int> sites = Enumerable.Range(x - radius, 2 * radius + 1).SelectMany(ox => Enumerable.Range(y - radius, 2 * radius + 1).Where(oy => Tile.IsValid(ox, oy)).Select(oy => Tile.GetIndex(ox, oy))).Where(site =>
 				Mathf.CeilToInt(Tile.Distance(tile, site)) <= radius && region.Contains(site) && !World.Block.IsBlocked(site, BlockReason.CantBuild)
 				&& settlement.urbanPlanner.ValidateTile(site) && settlement.urbanPlanner.CanPlaceBlockAroundBuilding(house, site, Direction.South)).OrderBy(site => Tile.DistanceSq(tile, site)).ToList();
-			int room = inBlocks ? BlockRoom(settlement, house, sites) : sites.Count;
+			(int sites, int inBlocks) room = (sites.Count, BlockRoom(settlement, house, sites));
 			for (int i = 0; i < taken.Count; i++)
 			{
 				World.Block.blocked[taken[i]] = blocked[i];
