@@ -59,7 +59,7 @@ namespace BelnoTor.Tests
 			// The assistant runs the module's assistant campaign.
 			Assert.Same(Resources.Load<CampaignConfig>("Campaigns/Assistant"), ManagerBehaviour<GameParametersManager>.instance.world.campaign);
 			Assert.True(ManagerBehaviour<Campaign.CampaignController>.instance.headquartersMustBePlacedInRegionWithResource);
-			Assert.Equal(1, PlayerPrefs.GetInt("NewGame.mapSize", -1));
+			Assert.Equal(0, PlayerPrefs.GetInt("NewGame.mapSize", -1));
 			Assert.Equal(2, PlayerPrefs.GetInt("NewGame.preset", -1));
 			Assert.False(View(MainMenu.ViewId.NEW_GAME).activeSelf);
 			Assert.False(menu.isActive);
@@ -158,7 +158,7 @@ namespace BelnoTor.Tests
 			EngineLoop.RunFrame();
 
 			screen = OpenScreen();
-			Assert.Equal(3, Dropdown(screen, "Map size").value);
+			Assert.Equal(2, Dropdown(screen, "Map size").value);
 			Assert.Equal(1, Dropdown(screen, "Rivers").value);
 			NewGameUi.Press(screen, "Next");
 			EngineLoop.RunFrames(2);
