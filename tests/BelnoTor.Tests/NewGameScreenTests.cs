@@ -82,7 +82,7 @@ namespace BelnoTor.Tests
 
 				while (selection.heightmap != "Broken")
 				{
-					selection.NextHeightmap();
+					EconomyTests.Click(selection, "Previous");
 				}
 
 				NewGameUi.Press(screen, "Play");
@@ -91,7 +91,7 @@ namespace BelnoTor.Tests
 				Assert.Equal(screen.GetComponent<DifficultyScreenViewModel>().localizations.ui.invalidHeightmap, menu.dialog.bodyText.text);
 				Assert.False(ManagerBehaviour<World>.instance);
 
-				selection.NextHeightmap();
+				EconomyTests.Click(selection, "Next");
 				Assert.Equal("Hills", selection.heightmap);
 				NewGameUi.Press(screen, "Play");
 				EngineLoop.RunFrame();
