@@ -53,13 +53,21 @@ namespace BelnoTor.Host
 			AddButton(auctions, "Open", auctions.Open);
 		}
 
-		/// <summary>The window of a rival's offer for one of the player's regions.</summary>
+		/// <summary>
+		/// The window of a rival's offer for one of the player's regions; beside it, the button that
+		/// opens it again, shown while an offer's window is closed.
+		/// </summary>
 		private static void BuildPurchaseOfferWindow(Transform canvas)
 		{
 			PermitPurchaseOfferWindowViewModel window = Instantiate<PermitPurchaseOfferWindowViewModel>("Economy/PurchaseOfferWindow", canvas);
 			AddButton(window, "Accept", window.AcceptOffer);
 			AddButton(window, "Reject", window.RejectOffer);
 			AddButton(window, "Close", window.Close);
+			ActiveBinding shown = canvas.gameObject.AddComponent<ActiveBinding>();
+			shown.source = window;
+			shown.path = nameof(PermitPurchaseOfferWindowViewModel.hasOfferAndIsClosed);
+			shown.target = AddButton(canvas, "OpenOffer", window.Open).gameObject;
+			shown.target.SetActive(false);
 		}
 
 		/// <summary>
@@ -74,6 +82,25 @@ namespace BelnoTor.Host
 			sell.gameObject.SetActive(false);
 			AddButton(sell, "No", () => sell.gameObject.SetActive(false));
 			AddButton(canvas, "Toggle", players.TogglePanel);
+		}
+	}
+
+	/// <summary>Shows its target only while the bound value is true, as the scene's data binding does, once the world is ready.</summary>
+	public class ActiveBinding : UI.DataBindings.DataBindingLeaf
+	{
+		public GameObject target;
+
+		protected override void LateUpdate()
+		{
+			if (ManagerBehaviour<World>.instance.isWorldReady)
+			{
+				base.LateUpdate();
+			}
+		}
+
+		protected override void OnValueChanged(object value)
+		{
+			target.SetActive(true.Equals(value));
 		}
 	}
 }

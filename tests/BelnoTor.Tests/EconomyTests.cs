@@ -299,6 +299,11 @@ namespace BelnoTor.Tests
 			rival = ManagerBehaviour<AiPlayerManager>.instance.aiPlayers[0];
 			double before = balance;
 
+			// Closed, the window opens again by the button beside it, shown after a frame.
+			Click(window, "Close");
+			EngineLoop.RunFrame();
+			Click(window.transform.parent, "OpenOffer");
+			Assert.True(window.isOpen);
 			Click(window, "Accept");
 
 			Assert.False(window.isOpen);
