@@ -16,9 +16,15 @@ namespace BelnoTor
 		public BuildingCategory gathererCategory;
 
 		/// <summary>
+		/// The building an AI zone's warehouse leaves room for within its range.
+		/// </summary>
+		public Building factory;
+
+		/// <summary>
 		/// Scores what does not depend on paths: the distance to a TILE target. Without a target
 		/// every site scores 1. A recipe user that is no gatherer takes no site outside its AI zone's
-		/// warehouse's range (the rival's transport links only gatherers from outside).
+		/// warehouse's range (the rival's transport links only gatherers from outside), so a warehouse
+		/// site with no room for the factory within its range scores 0.
 		/// </summary>
 		public virtual void EvaluatePlacement(Placement placement, IActor actor, Building prefab, PlacementContext context, List<int> affectedTiles, out PlacementEvaluation evaluation)
 		{
@@ -34,7 +40,35 @@ namespace BelnoTor
 				return;
 			}
 			float distance = Mathf.Sqrt(Tile.DistanceSq(placement.tile, context.connectionsTarget));
-			evaluation = new PlacementEvaluation(1f - Mathf.Clamp01(distance / this.maxDistance), distance > this.maxDistance);
+			bool room = context.zone == null || prefab.GetComponent<Warehouse>() == null || HasFactoryRoom(placement.tile, prefab.GetComponent<Warehouse>().radius, actor, context, affectedTiles);
+			evaluation = new PlacementEvaluation(room ? 1f - Mathf.Clamp01(distance / this.maxDistance) : 0f, distance > this.maxDistance);
+		}
+
+		private bool HasFactoryRoom(int tile, int radius, IActor actor, PlacementContext context, List<int> warehouseTiles)
+		{
+			var footprint = new List<int>();
+			Int2 at = Tile.GetCoordinates(tile);
+			for (int y = at.y - radius; y <= at.y + radius; y++)
+			{
+				for (int x = at.x - radius; x <= at.x + radius; x++)
+				{
+					int site = Tile.GetIndex(x, y);
+					if (!Tile.IsValid(x, y) || Tile.DistanceSq(tile, site) > radius * radius || !context.region.ContainsTile(site))
+					{
+						continue;
+					}
+					for (int rotation = 0; rotation < 4; rotation++)
+					{
+						footprint.Clear();
+						this.factory.topology.GetAffectedTiles(site, (Direction)rotation, footprint);
+						if (!footprint.Exists(warehouseTiles.Contains) && this.factory.validator.ValidatePlacement(this.factory, actor, context, site, (Direction)rotation, footprint))
+						{
+							return true;
+						}
+					}
+				}
+			}
+			return false;
 		}
 
 		/// <summary>

@@ -57,30 +57,32 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void EachRivalBuildsTheChainForWhatItsTownsMarketSellsEarnsFromItsSalesAndDeliversAContractItWon()
 		{
-			// In seed 1 each rival's town leaves room for its chain.
-			GameScene scene = StartedGame(2, 1);
-			GameDate start = ManagerBehaviour<TimeManager>.instance.today;
-			scene.RunDays(15);
-
-			ProductDefinition planks = Resources.Load<ProductDefinition>("Products/Planks");
-			ProductDefinition wood = Resources.Load<ProductDefinition>("Products/Wood");
-			ProductDefinition fish = Resources.Load<ProductDefinition>("Products/Fish");
-			GameDate today = ManagerBehaviour<TimeManager>.instance.today;
-			foreach (AiPlayer ai in manager.aiPlayers)
+			// In seed 1 each rival's town leaves room for its chain; in seed 6 a rival's only room for its factory lies away from its town.
+			foreach (int seed in new[] { 6, 1 })
 			{
-				// The market sells fish and planks: a rival whose region has fish gathers them, the other makes planks of its wood.
-				ProductDefinition goal = ai.GetBehaviourTreeState().productGoals[0].product;
-				Assert.Equal(ai.hq.region.IsResourceAvailable(fish) ? fish : planks, goal);
-				Assert.Equal(goal == fish ? new[] { "Fish harvester", "Warehouse" } : new[] { "Factory", "Harvester", "Warehouse" }, ai.buildings.Where(b => b != ai.hq).Select(b => b.buildingName).OrderBy(n => n));
-				foreach (ProductDefinition product in goal == fish ? new[] { fish } : new[] { wood, planks })
+				GameScene scene = StartedGame(2, seed);
+				GameDate start = ManagerBehaviour<TimeManager>.instance.today;
+				scene.RunDays(15);
+				ProductDefinition planks = Resources.Load<ProductDefinition>("Products/Planks");
+				ProductDefinition wood = Resources.Load<ProductDefinition>("Products/Wood");
+				ProductDefinition fish = Resources.Load<ProductDefinition>("Products/Fish");
+				GameDate today = ManagerBehaviour<TimeManager>.instance.today;
+				foreach (AiPlayer ai in manager.aiPlayers)
 				{
-					RecipeUser maker = ai.buildings.recipeUsers.Single(r => r.currentRecipe.result.entries[0].definition == product);
-					Assert.True(maker.GetProducedInRange(product, start, today) > 0, ai.actorName + " made no " + product.productName);
+					// The market sells fish and planks: a rival whose region has fish gathers them, the other makes planks of its wood.
+					ProductDefinition goal = ai.GetBehaviourTreeState().productGoals[0].product;
+					Assert.Equal(ai.hq.region.IsResourceAvailable(fish) ? fish : planks, goal);
+					Assert.Equal(goal == fish ? new[] { "Fish harvester", "Warehouse" } : new[] { "Factory", "Harvester", "Warehouse" }, ai.buildings.Where(b => b != ai.hq).Select(b => b.buildingName).OrderBy(n => n));
+					foreach (ProductDefinition product in goal == fish ? new[] { fish } : new[] { wood, planks })
+					{
+						RecipeUser maker = ai.buildings.recipeUsers.Single(r => r.currentRecipe.result.entries[0].definition == product);
+						Assert.True(maker.GetProducedInRange(product, start, today) > 0, ai.actorName + " made no " + product.productName);
+					}
+					Assert.True(ai.money.GetIncome(start, today, ManagerBehaviour<MoneyManager>.instance.productTradeCategory) > 0, ai.actorName + " sold nothing");
 				}
-				Assert.True(ai.money.GetIncome(start, today, ManagerBehaviour<MoneyManager>.instance.productTradeCategory) > 0, ai.actorName + " sold nothing");
 			}
 			// The rivals bid for a town's planks contract up to what it pays above the market; the winner delivers.
-			Assert.Contains(manager.aiPlayers, ai => ai.contracts.activeContracts.Any(c => c.product == planks && c.delivered > 0));
+			Assert.Contains(manager.aiPlayers, ai => ai.contracts.activeContracts.Any(c => c.product == Resources.Load<ProductDefinition>("Products/Planks") && c.delivered > 0));
 		}
 
 		[Fact]
