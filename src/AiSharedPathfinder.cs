@@ -51,6 +51,7 @@ namespace BelnoTor
 			var arguments = new PathfinderArguments
 			{
 				heuristics = Pathfinding.ManhattanHeuristic,
+				additionalCostFnc = GetJumpAfterJumpCost,
 				options = PathfinderOptions.NONE,
 				panic = panic
 			};
@@ -260,6 +261,15 @@ namespace BelnoTor
 		private bool IsFreeJumpEnd(int tile, int other)
 		{
 			return !(ConnectivityNetworks.Road.realityLayer.GetModule<TunnelBridgeModule>().TryGetBridgeOrTunnelExit(tile, out int exit) || _plannedJumps.TryGetValue(tile, out exit)) || exit == other;
+		}
+
+		/// <summary>
+		/// The path takes no jump out of a tile that its previous step reached by a jump, which the
+		/// tile would end as well.
+		/// </summary>
+		private int GetJumpAfterJumpCost(int from, int to, int approachedFrom, AStarOpenListNode node)
+		{
+			return approachedFrom >= 0 && !Tile.IsAdjacent(approachedFrom, from) && !Tile.IsAdjacent(from, to) ? int.MaxValue : 0;
 		}
 	}
 }

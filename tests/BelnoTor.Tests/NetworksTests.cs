@@ -313,8 +313,9 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void WorldGenerationJoinsTheRegionsWithRoadsThatBridgeTheWater()
 		{
-			// Seed 90: two of the state's tunnels would share an end at Millbrook's hall, which keeps one.
-			GameScene scene = ReadyGame(90);
+			// Seed 115: a state road's tunnel would end where its next jump starts; the tile keeps one
+			// link, so no road left Oakhurst.
+			GameScene scene = ReadyGame(115);
 
 			Assert.DoesNotContain(scene.log, line => line.Contains("find path") || line.Contains("place path"));
 			ConnectivityNetworkLayer roads = ConnectivityNetworks.Road.realityLayer;
