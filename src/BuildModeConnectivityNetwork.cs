@@ -512,7 +512,8 @@ namespace BelnoTor
                 // its approach direction with.
                 for (int i = 1; i < path.tiles.Count - 1; i++)
                 {
-                    if (!Tile.IsAdjacent(path.tiles[i], path.tiles[i + 1]))
+                    // A bridge or tunnel already built is crossed from its end whatever the approach.
+                    if (!Tile.IsAdjacent(path.tiles[i], path.tiles[i + 1]) && !(tunnelBridgeReality.TryGetBridgeOrTunnelExit(path.tiles[i], out int exit) && exit == path.tiles[i + 1]))
                     {
                         int original = path.tiles[i];
                         int target = path.tiles[i + 1];

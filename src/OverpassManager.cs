@@ -5,8 +5,8 @@ namespace BelnoTor
 {
 	/// <summary>
 	/// Rules and placement of overpasses: a bridge joins two tiles in one row or column that are
-	/// not neighbours. Its ramps need ground a network may be built on, and the terrain between
-	/// may not rise above the higher ramp.
+	/// not neighbours, no farther apart than the wormholes' cap. Its ramps need ground a network
+	/// may be built on, and the terrain between may not rise above the higher ramp.
 	/// </summary>
 	public class OverpassManager : ManagerBehaviour<OverpassManager>
 	{
@@ -28,7 +28,8 @@ namespace BelnoTor
 		public bool TerrainAndBuildingsAllowsOverpass(int from, int to, out WormholeType originalType)
 		{
 			originalType = GetExistingWormhole(from, to);
-			if (!Tile.IsValid(from) || !Tile.IsValid(to) || from == to || Tile.IsAdjacent(from, to) || Tile.GetDirectionNonAdjacent(from, to) >= 4)
+			if (!Tile.IsValid(from) || !Tile.IsValid(to) || from == to || Tile.IsAdjacent(from, to) || Tile.GetDirectionNonAdjacent(from, to) >= 4
+				|| Tile.AxisDistance(from, to) > ManagerBehaviour<WormholeManager>.instance.maxWormholeLength)
 			{
 				return false;
 			}

@@ -78,6 +78,26 @@ namespace BelnoTor
 			OnVehiclePathfinderGetAdditionalConnections(tile, lst);
 		}
 
+		/// <summary>
+		/// A jump costs as the road steps it spans, a new one at least as many steps as its price
+		/// buys road tiles.
+		/// </summary>
+		public override int OnBuildPathfinderGetCost(int from, int to, int currentCost)
+		{
+			if (currentCost == int.MaxValue || Tile.IsAdjacent(from, to))
+			{
+				return currentCost;
+			}
+
+			double steps = Tile.AxisDistance(from, to);
+			if (!(_exitByEntrance.TryGetValue(from, out int exit) && exit == to))
+			{
+				steps = System.Math.Max(steps, CalculateWormholeCost(from, to, WormholeManager.GetLinkType(from, to)) / layer.GetPlacingNewTileCost());
+			}
+
+			return (int)(currentCost * steps);
+		}
+
 		public override void Serialize(BinaryWriter writer)
 		{
 			Serializer.Serialize(writer, _exitByEntrance);

@@ -132,6 +132,13 @@ namespace BelnoTor.Tests
 			Assert.Contains("THE ENTRANCE MUST BE ON A ROAD", BuildingTests.Tooltip);
 			BuildingTests.ClickAt(row[3] + 2 * World.Size);
 			Assert.NotNull(ManagerBehaviour<BuildingManager>.instance.GetBuilding(row[3] + 2 * World.Size));
+
+			// A road dragged in line across the warehouse goes round it on the ground.
+			int across = row[3] + 2 * World.Size;
+			NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
+			Drag(across - 4, across + 5);
+			List<int> laid = FindVehiclePath(across - 4, across + 5).tiles;
+			Assert.All(laid.Skip(1), (tile, i) => Assert.True(Tile.IsAdjacent(laid[i], tile)));
 		}
 
 		[Fact]
