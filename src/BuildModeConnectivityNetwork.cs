@@ -276,12 +276,7 @@ namespace BelnoTor
                 }
             }
 
-            bool validCellsAndCrossings = network.realityLayer.ValidatePathPlacement(path.tiles, out str);
-            // This overwrites str from the placement check, so when both fail only the permit
-            // message is shown.
-            bool checkCustomRegionalRequirement = CheckConnectivityNetworkRegionalRequirements(network, path.tiles, out str);
-
-            return validCellsAndCrossings && checkCustomRegionalRequirement;
+            return network.realityLayer.ValidatePathPlacement(path.tiles, out str) && CheckConnectivityNetworkRegionalRequirements(network, path.tiles, out str);
         }
 
         public string GetGenericError(int start, int end)

@@ -51,6 +51,30 @@ namespace BelnoTor
 			}
 		}
 
+		/// <summary>
+		/// Refuses a bridge or tunnel of the path whose end already ends another one: a tile keeps
+		/// one link.
+		/// </summary>
+		public override bool ValidatePathPlacement(List<int> path, out string validationError)
+		{
+			validationError = null;
+			for (int i = 1; i < path.Count; i++)
+			{
+				if (!Tile.IsAdjacent(path[i - 1], path[i]) && (EndsOtherLink(path[i - 1], path[i]) || EndsOtherLink(path[i], path[i - 1])))
+				{
+					validationError = string.Format(LocalizedTextTable.instance.cannotConnectError, Tile.GetCoordinateString(path[i - 1]), Tile.GetCoordinateString(path[i]));
+					return false;
+				}
+			}
+
+			return true;
+		}
+
+		private bool EndsOtherLink(int tile, int other)
+		{
+			return _exitByEntrance.TryGetValue(tile, out int exit) && exit != other;
+		}
+
 		public override void OnVehiclePathfinderGetAdditionalConnections(int tile, List<int> lst)
 		{
 			if (_exitByEntrance.TryGetValue(tile, out int exit))

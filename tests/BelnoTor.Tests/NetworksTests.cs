@@ -206,6 +206,10 @@ namespace BelnoTor.Tests
 			Assert.Equal(before - 2 * 40 - 6 * 100, BuildingTests.Balance(Player.localPlayer));
 			Assert.Equal(new List<int> { center - 3, center + 3 }, FindVehiclePath(center - 3, center + 3).tiles);
 
+			// A second overpass from its ramp is refused, and the first is still crossed both ways.
+			Drag(center + 3, center + 9, () => Assert.Equal("INVALID PLACEMENT: CANNOT CONNECT HERE.", BuildingTests.Tooltip));
+			Assert.Equal(new List<int> { center + 3, center - 3 }, FindVehiclePath(center + 3, center - 3).tiles);
+
 			// A one-way bridge is crossed only in the direction it was dragged.
 			BridgesAndTunnelsEntry("One-way bridge").Invoke();
 			Drag(center - 3 + 2 * World.Size, center + 3 + 2 * World.Size);
