@@ -106,9 +106,13 @@ namespace BelnoTor
 			}
 		}
 
+		/// <summary>
+		/// Past the world's last row, the last row's height, as GetCorners reads it.
+		/// </summary>
 		public float GetHeightFloatTile(int tile)
 		{
-			return _heights[tile] * levelHeight;
+			Tile.GetCoordinates(tile, out int x, out int y);
+			return _heights[Tile.GetIndex(x, Mathf.Min(y, World.Size - 1))] * levelHeight;
 		}
 
 		public float GetAverageHeightFloatTile(int tile)

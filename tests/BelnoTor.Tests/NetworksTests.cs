@@ -220,7 +220,7 @@ namespace BelnoTor.Tests
 		[Fact]
 		public void TheTunnelModeLinksTheRoadThroughAHillAndPathsGoThroughIt()
 		{
-			GameWithHeadquarters();
+			GameWithHeadquarters(90);
 			WormholeType type = WormholeType.None;
 			int entrance = FindInRow(tile => ManagerBehaviour<WormholeManager>.instance.TryGetWormhole(tile, (int)Direction.East, out type, out int end)
 				&& type == WormholeType.TUNNEL && Free(tile - 1) && Free(end + 1));
@@ -235,6 +235,10 @@ namespace BelnoTor.Tests
 			Assert.Equal(exit, linked);
 			Assert.False(links.TryGetBridgeExit(entrance, out _));
 			Assert.Equal(new List<int> { entrance - 1, entrance, exit, exit + 1 }, FindVehiclePath(entrance - 1, exit + 1).tiles);
+
+			// Its highlight by the map's top row reads the heights past the edge as the last row's.
+			BuildingTests.PointAt(Enumerable.Range(World.SizeIndex - World.Size, World.Size).First(tile => ManagerBehaviour<WormholeManager>.instance.TryGetWormhole(tile, (int)Direction.East, out type, out _) && type == WormholeType.TUNNEL));
+			Assert.DoesNotContain(SceneLoading.gameScene.log, line => line.Contains("Exception"));
 		}
 
 		[Fact]
