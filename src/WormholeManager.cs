@@ -13,13 +13,14 @@ namespace BelnoTor
 		public int maxWormholeLength = 16;
 
 		/// <summary>
-		/// The first wormhole found from the tile, trying the four straight directions in order.
+		/// The first wormhole found from the tile, trying the four straight directions in order,
+		/// whose road the build mode can lay a tile beyond each end on the map.
 		/// </summary>
 		public bool TryGetWormholeAtLocation(int tile, out WormholeType type, out int exit)
 		{
 			for (int direction = 0; direction < 4; direction++)
 			{
-				if (TryGetWormhole(tile, direction, out type, out exit))
+				if (TryGetWormhole(tile, direction, out type, out exit) && IsOnMap(tile, -1, direction) && IsOnMap(exit, 1, direction))
 				{
 					return true;
 				}
@@ -27,6 +28,12 @@ namespace BelnoTor
 			type = WormholeType.None;
 			exit = -1;
 			return false;
+		}
+
+		private static bool IsOnMap(int tile, int steps, int direction)
+		{
+			Tile.GetCoordinates(tile, out int x, out int y);
+			return Tile.IsValid(x + Tile.dirX[direction] * steps, y + Tile.dirY[direction] * steps);
 		}
 
 		/// <summary>

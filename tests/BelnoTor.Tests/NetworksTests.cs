@@ -236,8 +236,11 @@ namespace BelnoTor.Tests
 			Assert.False(links.TryGetBridgeExit(entrance, out _));
 			Assert.Equal(new List<int> { entrance - 1, entrance, exit, exit + 1 }, FindVehiclePath(entrance - 1, exit + 1).tiles);
 
-			// Its highlight by the map's top row reads the heights past the edge as the last row's.
-			BuildingTests.PointAt(Enumerable.Range(World.SizeIndex - World.Size, World.Size).First(tile => ManagerBehaviour<WormholeManager>.instance.TryGetWormhole(tile, (int)Direction.East, out type, out _) && type == WormholeType.TUNNEL));
+			// Along the map's top row its highlight reads the heights past the edge as the last row's, and it offers no tunnel whose road would run off the map.
+			foreach (int tile in Enumerable.Range(World.SizeIndex - World.Size, World.Size))
+			{
+				BuildingTests.PointAt(tile);
+			}
 			Assert.DoesNotContain(SceneLoading.gameScene.log, line => line.Contains("Exception"));
 		}
 
