@@ -8,7 +8,9 @@ namespace BelnoTor
 	/// Founds a settlement in every region that the resources step gave a settlement type, named
 	/// after its region, using the first settlement config that supports the type, and builds its
 	/// town centre on the tile with most room for it, an entrance a road can reach, residential
-	/// blocks holding the houses its population needs, room for more houses than it needs, most
+	/// blocks holding the houses its population needs, then twice those its population limit needs
+	/// (the town's depot, market and roads take about half the blocks counted before its houses
+	/// are placed), room for more houses than its population needs, most
 	/// room for houses within its urban area and for the ring round it, nearest the region's
 	/// centre, which moves there: the state's roads, laid after, end at the town centre's entrance.
 	/// </summary>
@@ -35,10 +37,12 @@ namespace BelnoTor
 				int population = Mathf.Max(1, initialPopulation.RandomInRange(true));
 				SettlementBase settlement = ManagerBehaviour<SettlementManager>.instance.CreateSettlement(region.regionName, type, population, region, config);
 				int houses = Mathf.CeilToInt(population / (float)type.GetAverageHouseCapacity(settlement.tier));
+				// The population limit, rolled when the world is ready, is at most the next tier's threshold.
+				int limitHouses = settlement.tier.nextTier ? Mathf.CeilToInt(settlement.tier.nextTier.threshold.max / (float)type.GetAverageHouseCapacity(settlement.tier)) : houses;
 				Dictionary<int, (int sites, int inBlocks)> room = region.tiles.ToDictionary(tile => tile, tile => HouseSites(settlement, region, tile));
 				// The town centre's entrance, two tiles north of it, is where the state's roads end.
 				region.center = region.tiles.OrderBy(tile => Crowding(region, tile, 1)).ThenBy(tile => World.Block.IsBlocked(tile + 2 * World.Size, BlockReason.CantBuildNetwork))
-					.ThenBy(tile => room[tile].inBlocks < houses).ThenBy(tile => room[tile].sites <= houses)
+					.ThenBy(tile => room[tile].inBlocks < houses).ThenBy(tile => room[tile].inBlocks < 2 * limitHouses).ThenBy(tile => room[tile].sites <= houses)
 					.ThenBy(tile => Crowding(region, tile, config.urbanArea.urbanAreaRadius, true)).ThenBy(tile => Crowding(region, tile, 2)).ThenBy(tile => Tile.DistanceSq(tile, region.center)).First();
 				Tile.GetCoordinates(region.center, out int x, out int y);
 				region.regionalBuilding = Building.Create(type.townCenterPrefab, x, y, Direction.South, settlement, null);

@@ -86,6 +86,15 @@ namespace BelnoTor.Tests
 					game.RunDaysSupplying(town, 1, 30);
 					Assert.True(town.population >= population, town.settlementName);
 				}
+
+				// Seed 34: Hollowmead's blocks held its first houses but none more for its population limit.
+				if (seed == 34)
+				{
+					Settlement town = game.towns.Single(candidate => candidate.settlementName == "Hollowmead");
+					int houses = LivingHouses(town);
+					game.RunDaysSupplying(town, 4, 30);
+					Assert.True(LivingHouses(town) > houses, town.settlementName);
+				}
 			}
 		}
 
