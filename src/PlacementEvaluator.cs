@@ -40,7 +40,8 @@ namespace BelnoTor
 				return;
 			}
 			float distance = Mathf.Sqrt(Tile.DistanceSq(placement.tile, context.connectionsTarget));
-			bool room = context.zone == null || prefab.GetComponent<Warehouse>() == null || HasFactoryRoom(placement.tile, prefab.GetComponent<Warehouse>().radius, actor, context, affectedTiles);
+			Warehouse placed = prefab.GetComponent<Warehouse>();
+			bool room = context.zone == null || placed == null || HasFactoryRoom(placement.tile, placed.radius, actor, context, affectedTiles);
 			evaluation = new PlacementEvaluation(room ? 1f - Mathf.Clamp01(distance / this.maxDistance) : 0f, distance > this.maxDistance);
 		}
 
@@ -48,23 +49,19 @@ namespace BelnoTor
 		{
 			var footprint = new List<int>();
 			Int2 at = Tile.GetCoordinates(tile);
-			for (int y = at.y - radius; y <= at.y + radius; y++)
+			foreach (int site in TerrainHelper.GetTilesInRadius(at.x, at.y, radius))
 			{
-				for (int x = at.x - radius; x <= at.x + radius; x++)
+				if (!context.region.ContainsTile(site))
 				{
-					int site = Tile.GetIndex(x, y);
-					if (!Tile.IsValid(x, y) || Tile.DistanceSq(tile, site) > radius * radius || !context.region.ContainsTile(site))
+					continue;
+				}
+				for (int rotation = 0; rotation < 4; rotation++)
+				{
+					footprint.Clear();
+					this.factory.topology.GetAffectedTiles(site, (Direction)rotation, footprint);
+					if (!footprint.Exists(warehouseTiles.Contains) && this.factory.validator.ValidatePlacement(this.factory, actor, context, site, (Direction)rotation, footprint))
 					{
-						continue;
-					}
-					for (int rotation = 0; rotation < 4; rotation++)
-					{
-						footprint.Clear();
-						this.factory.topology.GetAffectedTiles(site, (Direction)rotation, footprint);
-						if (!footprint.Exists(warehouseTiles.Contains) && this.factory.validator.ValidatePlacement(this.factory, actor, context, site, (Direction)rotation, footprint))
-						{
-							return true;
-						}
+						return true;
 					}
 				}
 			}
