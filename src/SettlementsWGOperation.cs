@@ -98,9 +98,10 @@ namespace BelnoTor
 		{
 			var taken = new HashSet<int>();
 			int room = 0;
+			ResidentialBlockPlanner planner = settlement.GetComponent<ResidentialBlockPlanner>();
 			foreach (int site in sites.Where(site => !taken.Contains(site)))
 			{
-				List<int> street = settlement.GetComponent<ResidentialBlockPlanner>().TryGetBlockPath(house, site, Direction.South);
+				List<int> street = planner.TryGetBlockPath(house, site, Direction.South);
 				List<Int2> ring = street.Select(Tile.GetCoordinates).ToList();
 				int minX = ring.Min(c => c.x), maxX = ring.Max(c => c.x), minY = ring.Min(c => c.y), maxY = ring.Max(c => c.y);
 				List<int> block = Enumerable.Range(minX + 1, maxX - minX - 1).SelectMany(bx => Enumerable.Range(minY + 1, maxY - minY - 1).Select(by => Tile.GetIndex(bx, by))).ToList();
@@ -109,6 +110,8 @@ namespace BelnoTor
 					room += block.Count(blockTile => !World.Block.IsBlocked(blockTile, BlockReason.CantBuild));
 					taken.UnionWith(block.Concat(street));
 				}
+
+				ListPool<int>.Return(street);
 			}
 
 			return room;
