@@ -29,6 +29,7 @@ namespace BelnoTor
 		public string worldName;
 		public string creationSavegameBuild;
 		public bool isLoadedFromSavegame;
+		public GeneralLocalizations localizations;
 
 		public System.Random deterministicRandom;
 
@@ -211,6 +212,11 @@ namespace BelnoTor
 			if (generationResult != null && !generationResult.successful)
 			{
 				Debug.LogError("The world is not ready: " + generationResult.message);
+				// The loading screen shows the reason for a frame, then the player is back in the main
+				// menu, whose dialog tells it.
+				string reason = generationResult.message;
+				yield return new WorldLoadState(reason, 1f);
+				CachedManagerBehaviour<MainMenu>.instance.ReturnToMainMenuImmediately(menu => menu.dialog.Open(localizations.ui.couldNotStartGame, reason, localizations.ui.ok));
 				yield break;
 			}
 

@@ -107,6 +107,24 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void AWorldThatCannotBeGeneratedBringsThePlayerBackToTheMainMenuWithTheReason()
+		{
+			Directory.CreateDirectory(NoMods);
+			GameSceneFixture.StartEngine(NoMods);
+			GameScene scene = NewGameUi.StartNewGame(9, 48, 0, "Normal", out string error);
+
+			Assert.False(scene.RunUntilWorldReady());
+			string reason = ManagerBehaviour<World>.instance.generationResult.message;
+			EngineLoop.RunFrame();
+			Assert.Equal("MainMenu", SceneLoading.activeScene);
+			Assert.True(menu.isActive);
+			Assert.True(View(MainMenu.ViewId.GAME_MODES).activeSelf);
+			Assert.True(menu.dialog.gameObject.activeSelf);
+			Assert.Equal(Resources.Load<GeneralLocalizations>("Localization/General").ui.couldNotStartGame, menu.dialog.titleText.text);
+			Assert.Equal(reason, menu.dialog.bodyText.text);
+		}
+
+		[Fact]
 		public void APresetFillsTheDifficultyOptionsAndTheMenuMovesBetweenItsScreensAndComesBackAfterAGame()
 		{
 			GameObject screen = OpenScreen();
