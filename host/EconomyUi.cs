@@ -63,6 +63,9 @@ namespace BelnoTor.Host
 			AddButton(window, "Accept", window.AcceptOffer);
 			AddButton(window, "Reject", window.RejectOffer);
 			AddButton(window, "Close", window.Close);
+			// The window stands open while the world gets ready, so that it registers for offers; then
+			// it shows only an offer the game holds.
+			ManagerBehaviour<EventDispatcher>.instance.AddReceiver<WorldReadyEvent>(window, e => window.SetVisiblity(window.hasOffer));
 			ActiveBinding shown = canvas.gameObject.AddComponent<ActiveBinding>();
 			shown.source = window;
 			shown.path = nameof(PermitPurchaseOfferWindowViewModel.hasOfferAndIsClosed);

@@ -46,7 +46,7 @@ namespace BelnoTor.Tests
 
 		private static T Panel<T>() where T : Object
 		{
-			return Object.FindObjectOfType<T>();
+			return Object.FindObjectOfType<T>(true);
 		}
 
 		/// <summary>Runs days until the next month has started.</summary>
@@ -282,7 +282,7 @@ namespace BelnoTor.Tests
 
 			AiPlayer rival = ManagerBehaviour<AiPlayerManager>.instance.aiPlayers[0];
 			PermitPurchaseOfferWindowViewModel window = Panel<PermitPurchaseOfferWindowViewModel>();
-			window.Close();
+			Assert.False(window.isOpen);
 			Player.localPlayer.Get<LocalPlayerPurchaseOfferAgent>().DebugForceRandomOffer();
 			Assert.True(window.isOpen);
 			int offered = window.offeredAmount;
