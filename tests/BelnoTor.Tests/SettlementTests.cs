@@ -359,22 +359,19 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
-		public void InTheAssistantsCampaignTheHeadquartersGoOnlyIntoARegionWithTheResourcesTheCampaignNeeds()
+		public void InTheAssistantsCampaignTheHeadquartersGoIntoARegionWithAResourceEvenOnAWorldWithoutFish()
 		{
 			GameScene scene = GameSceneFixture.BuildScene();
-			WorldParameters world = scene.CreateWorldParameters(7, 64, 0);
+			WorldParameters world = scene.CreateWorldParameters(21, 64, 0);
 			Assert.True(CampaignUi.StageCampaign(world, "Assistant"));
 			scene.StartNewGame(world, GameScene.LoadDifficulty("Normal"));
 			Assert.True(scene.RunUntilWorldReady(), ManagerBehaviour<World>.instance.generationResult?.message);
-			ProductDefinition needed = Assert.Single(world.campaign.headquartersResources);
+			Assert.DoesNotContain(RegionManager.instance.regions, region => region.IsResourceAvailable(Resources.Load<ProductDefinition>("Products/Fish")));
 
 			// With the assistant the bar's headquarters area stays hidden: the player picks them from the open menu.
 			Assert.Null(Object.FindObjectOfType<HQConstructionBarUIViewModel>());
 			BuildingTests.Entry("Headquarters").Invoke();
-			BuildingTests.ClickAt(BuildingTests.FreeTile(2, region => !region.IsResourceAvailable(needed)));
-			Assert.Null(Player.localPlayer.hq);
-			Assert.Contains("YOUR HEADQUARTERS NEED A REGION WITH THE RESOURCES OF YOUR CAMPAIGN", BuildingTests.Tooltip);
-			int tile = BuildingTests.FreeTile(2, region => region.IsResourceAvailable(needed));
+			int tile = BuildingTests.FreeTile(2, region => region.IsAnyResourceAvailable());
 			BuildingTests.ClickAt(tile);
 			Assert.Equal(tile, Player.localPlayer.hq.tile);
 		}
