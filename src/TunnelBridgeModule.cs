@@ -122,6 +122,24 @@ namespace BelnoTor
 			return (int)(currentCost * steps);
 		}
 
+		/// <summary>
+		/// As the road mode would take the path: a built bridge's end only with the bridge, and a new
+		/// jump entered from the side only where the tile ahead, to which FixOverpassConnectivity
+		/// moves its ramp, can take it.
+		/// </summary>
+		public override int OnBuildPathfinderGetAdditionalCost(int from, int to, int approachedFrom, AStarOpenListNode node, int cost)
+		{
+			if (TryGetBridgeExit(from, out int exit) && exit != to && exit != approachedFrom)
+			{
+				return int.MaxValue;
+			}
+
+			byte direction = Tile.GetDirectionNonAdjacent(to, from);
+			bool newJump = !Tile.IsAdjacent(from, to) && !(_exitByEntrance.TryGetValue(from, out exit) && exit == to);
+			return newJump && approachedFrom >= 0 && Tile.GetDirection(from, approachedFrom) != direction
+				&& !ManagerBehaviour<OverpassManager>.instance.TerrainAndBuildingsAllowsOverpass(Tile.Move(from, Tile.InvertDirection(direction)), to) ? int.MaxValue : cost;
+		}
+
 		public override void Serialize(BinaryWriter writer)
 		{
 			Serializer.Serialize(writer, _exitByEntrance);

@@ -139,6 +139,18 @@ namespace BelnoTor.Tests
 			Drag(across - 4, across + 5);
 			List<int> laid = FindVehiclePath(across - 4, across + 5).tiles;
 			Assert.All(laid.Skip(1), (tile, i) => Assert.True(Tile.IsAdjacent(laid[i], tile)));
+
+			// Seed 90: the way to Thornbury's market would take a new bridge entered from the side whose ramp can't be moved ahead,
+			// and a road by an overpass would step across its ramp; both go another way.
+			GameWithHeadquarters(90);
+			BridgesAndTunnelsEntry("Bridge").Invoke();
+			Drag(Tile.GetIndex(8, 23), Tile.GetIndex(8, 27));
+			NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
+			foreach (int[] ends in new[] { new[] { Tile.GetIndex(29, 28), Tile.GetIndex(50, 17) }, new[] { Tile.GetIndex(7, 23), Tile.GetIndex(13, 23) } })
+			{
+				Drag(ends[0], ends[1]);
+				Assert.True(FindVehiclePath(ends[0], ends[1]).wasFound && FindVehiclePath(ends[1], ends[0]).wasFound);
+			}
 		}
 
 		[Fact]
