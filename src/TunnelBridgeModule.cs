@@ -135,7 +135,7 @@ namespace BelnoTor
 			}
 
 			byte direction = Tile.GetDirectionNonAdjacent(to, from);
-			bool newJump = !Tile.IsAdjacent(from, to) && !(_exitByEntrance.TryGetValue(from, out exit) && exit == to);
+			bool newJump = !Tile.IsAdjacent(from, to) && !(TryGetBridgeOrTunnelExit(from, out exit) && exit == to);
 			return newJump && approachedFrom >= 0 && Tile.GetDirection(from, approachedFrom) != direction
 				&& !ManagerBehaviour<OverpassManager>.instance.TerrainAndBuildingsAllowsOverpass(Tile.Move(from, Tile.InvertDirection(direction)), to) ? int.MaxValue : cost;
 		}
