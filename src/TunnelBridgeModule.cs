@@ -134,9 +134,13 @@ namespace BelnoTor
 				return int.MaxValue;
 			}
 
+			if (Tile.IsAdjacent(from, to) || approachedFrom < 0 || TryGetBridgeOrTunnelExit(from, out exit) && exit == to)
+			{
+				return cost;
+			}
+
 			byte direction = Tile.GetDirectionNonAdjacent(to, from);
-			bool newJump = !Tile.IsAdjacent(from, to) && !(TryGetBridgeOrTunnelExit(from, out exit) && exit == to);
-			return newJump && approachedFrom >= 0 && Tile.GetDirection(from, approachedFrom) != direction
+			return Tile.GetDirection(from, approachedFrom) != direction
 				&& !ManagerBehaviour<OverpassManager>.instance.TerrainAndBuildingsAllowsOverpass(Tile.Move(from, Tile.InvertDirection(direction)), to) ? int.MaxValue : cost;
 		}
 
