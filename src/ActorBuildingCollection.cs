@@ -236,9 +236,9 @@ namespace BelnoTor {
         protected virtual void UpdateBuildingComponents<T>(Building building, ICollection<T> collection, bool isRemoving = false) where T : MonoBehaviour {
 			var component = building.GetComponent<T>();
 			
-            // The cast to object skips Unity's overloaded null check, so only a true missing
-            // reference returns here.
-            if ((object)component == null) {
+            // Unity's overloaded null check also catches the fake-null objects returned for
+            // missing components.
+            if (component == null) {
 				return;
 			}
 			
