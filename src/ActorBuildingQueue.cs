@@ -182,6 +182,7 @@ namespace BelnoTor {
 			// hub is allowed, and the building is then created without a parent object.
 			if ((object)building != null && !building) {
 				OnRequestFailed(request);
+				_currentRequestNullable = null;
 				return;
 			}
 
