@@ -188,13 +188,15 @@ namespace BelnoTor
 			// picked up in the second.
 			for (int iter = 0; iter < 2; ++iter)
 			{
+				int tilesLeft = region.tiles.count;
 				foreach (int tile in region.tiles)
 				{
 					tiles.Add(tile);
+					bool lastTile = --tilesLeft == 0;
 
 					// Tiles are handled in batches of scannedTilesPerFrame, with one yield per
-					// batch. Tiles left over in the last partial batch are not scanned.
-					if (tiles.Count >= scannedTilesPerFrame)
+					// batch; the pass's last tile ends the last, partial batch.
+					if (tiles.Count >= scannedTilesPerFrame || lastTile)
 					{
 						DemolishManager.instance.GetDemolishables(actor, tiles, demolishables);
 						tiles.Clear();
@@ -210,9 +212,10 @@ namespace BelnoTor
 						while (SpeedControls.instance.isPaused)
 							yield return null;
 
-						// Demolishing happens only when at least maxDemolishablesPerFrame items
-						// have built up, and the leftovers carry over to the next batch.
-						if (demolishables.Count >= maxDemolishablesPerFrame)
+						// Demolishing happens when at least maxDemolishablesPerFrame items have
+						// built up, and the leftovers carry over to the next batch or, at the
+						// pass's last tile, are demolished.
+						if (demolishables.Count >= maxDemolishablesPerFrame || lastTile)
 						{
 							Demolish.All(demolishables, actor);
 							demolishables.Clear();
