@@ -176,6 +176,7 @@ namespace Blueprints.BlueprintWorkshopUploader
 
             if (blueprint.isInTheWorkshop)
             {
+                currentlyHandlingBlueprint = blueprint;
                 UGCUpdateHandle_t updateHandle = Steamworks.SteamUGC.StartItemUpdate(Steamworks.SteamUtils.GetAppID(), new Steamworks.PublishedFileId_t(blueprint.workshopId));
 
                 string title = blueprint.name;
