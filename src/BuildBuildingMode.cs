@@ -88,12 +88,16 @@ namespace BelnoTor
 		public void PrepareAndStart(Building prefab, Player player = null, Action<Building> builtCallback = null, GameObject context = null)
 		{
 			Prepare(prefab, player, builtCallback, context);
+			if (currentPrefab == null)
+				return;
 			StartMode();
 		}
 		
 		public void PrepareFromStringAndStart(string building, Player player = null)
 		{
 			PrepareFromString(building);
+			if (currentPrefab == null)
+				return;
 			StartMode();
 		}
 		/// <summary>
@@ -187,7 +191,7 @@ namespace BelnoTor
 			if (currentHolo != null)
 				Utils.Destroy(currentHolo);
 
-			if (currentPrefab != null)
+			if (currentPrefab != null && currentPrefab.connectionManager != null)
 			{
 				// clear tile highlightgin for building connections
 				foreach (Connection connection in currentPrefab.connectionManager.connections)
@@ -328,11 +332,12 @@ namespace BelnoTor
 				}
 				else if (keepBuilding)
 				{
+					// The hub's prefab is read before StopMode and PrepareAndStart, since StopMode
+					// clears the context and Prepare replaces it with the one passed in, which is
+					// null here.
+					var hub = this.context.hub ? this.context.hub.GetComponent<Building>().prefab : null;
 					StopMode();
 
-					// The hub's prefab is read before PrepareAndStart, since Prepare replaces the
-					// context with the one passed in, which is null here.
-					var hub = this.context.hub ? this.context.hub.GetComponent<Building>().prefab : null;
 					if (hub)
 					{
 						PrepareAndStart(hub);
@@ -470,7 +475,7 @@ namespace BelnoTor
 		{
 			Dictionary<ConnectivityNetwork, ICollection<Tuple<List<int>, byte[], int[]>>> previewData = DictionaryPool<ConnectivityNetwork, ICollection<Tuple<List<int>, byte[], int[]>>>.Get();
 			var connectionManager = currentPrefab.connectionManager;
-			for (var i = 0; i < connectionManager.connections.Length; i++)
+			for (var i = 0; connectionManager != null && i < connectionManager.connections.Length; i++)
 			{
 				var connection = connectionManager.connections[i];
 				if (connection.invisible)

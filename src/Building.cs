@@ -445,6 +445,10 @@ namespace BelnoTor
 		private void PlaceConnections()
 		{
 			BuildingConnectionManager buildingConnectionManager = this.connectionManager;
+			if (buildingConnectionManager == null)
+			{
+				return;
+			}
 			for (int i = 0; i < buildingConnectionManager.connections.Length; i++)
 			{
 				Connection connection = buildingConnectionManager.connections[i];
@@ -933,6 +937,10 @@ namespace BelnoTor
 
 		private void DemolishConnections(List<int> affectedTiles)
 		{
+			if (this.prefab.connectionManager == null)
+			{
+				return;
+			}
 			List<Direction> list = ListPool<Direction>.Get();
 			int tileX;
 			int tileY;

@@ -90,6 +90,10 @@ namespace BelnoTor
                 
                 Int2 buildingTileCoordinates = Tile.GetCoordinates(index: building.tile);
 
+                if(building.connectionManager == null) {
+                    continue;
+                }
+
                 foreach(Connection connection in building.connectionManager.connections) {   
                     connection.GetConnectionTiles(originX: buildingTileCoordinates.x, originY: buildingTileCoordinates.y, extraRotation: building.rotation, result: connectionTiles);
                 }
