@@ -127,7 +127,7 @@ namespace BelnoTor
                     settingsSource = currentlyHoveredBuilding;
                     // Duplicates are placed into the same module owner; for a plain building the
                     // parent argument is null.
-                    BuildBuildingMode.instance.PrepareAndStart(currentlyHoveredBuilding.prefab, null, OnBuildingBuilt, (object)module != null ? module.moduleOwner.gameObject : null);
+                    BuildBuildingMode.instance.PrepareAndStart(currentlyHoveredBuilding.prefab, null, OnBuildingBuilt, module ? module.moduleOwner.gameObject : null);
                     // The new building starts with the source's facing.
                     BuildBuildingMode.instance.rotation = (Direction)Tile.GetDirection(settingsSource.transform.rotation);
                     if (duplicateAudioClip)
@@ -192,9 +192,9 @@ namespace BelnoTor
             var renderers = go.GetComponentsInChildren<MeshRenderer>();
             foreach (var r in renderers)
             {
-                // Renderers are tinted only if every bit of their layer number is also set in the
-                // mask; the tile highlight object is never tinted.
-                if ((materialReplaceMask & r.gameObject.layer) == r.gameObject.layer && !r.gameObject.name.Equals("Tilehighlight"))
+                // Renderers are tinted only if their layer is included in the mask; the tile
+                // highlight object is never tinted.
+                if ((materialReplaceMask.value & (1 << r.gameObject.layer)) != 0 && !r.gameObject.name.Equals("Tilehighlight"))
                 {
                     // Only the first material seen is cached, so the untinted original is kept
                     // even if this runs again without undo.
