@@ -118,18 +118,20 @@ namespace BelnoTor
 
 		protected override void UpdatePreview(bool valid)
 		{
-			// The colour override is only set here when the tutorial forbids this path; otherwise
-			// the preview keeps its current colour.
+			// A path the tutorial forbids is shown as invalid; the colour override is set or reset
+			// on every preview update.
 			if (ManagerBehaviour<TutorialManager>.instance && !ManagerBehaviour<TutorialManager>.instance.CanPlacePath(path))
 			{
-				if (valid)
-				{
-					network.previewLayer.viz.ResetColorOverride();
-				}
-				else
-				{
-					network.previewLayer.viz.SetColorOverride(errorColor);
-				}
+				valid = false;
+			}
+
+			if (valid)
+			{
+				network.previewLayer.viz.ResetColorOverride();
+			}
+			else
+			{
+				network.previewLayer.viz.SetColorOverride(errorColor);
 			}
 
 			ClearPreviews();
