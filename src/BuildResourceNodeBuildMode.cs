@@ -199,8 +199,8 @@ namespace BelnoTor
                     validTriangles.Add(item : verts + 3); //east
 
                     //add second trig
-                    validTriangles.Add(item : verts + 3); //east
                     validTriangles.Add(item : verts + 1); //west
+                    validTriangles.Add(item : verts + 2); //south
                     validTriangles.Add(item : verts); //north
 
                     realTiles.Add(item : tile);
