@@ -491,9 +491,10 @@ namespace BelnoTor
 								int neighbourX;
 								int neighbourY;
 								Tile.GetCoordinates(tileIndex, out neighbourX, out neighbourY);
-								// The neighbour coordinates are computed but not used further
-								// below.
+								// The neighbour in the connection direction is the tile whose
+								// tier is checked below.
 								Tile.Move(ref neighbourX, ref neighbourY, (int)connectionDirection);
+								tileIndex = Tile.GetIndex(neighbourX, neighbourY);
 								if (network.realityLayer.At(tileIndex, false))
 								{
 									int existingTier = (int)component.GetTier(tileIndex);
