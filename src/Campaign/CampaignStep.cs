@@ -86,8 +86,9 @@ namespace Campaign
                 case CampaignStepBehaviour.SpawnGlobalShortage:
                 {
                     // Lifts the dynamic restriction although a static event is triggered.
-                    // staticEventsRestricted stays as set by earlier steps.
+                    // staticEventsRestricted is lifted too so the static event can spawn.
                     ManagerBehaviour<CampaignController>.instance.dynamicEventsRestricted = false;
+                    ManagerBehaviour<CampaignController>.instance.staticEventsRestricted = false;
                     if (!ManagerBehaviour<WorldEventManager>.instance.TriggerStaticEvent("Global Shortage", Player.localPlayer.worldEvents))
                         throw new System.Exception("Could not trigger 'Global Shortage' static event.");
 
