@@ -37,7 +37,7 @@ namespace BelnoTor
         /// Selling to a random AI needs at least one AI player to exist, and also needs the local
         /// player to keep enough of its own bundles.
         /// </summary>
-        public bool canSell => bundle.owner == Player.localPlayer && bundle.company != Player.localPlayer && _companySharesAgent.canSellBundles && ManagerBehaviour<ActorManager>.instance.actors.OfType<AiPlayer>().Any();
+        public bool canSell => bundle.owner == Player.localPlayer && bundle.company != Player.localPlayer && Player.localPlayer.Get<CompanySharesAgent>().canSellBundles && ManagerBehaviour<ActorManager>.instance.actors.OfType<AiPlayer>().Any();
 
         public SharesBundleViewModel(CompanyShareBundle bundle)
         {
