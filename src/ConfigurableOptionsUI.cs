@@ -226,7 +226,7 @@ namespace BelnoTor
             foreach (var indexable in optionList.Where(IsVisible).OfType<INewGameOptionIndexable>())
             {
                 var (key, valueDict) = _presetValues[_currentPreset];
-                if (valueDict.TryGetValue(indexable, out var valueIndex) && _idToUi.TryGetValue(indexable.id, out var uiPair))
+                if (valueDict.TryGetValue(indexable, out var valueIndex) && valueIndex >= 0 && _idToUi.TryGetValue(indexable.id, out var uiPair))
                 {
                     if (uiPair.Value is EnumOptionUI ui && ui &&
                         ui.selectionControl.value != valueIndex)
