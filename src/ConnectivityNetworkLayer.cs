@@ -118,8 +118,8 @@ namespace BelnoTor {
 
 		/// <summary>
 		/// This is indexed by a 4-bit direct connectivity mask. It is true for masks with three or
-		/// four links, for example 0b0111 or 0b1111. Any mask above 15, which only a diagonal layer
-		/// can produce, falls outside the 16 entries.
+		/// four links, for example 0b0111 or 0b1111. A diagonal layer's mask also holds diagonal
+		/// links above bit 3; only its four direct bits index this table.
 		/// </summary>
 		private static bool[] _intersections = new bool[] {
 			false, false, false, false, false, false, false, true,
@@ -366,7 +366,7 @@ namespace BelnoTor {
 		public bool IsIntersection(int x, int y) {
 			byte connectivity = GetConnectivity(x, y);
 
-			return _intersections[connectivity];
+			return _intersections[connectivity & 0x0F];
 		}
 
 		public double GetPathCost(List<int> path) {
