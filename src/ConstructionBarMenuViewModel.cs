@@ -95,6 +95,7 @@ namespace BelnoTor
 				group.entryAdded -= OnEntryAdded;
 			}
 			_allGroups.Clear();
+			_groupIndex = 0;
 			UpdateVisibleGroups();
 		}
 
@@ -147,8 +148,8 @@ namespace BelnoTor
 				constructionBarMenuEntryGroupViewModel.group = _allGroups[allGroupIndex];
 				constructionBarMenuEntryGroupViewModel.index = allGroupIndex;
 			}
-			// Trims by the total group count, not the visible count.
-			for (int j = groups.Count - 1; j >= _allGroups.Count; j--)
+			// Trims by the visible group count.
+			for (int j = groups.Count - 1; j >= Mathf.Min(maxGroupCount, _allGroups.Count - _groupIndex); j--)
 			{
 				groups.RemoveAt(j);
 			}
