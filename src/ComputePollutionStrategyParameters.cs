@@ -21,6 +21,7 @@ namespace BelnoTor
 		public float trafficPollutionCutoff;
 		public float urbanAreaTrafficPollutionModifier;
 		public float startingPollution;
+		public float globalPollutionRate;
 		public float cleanupRate = 10f;
 		public float globalCleanRemovalRate = 5E-2f;
 	}

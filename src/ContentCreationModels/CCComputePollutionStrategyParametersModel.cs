@@ -37,6 +37,7 @@ namespace BelnoTor.ContentCreationModels
 		public override void LoadData()
 		{
 			obj.distanceAttenuation = distanceAttenuation;
+			obj.globalPollutionRate = globalPollutionRate;
 			obj.cleaningHeightFactor = cleaningHeightFactor;
 			obj.cleanupRate = cleanupRate;
 			obj.globalCleanRemovalRate = globalCleanRemovalRate;
