@@ -40,9 +40,9 @@ namespace BelnoTor.ContentCreationModels
 			obj.costModifier = costModifier;
 			obj.speedModifier = speedModifier;
 
-			// A config without visualizationReplacements in its JSON leaves the list null, and
-			// Select then throws.
-			obj.visualizationReplacements = visualizationReplacements.Select(e => e.Get()).ToList();
+			// A config without visualizationReplacements in its JSON leaves the list null, which
+			// is treated as an empty list.
+			obj.visualizationReplacements = (visualizationReplacements ?? new List<ReplacementModel>()).Select(e => e.Get()).ToList();
 		}
 
 		[System.Serializable]
