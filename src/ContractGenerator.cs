@@ -13,6 +13,8 @@ namespace BelnoTor
 		public float penaltyPercentage = 0.5f;
 		public RangedFloat contractDifficulty = new RangedFloat(1, 1);
 		public float productCacheUpdateTime = 10;
+		public string[] ignoreCategoryFilter;
+		public string[] ignoreProductFilter;
 		public string nameTemplate;
 	}
 }

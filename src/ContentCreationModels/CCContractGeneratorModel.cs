@@ -42,6 +42,8 @@ namespace BelnoTor.ContentCreationModels
 			obj.penaltyPercentage = penaltyPercentage;
 			obj.contractDifficulty = contractDifficulty;
 			obj.productCacheUpdateTime = productCacheUpdateTime;
+			obj.ignoreCategoryFilter = ignoreCategoryFilter;
+			obj.ignoreProductFilter = ignoreProductFilter;
 			obj.nameTemplate = nameTemplate;
 		}
 	}
