@@ -32,6 +32,7 @@ namespace BelnoTor
 
 		public SettlementDecorationConfig[] decorations = new SettlementDecorationConfig[0];
 		public float plantTreeChance;
+		public int priority;
 		public AudioEvent fallbackAmbianceSound;
 		public List<TierShops> shopsPerTier = new List<TierShops>();
 

@@ -16,6 +16,7 @@ namespace BelnoTor.ContentCreationModels {
 
         public override void LoadData() {
             obj.plantTreeChance = plantTreeChance;
+            obj.priority = priority;
             obj.settlementTypeName = displayName;
             obj.townCenterPrefab = ContentCreationUtil.ResolveGameDataAsset<Building>(tradingCenterPrefab);
             // With no decorations in the JSON, the object keeps its default decorations.
