@@ -127,17 +127,17 @@ namespace BelnoTor.ContentCreationModels {
             public WorldEventNetworkFilter networkFilter;
 
             /// <summary>
-            /// All four filters are read without null checks, so each must be present in the JSON
-            /// even when the effect type does not use it.
+            /// A filter that is missing from the JSON is left empty, as the engine leaves it, so an
+            /// effect need only give the filters its type uses.
             /// </summary>
             public BelnoTor.WorldEventEffectData Get() => new BelnoTor.WorldEventEffectData {
                 type = type,
                 modifier = modifier,
                 whereFilter = whereFilter,
-                productFilter = productFilter.Get(),
-                buildingFilter = buildingFilter.Get(),
-                networkFilter = networkFilter.Get(),
-                recipeFilter = recipeFilter.Get(),
+                productFilter = productFilter?.Get() ?? new BelnoTor.WorldEventProductFilter(),
+                buildingFilter = buildingFilter?.Get() ?? new BelnoTor.WorldEventBuildingFilter(),
+                networkFilter = networkFilter?.Get() ?? new BelnoTor.WorldEventNetworkFilter(),
+                recipeFilter = recipeFilter?.Get() ?? new BelnoTor.WorldEventRecipeFilter(),
             };
         }
     }
