@@ -77,7 +77,7 @@ namespace BelnoTor
             currentlySelectedObjects.Clear();
 
             // Cancels only a popup this mode opened, so another owner's popup stays open.
-            if (popup.visible && popup.context == this)
+            if (popup && popup.visible && popup.context == this)
             {
                 popup.Cancel();
             }
