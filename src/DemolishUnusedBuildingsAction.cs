@@ -33,7 +33,9 @@ namespace BelnoTor {
 						if (zone == null) {
 							foreach(var region in player.ownedRegions) {
 								if (region != recipeUser.building.region) {
-									player.zones.TryGetZones(region, out zones);
+									if (!player.zones.TryGetZones(region, out zones)) {
+										continue;
+									}
 									zones.FindBuildingZone(recipeUser.building, out zone);
 
 									if (zone != null) {
