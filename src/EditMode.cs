@@ -105,7 +105,7 @@ namespace BelnoTor
             var gridOverlay = ManagerBehaviour<MapOverlayManager>.instance.GetOverlay<WorldGrid>(uid: "grid");
             // Restores the old overlay only if the grid is still showing, so an overlay picked
             // during the mode is kept.
-            if (ManagerBehaviour<MapOverlayManager>.instance.currentOverlay?.id == gridOverlay.id)
+            if (gridOverlay && ManagerBehaviour<MapOverlayManager>.instance.currentOverlay?.id == gridOverlay.id)
             {
                 gridOverlay.SetLocked(isLocked: false);
                 if (string.IsNullOrEmpty(value: _lastOverlayMode))
