@@ -149,7 +149,7 @@ namespace BelnoTor
             {
                 if (!force)
                 {
-                    MoneyManager.instance.EasyMoneySend(Player.localPlayer.Get<IMoneyAgent>(), State.instance.Get<IMoneyAgent>(), GetVisualsCost(type), changeVisualsBillCategory,transform.position);
+                    MoneyManager.instance.EasyMoneySend(building.GetOwner().Get<IMoneyAgent>(), State.instance.Get<IMoneyAgent>(), GetVisualsCost(type), changeVisualsBillCategory,transform.position);
                 }
 
                 // Tier 0 is the default appearance and is never recorded, so choosing it again is
