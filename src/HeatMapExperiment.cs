@@ -109,9 +109,9 @@ namespace BelnoTor
       {
         Vector3 dir = direction[index];
         transform.localPosition += dir * speed;
-        // The direction is checked against the rect, not the position, so the bounce runs only for
-        // directions outside it.
-        if (!screenRect.Contains(dir))
+        // The position is checked against the screen bounds, so the bounce runs only for points
+        // outside them.
+        if (Mathf.Abs(transform.localPosition.x) > screenSize.x || Mathf.Abs(transform.localPosition.y) > screenSize.y)
         {
           if (transform.localPosition.x > screenSize.x || transform.localPosition.x < -screenSize.x) dir.x*= -1;
           if (transform.localPosition.y > screenSize.y || transform.localPosition.y < -screenSize.y) dir.y*= -1;
@@ -161,7 +161,7 @@ namespace BelnoTor
       // Last frame's jobs must finish before the texture reads tiles or the transform array is
       // changed.
       handle.Complete();
-      if(Input.GetKeyDown(KeyCode.Space))
+      if(Input.GetKeyDown(KeyCode.Space) && transformArray.length < directions.Length)
         transformArray.Add(Instantiate(transformArray[UnityEngine.Random.Range(0, transformArray.length)].gameObject, transform).transform);
       if (handle.IsCompleted)
       {
@@ -174,7 +174,7 @@ namespace BelnoTor
         {
           if (transformArray.length < hotTiles)
           {
-            transformArray.Add(AddChild(transformArray.length - 1));
+            transformArray.Add(AddChild(transformArray.length));
           }
           else transformArray.RemoveAtSwapBack(transformArray.length - 1);
         }
@@ -201,6 +201,7 @@ namespace BelnoTor
 
     private void OnDestroy()
     {
+      handle.Complete();
       tiles.Dispose();
       directions.Dispose();
       transformArray.Dispose();
