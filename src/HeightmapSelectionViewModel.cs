@@ -116,6 +116,7 @@ namespace BelnoTor
         {
             if (selectedHeightmap == 0)
             {
+                heightmapDataLoadingTask = null;
                 LoadDefaultTexture();
             }
             else
