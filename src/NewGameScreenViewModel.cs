@@ -237,7 +237,7 @@ namespace BelnoTor
             if (_assets.Count > 0)
             {
                 var uiOrderField = _assets[0].GetType().GetField(this.uiOrderField);
-                var uiOrderProperty = _assets[0].GetType().GetField(this.uiOrderField);
+                var uiOrderProperty = _assets[0].GetType().GetProperty(this.uiOrderField);
 
                 if (uiOrderField != null)
                 {
