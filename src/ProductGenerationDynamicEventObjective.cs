@@ -11,8 +11,8 @@ public class ProductGenerationDynamicEventObjective : ProductTargetDynamicEventO
 
 		foreach (var productTarget in productTargets) {
 			// Without a matching checker, ?? gives 0 for the whole sum; each target adds its
-			// amount minus what has been produced, so overproduction reduces the total.
-			neededProducts += productTarget.amount - workingRoutine?.GetGeneratedProduct(dynamicWorldEvent, productTarget) ?? 0;
+			// amount minus what has been produced, never below zero, so overproduction does not reduce the total.
+			neededProducts += Mathf.Max(0, productTarget.amount - workingRoutine?.GetGeneratedProduct(dynamicWorldEvent, productTarget) ?? 0);
 		}
 
 		return neededProducts;
