@@ -98,7 +98,7 @@ namespace BelnoTor
 				List<ProductDefinition> list = ListPool<ProductDefinition>.Get();
 				storage.WriteAvailableProducts(list);
 				// Trims rows beyond the new product count before refilling the rest in place.
-				for (int i = list.Count; i < _products.Count; i++)
+				for (int i = _products.Count - 1; i >= list.Count; i--)
 				{
 					_productPool.Return(_products[i]);
 					_products.RemoveAt(i);
