@@ -61,6 +61,9 @@ public class ResidentialBuilding : BuildingBehaviour, IBuildingWillBeBuiltCallba
 	}
 
 	void BuildingDemolished(Building building, IActor actor, IActor owner) {
+		if (_isDead) {
+			return;
+		}
 		// Recomputed from the tier and area rather than using capacity.
 		settlement.growth.ChangePopulation(-tier.houseCapacityPerTile * building.topology.area);
 	}
