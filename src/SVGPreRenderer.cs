@@ -103,10 +103,11 @@ public class SVGPreRenderer : MonoBehaviour {
 
             Graphics.DrawMeshNow(asset.sharedMesh, Matrix4x4.identity);
 
-            // The new texture is never put in prerenders, so each call renders again.
+            // The new texture is put in prerenders, so later calls reuse it.
             var result = new Texture2D(sizeX, sizeY, TextureFormat.ARGB32, false);
             result.ReadPixels(new Rect(0, 0, sizeX, sizeY), 0, 0);
             result.Apply();
+            perParamsTexPair.Add(new Tuple<PreRenderParameters, Texture2D>(new PreRenderParameters(sizeX, sizeY, preserveAspect), result));
 
             // Unbind before releasing so no target stays active after it is freed.
             RenderTexture.active = null;
