@@ -214,11 +214,13 @@ namespace BelnoTor
 		private bool GetObjEnabled(ScenarioEventEntry entry, int tab, object obj)
 		{
 			int d = valueRepository.GetOptionValue<WorldEventDifficultyValue>(eventDifficultyOption.id).effect;
+			if (entry.settings[d] != null && tab >= entry.settings[d].Length)
+				return false;
 			if (obj is ProductDefinition)
 			{
 				// Null-conditionals cover a difficulty or product list never touched yet; both
-				// read as not selected. The tab index itself is not guarded and must lie within
-				// the allocated array.
+				// read as not selected. A tab beyond the allocated array also reads as not
+				// selected.
 				return entry.settings[d]?[tab].products?.Contains((ProductDefinition)obj) ?? false;
 			}
 			if (obj is Building)
