@@ -116,6 +116,9 @@ namespace BelnoTor
             bool isValid = true;
             for (int i = 0; i < scenario.scenarioParameters.objectives.Length; i++)
             {
+                // A pair without its objective is left out, as ScenarioManager leaves it out.
+                if (!scenario.scenarioParameters.objectives[i].objective)
+                    continue;
                 // Missing scenario data or objective data passes null to Validate.
                 IScenarioObjectiveData objectiveData = scenario.scenarioData?.objectivesData?[i];
                 if(!scenario.scenarioParameters.objectives[i].objective.Validate(objectiveData, this.scenarioLocalizations, warnings))
@@ -138,8 +141,10 @@ namespace BelnoTor
             for (int i = 0; i < scenarioDefinition.scenarioParameters.objectives.Length; i++)
             {
                 ScenarioParameters.ObjectiveConstraintPair pair = scenarioDefinition.scenarioParameters.objectives[i];
+                if (!pair.objective || !pair.constraint)
+                    continue;
                 // Objectives without stored data are described using freshly created default data.
-                IScenarioObjectiveData objectiveData = scenarioDefinition.scenarioData.objectivesData?[i] ?? pair.objective.CreateData();
+                IScenarioObjectiveData objectiveData = scenarioDefinition.scenarioData?.objectivesData?[i] ?? pair.objective.CreateData();
                 bool isOptionnal = pair.objective.GetBoolLogic(objectiveData) == ScenarioObjectiveBoolLogicType.Optional;
                 // Optional objectives are grouped under the optional category regardless of their
                 // own; a null category skips the objective entirely.
@@ -159,7 +164,7 @@ namespace BelnoTor
                         this.selectedObjectiveCategories.Add(category2);
                     }
                     string objectiveText = pair.objective.GetDescription(objectiveData);
-                    string constraintText = pair.constraint.GetDescription(scenarioDefinition.scenarioData.constraintsData?[i] ?? pair.constraint.CreateData());
+                    string constraintText = pair.constraint.GetDescription(scenarioDefinition.scenarioData?.constraintsData?[i] ?? pair.constraint.CreateData());
                     category2.elements.Add(new ScenarioComponentEntryUIView
                     {
                         progress = 1f,
