@@ -172,7 +172,7 @@ namespace BelnoTor
 
 			for (int i = 0; i < objectiveInstances.Length; i++)
 			{
-				if (!IsCompleted(i) && objectiveInstances[i].CheckCompleted(e.action))
+				if (!IsCompleted(i) && objectiveInstances[i] != null && objectiveInstances[i].CheckCompleted(e.action))
 				{
 					CompleteObjective(i);
 				}
@@ -181,7 +181,7 @@ namespace BelnoTor
 			for (int i = 0; i < constraintInstances.Length; i++)
 			{
 				// A constraint is only enforced while its paired objective is still open.
-				if (!IsCompleted(i) && constraintInstances[i].CheckFailed(e.action))
+				if (!IsCompleted(i) && constraintInstances[i] != null && constraintInstances[i].CheckFailed(e.action))
 				{
 					OnScenarioFail();
 					return;
@@ -211,7 +211,7 @@ namespace BelnoTor
 			{
 				for (int i = 0; i < objectiveInstances.Length; i++)
 				{
-					if (!IsCompleted(i) && objectiveInstances[i].pollingEnabled && objectiveInstances[i].PollCompletedOnDayEnd(date))
+					if (!IsCompleted(i) && objectiveInstances[i] != null && objectiveInstances[i].pollingEnabled && objectiveInstances[i].PollCompletedOnDayEnd(date))
 					{
 						CompleteObjective(i);
 					}
@@ -235,7 +235,7 @@ namespace BelnoTor
 			{
 				for (int i = 0; i < constraintInstances.Length; i++)
 				{
-					if (!IsCompleted(i) && constraintInstances[i].pollingEnabled && constraintInstances[i].PollFailed())
+					if (!IsCompleted(i) && constraintInstances[i] != null && constraintInstances[i].pollingEnabled && constraintInstances[i].PollFailed())
 					{
 						OnScenarioFail();
 						return;
@@ -311,9 +311,10 @@ namespace BelnoTor
 			int count = scenarioParameters.objectives.Length;
 			int constraintCount = scenarioParameters.constraints.Length;
 
+			bool isFreshStart = scenarioData == null;
 			if (scenarioData == null)
 			{
-				scenarioData = scenario.scenarioData.Clone();
+				scenarioData = scenario.scenarioData?.Clone() ?? new ScenarioData();
 			}
 
 			CacheScenarioProperties();
@@ -324,7 +325,7 @@ namespace BelnoTor
 			constraintInstances?.DestroyAll();
 			globalConstraintInstances?.DestroyAll();
 
-			completedObjectives = new CompletedObjective[count];
+			Array.Resize(ref completedObjectives, count);
 			objectiveInstances = new ScenarioObjective[count];
 			// Sized by objective count, since constraints pair one-to-one with objectives.
 			constraintInstances = new ScenarioConstraint[count];
@@ -334,8 +335,11 @@ namespace BelnoTor
 			
 			InstantiateElements();
 			
-			// Completion is reset on every world start, including a load from a save.
-			Array.Clear(completedObjectives, 0, completedObjectives.Length);
+			// Completion is reset on a fresh start; a load from a save keeps its records.
+			if (isFreshStart)
+			{
+				Array.Clear(completedObjectives, 0, completedObjectives.Length);
+			}
 		}
 		
 		/// <summary>
@@ -415,7 +419,7 @@ namespace BelnoTor
 			{
 				for (int i = 0; i < objectiveInstances.Length; i++)
 				{
-					if (objectiveInstances[i].IsNormal && completedObjectives[i].objective)
+					if (objectiveInstances[i] != null && objectiveInstances[i].IsNormal && completedObjectives[i].objective)
 					{
 						hasScenarioCompleted = true;
 						break;
@@ -426,7 +430,7 @@ namespace BelnoTor
 			{
 				for (int i = 0; i < objectiveInstances.Length; i++)
 				{
-					if (objectiveInstances[i].IsNormal && completedObjectives[i].objective == false)
+					if (objectiveInstances[i] != null && objectiveInstances[i].IsNormal && completedObjectives[i].objective == false)
 					{
 						return;
 					}
@@ -632,7 +636,7 @@ namespace BelnoTor
 		
 		public ScenarioCategory GetObjectiveCategory(int index)
 		{
-			return objectiveInstances[index].category;
+			return objectiveInstances[index]?.category;
 		}
 		
 		public bool IsObjectiveOptional(int index)

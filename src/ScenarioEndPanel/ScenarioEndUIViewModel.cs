@@ -91,6 +91,12 @@ namespace BelnoTor.ScenarioEndPanel
 			for (int i = 0; i < manager.ObjectivesCount; i++)
 			{
 				ScenarioCategory cat = manager.GetObjectiveCategory(i);
+				// The empty slot of a pair that misses a side has no category and is left out.
+				if (cat == null)
+				{
+					continue;
+				}
+
 				// Objectives in the same category share one view, and each view's elements keep
 				// the objective order.
 				ScenarioCategoryUIView entry = objectiveCategories.FirstOrDefault(c => c.category == cat);
