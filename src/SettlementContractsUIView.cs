@@ -31,9 +31,9 @@ namespace BelnoTor
 				{
 					_currentContractView = new ContractUIView();
 				}
-				// The contract is bound only once; later contracts do not rebind while a contract
-				// is already set.
-				if (hasContract && _currentContractView.contract == null)
+				// The contract is bound whenever the settlement's current contract differs from the
+				// one already set.
+				if (hasContract && _currentContractView.contract != contracts.currentContract)
 				{
 					_currentContractView.SetContract(contracts.currentContract);
 				}
