@@ -146,6 +146,9 @@ namespace BelnoTor {
 
 			var keepAtSourceMap = productMap[source];
 			foreach(var product in productsNeededInDestination) {
+				if (sourceZone.GetDailyNetProduction(product) <= 0f) {
+					continue;
+				}
 				ManualDestinationSlot manualDestination;
 				if (!manualDestinationManager.TryGetSlot(product, destination.logistics, out manualDestination)) {
 					manualDestination = manualDestinationManager.GetOrAddSlotWithoutDestination();
