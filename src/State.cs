@@ -169,6 +169,7 @@ namespace BelnoTor
         public override void AfterSavegameLoad()
         {
             _sales.AfterSavegameLoad();
+            _salesFigures.AfterSavegameLoad();
         }
     }
 }
