@@ -31,17 +31,29 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Depth-first with no visited set, so a shared child is visited once per path and a cycle
-		/// recurses without end.
+		/// Depth-first tracking the current path, so a shared child is visited once per path and a
+		/// cycle stops where it loops back.
 		/// </summary>
 		private void Visit(T tag, Action<T> action)
 		{
+			VisitPath(tag, action, new HashSet<T>());
+		}
+
+		private void VisitPath(T tag, Action<T> action, HashSet<T> path)
+		{
+			if (!path.Add(tag))
+			{
+				return;
+			}
+
 			action.Invoke(tag);
 
 			foreach (T implied in tag.impliedTags)
 			{
-				Visit(implied, action);
+				VisitPath(implied, action, path);
 			}
+
+			path.Remove(tag);
 		}
 
 		public override string ToString()
@@ -65,8 +77,8 @@ namespace BelnoTor
 		}
 
 		/// <summary>
-		/// Iterative depth-first search with no visited set; a cycle that does not contain the
-		/// target never ends.
+		/// Iterative depth-first search with a visited set, so a cycle that does not contain the
+		/// target still ends.
 		/// </summary>
 		public static bool Imply(IList<T> given, T target)
 		{
@@ -76,6 +88,7 @@ namespace BelnoTor
 			}
 
 			var list = ListPool<T>.Get();
+			var visited = HashSetPool<T>.Get();
 
 			for (int i = 0; i < given.Count; i++)
 			{
@@ -88,10 +101,16 @@ namespace BelnoTor
 				T nextEntry = list[nextEntryIndex];
 				list.RemoveAt(nextEntryIndex);
 
+				if (!visited.Add(nextEntry))
+				{
+					continue;
+				}
+
 				if (nextEntry == target)
 				{
-					// The pooled list goes back on both exit paths.
+					// The pooled collections go back on both exit paths.
 					ListPool<T>.Return(list);
+					HashSetPool<T>.Return(visited);
 					return true;
 				}
 
@@ -102,6 +121,7 @@ namespace BelnoTor
 			}
 
 			ListPool<T>.Return(list);
+			HashSetPool<T>.Return(visited);
 			return false;
 		}
 
