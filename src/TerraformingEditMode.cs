@@ -148,6 +148,7 @@ namespace BelnoTor
 			if (Input.GetMouseButtonDown(0))
 			{
 				state = TerraformingState.SELECTING;
+				UpdateInputSelecting();
 			}
 			else
 			{
@@ -160,7 +161,7 @@ namespace BelnoTor
 		private void UpdateInputSelecting()
 		{
 			// While paused for confirmation, the drag ends stay frozen even if the button is held.
-			if (!isPaused && Input.GetMouseButton(0))
+			if (_startEdge == null || (!isPaused && Input.GetMouseButton(0)))
 			{
 				if (_startEdge == null)
 				{
