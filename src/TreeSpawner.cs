@@ -116,7 +116,7 @@ namespace BelnoTor
 
         public float GetProductPrice(ProductDefinition productDefinition)
         {
-            // With saleMarkup 1.25, a product whose final market price is 8 pays 10 per delivery.
+            // With saleMarkup 1.25, a product whose final market price is 8 pays 10 per unit.
             return ManagerBehaviour<GlobalMarket>.instance.GetFinalPrice(productDefinition, null) * this.GetMarkup();
         }
 
@@ -144,12 +144,12 @@ namespace BelnoTor
         }
 
         /// <summary>
-        /// Each storage put pays the deliverer the marked-up unit price, taken from the building
+        /// Each storage put pays the deliverer the marked-up unit price for every unit put, taken from the building
         /// owner's money.
         /// </summary>
         private void OnStoragePut(ProductDefinition product, int amount, IActor deliverer)
         {
-            ManagerBehaviour<MoneyManager>.instance.EasyMoneySend(this.building.GetOwner().money, deliverer.money, this.GetProductPrice(product), this.buyBillCategory, new Vector3?(base.transform.position), 0f);
+            ManagerBehaviour<MoneyManager>.instance.EasyMoneySend(this.building.GetOwner().money, deliverer.money, this.GetProductPrice(product) * (float)amount, this.buyBillCategory, new Vector3?(base.transform.position), 0f);
         }
 
         public int GetStoredAmount(ProductDefinition product)
