@@ -67,6 +67,13 @@ namespace BelnoTor.Tests
 			scene.RunDays(1);
 			Assert.True(scenarios.IsCompleted(1), scenarios.GetObjectiveStatus(1));
 			Assert.False(scenarios.IsCompleted(0));
+			// A quicksave and quickload keep the objective completed.
+			SavegameTests.Quicksave();
+			BuildingTests.PressKey(KeyCode.F9);
+			scene = SceneLoading.gameScene;
+			Assert.True(scene.RunUntilWorldReady());
+			Assert.True(scenarios.IsCompleted(1), scenarios.GetObjectiveStatus(1));
+			hq = Player.localPlayer.hq;
 			ProductionTests.Research("Wood");
 			BuildingTests.RunCommand("Gatherers");
 			BuildingTests.Entry("Harvester").Invoke();
