@@ -186,6 +186,13 @@ namespace BelnoTor.Tests
 			Assert.Equal(before - 7 * (80 - 40), BuildingTests.Balance(Player.localPlayer));
 			Assert.True(FindVehiclePath(row[6], row[0]).wasFound);
 
+			// A factory's entrance facing the paved road takes the road's tier.
+			BuildingTests.RunCommand("Factories");
+			BuildingTests.Entry("Factory").Invoke();
+			BuildingTests.ClickAt(row[3] + 2 * World.Size);
+			Assert.NotNull(ManagerBehaviour<BuildingManager>.instance.GetBuilding(row[3] + 2 * World.Size));
+			Assert.Equal(1, tiers.GetTier(row[3] + World.Size));
+
 			NetworkEntry<OneWayConstructionBarMenuEntryViewModel>("One-way road").Invoke();
 			Assert.True(BuildModeConnectivityNetwork.instance.oneWay);
 			Drag(row[0], row[6]);
