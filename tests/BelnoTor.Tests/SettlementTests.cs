@@ -211,7 +211,9 @@ namespace BelnoTor.Tests
 			BuildingTests.ClickButton(ContractsTab(other), "Reject");
 			Assert.DoesNotContain(auctions.auctionQueue, a => (a.reward as ContractAuctionReward)?.contract == waiting);
 
-			BuildingTests.ClickButton(ContractsTab(town), "Reject");
+			SettlementContractsUIView tab = ContractsTab(town);
+			Assert.Equal(((DeliveryContract) offer).price * offer.amount, tab.rewardUIView.money);
+			BuildingTests.ClickButton(tab, "Reject");
 			Assert.True(offer.deprecated);
 			Assert.False(town.contracts.hasContract);
 			Assert.Null(auctions.currentAuction);
@@ -219,6 +221,8 @@ namespace BelnoTor.Tests
 			game.scene.RunDays(1);
 			var next = (DeliveryContract) town.contracts.currentContract;
 			Assert.NotSame(offer, next);
+			// The tab, opened again, shows the new offer.
+			Assert.Equal(next.price * next.amount, ContractsTab(town).rewardUIView.money);
 			Auction auction = auctions.currentAuction;
 			game.scene.RunDays(next.remainingDays + 1);
 			Assert.True(next.deprecated);
