@@ -160,6 +160,37 @@ namespace BelnoTor.Tests
 		}
 
 		[Fact]
+		public void ARegionTheRivalBuysFromThePlayerIsClearedOfThePlayersRoadsDownToItsLastTiles()
+		{
+			StartedGame(1, 7);
+			AiPlayer rival = manager.aiPlayers[0];
+			// The rival scans a bought region's tiles in batches; the player's road lies on tiles of the last, partial batch.
+			int batch = rival.Get<AiPlayerRegionPurchaseAgent>().scannedTilesPerFrame;
+			System.Collections.Generic.List<int> Tail(Region r) => r.tiles.Skip(r.tiles.count / batch * batch).ToList();
+			bool Free(Region r, int t) => Tail(r).Contains(t) && NetworksTests.CanHoldRoad(t) && !NetworksTests.Roads.At(t);
+			bool Fits(Region r, int t) => Free(r, t) && Free(r, t + 1);
+			Region region = RegionManager.instance.regions.First(r => PermitManager.instance.GetPermitOwner(r) == null && Tail(r).Any(t => Fits(r, t)));
+			int start = Tail(region).First(t => Fits(region, t));
+			int[] road = { start, start + 1 };
+			// The player holds the region's permit (as after winning its auction) and drags a road there.
+			PermitManager.instance.GrantPermitToActor(region, PermitManager.instance.fullPermit, Player.localPlayer);
+			NetworksTests.NetworkEntry<StandardNetworkConstructionBarMenuEntryViewModel>("Dirt road").Invoke();
+			NetworksTests.Drag(road[0], road[1]);
+			Assert.All(road, t => Assert.Same(Player.localPlayer, NetworksTests.Roads.GetOwner(t)));
+
+			// The rival's offer for the region, accepted in its window; the rival takes the region on once it has cleared it.
+			Player.localPlayer.Get<LocalPlayerPurchaseOfferAgent>().DebugForceRandomOffer();
+			EconomyTests.Click(Object.FindObjectOfType<PermitPurchaseOfferWindowViewModel>(true), "Accept");
+			Assert.Same(rival, PermitManager.instance.GetPermitOwner(region));
+			for (int frame = 0; frame < 10000 && !rival.ownedRegions.Contains(region); frame++)
+			{
+				EngineLoop.RunFrame();
+			}
+			Assert.Contains(region, rival.ownedRegions);
+			Assert.All(road, t => Assert.False(NetworksTests.Roads.At(t), "road left at " + Tile.GetCoordinates(t)));
+		}
+
+		[Fact]
 		public void ARivalWorthFiveTimesThePlayerBuysABundleOfThePlayersCompany()
 		{
 			// A world with many free regions: the rival holds their permits (as after winning their auctions).
