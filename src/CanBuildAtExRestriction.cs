@@ -65,26 +65,26 @@ namespace BelnoTor
 			topology.GetConnectionTiles(_tilesToValidate, tile, rotation);
 			WorldBlock block = ManagerBehaviour<World>.instance.block;
 			List<ConnectivityNetwork> networkEntities = ManagerBehaviour<ConnectivityNetworkManager>.instance.networkEntities;
-			foreach (int item in _tilesToValidate)
+			foreach (int connectionTile in _tilesToValidate)
 			{
-				if (block.IsBlocked(item, BlockReason.CantBuildNetwork))
+				if (block.IsBlocked(connectionTile, BlockReason.CantBuildNetwork))
 				{
 					return false;
 				}
 				// Every registered network is scanned for each connection tile, so cost grows with
 				// tiles times networks.
-				foreach (ConnectivityNetwork value in ManagerBehaviour<ConnectivityNetworkManager>.instance.networks.Values)
+				foreach (ConnectivityNetwork network in ManagerBehaviour<ConnectivityNetworkManager>.instance.networks.Values)
 				{
 					// A connection may overlap an existing network only if that network piece can
 					// be demolished.
-					if (value.At(item) && !value.canBeDemolished)
+					if (network.At(connectionTile) && !network.canBeDemolished)
 					{
 						return false;
 					}
-					TunnelBridgeModule tunnelBridgeModule = value.realityLayer.GetModule<TunnelBridgeModule>();
+					TunnelBridgeModule tunnelBridgeModule = network.realityLayer.GetModule<TunnelBridgeModule>();
 					// Bridge and tunnel entrances never accept a connection, even on demolishable
 					// networks.
-					if (tunnelBridgeModule != null && tunnelBridgeModule.HasBridgeOrTunnelEntrance(item))
+					if (tunnelBridgeModule != null && tunnelBridgeModule.HasBridgeOrTunnelEntrance(connectionTile))
 					{
 						return false;
 					}
@@ -99,22 +99,22 @@ namespace BelnoTor
 			WorldBlock block = World.Block;
 			_tilesToValidate.Clear();
 			topology.GetAffectedTilesWithTag(tile, rotation, waterTag, _tilesToValidate);
-			foreach (int item in _tilesToValidate)
+			foreach (int waterTile in _tilesToValidate)
 			{
 				// A tile fails if it is not water, shallower than minimumWaterDepth, or flagged as
 				// unable to hold resource buildings on water.
-				if (!water.IsWater(item) || water.GetWaterDepth(item) < minimumWaterDepth || block.IsBlocked(item, BlockReason.CantBuildResourceOnWater))
+				if (!water.IsWater(waterTile) || water.GetWaterDepth(waterTile) < minimumWaterDepth || block.IsBlocked(waterTile, BlockReason.CantBuildResourceOnWater))
 				{
 					return false;
 				}
 			}
 			_tilesToValidate.Clear();
 			topology.GetAffectedTilesWithTag(tile, rotation, partialWaterTag, _tilesToValidate);
-			foreach (int item2 in _tilesToValidate)
+			foreach (int partialWaterTile in _tilesToValidate)
 			{
 				// A blocked partial-water tile is still accepted when it is partly water; blocked
 				// dry ground is not.
-				if (block.IsBlocked(item2, BlockReason.CantBuild) && !water.IsPartiallyWater(item2))
+				if (block.IsBlocked(partialWaterTile, BlockReason.CantBuild) && !water.IsPartiallyWater(partialWaterTile))
 				{
 					return false;
 				}
@@ -123,9 +123,9 @@ namespace BelnoTor
 			{
 				_tilesToValidate.Clear();
 				topology.GetAffectedTilesWithNoTag(tile, rotation, _tilesToValidate);
-				foreach (int item3 in _tilesToValidate)
+				foreach (int untaggedTile in _tilesToValidate)
 				{
-					if (block.IsBlocked(item3, BlockReason.CantBuild))
+					if (block.IsBlocked(untaggedTile, BlockReason.CantBuild))
 					{
 						return false;
 					}

@@ -18,13 +18,13 @@ namespace BelnoTor
 		{
 			// Squared distances avoid a square root: minDistance 4 rejects any squared distance
 			// below 16.
-			int num = minDistance * minDistance;
+			int minDistanceSq = minDistance * minDistance;
 			List<Building> buildingsList = ManagerBehaviour<BuildingManager>.instance.buildingsList;
-			foreach (Building item in buildingsList)
+			foreach (Building building in buildingsList)
 			{
 				// Buildings with no category are still counted; only categorised buildings outside
 				// the list are skipped.
-				if ((item.category != null && !item.category.IsInAnyCategory(categories)) || Tile.DistanceSq(tile, item.tile) >= num)
+				if ((building.category != null && !building.category.IsInAnyCategory(categories)) || Tile.DistanceSq(tile, building.tile) >= minDistanceSq)
 				{
 					continue;
 				}

@@ -39,12 +39,12 @@ namespace BelnoTor
 		{
 			foreach (Region region in regions)
 			{
-				int num = 0;
-				foreach (Building item in owner.buildings.Filter(prefab))
+				int countInRegion = 0;
+				foreach (Building building in owner.buildings.Filter(prefab))
 				{
 					// Counting stops at maxAmount: with maxAmount 2, a second existing copy in the
 					// region rejects a third; maxAmount 0 or less allows any number.
-					if (item.region == region && ++num >= maxAmount)
+					if (building.region == region && ++countInRegion >= maxAmount)
 					{
 						return false;
 					}

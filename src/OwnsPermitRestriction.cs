@@ -85,8 +85,7 @@ namespace BelnoTor
 				}
 			}
 			// A null tag array throws here, so the field must be set in the asset even if empty.
-			string[] array = validateAffectedTilesWithTags;
-			foreach (string tag in array)
+			foreach (string tag in validateAffectedTilesWithTags)
 			{
 				_tilesToValidate.Clear();
 				topology.GetAffectedTilesWithTag(tile, rotation, tag, _tilesToValidate);
@@ -128,12 +127,12 @@ namespace BelnoTor
 				{
 					return false;
 				}
-				int num = 0;
-				foreach (Building item in owner.buildings.Filter(prefab))
+				int countInRegion = 0;
+				foreach (Building building in owner.buildings.Filter(prefab))
 				{
 					// Existing copies in the region are counted; with allowedWithoutPermit 3, a
 					// third existing copy blocks a fourth.
-					if (item.region == region && ++num >= buildingCategory.allowedWithoutPermit)
+					if (building.region == region && ++countInRegion >= buildingCategory.allowedWithoutPermit)
 					{
 						// Flags the limit message only for a positive allowance; negative values
 						// fall back to the permit message.

@@ -31,8 +31,8 @@ namespace BelnoTor
 			Tile.GetCoordinates(settlementBase.region.center, out var x2, out var y2);
 			SettlementDistanceRestrictionArguments arguments = new SettlementDistanceRestrictionArguments(x, y, x2, y2);
 			// Rounded to the nearest integer, then both bounds are inclusive.
-			int num = Mathf.RoundToInt((float)distanceFormula.Evaluate(arguments));
-			if (num < minDistance || num > maxDistance)
+			int distance = Mathf.RoundToInt((float)distanceFormula.Evaluate(arguments));
+			if (distance < minDistance || distance > maxDistance)
 			{
 				return false;
 			}

@@ -38,10 +38,10 @@ namespace BelnoTor
 				}
 				if (building != null)
 				{
-					SettlementTier tier2 = building.house?.tier;
+					SettlementTier houseTier = building.house?.tier;
 					// Replacing a house of equal or higher tier is refused; untiered buildings may
 					// be replaced.
-					if ((bool)tier2 && tier.tierId <= tier2.tierId)
+					if (houseTier && tier.tierId <= houseTier.tierId)
 					{
 						HashSetPool<Building>.Return(hashSet);
 						return false;
@@ -58,15 +58,15 @@ namespace BelnoTor
 			if (replaceWholeBuildingsOnly)
 			{
 				List<int> list = ListPool<int>.Get();
-				foreach (Building item in hashSet)
+				foreach (Building replacedBuilding in hashSet)
 				{
 					list.Clear();
-					item.topology.GetAffectedTiles(list);
-					foreach (int item2 in list)
+					replacedBuilding.topology.GetAffectedTiles(list);
+					foreach (int replacedTile in list)
 					{
 						// Each replaced building's full footprint must lie inside the new one, so
 						// no partial building is left behind.
-						if (!affectedTiles.Contains(item2))
+						if (!affectedTiles.Contains(replacedTile))
 						{
 							ListPool<int>.Return(list);
 							HashSetPool<Building>.Return(hashSet);
