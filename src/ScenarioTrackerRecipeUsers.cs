@@ -50,15 +50,15 @@ namespace BelnoTor
 		/// </summary>
 		public int GetProductionInRange(ProductDefinition productDefinition, IActor actor, GameDate from, GameDate to)
 		{
-			int num = 0;
+			int produced = 0;
 			foreach (RecipeUser recipeUser in this.allRecipeUsers)
 			{
 				if (recipeUser.building.GetOwner() == actor)
 				{
-					num += recipeUser.GetProducedInRange(productDefinition, from, to);
+					produced += recipeUser.GetProducedInRange(productDefinition, from, to);
 				}
 			}
-			return num;
+			return produced;
 		}
 
 		private readonly List<RecipeUser> allRecipeUsers = new List<RecipeUser>();

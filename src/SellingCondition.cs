@@ -32,12 +32,12 @@ namespace BelnoTor
 				// Effective price factor: (1 + market modifier + shop modifier) times the seller's
 				// price modifier. For example (1 + 0.1 - 0.2) × 1.0 = 0.9, shown as "90.00 %" and
 				// passing when priceBelow is 1.
-				float num = (1f + pricingInfo.modifier + productSoldGameAction.shop.GetShopModifier(productDefinition, Player.localPlayer)) * productSoldGameAction.actor.modifiers.GetProductPriceModifier(productDefinition, null);
-				if (num >= priceBelow)
+				float priceFactor = (1f + pricingInfo.modifier + productSoldGameAction.shop.GetShopModifier(productDefinition, Player.localPlayer)) * productSoldGameAction.actor.modifiers.GetProductPriceModifier(productDefinition, null);
+				if (priceFactor >= priceBelow)
 				{
 					return false;
 				}
-				arguments.Add("markup", num.ToString("P"));
+				arguments.Add("markup", priceFactor.ToString("P"));
 			}
 			if (building && productSoldGameAction.shop.building.prefab != building)
 			{
