@@ -137,11 +137,9 @@ namespace BelnoTor
 			_stats = agent;
 			_cashflowLabels = cashflowLabels;
 			_cashflowColors = cashflowColors;
-			PlayerBuildingsCountInfo[] array = countInfos;
-			for (int i = 0; i < array.Length; i++)
+			foreach (PlayerBuildingsCountInfo countInfo in countInfos)
 			{
-				PlayerBuildingsCountInfo playerBuildingsCountInfo = array[i];
-				buildingsInfos.Add(new PlayerBuildingsCount(_stats, playerBuildingsCountInfo.name, playerBuildingsCountInfo.icon, playerBuildingsCountInfo.tag));
+				buildingsInfos.Add(new PlayerBuildingsCount(_stats, countInfo.name, countInfo.icon, countInfo.tag));
 			}
 		}
 
@@ -236,13 +234,13 @@ namespace BelnoTor
 			{
 				if (actor is IPlayer player)
 				{
-					IStatisticsAgent component = ((IActor)player).Get<IStatisticsAgent>();
-					if (component == null)
+					IStatisticsAgent statisticsAgent = ((IActor)player).Get<IStatisticsAgent>();
+					if (statisticsAgent == null)
 					{
 						Debug.LogError($"Player {player} has no {typeof(IStatisticsAgent)} component!");
 						continue;
 					}
-					PlayerInfoViewModel playerInfoViewModel = new PlayerInfoViewModel(component, actor, buildingCountInfo, cashflowLabels, cahsflowColors);
+					PlayerInfoViewModel playerInfoViewModel = new PlayerInfoViewModel(statisticsAgent, actor, buildingCountInfo, cashflowLabels, cahsflowColors);
 					players.Add(playerInfoViewModel);
 					if (actor == Player.localPlayer)
 					{

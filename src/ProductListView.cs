@@ -37,11 +37,10 @@ namespace BelnoTor
 
         public void SelectCategory(Category cat)
         {
-            Category[] array = categories;
             // Clears every flag first so at most one category is selected at a time.
-            foreach (Category obj in array)
+            foreach (Category category in categories)
             {
-                obj.isSelected = false;
+                category.isSelected = false;
             }
             cat.isSelected = true;
             currentProducts = GameData.instance.GetAssets<ProductDefinition>(cat.dataCategory).ToArray();

@@ -153,19 +153,19 @@ namespace BelnoTor
                 {
                     // Objectives sharing a category are gathered into one view in first-seen
                     // order.
-                    ScenarioCategoryUIView category2 = this.selectedObjectiveCategories.Find((ScenarioCategoryUIView e) => e.category == category);
-                    if (category2 == null)
+                    ScenarioCategoryUIView categoryView = this.selectedObjectiveCategories.Find((ScenarioCategoryUIView e) => e.category == category);
+                    if (categoryView == null)
                     {
-                        category2 = new ScenarioCategoryUIView
+                        categoryView = new ScenarioCategoryUIView
                         {
                             name = category.categoryName,
                             category = category
                         };
-                        this.selectedObjectiveCategories.Add(category2);
+                        this.selectedObjectiveCategories.Add(categoryView);
                     }
                     string objectiveText = pair.objective.GetDescription(objectiveData);
                     string constraintText = pair.constraint.GetDescription(scenarioDefinition.scenarioData?.constraintsData?[i] ?? pair.constraint.CreateData());
-                    category2.elements.Add(new ScenarioComponentEntryUIView
+                    categoryView.elements.Add(new ScenarioComponentEntryUIView
                     {
                         progress = 1f,
                         constraintProgress = 0f,

@@ -92,10 +92,10 @@ namespace BelnoTor
                 return targetField.GetValue(obj);
             }
 
-            PropertyInfo targetProperty2 = obj.GetType().GetProperty(targetProperty, bindingFlags);
-            if (targetProperty2 != null)
+            PropertyInfo targetPropertyInfo = obj.GetType().GetProperty(targetProperty, bindingFlags);
+            if (targetPropertyInfo != null)
             {
-                return targetProperty2.GetValue(obj, null);
+                return targetPropertyInfo.GetValue(obj, null);
             }
             
             return null;

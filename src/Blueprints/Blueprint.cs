@@ -87,14 +87,14 @@ namespace Blueprints
 
                 // The copy is modified while the foreach variable stays untouched; all four
                 // positions go through the same conversion as road tiles.
-                BridgeData bridgeData2 = bridgeData;
-                bridgeData2.rampOnePos = positionsCalculator.GetPositionForConnectivityTile(rampOnePos);
-                bridgeData2.rampTwoPos = positionsCalculator.GetPositionForConnectivityTile(rampTwoPos);
+                BridgeData bridgeCopy = bridgeData;
+                bridgeCopy.rampOnePos = positionsCalculator.GetPositionForConnectivityTile(rampOnePos);
+                bridgeCopy.rampTwoPos = positionsCalculator.GetPositionForConnectivityTile(rampTwoPos);
 
-                bridgeData2.roadOnePos = positionsCalculator.GetPositionForConnectivityTile(roadOnePos);
-                bridgeData2.roadTwoPos = positionsCalculator.GetPositionForConnectivityTile(roadTwoPos);
+                bridgeCopy.roadOnePos = positionsCalculator.GetPositionForConnectivityTile(roadOnePos);
+                bridgeCopy.roadTwoPos = positionsCalculator.GetPositionForConnectivityTile(roadTwoPos);
 
-                blueprint.bridgesData.Add(bridgeData2);
+                blueprint.bridgesData.Add(bridgeCopy);
             }
 
             return blueprint;

@@ -128,13 +128,13 @@ namespace Blueprints.BlueprintWorkshopUploader
             PublishedFileId_t[] items = new PublishedFileId_t[numSubscribedItems];
             // The count actually filled is used for the loop, since it may differ from the count
             // asked for.
-            uint numSubscribedItems2 = Steamworks.SteamUGC.GetSubscribedItems(items, numSubscribedItems);
+            uint numItemsFilled = Steamworks.SteamUGC.GetSubscribedItems(items, numSubscribedItems);
             
             ulong itemSize = 0;
             string itemDir = Steamworks.Constants.k_cchDeveloperMetadataMax.ToString();
             var bufferSize = 1000u;//1000 characters should be more than enough to represent path to the workshop item
             uint timeStamp = 0;
-            for (uint i = 0; i < numSubscribedItems2; ++i)
+            for (uint i = 0; i < numItemsFilled; ++i)
             {
                 Steamworks.SteamUGC.GetItemInstallInfo(items[i], out itemSize, out itemDir, bufferSize, out timeStamp);
                 Debug.Log("GetItemInstallInfo path: "+ itemDir + ", size: "+itemSize);
