@@ -123,7 +123,7 @@ namespace BelnoTor
 
 		private static object Key(object target, Region region)
 		{
-			return region ? (object)new KeyValuePair<object, Region>(target, region) : target;
+			return region ? new KeyValuePair<object, Region>(target, region) : target;
 		}
 
 		/// <summary>1, plus the modifiers everywhere, plus those of the region.</summary>

@@ -162,7 +162,7 @@ namespace BelnoTor
                     behaviour == FindAfforableBundleBehaviour.NEW_COMPANY && _tempBundles.Count == 0)
                 {
                     // Get bundles sold by this company to competitors (at least one needed).
-                    CompanySharesAgent agent = ((IActor)p).Get<CompanySharesAgent>();
+                    CompanySharesAgent agent = p.Get<CompanySharesAgent>();
 
                     // Iterate until we find a bundle we can afford.
                     foreach (CompanyShareBundle bundle in agent.bundles)

@@ -86,7 +86,7 @@ namespace BelnoTor
 		/// Compares through object.Equals so a null highest bid or null bidder yields false instead
 		/// of throwing.
 		/// </summary>
-		public bool isHighest => ((object)Player.localPlayer).Equals(playerAgent.currentAuction.highestBid?.bidder);
+		public bool isHighest => Player.localPlayer.Equals(playerAgent.currentAuction.highestBid?.bidder);
 
 		public bool canBid => playerAgent.CanBid();
 

@@ -92,7 +92,7 @@ namespace BelnoTor {
 
             ManagerBehaviour<AudioManager>.instance?.PlayConnectivityNetworkClip(network, _tiles, tier, false);
 
-            var pathEvent = new GameActionPerformedEvent((object) new PathPlacedGameAction(_tiles), Player.localPlayer);
+            var pathEvent = new GameActionPerformedEvent(new PathPlacedGameAction(_tiles), Player.localPlayer);
             ManagerBehaviour<EventDispatcher>.instance.DispatchEvent<GameActionPerformedEvent>(pathEvent);
         }
 

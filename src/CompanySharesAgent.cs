@@ -112,7 +112,7 @@ namespace BelnoTor
             ListPool<CompanyShareBundle>.GetIfNull(ref preAlloc);
 
             //Find all bundles of given company that we own
-            foreach (CompanyShareBundle bundle in ((IActor)company).Get<CompanySharesAgent>().bundles)
+            foreach (CompanyShareBundle bundle in company.Get<CompanySharesAgent>().bundles)
             {
                 if (bundle.owner == actor)
                 {
@@ -315,7 +315,7 @@ namespace BelnoTor
             }
 
             // If had to move the HeadOffice, return it to normal state and cancel the serialization, before its destroyed
-            ((IActor)thisCompany).Get<HqRelocation>()?.RestoreHq();
+            thisCompany.Get<HqRelocation>()?.RestoreHq();
 
             // Demolish headquarters.
             Demolish.All(new List<IDemolishable> { thisCompany.hq }, thisCompany);
@@ -354,7 +354,7 @@ namespace BelnoTor
                 if (p == null || p == thisCompany) continue;
 
                 //Find bundles
-                foreach (CompanyShareBundle bundleNew in ((IActor) p).Get<CompanySharesAgent>().bundles)
+                foreach (CompanyShareBundle bundleNew in p.Get<CompanySharesAgent>().bundles)
                 {
                     if (bundleNew.owner == thisCompany)
                     {

@@ -60,7 +60,7 @@ namespace BelnoTor
 			float sum = 0;
 
 			sum += (float)ManagerBehaviour<MoneyManager>.instance.GetBalance(Player.localPlayer.Get<IMoneyAgent>());
-			sum += Player.localPlayer.hq ? ((Component)Player.localPlayer.hq).GetComponent<Headquarters>().totalAssets : 0;
+			sum += Player.localPlayer.hq ? Player.localPlayer.hq.GetComponent<Headquarters>().totalAssets : 0;
 
 			return sum;
 		}

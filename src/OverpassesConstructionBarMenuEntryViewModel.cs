@@ -115,7 +115,7 @@ namespace BelnoTor
 			}
 			double wormholeCostMultiplier = Player.localPlayer.techTreeLogistics.GetWormholeCostMultiplier();
 			// Bridge tile cost times the multiplier, rounded; for example 150 times 0.8 gives 120.
-			return Mathf.RoundToInt((float)((double)component.bridgeTileCost * wormholeCostMultiplier));
+			return Mathf.RoundToInt((float)(component.bridgeTileCost * wormholeCostMultiplier));
 		}
 
 		protected override void StartBuildMode()

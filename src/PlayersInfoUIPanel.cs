@@ -234,7 +234,7 @@ namespace BelnoTor
 			{
 				if (actor is IPlayer player)
 				{
-					IStatisticsAgent statisticsAgent = ((IActor)player).Get<IStatisticsAgent>();
+					IStatisticsAgent statisticsAgent = player.Get<IStatisticsAgent>();
 					if (statisticsAgent == null)
 					{
 						Debug.LogError($"Player {player} has no {typeof(IStatisticsAgent)} component!");

@@ -336,7 +336,7 @@ namespace BelnoTor
 					return new EntityReference { guid = GuidMapper.instance.GetGUIDForObject(asset) };
 				}
 
-				return GameData.instance.assets.Contains(asset) ? SavegamePrefabIdentifier.Create(asset) : (object) null;
+				return GameData.instance.assets.Contains(asset) ? SavegamePrefabIdentifier.Create(asset) : null;
 			}
 
 			Type type = value.GetType();

@@ -38,7 +38,7 @@ namespace BelnoTor
 		protected override int GetCost()
 		{
 			// Tier cost times the tech tree multiplier, rounded to the nearest whole number.
-			return Mathf.RoundToInt((float)((double)tier.cost * Player.localPlayer.techTreeLogistics.GetNetworkCostMultiplier(network.network, tier.tier)));
+			return Mathf.RoundToInt((float)(tier.cost * Player.localPlayer.techTreeLogistics.GetNetworkCostMultiplier(network.network, tier.tier)));
 		}
 
 		protected override void StartBuildMode()

@@ -64,7 +64,7 @@ namespace BelnoTor
 
 		public bool ValidateModule(BuildingPanelModule module)
 		{
-			return (object)ManagerBehaviour<PermitManager>.instance.GetPermitOwner(this.building.region, null) == (object)Player.localPlayer && this.settlement.advancement.isAdvancing;
+			return ManagerBehaviour<PermitManager>.instance.GetPermitOwner(this.building.region, null) == Player.localPlayer && this.settlement.advancement.isAdvancing;
 		}
 
 		[GameDataObjectProperty(typeof(BuildingPanelModule), null)]

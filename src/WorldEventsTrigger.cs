@@ -98,7 +98,7 @@ namespace BelnoTor
 					// Only periodic events enter the monthly pools; other trigger modes can only
 					// be fired by name.
 					if (data.triggerMode == WorldEventTriggerMode.periodic)
-						if ((bitMonth & (int)data.when) != 0)
+						if ((bitMonth & data.when) != 0)
 							eventDataLogged.Add(data);
 				}
 			}

@@ -1,4 +1,3 @@
-using System.Linq;
 using BelnoTor.Host;
 using UnityEngine;
 using Xunit;
@@ -69,7 +68,7 @@ namespace BelnoTor.Tests
 			WorldData data = Resources.Load<WorldData>("WorldGeneration/ImportedWorldData");
 			byte[] heights = Heights(GameSceneFixture.NewGame(7, 64, "WorldGeneration/Imported"));
 
-			Assert.Equal(data.height.Select(h => (byte) h), heights);
+			Assert.Equal(data.height, heights);
 		}
 	}
 }
