@@ -11,7 +11,7 @@ namespace BelnoTor
 		/// </summary>
 		public void FindComponents(GameObject obj, List<AnimationComponent> componentsOut)
 		{
-			if ((bool)obj)
+			if (obj)
 			{
 				obj.GetComponents(componentsOut);
 			}

@@ -31,7 +31,7 @@ namespace BelnoTor
 			{
 				TechTreeUnlock unlock = network.oneWay.unlock;
 				// With no unlock set, or no local player, the entry is unlocked.
-				if ((bool)unlock && Player.localPlayer != null)
+				if (unlock && Player.localPlayer != null)
 				{
 					return !Player.localPlayer.techTree.IsUnlocked(unlock);
 				}

@@ -22,7 +22,7 @@ namespace BelnoTor
 		public void MoveCameraToSettlement()
 		{
 			// Uses the Unity bool conversion, so a destroyed building also counts as missing.
-			if ((bool)_permitReward.regions[0].regionalBuilding)
+			if (_permitReward.regions[0].regionalBuilding)
 			{
 				ManagerBehaviour<CameraManager>.instance.LookAt(_permitReward.regions[0].regionalBuilding, LookAtMovementType.ANIMATED, 1f);
 			}

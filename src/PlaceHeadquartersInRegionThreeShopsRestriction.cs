@@ -26,7 +26,7 @@ namespace BelnoTor
 			{
 				return false;
 			}
-			if ((bool)ManagerBehaviour<Campaign.CampaignController>.instance && !ManagerBehaviour<Campaign.CampaignController>.instance.RegionHasNeededShopsForHeadquarters(regionByTile))
+			if (ManagerBehaviour<Campaign.CampaignController>.instance && !ManagerBehaviour<Campaign.CampaignController>.instance.RegionHasNeededShopsForHeadquarters(regionByTile))
 			{
 				return false;
 			}

@@ -26,7 +26,7 @@ namespace BelnoTor
 			{
 				return false;
 			}
-			if ((bool)ManagerBehaviour<Campaign.CampaignController>.instance && !ManagerBehaviour<Campaign.CampaignController>.instance.RegionHasNeededResourcesForHeadquarters(regionByTile))
+			if (ManagerBehaviour<Campaign.CampaignController>.instance && !ManagerBehaviour<Campaign.CampaignController>.instance.RegionHasNeededResourcesForHeadquarters(regionByTile))
 			{
 				return false;
 			}

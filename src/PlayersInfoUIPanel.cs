@@ -193,7 +193,7 @@ namespace BelnoTor
 			{
 				ManagerBehaviour<EventDispatcher>.instance.RemoveReceiver<OpenSellCompanyBuildingsRequestEvent>(this);
 			}
-			if ((bool)sellCompanyBuildingPopup)
+			if (sellCompanyBuildingPopup)
 			{
 				sellCompanyBuildingPopup.gameObject.SetActive(false);
 			}
@@ -209,7 +209,7 @@ namespace BelnoTor
 
 		private void OpenSellCompanyBuildingsPopup(OpenSellCompanyBuildingsRequestEvent evt)
 		{
-			if ((bool)sellCompanyBuildingPopup)
+			if (sellCompanyBuildingPopup)
 			{
 				sellCompanyBuildingPopup.Activate(evt.buildingsToSell);
 			}

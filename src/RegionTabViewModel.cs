@@ -63,7 +63,7 @@ namespace BelnoTor
 		{
 			get
 			{
-				if ((bool)ManagerBehaviour<Campaign.CampaignController>.instance)
+				if (ManagerBehaviour<Campaign.CampaignController>.instance)
 				{
 					return ManagerBehaviour<Campaign.CampaignController>.instance.auctionsRestricted;
 				}
@@ -144,7 +144,7 @@ namespace BelnoTor
 				IActor permitOwner = ManagerBehaviour<PermitManager>.instance.GetPermitOwner(region);
 				// With an owner that has company stats and a purchase agent, the worth is the
 				// owner's valuation of the region; otherwise it is the plain permit cost.
-				if (permitOwner != null && (bool)permitOwner.Get<CompanyStats>() && (bool)permitOwner.Get<RegionPurchaseAgent>())
+				if (permitOwner != null && permitOwner.Get<CompanyStats>() && permitOwner.Get<RegionPurchaseAgent>())
 				{
 					return Currency.ToString(permitOwner.Get<CompanyStats>().ComputeRegionValue(region, permitOwner.Get<RegionPurchaseAgent>().assetsValueMultiplier));
 				}

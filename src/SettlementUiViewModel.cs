@@ -83,7 +83,7 @@ namespace BelnoTor
 		{
 			get
 			{
-				if ((bool)settlement)
+				if (settlement)
 				{
 					// Without a settlement the warning never shows.
 					return !ManagerBehaviour<PermitManager>.instance.OwnsPermitForRegion(Player.localPlayer, settlement.region, requiredPermit);
@@ -121,7 +121,7 @@ namespace BelnoTor
 		{
 			// Subscribes to advancement changes and fills seekedProduct at once so the list is
 			// current on open.
-			if ((bool)settlement && (bool)settlement.advancement)
+			if (settlement && settlement.advancement)
 			{
 				settlement.advancement.onAdvancementUpdated += AdvancementUpdated;
 				AdvancementUpdated(settlement.advancement);
