@@ -123,7 +123,7 @@ namespace BelnoTor
                 {
                     var tileIndex = Tile.GetIndex(x, y);
                     // 12 is the base ground level; features add or subtract from it.
-                    heightData[tileIndex] = 12;
+                    heightData[tileIndex] = WorldHeight.GROUND_LEVEL;
 
                     foreach (var feature in _features)
                     {
@@ -138,7 +138,7 @@ namespace BelnoTor
                         if (h != 0)
                         {
                             // A sum below 0 or above 255 wraps when cast to byte.
-                            heightData[tileIndex] = (byte) (12 + h);
+                            heightData[tileIndex] = (byte) (WorldHeight.GROUND_LEVEL + h);
                             break;
                         }
                     }

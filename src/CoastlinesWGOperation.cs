@@ -143,7 +143,7 @@ namespace BelnoTor
 
                         // Depth grows toward the sea: j=0 with noise 10 gives 12-10=2; terrain is
                         // only ever lowered, never raised.
-                        var h = (byte) Mathf.Min(Mathf.Clamp(12 - (noiseMap[i] - j), 0, 12), World.Height.GetHeightTile(tileIndex));
+                        var h = (byte) Mathf.Min(Mathf.Clamp(WorldHeight.GROUND_LEVEL - (noiseMap[i] - j), 0, WorldHeight.GROUND_LEVEL), World.Height.GetHeightTile(tileIndex));
 
                         World.Height.SetHeightTile(tileIndex, h);
                     }

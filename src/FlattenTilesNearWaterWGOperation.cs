@@ -38,7 +38,7 @@ namespace BelnoTor
 
             for (var i = 0; i < World.SizeIndex; i++)
             {
-                if (World.Height.GetEdgeHeight(TileEdge.GetIndex(Tile.GetCoordinates(i))) < 12)
+                if (World.Height.GetEdgeHeight(TileEdge.GetIndex(Tile.GetCoordinates(i))) < WorldHeight.GROUND_LEVEL)
                 {
                     flatten[i] = radius;
                 }
@@ -98,9 +98,9 @@ namespace BelnoTor
                 var h = World.Height.GetEdgeHeight(edgeIndex);
 
                 // Only land at or above 12 is lowered to 12; water and lower tiles are left alone.
-                if (flatten[i] > 0f && h >= 12)
+                if (flatten[i] > 0f && h >= WorldHeight.GROUND_LEVEL)
                 {
-                    World.Height.SetEdgeHeight(edgeIndex, 12);
+                    World.Height.SetEdgeHeight(edgeIndex, WorldHeight.GROUND_LEVEL);
                 }
             }
 

@@ -177,7 +177,7 @@ namespace BelnoTor
             Shader.SetGlobalFloat("_WaterLevel", (float)waterLevel);
             // Both shader globals are set together so the preview uses a matching water level and
             // base level.
-            Shader.SetGlobalFloat("_WorldBaseLevel", 12.0f);
+            Shader.SetGlobalFloat("_WorldBaseLevel", WorldHeight.GROUND_LEVEL);
         }
     }
 }

@@ -329,7 +329,7 @@ namespace BelnoTor {
                         int edge = TileEdge.GetIndex(Tile.GetCoordinates(tile));
                         byte targetHeight =
                             (byte) Mathf.RoundToInt(1f + (1f - distance / maxWidth) * maxDepth);
-                        int targetHeightInvertedI = 12 - targetHeight;
+                        int targetHeightInvertedI = WorldHeight.GROUND_LEVEL - targetHeight;
                         lock (worldHeight) {
                             byte currentHeight = worldHeight.GetEdgeHeight(edge);
                             // Taking the minimum only ever lowers terrain, so crossing rivers and
