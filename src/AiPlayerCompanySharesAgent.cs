@@ -39,7 +39,7 @@ namespace BelnoTor
             if (!isLoadedFromSavegame)
             {
                 // set initial cooldown
-                _cooldownInDays = purchaseInitialCooldownInMonths.RandomInRange() * 30;
+                _cooldownInDays = purchaseInitialCooldownInMonths.RandomInRange() * GameDate.DAYS_PER_MONTH;
             }
 
             ManagerBehaviour<TimeManager>.instance.onDayEnd += OnDayEnd;
@@ -65,7 +65,7 @@ namespace BelnoTor
             if (--_cooldownInDays > 0) return;
 
             // reset cooldown for next iteration
-            _cooldownInDays = purchaseCooldownInMonths.RandomInRange() * 30;
+            _cooldownInDays = purchaseCooldownInMonths.RandomInRange() * GameDate.DAYS_PER_MONTH;
 
             //only buy once in a single tick
             PurchaseBundle();

@@ -129,14 +129,14 @@ namespace BelnoTor
 			currentPrefab = prefab;
 			this.builtCallback = builtCallback;
 			// Only standalone buildings with a Road connection get an automatic starting rotation.
-			// The rotation is picked so the road connection ends up facing direction 2.
+			// The rotation is picked so the road connection ends up facing North.
 			if(currentPrefab.module == null && currentPrefab.connectionManager != null)
 			{
 				var connection = currentPrefab.connectionManager.connections.FirstOrDefault(c => c.network == "Road");
 				if (connection != null)
 				{
 					var dir = Tile.GetRotation(connection.direction) * Vector3.forward;
-					var nd = Tile.GetRotation((Direction)2) * Vector3.forward;
+					var nd = Tile.GetRotation(Direction.North) * Vector3.forward;
 					rotation = (Direction) Tile.GetDirection(Quaternion.FromToRotation(dir, nd));
 				}
 			}

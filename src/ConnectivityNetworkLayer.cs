@@ -536,7 +536,7 @@ namespace BelnoTor {
 		public virtual int GetVehiclePathfinderCost(int from, int to) {
 			// int.MaxValue marks a step the pathfinder cannot take. Modules receive it and may
 			// override it, for example to open a connection that layerData does not hold.
-			int cost = IsConnected(from, to) ? 10 : int.MaxValue;
+			int cost = IsConnected(from, to) ? Pathfinding.StepCost : int.MaxValue;
 
 			foreach (var module in modules) {
 				cost = module.OnVehiclePathfinderGetCost(from, to, cost);
@@ -546,7 +546,7 @@ namespace BelnoTor {
 		}
 
 		public virtual int GetBuildPathfinderCost(int from, int to) {
-			int cost = CanConnect(from, to) ? 10 : int.MaxValue;
+			int cost = CanConnect(from, to) ? Pathfinding.StepCost : int.MaxValue;
 
 			for (int i = 0; i < modules.Count; i++) {
 				cost = modules[i].OnBuildPathfinderGetCost(from, to, cost);

@@ -97,7 +97,7 @@ namespace BelnoTor
 					int year = ManagerBehaviour<TimeManager>.instance.today.Year;
 					int month = ManagerBehaviour<TimeManager>.instance.today.Month;
 					GameDate from = new GameDate(year, month, 1);
-					GameDate to = new GameDate(year, month, 30);
+					GameDate to = new GameDate(year, month, GameDate.DAYS_PER_MONTH);
 					return "(Debug) Current month income: " + Currency.ToString(_actor.money.GetIncome(from, to), CurrencyFormat.AUTO);
 				}
 				// The cashflow enum value indexes both the labels and the colors, so both lists

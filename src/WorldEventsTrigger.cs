@@ -83,7 +83,7 @@ namespace BelnoTor
 			_eventData = GameData.instance.GetAssetsRO(typeof(TData)).Cast<TData>().ToArray();
 
 			//Assign relevant data for each month
-			for (int month = 1; month <= 12; month++)
+			for (int month = 1; month <= GameDate.MONTHS_PER_YEAR; month++)
 			{
 				var eventDataLogged = new List<TData>();
 				// Each month gets its own list every call, so reinitialising replaces the previous
