@@ -15,10 +15,10 @@ namespace BelnoTor
 			{
 				obj.GetComponents(componentsOut);
 			}
-			foreach (AnimationComponent item in componentsOut)
+			foreach (AnimationComponent animationComponent in componentsOut)
 			{
-				item.startType = AnimationComponent.StartType.Manual;
-				item.stopAction = AnimationComponent.StopActionType.None;
+				animationComponent.startType = AnimationComponent.StartType.Manual;
+				animationComponent.stopAction = AnimationComponent.StopActionType.None;
 			}
 		}
 	}

@@ -125,9 +125,9 @@ namespace BelnoTor
 		{
 			currentAuction = null;
 			auction.onBidPlaced -= OnBidPlaced;
-			foreach (Transform item in customAuctionInfo)
+			foreach (Transform child in customAuctionInfo)
 			{
-				Object.Destroy(item.gameObject);
+				Object.Destroy(child.gameObject);
 			}
 			panel.SetActive(false);
 			Bid highestBid = auction.highestBid;

@@ -107,15 +107,15 @@ namespace BelnoTor
 
 		protected override int GetCost()
 		{
-			TunnelBridgeModule component = network.network.realityLayer.GetComponent<TunnelBridgeModule>();
+			TunnelBridgeModule tunnelBridgeModule = network.network.realityLayer.GetComponent<TunnelBridgeModule>();
 			// Networks without the tunnel and bridge module show a cost of 0.
-			if (!component)
+			if (!tunnelBridgeModule)
 			{
 				return 0;
 			}
 			double wormholeCostMultiplier = Player.localPlayer.techTreeLogistics.GetWormholeCostMultiplier();
 			// Bridge tile cost times the multiplier, rounded; for example 150 times 0.8 gives 120.
-			return Mathf.RoundToInt((float)(component.bridgeTileCost * wormholeCostMultiplier));
+			return Mathf.RoundToInt((float)(tunnelBridgeModule.bridgeTileCost * wormholeCostMultiplier));
 		}
 
 		protected override void StartBuildMode()

@@ -28,11 +28,11 @@ namespace BelnoTor
 				if (_availableResources == null)
 				{
 					_availableResources = new List<ProductDefinition>();
-					foreach (ProductDefinition item in region.availableResources.Keys)
+					foreach (ProductDefinition resource in region.availableResources.Keys)
 					{
-						if (!ManagerBehaviour<RegionManager>.instance.waterResources.Contains(item))
+						if (!ManagerBehaviour<RegionManager>.instance.waterResources.Contains(resource))
 						{
-							_availableResources.Add(item);
+							_availableResources.Add(resource);
 						}
 					}
 					_availableResources.Sort((ProductDefinition x, ProductDefinition y) => string.Compare(x.productName, y.productName, System.StringComparison.OrdinalIgnoreCase));
@@ -299,8 +299,8 @@ namespace BelnoTor
 				// The offer goes to the owner's AI purchase agent, which weighs it against the
 				// same valuation the UI shows.
 				AiPlayerRegionPurchaseAgent aiPlayerRegionPurchaseAgent = permitOwner.Get<AiPlayerRegionPurchaseAgent>();
-				int value = permitOwner.Get<CompanyStats>().ComputeRegionValue(region, aiPlayerRegionPurchaseAgent.assetsValueMultiplier);
-				aiPlayerRegionPurchaseAgent.EvaluatePermitPurchaseOffer(region, Player.localPlayer, value);
+				int regionValue = permitOwner.Get<CompanyStats>().ComputeRegionValue(region, aiPlayerRegionPurchaseAgent.assetsValueMultiplier);
+				aiPlayerRegionPurchaseAgent.EvaluatePermitPurchaseOffer(region, Player.localPlayer, regionValue);
 			}
 		}
 	}

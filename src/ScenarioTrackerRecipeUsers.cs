@@ -17,27 +17,27 @@ namespace BelnoTor
 
 		public void AddBuilding(Building building)
 		{
-			RecipeUser component = building.GetComponent<RecipeUser>();
-			if (!component)
+			RecipeUser recipeUser = building.GetComponent<RecipeUser>();
+			if (!recipeUser)
 			{
 				return;
 			}
 			// Skips duplicates so a building registered twice is not counted twice in the totals.
-			if (this.allRecipeUsers.Contains(component))
+			if (this.allRecipeUsers.Contains(recipeUser))
 			{
 				return;
 			}
-			this.allRecipeUsers.Add(component);
+			this.allRecipeUsers.Add(recipeUser);
 		}
 
 		public void RemoveBuilding(Building building)
 		{
-			RecipeUser component = building.GetComponent<RecipeUser>();
-			if (!component)
+			RecipeUser recipeUser = building.GetComponent<RecipeUser>();
+			if (!recipeUser)
 			{
 				return;
 			}
-			this.allRecipeUsers.Remove(component);
+			this.allRecipeUsers.Remove(recipeUser);
 		}
 
 		public void Clear()
