@@ -66,7 +66,11 @@ namespace BelnoTor.Tests
 			{""type"": ""BelnoTor.ScenarioDefinition"", ""object"": {""id"": ""SteelAge"", ""gameModule"": ""92a10bbb-99f4-4aef-96e1-fdac26417c81"",
 				""scenarioParameters"": {""scenarioName"": ""Steel age"", ""objectives"": [], ""globalConstraints"": [], ""permanentEvents"": [], ""restrictedBuildings"": [""SteelMill""], ""restrictedTags"": []}}},
 			{""type"": ""BelnoTor.ContractGenerator"", ""object"": {""name"": ""Contracts"", ""penaltyPercentage"": 0.25}},
-			{""type"": ""BelnoTor.Settlement"", ""object"": {""name"": ""Hamlet"", ""contractGenerator"": ""Contracts""}}
+			{""type"": ""BelnoTor.Settlement"", ""object"": {""name"": ""Hamlet"", ""contractGenerator"": ""Contracts""}},
+			{""type"": ""BelnoTor.StaticWorldEventData"", ""object"": {""name"": ""SteelRush"", ""displayName"": ""Steel rush"", ""easy"": {""effects"": [
+				{""type"": ""BuildingCost"", ""modifier"": 20, ""buildingFilter"": {""fromBuildings"": [""SteelMill""], ""fromTags"": []}},
+				{""type"": ""ProductPrice"", ""modifier"": 10, ""productFilter"": {""fromProducts"": [""Steel""], ""fromTags"": [], ""categoryRestrictions"": []}}]},
+				""normal"": {""effects"": []}, ""hard"": {""effects"": []}}}
 		]";
 
 		private readonly string mods = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "belnotor-mods-" + Guid.NewGuid().ToString("N"));
@@ -207,6 +211,11 @@ namespace BelnoTor.Tests
 			ContractGenerator contracts = data.GetAsset<ContractGenerator>("Contracts");
 			Assert.Equal(0.25f, contracts.penaltyPercentage);
 			Assert.Same(contracts, data.GetAsset<Settlement>("Hamlet").GetComponent<SettlementContractManager>().contractGenerator);
+
+			// Each effect gives only the filter its type uses.
+			StaticWorldEventData rush = data.GetAsset<StaticWorldEventData>("SteelRush");
+			Assert.Equal(new[] { mill }, rush.easy.effects[0].buildingFilter.fromBuildings);
+			Assert.False(ScenarioEventsListViewUI.EventNeedProductSelection(rush));
 		}
 
 		[Fact]
