@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using BelnoTor.Host;
 using UnityEngine;
@@ -135,6 +136,10 @@ namespace BelnoTor.Tests
 			game.scene.RunDays(1);
 			Assert.Equal(houses - 1, LivingHouses(town));
 			Assert.False(town.isDead);
+			// A dead house that is demolished, as a house built over it demolishes it, takes no more people with it.
+			int population = town.population;
+			Demolish.All(new List<IDemolishable> { town.buildings.houses.First(house => house.isDead).building }, town);
+			Assert.Equal(population, town.population);
 
 			game.scene.RunDays(needs.daysUnsuppliedBeforeDecline * (houses + 1));
 			Assert.Equal(0, town.population);
