@@ -20,12 +20,10 @@ namespace BelnoTor
 
 		private void OnDayEnd(GameDate gd)
 		{
-			TreeSpawner treeSpawner = this;
-			int num = treeSpawner.spawnCounter - 1;
-			treeSpawner.spawnCounter = num;
+			this.spawnCounter--;
 			// The counter is reset after each spawn. With spawnInterval 3 a tree appears on every
 			// third day end.
-			if (num <= 0)
+			if (this.spawnCounter <= 0)
 			{
 				this.SpawnNode(this.node, this.GetEmptyTile());
 				this.spawnCounter = this.spawnInterval;
@@ -40,7 +38,7 @@ namespace BelnoTor
 			Vector2Int coordinatesVector = Tile.GetCoordinatesVector(this.center);
 			// The comparison uses squared distance to avoid a square root. With radius 4 only
 			// tiles with DistanceSq below 16 qualify.
-			float num = (float)(this.radius * this.radius);
+			float radiusSq = this.radius * this.radius;
 			// The list is reused between calls to avoid reallocating. It is cleared here, so only
 			// this call's results are kept.
 			this._emptyTiles.Clear();
@@ -49,7 +47,7 @@ namespace BelnoTor
 				for (int j = -this.radius; j < this.radius; j++)
 				{
 					int index = Tile.GetIndex(coordinatesVector.x + i, coordinatesVector.y + j);
-					if (Tile.DistanceSq(index, this.center) < num && this.TileIsEmpty(index))
+					if (Tile.DistanceSq(index, this.center) < radiusSq && this.TileIsEmpty(index))
 					{
 						this._emptyTiles.Add(index);
 					}
@@ -149,29 +147,28 @@ namespace BelnoTor
         /// </summary>
         private void OnStoragePut(ProductDefinition product, int amount, IActor deliverer)
         {
-            ManagerBehaviour<MoneyManager>.instance.EasyMoneySend(this.building.GetOwner().money, deliverer.money, this.GetProductPrice(product) * (float)amount, this.buyBillCategory, new Vector3?(base.transform.position), 0f);
+            ManagerBehaviour<MoneyManager>.instance.EasyMoneySend(this.building.GetOwner().money, deliverer.money, this.GetProductPrice(product) * amount, this.buyBillCategory, base.transform.position, 0f);
         }
 
         public int GetStoredAmount(ProductDefinition product)
         {
             // Counts this building's storage and, when a warehouse is linked, that warehouse's
             // storage as well.
-            int num = this.storage.Count(product, false, false);
+            int storedAmount = this.storage.Count(product, false, false);
             if(this.warehouseClient.warehouse)
             {
-                num += this.warehouseClient.warehouse.storage.Count(product, false, false);
+                storedAmount += this.warehouseClient.warehouse.storage.Count(product, false, false);
             }
-            return num;
+            return storedAmount;
         }
 
         public int GetReservedInStorage(ProductDefinition product)
         {
-            int num = this.storage.Count(product, false, false);
-            int num2 = this.storage.Count(product);
+            int withReservations = this.storage.Count(product, false, false);
+            int withoutReservations = this.storage.Count(product);
             // The difference between the two counts is taken as the reserved amount. It is clamped
             // so it never goes below zero.
-            int num3 = num - num2;
-            return Mathf.Max(0, num3);
+            return Mathf.Max(0, withReservations - withoutReservations);
         }
 
         public void CancelRequest(BuyRequest request)
@@ -194,7 +191,7 @@ namespace BelnoTor
         public bool CanAccept(IActor actor, ProductDefinition product)
         {
             // The owner can never sell to its own wholesaler.
-            if ((object)actor == (object)this.building.GetOwner())
+            if (actor == this.building.GetOwner())
             {
                 return false;
             }
@@ -217,7 +214,7 @@ namespace BelnoTor
         public bool ValidateModule(BuildingPanelModule module)
         {
             // The wholesaler panel module is valid only for players other than the owner.
-            return (object)this.building.GetOwner() != (object)Player.localPlayer;
+            return this.building.GetOwner() != Player.localPlayer;
         }
 
         public IWarehouseClient warehouseClient
@@ -254,7 +251,7 @@ namespace BelnoTor
             get
             {
                 // An amount of int.MaxValue marks a request that never runs out.
-                return this.amount >= 2147483647;
+                return this.amount >= int.MaxValue;
             }
         }
 
@@ -285,12 +282,12 @@ namespace BelnoTor
             this.rampOnePos = Tile.GetPosition(rampTiles.x);
             this.rampTwoPos = Tile.GetPosition(rampTiles.y);
             // Each road tile is one step past its ramp, moving away from the other ramp.
-            byte directionNonAdjacent = Tile.GetDirectionNonAdjacent(rampTiles.y, rampTiles.x);
-            byte directionNonAdjacent2 = Tile.GetDirectionNonAdjacent(rampTiles.x, rampTiles.y);
-            int newTile = Tile.Move(rampTiles.x, (Direction)directionNonAdjacent);
-            int newTile2 = Tile.Move(rampTiles.y, (Direction)directionNonAdjacent2);
-            this.roadOnePos = Tile.GetPosition(newTile);
-            this.roadTwoPos = Tile.GetPosition(newTile2);
+            byte roadOneDirection = Tile.GetDirectionNonAdjacent(rampTiles.y, rampTiles.x);
+            byte roadTwoDirection = Tile.GetDirectionNonAdjacent(rampTiles.x, rampTiles.y);
+            int roadOneTile = Tile.Move(rampTiles.x, (Direction)roadOneDirection);
+            int roadTwoTile = Tile.Move(rampTiles.y, (Direction)roadTwoDirection);
+            this.roadOnePos = Tile.GetPosition(roadOneTile);
+            this.roadTwoPos = Tile.GetPosition(roadTwoTile);
             // Bridges start as two-way. BridgeDataHelper switches them to one-way when the network
             // marks the ramp tile as one-way.
             this.oneWayDirection = 0;
@@ -361,9 +358,9 @@ namespace BelnoTor
             {
                 return;
             }
-            foreach (string text in ManagerBehaviour<ConnectivityNetworkManager>.instance.networks.Keys)
+            foreach (string networkName in ManagerBehaviour<ConnectivityNetworkManager>.instance.networks.Keys)
             {
-                ConnectivityNetwork connectivityNetwork = ManagerBehaviour<ConnectivityNetworkManager>.instance.networks[text];
+                ConnectivityNetwork connectivityNetwork = ManagerBehaviour<ConnectivityNetworkManager>.instance.networks[networkName];
                 this._connectivityNetworks.Add(connectivityNetwork);
                 TunnelBridgeModule module = connectivityNetwork.realityLayer.GetModule<TunnelBridgeModule>();
                 if (module)
@@ -376,33 +373,33 @@ namespace BelnoTor
         public List<BridgeData> GetDataForTile(int tile)
         {
             // The returned list comes from ListPool, so callers receive pooled storage.
-            List<BridgeData> list = ListPool<BridgeData>.Get();
+            List<BridgeData> bridges = ListPool<BridgeData>.Get();
             foreach (TunnelBridgeModule tunnelBridgeModule in this._bridgeModules)
             {
                 ConnectivityNetwork network = tunnelBridgeModule.network;
-                Int2 value;
-                if (tunnelBridgeModule.TryGetBridgeBySegment(tile, out value))
+                Int2 rampTiles;
+                if (tunnelBridgeModule.TryGetBridgeBySegment(tile, out rampTiles))
                 {
                     // Tier and one-way state are read from the first ramp tile, on layer 0.
-                    int x = value.x;
+                    int rampOneTile = rampTiles.x;
                     byte tier = 0;
-                    TierModule module = network.realityLayer.GetModule<TierModule>();
-                    if (module)
+                    TierModule tierModule = network.realityLayer.GetModule<TierModule>();
+                    if (tierModule)
                     {
-                        tier = module.GetTier(x);
+                        tier = tierModule.GetTier(rampOneTile);
                     }
-                    BridgeData item = new BridgeData(network.networkName, value, tier);
-                    byte layer = 0;
-                    OneWayTraversabilityModule module2 = network.realityLayer.GetModule<OneWayTraversabilityModule>();
-                    if (module2 != null && module2.IsOneWayTile(x, (int)layer))
+                    BridgeData bridgeData = new BridgeData(network.networkName, rampTiles, tier);
+                    int layer = 0;
+                    OneWayTraversabilityModule oneWayModule = network.realityLayer.GetModule<OneWayTraversabilityModule>();
+                    if (oneWayModule != null && oneWayModule.IsOneWayTile(rampOneTile, layer))
                     {
-                        item.oneWayDirection = module2.GetOneWayDirection(x, (int)layer);
-                        item.tierType = ConnectivityNetworkTierType.OneWay;
+                        bridgeData.oneWayDirection = oneWayModule.GetOneWayDirection(rampOneTile, layer);
+                        bridgeData.tierType = ConnectivityNetworkTierType.OneWay;
                     }
-                    list.Add(item);
+                    bridges.Add(bridgeData);
                 }
             }
-            return list;
+            return bridges;
         }
         private List<ConnectivityNetwork> _connectivityNetworks = new List<ConnectivityNetwork>();
         private List<TunnelBridgeModule> _bridgeModules = new List<TunnelBridgeModule>();
