@@ -150,10 +150,8 @@ namespace BelnoTor
 			this._currrentState.DayEnd(this, gameDate);
 			if (this._daysBeforeCompletionFx > 0)
 			{
-				SettlementAdvancement settlementAdvancement = this;
-				int num = settlementAdvancement._daysBeforeCompletionFx - 1;
-				settlementAdvancement._daysBeforeCompletionFx = num;
-				if (num == 0)
+				this._daysBeforeCompletionFx--;
+				if (this._daysBeforeCompletionFx == 0)
 				{
 					this.SpawnFx();
 					return;
@@ -211,7 +209,7 @@ namespace BelnoTor
 			{
 				if (this.completedAudioEvent)
 				{
-					SoundManager.instance.PlayOneShot(this.completedAudioEvent, new Vector3?(regionalBuilding.transform.position), GameOptions.soundEffectsValue, 0);
+					SoundManager.instance.PlayOneShot(this.completedAudioEvent, regionalBuilding.transform.position, GameOptions.soundEffectsValue, 0);
 				}
 				if (this.completedParticleSystem)
 				{
@@ -258,8 +256,8 @@ namespace BelnoTor
 					{
 						break;
 					}
-					Shop item = Utils.RandomItemAndRemove<Shop>(list, true);
-					this.settlement.buildingQueue.RequestBuilding(item.building, this.settlement.placementContext, null);
+					Shop shop = Utils.RandomItemAndRemove<Shop>(list, true);
+					this.settlement.buildingQueue.RequestBuilding(shop.building, this.settlement.placementContext, null);
 				}
 			}
 			ListPool<Shop>.Return(list);
@@ -504,15 +502,15 @@ namespace BelnoTor
 				}
 				else
 				{
-					context._timeoutDate = ManagerBehaviour<TimeManager>.instance.today.AddDays(context.timeoutRange.RandomInRange(true) * 30);
+					context._timeoutDate = ManagerBehaviour<TimeManager>.instance.today.AddDays(context.timeoutRange.RandomInRange(true) * GameDate.DAYS_PER_MONTH);
 				}
 				// Contracts are only added here, so the list is expected to be empty when this
 				// state starts.
 				context._possibleShops = context.GetPossibleShops(context.settlement.tier.nextTier, context._possibleShops);
 				foreach (SettlementTier.RandomProductAmount randomProductAmount in context.settlement.tier.nextTier.neededProducts)
 				{
-					AdvancementContract item = new AdvancementContract(context.settlement, randomProductAmount.amountRange.RandomInRange(true), context.settlement.buildings.contractTarget, randomProductAmount.product, context.payoutPriceMarkup);
-					context._contracts.Add(item);
+					AdvancementContract contract = new AdvancementContract(context.settlement, randomProductAmount.amountRange.RandomInRange(true), context.settlement.buildings.contractTarget, randomProductAmount.product, context.payoutPriceMarkup);
+					context._contracts.Add(contract);
 				}
 				this.SpawnAdvancementIcon(context);
 			}
