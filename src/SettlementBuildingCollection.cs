@@ -601,9 +601,9 @@ namespace BelnoTor
 			// Post initial build runs for every settlement even when the initial build was
 			// skipped.
 			stopwatch.Restart();
-			foreach (SettlementBase settlement2 in settlements)
+			foreach (SettlementBase settlement in settlements)
 			{
-				settlement2.PerformPostInitialBuild();
+				settlement.PerformPostInitialBuild();
 			}
 			stopwatch.Stop();
 			Debug.Log($"Post initial build took {stopwatch.Elapsed.TotalSeconds:0.000} seconds.");
@@ -655,14 +655,14 @@ namespace BelnoTor
 				System.Random random = ManagerBehaviour<World>.instance.deterministicRandom;
 				// When ending is not allowed, the end weight is left out of the draw range and
 				// skipped below, so a non-end character is always chosen if one exists.
-				int num = (canEnd ? random.Next(weightSum) : random.Next(weightSum - weights['\0']));
-				int num2 = 0;
+				int roll = (canEnd ? random.Next(weightSum) : random.Next(weightSum - weights['\0']));
+				int cumulativeWeight = 0;
 				foreach (KeyValuePair<char, int> weight in weights)
 				{
-					if (canEnd || weight.Key != 0)
+					if (canEnd || weight.Key != '\0')
 					{
-						num2 += weight.Value;
-						if (num < num2)
+						cumulativeWeight += weight.Value;
+						if (roll < cumulativeWeight)
 						{
 							return weight.Key;
 						}
@@ -702,23 +702,22 @@ namespace BelnoTor
 		{
 			textInfo = new System.Globalization.CultureInfo(language, false).TextInfo;
 			markov = new Dictionary<string, MarkovNode>();
-			string[] array = trainingNames;
 			string key;
-			foreach (string text in array)
+			foreach (string trainingName in trainingNames)
 			{
 				key = "";
-				for (int j = 0; j < text.Length; j++)
+				for (int j = 0; j < trainingName.Length; j++)
 				{
 					// Context is the up to order characters before position j; the first character
 					// uses the empty string.
-					key = text.Substring(Mathf.Max(j - order, 0), System.Math.Min(j, order));
+					key = trainingName.Substring(Mathf.Max(j - order, 0), System.Math.Min(j, order));
 					if (!markov.ContainsKey(key))
 					{
 						markov[key] = new MarkovNode();
 					}
-					markov[key].Add(text[j]);
+					markov[key].Add(trainingName[j]);
 				}
-				key = text.Substring(Mathf.Max(text.Length - order, 0), System.Math.Min(text.Length, order));
+				key = trainingName.Substring(Mathf.Max(trainingName.Length - order, 0), System.Math.Min(trainingName.Length, order));
 				if (!markov.ContainsKey(key))
 				{
 					markov[key] = new MarkovNode();
@@ -733,23 +732,23 @@ namespace BelnoTor
 			{
 				Init();
 			}
-			string text = "";
+			string context = "";
 			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
 			while (true)
 			{
 				// Stops when the context is unseen, at the hard max length, or past the soft max
 				// once this context can end a name.
-				if (!markov.ContainsKey(text) || stringBuilder.Length >= hardMaxLength || (stringBuilder.Length >= softMaxLength && markov[text].IsEnd()))
+				if (!markov.ContainsKey(context) || stringBuilder.Length >= hardMaxLength || (stringBuilder.Length >= softMaxLength && markov[context].IsEnd()))
 				{
 					break;
 				}
-				char c = markov[text].Next(stringBuilder.Length >= minLength);
+				char c = markov[context].Next(stringBuilder.Length >= minLength);
 				if (c == '\0')
 				{
 					break;
 				}
 				stringBuilder.Append(c);
-				text = stringBuilder.ToString().Substring(Mathf.Max(stringBuilder.Length - order, 0), System.Math.Min(stringBuilder.Length, order));
+				context = stringBuilder.ToString().Substring(Mathf.Max(stringBuilder.Length - order, 0), System.Math.Min(stringBuilder.Length, order));
 			}
 			// Drops a trailing single-character word after a space when the hard limit cut the
 			// name off.
@@ -757,16 +756,16 @@ namespace BelnoTor
 			{
 				stringBuilder.Remove(stringBuilder.Length - 2, 2);
 			}
-			string text2 = stringBuilder.ToString();
-			string lowerString = text2.ToLower();
-			string text3 = lowerString.Split(' ').Last();
+			string generatedName = stringBuilder.ToString();
+			string lowerString = generatedName.ToLower();
+			string lastWord = lowerString.Split(' ').Last();
 			// Rejected names are regenerated recursively until one passes the phrase and last-word
 			// filters.
-			if (Utils.Any(forbiddenPhrases, (string p)=> lowerString.Contains(p)) || forbiddenLastWords.Contains(text3))
+			if (Utils.Any(forbiddenPhrases, (string p)=> lowerString.Contains(p)) || forbiddenLastWords.Contains(lastWord))
 			{
-				text2 = Generate();
+				generatedName = Generate();
 			}
-			return textInfo.ToTitleCase(text2);
+			return textInfo.ToTitleCase(generatedName);
 		}
 	}
 
@@ -776,72 +775,72 @@ namespace BelnoTor
 
 		public int GetDemand(ProductDefinition product, IActor actor)
 		{
-			int num = 0;
-			foreach (Shop building in shops)
+			int demand = 0;
+			foreach (Shop shop in shops)
 			{
-				num += building.GetDemand(product, actor);
+				demand += shop.GetDemand(product, actor);
 			}
-			return num;
+			return demand;
 		}
 
 		public int GetSoldCount(ProductDefinition product, GamePeriod period, IActor actor)
 		{
-			int num = 0;
-			foreach (Shop building in shops)
+			int soldCount = 0;
+			foreach (Shop shop in shops)
 			{
-				num += building.GetSoldCount(actor, product, period);
+				soldCount += shop.GetSoldCount(actor, product, period);
 			}
-			return num;
+			return soldCount;
 		}
 
 		public int GetSoldCount(ProductDefinition product, GamePeriod period)
 		{
-			int num = 0;
-			foreach (Shop building in shops)
+			int soldCount = 0;
+			foreach (Shop shop in shops)
 			{
-				num += building.GetSoldCount(product, period);
+				soldCount += shop.GetSoldCount(product, period);
 			}
-			return num;
+			return soldCount;
 		}
 
 		public int GetSoldCount(ProductDefinition product, GameDate from, GameDate to, IActor actor)
 		{
-			int num = 0;
-			foreach (Shop building in shops)
+			int soldCount = 0;
+			foreach (Shop shop in shops)
 			{
-				num += building.GetSoldCount(actor, product, from, to);
+				soldCount += shop.GetSoldCount(actor, product, from, to);
 			}
-			return num;
+			return soldCount;
 		}
 
 		public int GetSoldCount(ProductDefinition product, GameDate from, GameDate to)
 		{
-			int num = 0;
-			foreach (Shop building in shops)
+			int soldCount = 0;
+			foreach (Shop shop in shops)
 			{
-				num += building.GetSoldCount(product, from, to);
+				soldCount += shop.GetSoldCount(product, from, to);
 			}
-			return num;
+			return soldCount;
 		}
 
 		public int GetSalesFigures(ProductDefinition product, GameDate from, GameDate to, IActor actor)
 		{
-			int num = 0;
-			foreach (Shop building in shops)
+			int salesFigures = 0;
+			foreach (Shop shop in shops)
 			{
-				num += building.GetSalesFigures(actor, product, from, to);
+				salesFigures += shop.GetSalesFigures(actor, product, from, to);
 			}
-			return num;
+			return salesFigures;
 		}
 
 		public int GetStoredCount(ProductDefinition product)
 		{
-			int num = 0;
-			foreach (Shop building in shops)
+			int storedCount = 0;
+			foreach (Shop shop in shops)
 			{
-				num += building.storage.Count(product);
+				storedCount += shop.storage.Count(product);
 			}
-			return num;
+			return storedCount;
 		}
 	}
 
