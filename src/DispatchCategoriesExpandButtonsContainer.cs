@@ -39,29 +39,29 @@ namespace BelnoTor
 
         private void OnAllButtonClick()
         {
-            // flag marks that some visible category is expanded, flag2 that all are; categories
-            // that are empty or of type 0 are ignored.
-            bool flag = false;
-            bool flag2 = true;
+            // anyExpanded marks that some visible category is expanded, allExpanded that all are;
+            // categories that are empty or of type NONE are ignored.
+            bool anyExpanded = false;
+            bool allExpanded = true;
             foreach (WarehouseDispatchCategoryViewModel dispatchCategory in warehouseUiViewModel.dispatchCategories)
             {
-                if (!dispatchCategory.isEmpty && dispatchCategory.categoryType != 0)
+                if (!dispatchCategory.isEmpty && dispatchCategory.categoryType != DispatchCategoryType.NONE)
                 {
                     if (dispatchCategory.expanded)
                     {
-                        flag = true;
+                        anyExpanded = true;
                     }
                     else
                     {
-                        flag2 = false;
+                        allExpanded = false;
                     }
                 }
             }
             // If every visible category is expanded it collapses all; if only some are, it expands
             // the rest; if none are, it expands all.
-            if (flag)
+            if (anyExpanded)
             {
-                SetAllExpanded(!flag2);
+                SetAllExpanded(!allExpanded);
             }
             else
             {
@@ -86,7 +86,7 @@ namespace BelnoTor
         {
             foreach (WarehouseDispatchCategoryViewModel dispatchCategory in warehouseUiViewModel.dispatchCategories)
             {
-                if (!dispatchCategory.isEmpty && dispatchCategory.categoryType != 0)
+                if (!dispatchCategory.isEmpty && dispatchCategory.categoryType != DispatchCategoryType.NONE)
                 {
                     dispatchCategory.expanded = value;
                 }
@@ -97,7 +97,7 @@ namespace BelnoTor
         {
             if (!(warehouseUiViewModel == null))
             {
-                bool value = true;
+                bool allExpanded = true;
                 foreach (WarehouseDispatchCategoryViewModel dispatchCategory in warehouseUiViewModel.dispatchCategories)
                 {
                     // NONE categories affect neither the button colours nor the expand-all state.
@@ -108,7 +108,7 @@ namespace BelnoTor
                     // Empty categories do not stop the expand-all button from showing as active.
                     if (!dispatchCategory.isEmpty && !dispatchCategory.expanded)
                     {
-                        value = false;
+                        allExpanded = false;
                     }
                     foreach (DispatchCategoryExpandButton button in _buttons)
                     {
@@ -119,7 +119,7 @@ namespace BelnoTor
                     }
                     // Runs inside the loop, so the final colour reflects every category checked up
                     // to the last one.
-                    SetButtonColorActive(expandAllButton, value);
+                    SetButtonColorActive(expandAllButton, allExpanded);
                 }
             }
         }
