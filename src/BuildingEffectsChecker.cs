@@ -16,7 +16,7 @@ namespace BelnoTor
 		{
 			this._cullObject = base.GetComponent<ICullObject>();
 			base.GetComponents<ProximityBasedAudioSource>(this._audioSources);
-			this._timeToNextUpdate = (float)this.averageUpdateInterval;
+			this._timeToNextUpdate = this.averageUpdateInterval;
 		}
 
 		private void OnEnable()
@@ -38,7 +38,7 @@ namespace BelnoTor
 				this.UpdateEffects(false);
 				// The next wait is randomised between 0.5 and 1.5 times the average, e.g. 0.5 to
 				// 1.5 seconds for 1, so buildings do not all update in the same frame.
-				this._timeToNextUpdate = (float)this.averageUpdateInterval * (0.5f + global::UnityEngine.Random.value);
+				this._timeToNextUpdate = this.averageUpdateInterval * (0.5f + UnityEngine.Random.value);
 			}
 		}
 
@@ -50,14 +50,14 @@ namespace BelnoTor
 
 		private void UpdateEffects(bool forceUpdate = false)
 		{
-			bool flag = this.EffectsEnabled();
-			if (!forceUpdate && flag == this._effectsEnabledLastFrame)
+			bool effectsEnabled = this.EffectsEnabled();
+			if (!forceUpdate && effectsEnabled == this._effectsEnabledLastFrame)
 			{
 				return;
 			}
 			foreach (Behaviour behaviour in this._animationBehaviours)
 			{
-				behaviour.enabled = flag;
+				behaviour.enabled = effectsEnabled;
 			}
 			using (List<ProximityBasedAudioSource>.Enumerator enumerator = this._audioSources.GetEnumerator())
 			{
@@ -66,11 +66,11 @@ namespace BelnoTor
 					ProximityBasedAudioSource proximityBasedAudioSource = enumerator.Current;
 					if (proximityBasedAudioSource)
 					{
-						proximityBasedAudioSource.enabled = flag;
+						proximityBasedAudioSource.enabled = effectsEnabled;
 					}
 				}
 			}
-			this._effectsEnabledLastFrame = flag;
+			this._effectsEnabledLastFrame = effectsEnabled;
 		}
 
 		public void OnVisualizationChanged(GameObject visualization)
@@ -87,7 +87,7 @@ namespace BelnoTor
 					if (animationState)
 					{
 						// A random start phase keeps identical buildings from animating in step.
-						animationState.normalizedTime = global::UnityEngine.Random.value;
+						animationState.normalizedTime = UnityEngine.Random.value;
 					}
 				}
 			}
@@ -99,7 +99,7 @@ namespace BelnoTor
 				this._animationBehaviours.Add(animator);
 				if (this.offsetAnimations)
 				{
-					animator.Play(animator.GetCurrentAnimatorStateInfo(0).shortNameHash, 0, global::UnityEngine.Random.value);
+					animator.Play(animator.GetCurrentAnimatorStateInfo(0).shortNameHash, 0, UnityEngine.Random.value);
 				}
 			}
 			ListPool<Animator>.Return(animators);
