@@ -411,7 +411,7 @@ namespace BelnoTor
 			component.settlement = ((region != null) ? region.settlement : null);
 			// The price is taken from the prefab for this owner and tile and stored, so the refund
 			// later depends on the price paid, not on current prices.
-			component.paidToBuild = (double)prefab.GetCostForActor(owner, component.tile);
+			component.paidToBuild = prefab.GetCostForActor(owner, component.tile);
 			// Order must match Create's parameters: prefab id, x, y, rotation, owner GUID, context
 			// (saved as null).
 			component.constructorParams = new object[]
@@ -484,7 +484,7 @@ namespace BelnoTor
 								}
 								else
 								{
-									currentTier = (int)component.GetTier(connectionTile);
+									currentTier = component.GetTier(connectionTile);
 								}
 								int newTier = currentTier;
 								int tileIndex = connectionTiles[j];
@@ -497,7 +497,7 @@ namespace BelnoTor
 								tileIndex = Tile.GetIndex(neighbourX, neighbourY);
 								if (network.realityLayer.At(tileIndex, false))
 								{
-									int existingTier = (int)component.GetTier(tileIndex);
+									int existingTier = component.GetTier(tileIndex);
 									// An empty tile takes the existing tier if one exists; a tier
 									// mismatch or an empty tile with no tier takes the
 									// connection's own tier.
@@ -507,12 +507,12 @@ namespace BelnoTor
 									}
 									else if (newTier != existingTier)
 									{
-										newTier = (int)connection.tier;
+										newTier = connection.tier;
 									}
 								}
 								else if (newTier < 0)
 								{
-									newTier = (int)connection.tier;
+									newTier = connection.tier;
 								}
 								// OnBuiltOnTop runs before Place so the network manager reacts to
 								// the old tile state.
@@ -731,21 +731,21 @@ namespace BelnoTor
 		{
 			if (actor == null)
 			{
-				return (double)this.baseCost;
+				return this.baseCost;
 			}
-			float num = this.baseCost;
+			float cost = this.baseCost;
 			ITechTreeAgent techTree = actor.techTree;
 			if (techTree != null)
 			{
-				num = (float)techTree.GetBuildingCost(this);
+				cost = (float)techTree.GetBuildingCost(this);
 			}
 			Region region = null;
 			if (tile >= 0)
 			{
 				region = ManagerBehaviour<RegionManager>.instance.GetRegionByTile(tile);
 			}
-			num *= actor.modifiers.GetBuildingCostModifier(this, region);
-			return (double)num;
+			cost *= actor.modifiers.GetBuildingCostModifier(this, region);
+			return cost;
 		}
 
 		public double GetLocalPlayerCost(int tile = -1)
@@ -772,12 +772,12 @@ namespace BelnoTor
 		{
 			// Effects switch only when the working state changes, so this is cheap to call each
 			// frame.
-			bool flag = this.IsStateFlagSet(BuildingStateFlags.IsWorking) && this.IsStateFlagSet(BuildingStateFlags.CanWork);
-			if (this._workingStateLastFrame == flag)
+			bool isWorking = this.IsStateFlagSet(BuildingStateFlags.IsWorking) && this.IsStateFlagSet(BuildingStateFlags.CanWork);
+			if (this._workingStateLastFrame == isWorking)
 			{
 				return;
 			}
-			this._workingStateLastFrame = flag;
+			this._workingStateLastFrame = isWorking;
 			List<ParticleSystem> list = ListPool<ParticleSystem>.Get();
 			foreach (GameObject gameObject in this.onlyEnabledOnBuildingRunning)
 			{
@@ -785,9 +785,9 @@ namespace BelnoTor
 				gameObject.GetComponentsInChildren<ParticleSystem>(list);
 				// Objects with particles are activated when running but never deactivated; their
 				// particles only stop emitting so live particles can fade out.
-				if (list.Count == 0 || flag)
+				if (list.Count == 0 || isWorking)
 				{
-					gameObject.SetActive(flag);
+					gameObject.SetActive(isWorking);
 					if (list.Count == 0)
 					{
 						continue;
@@ -795,9 +795,9 @@ namespace BelnoTor
 				}
 				foreach (ParticleSystem particleSystem in list)
 				{
-					if (particleSystem.isEmitting != flag)
+					if (particleSystem.isEmitting != isWorking)
 					{
-						if (flag)
+						if (isWorking)
 						{
 							particleSystem.Play();
 						}
@@ -921,14 +921,14 @@ namespace BelnoTor
 			ManagerBehaviour<World>.instance?.visuals.SetFlat(list, false);
 			ListPool<int>.Return(list);
 			this.buildingOwner.buildings.Remove(this);
-			IActor arg = this.buildingOwner;
+			IActor formerOwner = this.buildingOwner;
 			// The owner is cleared before onDemolish fires; handlers get the former owner as the
 			// third argument.
 			this.buildingOwner = null;
 			Action<Building, IActor, IActor> action = this.onDemolish;
 			if (action != null)
 			{
-				action(this, demolisher, arg);
+				action(this, demolisher, formerOwner);
 			}
 			ManagerBehaviour<BuildingManager>.instance?.DeRegister(this, false);
 			// Destroyed at once instead of at end of frame, so the tiles and manager are clear
@@ -945,7 +945,7 @@ namespace BelnoTor
 			List<Direction> list = ListPool<Direction>.Get();
 			int tileX;
 			int tileY;
-			Tile.GetCoordinates((int)Tile.GetIndex(base.transform.position), out tileX, out tileY);
+			Tile.GetCoordinates(Tile.GetIndex(base.transform.position), out tileX, out tileY);
 			Direction rotation = (Direction)Tile.GetDirection(base.transform.rotation);
 			// Position and rotation come from the transform, and connection tiles from the
 			// prefab's layout.
@@ -976,7 +976,7 @@ namespace BelnoTor
 							}
 							list.Clear();
 							list.AddRange(Tile.GetDirsFromConnectivity(network.realityLayer.GetConnectivity(tile)));
-							list.RemoveAll((Direction direction) => affectedTiles.Contains(Tile.Move((int)tile, direction)));
+							list.RemoveAll((Direction direction) => affectedTiles.Contains(Tile.Move(tile, direction)));
 							network.realityLayer.SetConnectivity(tile, Tile.GetConnectivityFromDirs(list));
 							network.realityLayer.UpdateTile(tile, true);
 						}
