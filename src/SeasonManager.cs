@@ -63,19 +63,19 @@ namespace BelnoTor
 			{
 				for (int i = 1; i <= this.seasonMap.Length; i++)
 				{
-					int num = i - 1;
+					int monthIndex = i - 1;
 					// A wrapping season, such as start 11 and end 3, covers months 11, 12, 1 and
 					// 2.
 					if (seasonDefinition.endMonth < seasonDefinition.startMonth)
 					{
 						if (i >= seasonDefinition.startMonth || i < seasonDefinition.endMonth)
 						{
-							this.seasonMap[num] = seasonDefinition;
+							this.seasonMap[monthIndex] = seasonDefinition;
 						}
 					}
 					else if (i >= seasonDefinition.startMonth && i < seasonDefinition.endMonth)
 					{
-						this.seasonMap[num] = seasonDefinition;
+						this.seasonMap[monthIndex] = seasonDefinition;
 					}
 				}
 			}
@@ -178,7 +178,7 @@ namespace BelnoTor
 			int blendDuration = this.GetBlendDuration(state.season);
 			// Ramps the current profile in over the first blend days. For example, duration 90,
 			// blend 20 and 85 days remaining gives (90-85)/20 = 0.25.
-			if (state.daysRemaining > state.duration - (float)blendDuration)
+			if (state.daysRemaining > state.duration - blendDuration)
 			{
 				float weight = (state.duration - state.daysRemaining) / (float)blendDuration;
 				this.seasonVolumeCurrent.weight = weight;
@@ -213,8 +213,8 @@ namespace BelnoTor
 			}
 			WorldEventCreationParams fromPool = WorldEventCreationParams.GetFromPool();
 			// The event lasts for the rest of the season.
-			fromPool.duration = new int?(Mathf.RoundToInt(state.daysRemaining));
-			fromPool.difficulty = new int?(0);
+			fromPool.duration = Mathf.RoundToInt(state.daysRemaining);
+			fromPool.difficulty = 0;
 			fromPool.forceEvent = true;
 			ManagerBehaviour<WorldEventManager>.instance.TriggerStaticEvent(state.season.seasonEvent, Player.localPlayer.worldEvents, fromPool, null);
 		}
@@ -228,7 +228,7 @@ namespace BelnoTor
 			this.seasonVolumeCurrent.sharedProfile = null;
 			this.seasonVolumeCurrent.weight = 0f;
 			this._lastSeason = season;
-			this._lastSeasonFade = (float)this.GetBlendDuration(season);
+			this._lastSeasonFade = this.GetBlendDuration(season);
 			this.seasonVolumeLast.sharedProfile = season.postProcessProfile;
 			this.seasonVolumeLast.weight = 1f;
 			Action<SeasonDefinition> action = this.onSeasonEndEvent;
@@ -261,8 +261,8 @@ namespace BelnoTor
 				this.EndSeason();
 				this._activeSeasonState = new SeasonManager.SeasonState
 				{
-					daysRemaining = (float)daysRemaining,
-					duration = (float)duration,
+					daysRemaining = daysRemaining,
+					duration = duration,
 					season = season
 				};
 				this.OnSeasonStart(this._activeSeasonState);
@@ -281,13 +281,13 @@ namespace BelnoTor
 			{
 				if (today.Month >= season.startMonth)
 				{
-					return (12 - today.Month + season.endMonth) * 30 - today.Day;
+					return (GameDate.MONTHS_PER_YEAR - today.Month + season.endMonth) * GameDate.DAYS_PER_MONTH - today.Day;
 				}
-				return (season.endMonth - today.Month) * 30 - today.Day;
+				return (season.endMonth - today.Month) * GameDate.DAYS_PER_MONTH - today.Day;
 			}
 			else
 			{
-				return (season.endMonth - today.Month) * 30 - today.Day;
+				return (season.endMonth - today.Month) * GameDate.DAYS_PER_MONTH - today.Day;
 			}
 		}
 
@@ -305,9 +305,9 @@ namespace BelnoTor
 			if (season.endMonth < season.startMonth)
 			{
 				// For example, start 11 and end 3 gives (12-11+3)*30 = 120 days.
-				return (12 - season.startMonth + season.endMonth) * 30;
+				return (GameDate.MONTHS_PER_YEAR - season.startMonth + season.endMonth) * GameDate.DAYS_PER_MONTH;
 			}
-			return (season.endMonth - season.startMonth) * 30;
+			return (season.endMonth - season.startMonth) * GameDate.DAYS_PER_MONTH;
 		}
 
 		private SeasonDefinition GetActiveSeason(GameDate date)
@@ -326,7 +326,7 @@ namespace BelnoTor
 
 		private List<SeasonDefinition> _seasons = new List<SeasonDefinition>();
 
-		private SeasonDefinition[] seasonMap = new SeasonDefinition[12];
+		private SeasonDefinition[] seasonMap = new SeasonDefinition[GameDate.MONTHS_PER_YEAR];
 
 		[SavegameSerialized]
 		private SeasonManager.SeasonState _activeSeasonState;
