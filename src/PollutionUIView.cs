@@ -96,7 +96,7 @@ namespace BelnoTor
 				}
 				// Rounds up, so any remaining fraction of a day counts as a whole day: progress
 				// 0.34 over 6 days gives 2.04, shown as 3.
-				return Mathf.CeilToInt(moduleTarget.cleanProgress * (float)moduleTarget.daysToCleanup);
+				return Mathf.CeilToInt(moduleTarget.cleanProgress * moduleTarget.daysToCleanup);
 			}
 		}
 
@@ -115,26 +115,26 @@ namespace BelnoTor
 		{
 			get
 			{
-				float num = 0f;
+				float currentCleanAmount = 0f;
 				if (moduleTarget)
 				{
-					num = moduleTarget.GetCleanAmount();
+					currentCleanAmount = moduleTarget.GetCleanAmount();
 				}
 				// Thresholds are checked from highest down, and each is strict: exactly 0.5 is
 				// High, exactly 0 is None.
-				if (num > 0.5f)
+				if (currentCleanAmount > 0.5f)
 				{
 					return cleaningLevelVeryHigh;
 				}
-				if (num > 0.25f)
+				if (currentCleanAmount > 0.25f)
 				{
 					return cleaningLevelHigh;
 				}
-				if (num > 0.15f)
+				if (currentCleanAmount > 0.15f)
 				{
 					return cleaningLevelMedium;
 				}
-				if (num > 0f)
+				if (currentCleanAmount > 0f)
 				{
 					return cleaningLevelLow;
 				}
@@ -148,7 +148,7 @@ namespace BelnoTor
 		{
 			get
 			{
-				if ((bool)building)
+				if (building)
 				{
 					// Floors rather than rounds, so 0.999 efficiency shows as 99%.
 					return Mathf.FloorToInt(_efficiency.Get(building).efficiency * 100f) + "%";
