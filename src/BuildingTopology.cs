@@ -102,13 +102,13 @@ namespace BelnoTor
 		/// </summary>
 		public void InitializeCollider()
 		{
-			BoxCollider slot = base.GetComponent<BoxCollider>();
-			if (slot == null)
+			BoxCollider boxCollider = base.GetComponent<BoxCollider>();
+			if (boxCollider == null)
 			{
-				slot = base.gameObject.AddComponent<BoxCollider>();
+				boxCollider = base.gameObject.AddComponent<BoxCollider>();
 			}
-			slot.size = new Vector3((float)this.width, 1f, (float)this.height);
-			slot.center = new Vector3((this.xMinOffset + this.xMaxOffset) * -0.5f, 0.5f, (this.yMinOffset + this.yMaxOffset) * -0.5f);
+			boxCollider.size = new Vector3(this.width, 1f, this.height);
+			boxCollider.center = new Vector3((this.xMinOffset + this.xMaxOffset) * -0.5f, 0.5f, (this.yMinOffset + this.yMaxOffset) * -0.5f);
 		}
 
 		/// <summary>
