@@ -43,7 +43,7 @@ namespace BelnoTor
 			{
 				return;
 			}
-			ManagerBehaviour<SoundManager>.instance.PlayOneShot(placementEvent, new Vector3?(building.transform.position), GameOptions.soundEffectsValue, 0f);
+			ManagerBehaviour<SoundManager>.instance.PlayOneShot(placementEvent, building.transform.position, GameOptions.soundEffectsValue, 0f);
 		}
 
 		public void PlayBuildingRotateClip()

@@ -103,7 +103,7 @@ namespace BelnoTor
 			float factor = (1f + ManagerBehaviour<GlobalMarket>.instance.GetPricingInfo(product).modifier + GetShopModifier(product, demandBefore)) * seller.modifiers.GetProductPriceModifier(product, null);
 			int money = Mathf.RoundToInt(ManagerBehaviour<GlobalMarket>.instance.GetFinalPrice(product, seller) * factor * amount);
 			MoneyManager moneyManager = ManagerBehaviour<MoneyManager>.instance;
-			moneyManager.EasyMoneySend(building.GetOwner().money, seller.money, money, moneyManager.productTradeCategory, new Vector3?(transform.position), 0f);
+			moneyManager.EasyMoneySend(building.GetOwner().money, seller.money, money, moneyManager.productTradeCategory, transform.position, 0f);
 			RecordSale(seller, product, amount, money);
 			ManagerBehaviour<EventDispatcher>.instance.DispatchEvent(new GameActionPerformedEvent(new ProductSoldGameAction(seller, product, this), seller));
 			if (seller == Player.localPlayer)
