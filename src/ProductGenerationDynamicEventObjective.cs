@@ -9,9 +9,9 @@ public class ProductGenerationDynamicEventObjective : ProductTargetDynamicEventO
 
 		int neededProducts = 0;
 
-		foreach (var productTarget in productTargets) {
-			// Without a matching checker, ?? gives 0 for the whole sum; each target adds its
-			// amount minus what has been produced, never below zero, so overproduction does not reduce the total.
+		if (FilterProduct(definition, out var productTarget)) {
+			// Without a matching checker, ?? gives 0; the first target that takes the product gives its
+			// amount minus what has been produced, never below zero.
 			neededProducts += Mathf.Max(0, productTarget.amount - workingRoutine?.GetGeneratedProduct(dynamicWorldEvent, productTarget) ?? 0);
 		}
 

@@ -85,6 +85,10 @@ namespace BelnoTor.Tests
 
 			// Missed: no planks are made in the month of the plank event.
 			Assert.True(manager.TriggerDynamicEvent("Plank Demand", agent));
+			DynamicWorldEvent demand = agent.activeEvents.OfType<DynamicWorldEvent>().Single(e => e.data.eventName == "Plank Demand");
+			var makePlanks = (ProductGenerationDynamicEventObjective)demand.dynamicData.objective;
+			Assert.Equal(20, makePlanks.NeededProduct(demand, Resources.Load<ProductDefinition>("Products/Planks")));
+			Assert.Equal(0, makePlanks.NeededProduct(demand, Resources.Load<ProductDefinition>("Products/Wood")));
 			scene.RunDays(31);
 			Assert.Contains("Plank Demand: failed", Notices());
 			Assert.Equal(20000, WorldEventIncome());
