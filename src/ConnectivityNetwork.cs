@@ -26,6 +26,8 @@ namespace BelnoTor
 
 		public ConnectivityNetworkLayer buildingConnectionsPreviewLayer;
 
+		public ConnectivityWaypointSet waypointSet;
+
 		public bool canBeDemolished = true;
 
 		/// <summary>

@@ -39,6 +39,7 @@ namespace BelnoTor.ContentCreationModels
 			obj.networkName = networkName;
 			obj.checkBlockMask = checkBlockMask;
 			obj.connectivityMode = connectivityMode;
+			obj.waypointSet = ContentCreationUtil.ResolveGameDataAsset<ConnectivityWaypointSet>(waypointSet);
 
 			// Each layer must contain a ConnectivityNetworkLayer component, otherwise GetComponent
 			// returns null for that slot.

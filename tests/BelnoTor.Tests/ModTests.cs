@@ -67,6 +67,8 @@ namespace BelnoTor.Tests
 				""scenarioParameters"": {""scenarioName"": ""Steel age"", ""objectives"": [], ""globalConstraints"": [], ""permanentEvents"": [], ""restrictedBuildings"": [""SteelMill""], ""restrictedTags"": []}}},
 			{""type"": ""BelnoTor.ContractGenerator"", ""object"": {""name"": ""Contracts"", ""penaltyPercentage"": 0.25}},
 			{""type"": ""BelnoTor.Settlement"", ""object"": {""name"": ""Hamlet"", ""contractGenerator"": ""Contracts""}},
+			{""type"": ""BelnoTor.ConnectivityWaypointSet"", ""object"": {""name"": ""CanalLocks"", ""pointSets"": []}},
+			{""type"": ""BelnoTor.ConnectivityNetwork"", ""object"": {""name"": ""Canal"", ""networkName"": ""Canal"", ""previewLayer"": [], ""realityLayer"": [], ""buildingConnectionsPreviewLayer"": [], ""waypointSet"": ""CanalLocks""}},
 			{""type"": ""BelnoTor.StaticWorldEventData"", ""object"": {""name"": ""SteelRush"", ""displayName"": ""Steel rush"", ""easy"": {""effects"": [
 				{""type"": ""BuildingCost"", ""modifier"": 20, ""buildingFilter"": {""fromBuildings"": [""SteelMill""], ""fromTags"": []}},
 				{""type"": ""ProductPrice"", ""modifier"": 10, ""productFilter"": {""fromProducts"": [""Steel""], ""fromTags"": [], ""categoryRestrictions"": []}}]},
@@ -211,6 +213,8 @@ namespace BelnoTor.Tests
 			ContractGenerator contracts = data.GetAsset<ContractGenerator>("Contracts");
 			Assert.Equal(0.25f, contracts.penaltyPercentage);
 			Assert.Same(contracts, data.GetAsset<Settlement>("Hamlet").GetComponent<SettlementContractManager>().contractGenerator);
+
+			Assert.Same(data.GetAsset<ConnectivityWaypointSet>("CanalLocks"), data.GetAsset<ConnectivityNetwork>("Canal").waypointSet);
 
 			// Each effect gives only the filter its type uses.
 			StaticWorldEventData rush = data.GetAsset<StaticWorldEventData>("SteelRush");
